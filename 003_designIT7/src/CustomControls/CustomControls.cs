@@ -1,0 +1,409 @@
+using BrileVik;
+using chhScreen.Design.UWP;
+using chhScreen.Ex.Cam;
+using chhScreen.Ex.Controls;
+using chhScreen.Ex.ViewModel;
+using chhScreen.Standard;
+using CommunityToolkit.Maui.Converters;
+using FontAwesome;
+using Microsoft.Maui.Controls.Shapes;
+using Microsoft.Maui.Layouts;
+using System;
+using System.Collections.Frozen;
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.CompilerServices;
+using System.Windows.Input;
+using static designIT7.CustomControls.chhLabelButton;
+
+namespace designIT7.CustomControls
+{
+    public class chhEntryButton : Grid
+    {
+        private chhButton mButton;
+        public chhEntry TheEntry;
+        public string Tag { get; set; }
+        public string Name { get; set; }
+        public delegate void TextChangedHandler(object sender, Microsoft.Maui.Controls.TextChangedEventArgs e);//Local event handler
+        public event TextChangedHandler TextChanged;
+        public event EventHandler Clicked;
+        public event EventHandler EntryTapped;
+        public chhSCR_InputFieldLabelAndCommand chhInputFld { get; set; }
+        public chhEntryButton(chhSCR_InputFieldLabelAndCommand inp) 
+        {
+            chhInputFld = inp;
+            // Each instance gets a new GUID, so no two controls share a Name.
+            Name = Guid.NewGuid().ToString();
+            // The button text from the input definition is only stored here. It reaches the entry
+            // when SetText() is called.
+            mText = inp.ButtonText;
+        }
+        public chhEntryButton()
+        {
+            Name = Guid.NewGuid().ToString();
+        }
+        /// <summary>
+        /// The binding mode defaults to TwoWay, so typing in the entry flows back to the bound
+        /// source through the Text setter.
+        /// </summary>
+        public static readonly BindableProperty TextProperty =
+      BindableProperty.Create("Text",
+        typeof(string),
+        typeof(chhEntryButton),
+        "",
+        BindingMode.TwoWay,
+        null,
+        propertyChanged: (bindable, oldvalue, newvalue) =>
+        {
+
+            var b = (chhEntryButton)bindable;
+            if (b != null)
+            {
+                // Null clears the entry to an empty string instead of showing nothing from
+                // ToString.
+                if (newvalue == null)
+                {
+                    b.TheEntry.Text = string.Empty;
+                    return;
+                }
+                b.TheEntry.Text = newvalue.ToString();
+            }
+        });
+        private string mText;
+        /// <summary>
+        /// Bindings call SetValue directly and skip this setter, so mText only follows direct
+        /// assignments and SetText calls.
+        /// </summary>
+        public string Text
+        {
+            get
+            {
+                return (string)GetValue(TextProperty);
+            }
+            set
+            {
+                mText = value;
+                SetValue(TextProperty, value);
+            }
+        }
+
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            // The parent-set handling runs again on every binding context change.
+            OnParentSet();
+        }
+
+        private void Tap_Tapped1(object sender, Microsoft.Maui.Controls.TappedEventArgs e)
+        {
+            if (EntryTapped != null)
+            {
+                EntryTapped(this, new EventArgs());
+            }
+        }
+
+        private void MButton_Clicked(object sender, EventArgs e)
+        {
+            Clicked?.Invoke(this, new EventArgs());
+        }
+
+        /// <summary>
+        /// This goes around the Text property, so bindings on Text do not see this value.
+        /// </summary>
+        public void SetText(string thetext)
+        {
+            mText = thetext;
+            SetText();
+        }
+        public void SetText()
+        {
+            TheEntry.Text = mText;
+            if (chhInputFld != null)
+            {
+                chhInputFld.Value = mText;
+            }
+        }
+
+        private void MEntry_TextChanged(object sender, Microsoft.Maui.Controls.TextChangedEventArgs e)
+        {
+            // This writes back through TextProperty's callback into TheEntry.Text with the same
+            // value. Entry raises no TextChanged for an unchanged value, so there is no loop.
+            Text = TheEntry.Text;
+            if (TextChanged != null)
+            {
+                TextChanged(this, e);
+            }
+        }
+    }
+
+    public class chhExtendedButton : Label
+    {
+        public string Tag { get; set; }
+        public int Index { get; set; }
+
+        private string mText;
+        public string Name { get; set; }
+        public object CommandParameter { get; set; }
+        public ICommand Command { get; set; }
+        public Color BorderColor { get; set; }
+        public double BorderWidth { get; set; }
+        public event EventHandler Clicked;
+        public chhExtendedButton()
+        {
+        }
+        public string Text
+        {
+            get
+            {
+                return (string)GetValue(TextProperty);
+            }
+            set
+            {
+                mText = value;
+                SetValue(TextProperty, value);
+            }
+        }
+        private void TapGestureRecognizer_Tapped(object sender, Microsoft.Maui.Controls.TappedEventArgs e)
+        {
+            if (Clicked != null)
+            {
+                Clicked(this, new EventArgs());
+            }
+        }
+        protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+            // The colours come from the application resources. A missing TEXTENABLED or
+            // TEXTDISABLED key throws here.
+            if (propertyName == "IsEnabled")
+            {
+                if (IsEnabled)
+                {
+                    TextColor = (Color)Application.Current.Resources["TEXTENABLED"];
+                }
+                else
+                {
+                    TextColor = (Color)Application.Current.Resources["TEXTDISABLED"];
+                }
+            }
+        }
+    }
+    public partial class chhLabelButton : Grid
+    {
+        private chhButton mButton;
+        public chhLabel TheLabel;
+        public string Tag { get; set; }
+        public string Name { get; set; }
+        public static readonly BindableProperty LabelTextAlignmentProperty =
+       BindableProperty.Create(
+       nameof(LabelTextAlignment),
+       typeof(TextAlignment),
+       typeof(chhLabelButton),
+       TextAlignment.End,
+       BindingMode.OneWay,
+       propertyChanged: OnLabelTextAlignmentChanged);
+        private TextAlignment mLabelTextAlignment;
+
+
+        public static readonly BindableProperty ButtonColorProperty =
+        BindableProperty.Create(
+        nameof(ButtonColor),
+        typeof(Color),
+        typeof(chhLabelButton),
+        Colors.Black,
+        BindingMode.OneWay,
+        propertyChanged: OnButtonColorChanged);
+
+        static void OnButtonColorChanged(BindableObject bindable, object oldvalue, object newvalue)
+        {
+            // Null values are ignored, so the previous colour stays. The setter calls SetValue
+            // with the value already stored, and that raises no second change, so this does not
+            // loop.
+            if (bindable is chhLabelButton b && newvalue != null && newvalue.ToString() != "...")
+            {
+                b.ButtonColor = (Color)newvalue;
+            }
+        }
+        private Color mButtonColor;
+
+        
+        public static readonly BindableProperty LabelColorProperty =
+        BindableProperty.Create(
+        nameof(LabelColor),
+        typeof(Color),
+        typeof(chhLabelButton),
+        Colors.Black,
+        BindingMode.OneWay,
+        propertyChanged: OnLabelColorChanged);
+
+        static void OnLabelColorChanged(BindableObject bindable, object oldvalue, object newvalue)
+        {
+            if (bindable is chhLabelButton b && newvalue != null && newvalue.ToString() != "...")
+            {
+                b.LabelColor = (Color)newvalue;
+            }
+        }
+        private Color mLabelColor;
+        public chhSCR_InputFieldLabelAndCommand chhInputFld { get; set; }
+        public chhLabelButton(chhSCR_InputFieldLabelAndCommand inp)
+        {
+            chhInputFld = inp;
+            Name = Guid.NewGuid().ToString();
+            mText = inp.ButtonText;
+            ctor();
+        }
+        public chhLabelButton()
+        {
+            Name = Guid.NewGuid().ToString();
+            ctor();
+        }
+        public TextAlignment LabelTextAlignment
+        {
+            get
+            {
+                return (TextAlignment)GetValue(LabelTextAlignmentProperty);
+            }
+            set
+            {
+                mLabelTextAlignment = value;
+                // The label is also updated here because the change callback does not run when the
+                // value is unchanged.
+                TheLabel.HorizontalTextAlignment = value;
+                SetValue(LabelTextAlignmentProperty, value);
+            }
+        }
+        private static void OnLabelTextAlignmentChanged(BindableObject bindable, object oldvalue, object newvalue)
+        {
+            if (bindable is chhLabelButton b && newvalue != null)
+            {
+                b.TheLabel.HorizontalTextAlignment = (TextAlignment)newvalue;
+            }
+        }
+        public Color ButtonColor
+        {
+            get
+            {
+                return (Color)GetValue(ButtonColorProperty);
+            }
+            set
+            {
+                mButtonColor = value;
+                mButton.BackgroundColor = value;
+                SetValue(ButtonColorProperty, value);
+            }
+        }
+        public Color LabelColor
+        {
+            get
+            {
+                return (Color)GetValue(LabelColorProperty);
+            }
+            set
+            {
+                mLabelColor = value;
+                TheLabel.TextColor = value;
+                SetValue(LabelColorProperty, value);
+            }
+        }
+
+        public static readonly BindableProperty TextProperty =
+          BindableProperty.Create(
+            "Text",
+            typeof(string),
+            typeof(chhLabelButton),
+            "",
+            BindingMode.OneWay,
+            null,
+            OnTextChanged);
+        private static void OnTextChanged(BindableObject bindable, object oldvalue, object newvalue)
+        {
+            var b = (chhLabelButton)bindable;
+            if (b != null)
+            {
+                // A "..." value is never copied into the label, so the label keeps its current
+                // text. SetText below still runs with that text, which keeps the linked field's
+                // Value equal to what the label shows.
+                if (newvalue != null && newvalue.ToString() != "...")
+                {
+                    b.TheLabel.Text = newvalue.ToString();
+                }
+                b.SetText(b.TheLabel.Text);
+            }
+        }
+        private string mText;
+        /// <summary>
+        /// As in chhEntryButton, a binding updates the label through OnTextChanged, while mText
+        /// only changes through this setter or SetText.
+        /// </summary>
+        public string Text
+        {
+            get
+            {
+                return (string)GetValue(TextProperty);
+            }
+            set
+            {
+                mText = value;
+                SetValue(TextProperty, value);
+            }
+        }
+        protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+            if (propertyName == "IsEnabled")
+            {
+
+                TheLabel.IsEnabled = IsEnabled;
+                mButton.IsEnabled = IsEnabled;
+                // Enabling restores the colour last set through ButtonColor and turns the label
+                // text black. Disabling only changes the button background to CHH30 and leaves the
+                // label colour as it was.
+                if (IsEnabled)
+                {
+                    mButton.BackgroundColor = (Color)Application.Current.Resources["CHH70"];
+                    TheLabel.TextColor = Colors.Black;
+                    mButton.BackgroundColor = mButtonColor;
+
+                }
+                else
+                {
+                    mButton.BackgroundColor = (Color)Application.Current.Resources["CHH30"];
+
+                }
+            }
+        }
+        public event System.EventHandler Clicked;
+
+        private void MButton_Clicked(object sender, EventArgs e)
+        {
+            // Clicked is only raised while the control is enabled, even if the button still
+            // delivers a click.
+            if (IsEnabled)
+            {
+                if (Clicked != null)
+                {
+                    Clicked(this, new EventArgs());
+                }
+            }
+        }
+        public void SetText(string thetext)
+        {
+            mText = thetext;
+            SetText();
+        }
+        public void SetText()
+        {
+            // "..." leaves the label as it is, but the linked field's Value is still set to mText,
+            // including "...".
+            if (mText != "...")
+            {
+                TheLabel.Text = mText;
+            }
+            
+            if (chhInputFld != null)
+            {
+                chhInputFld.Value = mText;
+            }
+        }
+    }
+
+}

@@ -1,0 +1,11 @@
+using designIT7.Views.PDFViews;
+
+namespace designIT7.Views.MenuPages; 
+
+/// <summary>
+/// Storage and handling page; all behaviour comes from BaseContentPage.
+/// </summary>
+public class StorageHandlingPage : BaseContentPage
+{
+    
+}
