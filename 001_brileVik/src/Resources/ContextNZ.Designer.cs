@@ -29,7 +29,7 @@ namespace brileVik.Resources {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("brileVik.Resources.StringsNZ", typeof(StringsNZ).GetTypeInfo().Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("brileVik.Resources.ContextNZ", typeof(ContextNZ).GetTypeInfo().Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -125,9 +125,9 @@ namespace brileVik.Resources {
             }
         }
         
-        internal static string FORMAL_COMPANYNAMEFORMAL_COMPANYNAME {
+        internal static string FORMAL_COMPANYNAME {
             get {
-                return ResourceManager.GetString("FORMAL_COMPANYNAMEFORMAL_COMPANYNAME", resourceCulture);
+                return ResourceManager.GetString("FORMAL_COMPANYNAME", resourceCulture);
             }
         }
         
