@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using solsaFen.calsavikLoads;
+using solsaFen.Matrix;
 
 namespace solsaFen
 {
@@ -96,7 +97,7 @@ namespace solsaFen
 
         public calsavikCS_ScenarioDesign()
         {
-            Results = new calsavikCS_Results();
+            Results = new calsavikCS_MatrixCollatedScenarioResults();
         }
 
         public calsavikCS_ScenarioDesign(calsavikEnumCountry Country, calsavikCS_Region Region, calsavikColl_Products Products, decimal TotalLength,
@@ -104,7 +105,7 @@ namespace solsaFen
             : base(Products, Country, Region, TotalLength, ProductAndSection, WindClass, SnowLoad, Settings)
         {
             this.Spacing = Spacing;
-            Results = new calsavikCS_Results();
+            Results = new calsavikCS_MatrixCollatedScenarioResults();
         }
 
         /// <summary>Member spacing, mm (0 for a beam).</summary>
@@ -117,7 +118,7 @@ namespace solsaFen
         public double EIEQOH1 { get; set; }
         public double EIEQOH2 { get; set; }
         public calsavikCS_ProductAndSection TrimmerProductAndSection { get; set; }
-        public calsavikCS_Results Results { get; set; }
+        public calsavikCS_MatrixCollatedScenarioResults Results { get; set; }
 
         public void SetCantileverAOutrigger(calsavikOutrigger Outrigger) { SpanSupportList.OHA.Outrigger = Outrigger; }
         public void SetCantileverBOutrigger(calsavikOutrigger Outrigger) { SpanSupportList.OHB.Outrigger = Outrigger; }
@@ -139,7 +140,7 @@ namespace solsaFen
             c.AllLoads = AllLoads.Clone();
             c.SpanSupportList = SpanSupportList.Clone();
             c.EIEQ = EIEQ == null ? null : (double[])EIEQ.Clone();
-            c.Results = new calsavikCS_Results();
+            c.Results = new calsavikCS_MatrixCollatedScenarioResults();
             return c;
         }
     }

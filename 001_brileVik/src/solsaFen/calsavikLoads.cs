@@ -197,7 +197,7 @@ namespace solsaFen.calsavikLoads
         public double Opening_Equiv_RLW { get; set; }
         public double Opening_Equiv_GTSetback { get; set; }
         public double Opening_Equiv_SupportingGTSetback { get; set; }
-        public decimal Opening_Equiv_TG { get; set; }
+        public double Opening_Equiv_TG { get; set; }
         public double Opening_Equiv_LintelSupportingTG { get; set; }
         public double G42Adjacent { get; set; }
         public double G45Adjacent { get; set; }

@@ -71,13 +71,25 @@ namespace solsaFen
 
         public calsavikCS_Results Clone()
         {
-            var c = (calsavikCS_Results)MemberwiseClone();
-            c.Notes = new List<calsavikCS_InstallationNote>(Notes);
-            c.LoadCaseCollection = new calsavikColl_LoadCases();
-            c.LoadCaseCollection.AddRange(LoadCaseCollection);
-            c.Reactions = Reactions.Clone();
-            c.PointLoadResults = new List<calsavikCS_PointLoadResults>(PointLoadResults);
+            var c = new calsavikCS_Results();
+            c.CopyFrom(this);
             return c;
+        }
+
+        protected void CopyFrom(calsavikCS_Results r)
+        {
+            LowestStrengthRatio = r.LowestStrengthRatio;
+            LowestOH1StrengthRatio = r.LowestOH1StrengthRatio;
+            LowestOH2StrengthRatio = r.LowestOH2StrengthRatio;
+            LowestRigidityRatio = r.LowestRigidityRatio;
+            LowestOH1RigRatio = r.LowestOH1RigRatio;
+            LowestOH2RigRatio = r.LowestOH2RigRatio;
+            ProductAndSection = r.ProductAndSection;
+            Notes = new List<calsavikCS_InstallationNote>(r.Notes);
+            LoadCaseCollection = new calsavikColl_LoadCases();
+            LoadCaseCollection.AddRange(r.LoadCaseCollection);
+            Reactions = r.Reactions.Clone();
+            PointLoadResults = new List<calsavikCS_PointLoadResults>(r.PointLoadResults);
         }
     }
 
@@ -368,6 +380,13 @@ namespace solsaFen.Matrix
                 Notes.AddRange(r.Notes);
                 Reactions = r.Reactions.Clone();
             }
+        }
+
+        public new calsavikCS_MatrixCollatedScenarioResults Clone()
+        {
+            var c = new calsavikCS_MatrixCollatedScenarioResults();
+            c.CopyFrom(this);
+            return c;
         }
     }
 }
