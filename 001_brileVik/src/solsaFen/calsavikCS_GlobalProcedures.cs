@@ -68,7 +68,7 @@ namespace solsaFen
         /// </summary>
         public static Stream GetResourceStream(object Owner, string FileName)
         {
-            Assembly asm = Owner.GetType().GetTypeInfo().Assembly;
+            Assembly asm = (Owner as Type ?? Owner.GetType()).GetTypeInfo().Assembly;
             string name = asm.GetManifestResourceNames().FirstOrDefault(n => n.Equals(FileName, StringComparison.OrdinalIgnoreCase) || n.EndsWith("." + FileName, StringComparison.OrdinalIgnoreCase));
             if (name == null)
                 throw new calsavikCS_Exception("Resource " + FileName + " not found", "GetResourceStream");

@@ -125,6 +125,12 @@ namespace solsaFen
         public void SetCantileverAPlywoodReinforcement(ePlyWoodReinforcement Step) { SpanSupportList.OHA.ReinforcementCounter = (int)Step; }
         public void SetCantileverBPlywoodReinforcement(ePlyWoodReinforcement Step) { SpanSupportList.OHB.ReinforcementCounter = (int)Step; }
 
+        /// <summary>qRoof is worked out from the loads, so the project file does not keep it.</summary>
+        public bool ShouldSerializeqRoof()
+        {
+            return false;
+        }
+
         /// <summary>Passes a message for the user to whoever listens.</summary>
         protected void SendScreenMessage(string Message)
         {

@@ -204,8 +204,8 @@ namespace solsaFen
                 ib.Area = 2 * b * ib.FlangeDepth + hw * ib.WebThickness;
                 ib.Ixx = (b * Math.Pow(d, 3) - (b - ib.WebThickness) * Math.Pow(hw, 3)) / 12.0;
                 ib.Zxx = ib.Ixx / (d / 2.0);
-                ib.MomentCapacity = calsavikCS_Data.Dbl(s, "MCAP");
-                ib.ShearCapacity = calsavikCS_Data.Dbl(s, "VCAP");
+                ib.MomentCapacity = calsavikCS_Data.Dbl(s, "MCAP", Product.Phi * Product.Fb * ib.Zxx / 1.0e6);
+                ib.ShearCapacity = calsavikCS_Data.Dbl(s, "VCAP", Product.Phi * Product.Fs * hw * ib.WebThickness / 1000.0);
                 ib.EI = calsavikCS_Data.Dbl(s, "EI", Product.E.X * ib.Ixx / 1.0e9);
                 foreach (XElement c in s.Elements("BEARING"))
                 {
