@@ -120,6 +120,7 @@ namespace solsaFen
             HoleShape = Copy.HoleShape;
             HeightDiameter = Copy.HeightDiameter;
             Width = Copy.Width;
+            HoleErrorMessage = Copy.HoleErrorMessage;
         }
 
         public calsavikMemberHole(decimal CentrePosition, calsavikEnumHoleShape HoleShape, decimal HeightDiameter, decimal Width)
@@ -134,6 +135,8 @@ namespace solsaFen
         public calsavikEnumHoleShape HoleShape { get; set; }
         public decimal HeightDiameter { get; set; }
         public decimal Width { get; set; }
+        /// <summary>Why the hole fails the hole rules ("" when it passes).</summary>
+        public string HoleErrorMessage { get; set; }
         /// <summary>Horizontal size: the diameter of a round or square hole, else the width.</summary>
         [JsonIgnore]
         public decimal HorizontalSize { get { return HoleShape == calsavikEnumHoleShape.Circle || HoleShape == calsavikEnumHoleShape.Square ? HeightDiameter : Width; } }

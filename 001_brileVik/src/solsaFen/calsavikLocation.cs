@@ -298,9 +298,10 @@ namespace solsaFen
                     calsavikCS_Data.Dbl(l, "PSIL", 0.4), calsavikCS_Data.Dbl(l, "PSIS", 0.7), 0, calsavikCS_Data.Dbl(l, "PSIC", 0.4)));
         }
 
-        public List<calsavikCS_LiveLoad> LiveLoadList()
+        /// <summary>The display texts of the live loads.</summary>
+        public List<string> LiveLoadList()
         {
-            return new List<calsavikCS_LiveLoad>(this);
+            return this.Select(l => l.ToStringPretty).ToList();
         }
     }
 

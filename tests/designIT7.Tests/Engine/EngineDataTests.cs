@@ -57,6 +57,24 @@ namespace designIT7.Tests.Engine
         }
 
         [Fact]
+        public void ClientProductsAreAddedFromTheCustomFilesFolder()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "engine-client-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "ProductData.xml"),
+                "<PRODUCTS><COUNTRY ID=\"NZ\" CLIENT=\"ACME\"><PRODUCT ID=\"ACMELVL\" DESC=\"Acme LVL\" XS=\"Solid\" E=\"12000\" FB=\"40\"><SECTION D=\"200\" B=\"45\"/></PRODUCT></COUNTRY></PRODUCTS>");
+            var cfd = new calsavikCS_CustomFileData { CustomFilesPath = dir };
+            var plain = new calsavikCS_Analysis(calsavikEnumCountry.NewZealand, calsavikEnumSystem.HOUSES, calsavikEnumDevice.Unknown, cfd);
+            Assert.Null(plain.ProductCollection.Item("ACMELVL", true));
+            cfd.ClientList.Add("acme");
+            var client = new calsavikCS_Analysis(calsavikEnumCountry.NewZealand, calsavikEnumSystem.HOUSES, calsavikEnumDevice.Unknown, cfd);
+            calsavikCS_Product p = client.ProductCollection.Item("ACMELVL", true);
+            Assert.Equal("ACME", p.ForClient);
+            Assert.Equal("200 x 45", p.FullSizeList[0].Id);
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void TrimmerDefaultAndNextDepthComeFromTheProductData()
         {
             var a = new calsavikCS_Analysis(calsavikEnumCountry.Australia, calsavikEnumSystem.HOUSES, calsavikEnumDevice.Unknown);

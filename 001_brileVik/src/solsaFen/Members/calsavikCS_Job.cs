@@ -51,7 +51,7 @@ namespace solsaFen.Members
         public bool PrintNotesInCertificate { get; set; }
         public bool PrintProducerStatement { get; set; }
         public bool PrintEnvironStatement { get; set; }
-        public DateTime DIT7CertificationDate { get; set; }
+        public string DIT7CertificationDate { get; set; }
         /// <summary>Wall unit choice passed to the serviceability tables.</summary>
         public int UnitWall { get; set; }
         public bool MemberListIsExpanded { get; set; }
