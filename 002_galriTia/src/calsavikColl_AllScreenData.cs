@@ -103,7 +103,7 @@ namespace galriTia
         /// Only menus whose Country matches mCountry are kept. Country is parsed case-insensitively
         /// against the enum when each Menu closes, so a missing or unknown value throws.
         /// </summary>
-        private bool PopulateMenus()
+        internal bool PopulateMenus()
         {
             try
             {
