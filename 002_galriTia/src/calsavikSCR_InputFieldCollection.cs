@@ -13,7 +13,6 @@ namespace galriTia
         // Screen ids the app uses that name an enum member differently.
         private static readonly Dictionary<string, calsavikEnumScreenNames> mScreenIdAliases = new Dictionary<string, calsavikEnumScreenNames>(StringComparer.OrdinalIgnoreCase)
         {
-            { "FLOORJOIST_CALCULATOR", calsavikEnumScreenNames.FLOOR_JOIST_CALCULATOR },
             { "ENG_JOIST", calsavikEnumScreenNames.FLOOR_JOIST_CALCULATOR },
             { "ENG_BEARER", calsavikEnumScreenNames.BEARER_CALCULATOR },
             { "ENG_LINTEL", calsavikEnumScreenNames.LINTEL_LOWER_CALCULATOR },
