@@ -138,7 +138,8 @@ namespace galriTia
 
         /// <summary>
         /// Re-evaluates the screen after a field changed (null: nothing in particular). A change in
-        /// a field calculator's input sets the value of the field that calculator serves.
+        /// a field calculator's input sets the value of the field that calculator serves. Every
+        /// caller passes false for Initialising, and it changes nothing.
         /// </summary>
         public void ScreenStateChanged(calsavikSCR_InputField changed, bool Initialising)
         {
