@@ -1,0 +1,99 @@
+// Stands in for CommunityToolkit.Maui: the builder extension, HideKeyboardAsync, SelectAllTextBehavior,
+// FileSaver, and the namespaces the app imports without using anything from them.
+namespace CommunityToolkit.Maui
+{
+    public static class AppBuilderExtensions
+    {
+        public static MauiAppBuilder UseMauiCommunityToolkit(this MauiAppBuilder builder)
+        {
+            return builder;
+        }
+    }
+}
+
+namespace CommunityToolkit.Maui.Core.Platform
+{
+    public static class KeyboardExtensions
+    {
+        public static Task<bool> HideKeyboardAsync(this ITextInput targetView, CancellationToken token)
+        {
+            (targetView as VisualElement)?.Unfocus();
+            return Task.FromResult(true);
+        }
+    }
+}
+
+namespace CommunityToolkit.Maui.Behaviors
+{
+    public class SelectAllTextBehavior : Behavior<InputView>
+    {
+        protected override void OnAttachedTo(InputView bindable)
+        {
+            base.OnAttachedTo(bindable);
+            bindable.Focused += OnFocused;
+        }
+
+        protected override void OnDetachingFrom(InputView bindable)
+        {
+            bindable.Focused -= OnFocused;
+            base.OnDetachingFrom(bindable);
+        }
+
+        static void OnFocused(object sender, FocusEventArgs e)
+        {
+            InputView view = (InputView)sender;
+            view.CursorPosition = 0;
+            view.SelectionLength = view.Text?.Length ?? 0;
+        }
+    }
+}
+
+namespace CommunityToolkit.Maui.Storage
+{
+    public interface IFileSaver
+    {
+        Task<FileSaverResult> SaveAsync(string initialPath, string fileName, Stream stream, CancellationToken cancellationToken = default);
+    }
+
+    public record FileSaverResult(string FilePath, Exception Exception)
+    {
+        public bool IsSuccessful => Exception is null;
+
+        public void EnsureSuccess()
+        {
+            if (!IsSuccessful)
+            {
+                throw Exception;
+            }
+        }
+    }
+
+    // No dialog here: the file goes where the caller proposes, as a user accepting the proposal would.
+    public sealed class FileSaver : IFileSaver
+    {
+        public static IFileSaver Default { get; } = new FileSaver();
+
+        public async Task<FileSaverResult> SaveAsync(string initialPath, string fileName, Stream stream, CancellationToken cancellationToken = default)
+        {
+            try
+            {
+                Directory.CreateDirectory(initialPath);
+                string path = Path.Combine(initialPath, fileName);
+                using (FileStream fs = File.Create(path))
+                {
+                    await stream.CopyToAsync(fs, cancellationToken);
+                }
+                return new FileSaverResult(path, null);
+            }
+            catch (Exception ex)
+            {
+                return new FileSaverResult(null, ex);
+            }
+        }
+    }
+}
+
+namespace CommunityToolkit.Maui.Alerts { internal static class Placeholder { } }
+namespace CommunityToolkit.Maui.ApplicationModel { internal static class Placeholder { } }
+namespace CommunityToolkit.Maui.Converters { internal static class Placeholder { } }
+namespace CommunityToolkit.Maui.Core.Extensions { internal static class Placeholder { } }
