@@ -15,9 +15,18 @@ namespace Syncfusion.Maui.PdfViewer
         public string Message { get; }
     }
 
+    public class AnnotationSettings
+    {
+        public bool IsLocked { get; set; }
+    }
+
     public class SfPdfViewer : ContentView
     {
         object mDocumentSource;
+
+        public bool IsOutlineViewVisible { get; set; } = true;
+
+        public AnnotationSettings AnnotationSettings { get; } = new AnnotationSettings();
 
         public event EventHandler<DocumentLoadFailedEventArgs> DocumentLoadFailed;
 

@@ -1,4 +1,5 @@
-// Stands in for Syncfusion.Maui.Buttons' SfSegmentedControl: a row of MAUI buttons, one per item.
+// Stands in for Syncfusion.Maui.Buttons' SfSegmentedControl (a row of MAUI buttons, one per item), the licence
+// provider (accepts the key, nothing else), the core builder extension and the namespaces imported without use.
 using System.Collections;
 
 namespace Syncfusion.Maui.Buttons
@@ -8,6 +9,11 @@ namespace Syncfusion.Maui.Buttons
         public string Text { get; set; }
 
         public double Width { get; set; }
+    }
+
+    public class SelectionIndicatorSettings
+    {
+        public Color Background { get; set; } = Colors.SteelBlue;
     }
 
     public class SelectionChangedEventArgs : EventArgs
@@ -31,6 +37,10 @@ namespace Syncfusion.Maui.Buttons
 
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
+        public double SegmentWidth { get; set; }
+
+        public SelectionIndicatorSettings SelectionIndicatorSettings { get; set; } = new SelectionIndicatorSettings();
+
         public IEnumerable ItemsSource
         {
             get => mItemsSource;
@@ -43,9 +53,10 @@ namespace Syncfusion.Maui.Buttons
                 {
                     SfSegmentItem item = o as SfSegmentItem ?? new SfSegmentItem { Text = o?.ToString() };
                     Button b = new Button { Text = item.Text };
-                    if (item.Width > 0)
+                    double width = item.Width > 0 ? item.Width : SegmentWidth;
+                    if (width > 0)
                     {
-                        b.WidthRequest = item.Width;
+                        b.WidthRequest = width;
                     }
                     int index = mItems.Count;
                     b.Clicked += (s, e) => SelectedIndex = index;
@@ -78,7 +89,7 @@ namespace Syncfusion.Maui.Buttons
             {
                 Button b = (Button)mRow.Children[i];
                 bool selected = i == mSelectedIndex;
-                b.BackgroundColor = selected ? Colors.SteelBlue : Colors.White;
+                b.BackgroundColor = selected ? SelectionIndicatorSettings?.Background ?? Colors.SteelBlue : Colors.White;
                 b.TextColor = selected ? Colors.White : Colors.Black;
             }
         }
@@ -95,8 +106,18 @@ namespace Syncfusion.Licensing
     }
 }
 
+namespace Syncfusion.Maui.Core.Hosting
+{
+    public static class AppHostBuilderExtensions
+    {
+        public static MauiAppBuilder ConfigureSyncfusionCore(this MauiAppBuilder builder)
+        {
+            return builder;
+        }
+    }
+}
+
 namespace Syncfusion.Compression { internal static class Placeholder { } }
-namespace Syncfusion.Maui.Core { internal static class Placeholder { } }
 namespace Syncfusion.Maui.Data { internal static class Placeholder { } }
 namespace Syncfusion.Pdf.Interactive { internal static class Placeholder { } }
 namespace Syncfusion.Pdf.Parsing { internal static class Placeholder { } }
