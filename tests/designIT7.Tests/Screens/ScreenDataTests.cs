@@ -15,7 +15,7 @@ public class ScreenDataTests
 
     private static calsavikSCR_Screen Open(chhScrColl_Screens screens, string id, string country = "Australia")
     {
-        calsavikCS_Analysis analysis = null;
+        calsavikCS_Analysis analysis = new calsavikCS_Analysis(country, calsavikEnumSystem.HOUSES, calsavikEnumDevice.Desktop);
         return screens.Screen(id, analysis, null, "");
     }
 
