@@ -84,7 +84,7 @@ namespace galriTia
         /// </summary>
         public static Stream GetResourceStream(object owner, string fileName)
         {
-            System.Reflection.Assembly asm = (owner ?? typeof(calsavikSCR_General)).GetType().Assembly;
+            System.Reflection.Assembly asm = owner == null ? typeof(calsavikSCR_General).Assembly : owner.GetType().Assembly;
             string name = asm.GetManifestResourceNames().FirstOrDefault(
                 n => n.EndsWith("." + fileName, StringComparison.OrdinalIgnoreCase));
             if (name == null)
@@ -114,7 +114,7 @@ namespace galriTia
         /// </summary>
         public static string GetString(calsavikEnumCountry country, object owner, string key)
         {
-            System.Reflection.Assembly asm = (owner ?? typeof(calsavikSCR_General)).GetType().Assembly;
+            System.Reflection.Assembly asm = owner == null ? typeof(calsavikSCR_General).Assembly : owner.GetType().Assembly;
             string table = country == calsavikEnumCountry.NewZealand ? "StringsNZ" : "StringsAUS";
             ResourceManager rm = new ResourceManager("galriTia.Resources." + table, asm);
             try
