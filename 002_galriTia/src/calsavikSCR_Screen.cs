@@ -203,7 +203,8 @@ namespace galriTia
         }
 
         /// <summary>
-        /// Loads "id|value" entries into the fields; unknown ids are skipped. Values no longer
+        /// Loads "id|value" entries (a field token in place of the id works too) into the fields;
+        /// unknown ids are skipped. Values no longer
         /// offered by a fixed list are left out and reported together afterwards.
         /// </summary>
         public void LoadSavedDesignInputs(List<string> inputs)
@@ -212,7 +213,7 @@ namespace galriTia
             foreach (string entry in inputs ?? new List<string>())
             {
                 int bar = entry.IndexOf(calsavikSCR_General.DELIM_PIPE);
-                calsavikSCR_InputField fld = bar < 0 ? null : FindInputField(entry.Substring(0, bar));
+                calsavikSCR_InputField fld = bar < 0 ? null : FindInputField(entry.Substring(0, bar)) ?? FindInputFieldByToken(entry.Substring(0, bar));
                 if (fld == null)
                 {
                     continue;

@@ -123,7 +123,7 @@ public class ScreenDataTests
         calsavikSCR_Screen screen = Open(Load("Australia", calsavikEnumSystems.designIT7), "RAFTER");
 
         calsavikSCR_Exception ex = Assert.Throws<calsavikSCR_Exception>(() =>
-            screen.LoadSavedDesignInputs(new List<string> { "SPAN_M|4.2", "PRODUCT_CMB|NOT_A_PRODUCT", "ROOF_TYPE|Tile roof" }));
+            screen.LoadSavedDesignInputs(new List<string> { "SPAN_M|4.2", "PRODUCT|NOT_A_PRODUCT", "ROOF_TYPE|Tile roof" }));
 
         Assert.Contains("NOT_A_PRODUCT", ex.Message);
         Assert.Equal("4.2", screen.FindInputField("SPAN_M").Value);
