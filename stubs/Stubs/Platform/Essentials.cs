@@ -1,6 +1,4 @@
-// Stands in for the platform implementations of MAUI Essentials: preferences in a file, the device and its
-// display, folders under the data folder, app info, and e-mail, launcher/browser and file picker that write
-// or answer here.
+// Stands in for the platform implementations of MAUI Essentials: file preferences, device, display, folders, app info, e-mail, launcher/browser, file picker.
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;

@@ -1,5 +1,4 @@
-// Stands in for the platform's part of the host (what the Windows head or a phone supplies): the Essentials
-// services, the UI thread's dispatcher and loop, window handlers, animations, dialogs, e-mail, launcher and printing.
+// Stands in for the platform's part of the host (Windows head or phone): Essentials, UI loop, window handlers, animations, dialogs, e-mail, launcher, printing.
 using System.Reflection;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Animations;

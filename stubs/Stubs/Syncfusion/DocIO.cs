@@ -1,5 +1,4 @@
-// Stands in for Syncfusion.DocIO (+ .DLS): an in-memory Word document model, saved as a plain .docx (text only);
-// DocIORenderer.cs lays it out as PDF.
+// Stands in for Syncfusion.DocIO (+ .DLS): an in-memory Word document model, saved as a text-only .docx; DocIORenderer.cs turns it into PDF.
 using System.IO.Compression;
 using System.Net;
 using System.Security;

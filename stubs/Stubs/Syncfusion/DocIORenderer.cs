@@ -164,27 +164,27 @@ namespace Syncfusion.DocIORenderer
             for (int r = 0; r < table.Rows.Count; r++)
             {
                 WTableRow row = table.Rows[r];
-                MdT.Row target_row = target.AddRow();
+                MdT.Row targetRow = target.AddRow();
                 if (row.Height > 0)
                 {
-                    target_row.Height = Md.Unit.FromPoint(row.Height);
-                    target_row.HeightRule = MdT.RowHeightRule.AtLeast;
+                    targetRow.Height = Md.Unit.FromPoint(row.Height);
+                    targetRow.HeightRule = MdT.RowHeightRule.AtLeast;
                 }
                 if (row.RowFormat.mBackColor is Syncfusion.Drawing.Color back)
                 {
-                    target_row.Shading.Color = new Md.Color(back.A, back.R, back.G, back.B);
+                    targetRow.Shading.Color = new Md.Color(back.A, back.R, back.G, back.B);
                 }
                 for (int c = 0; c < row.Cells.Count; c++)
                 {
                     WTableCell cell = row.Cells[c];
-                    MdT.Cell target_cell = target_row.Cells[c];
-                    target_cell.VerticalAlignment = cell.CellFormat.VerticalAlignment == Syncfusion.DocIO.DLS.VerticalAlignment.Middle ? MdT.VerticalAlignment.Center : MdT.VerticalAlignment.Top;
+                    MdT.Cell targetCell = targetRow.Cells[c];
+                    targetCell.VerticalAlignment = cell.CellFormat.VerticalAlignment == Syncfusion.DocIO.DLS.VerticalAlignment.Middle ? MdT.VerticalAlignment.Center : MdT.VerticalAlignment.Top;
                     WBorders outer = table.TableFormat.Borders;
-                    SetBorder(target_cell.Borders.Left, c == 0 ? outer.Left : null, outer, cell);
-                    SetBorder(target_cell.Borders.Right, c == row.Cells.Count - 1 ? outer.Right : null, outer, cell);
-                    SetBorder(target_cell.Borders.Top, r == 0 ? outer.Top : null, outer, cell);
-                    SetBorder(target_cell.Borders.Bottom, r == table.Rows.Count - 1 ? outer.Bottom : null, outer, cell);
-                    AddBlocks(cell, target_cell.AddParagraph, () => throw new NotSupportedException("A table inside a table cell."));
+                    SetBorder(targetCell.Borders.Left, c == 0 ? outer.Left : null, outer, cell);
+                    SetBorder(targetCell.Borders.Right, c == row.Cells.Count - 1 ? outer.Right : null, outer, cell);
+                    SetBorder(targetCell.Borders.Top, r == 0 ? outer.Top : null, outer, cell);
+                    SetBorder(targetCell.Borders.Bottom, r == table.Rows.Count - 1 ? outer.Bottom : null, outer, cell);
+                    AddBlocks(cell, targetCell.AddParagraph, () => throw new NotSupportedException("A table inside a table cell."));
                 }
             }
         }

@@ -1,5 +1,4 @@
-// Stands in for Syncfusion.Pdf (+ .Graphics, .Graphics.Fonts, .Grid) and Syncfusion.Drawing: drawing is recorded
-// per page and written as a real PDF through PdfSharpCore when the document is saved.
+// Stands in for Syncfusion.Pdf (+ .Graphics, .Graphics.Fonts) and Syncfusion.Drawing: drawing recorded per page, written as PDF by PdfSharpCore on Save.
 using PdfSharpCore.Drawing;
 using Syncfusion.Pdf.Graphics;
 using Color = Syncfusion.Drawing.Color;

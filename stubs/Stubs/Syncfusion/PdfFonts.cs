@@ -1,5 +1,4 @@
-// Stands in for the font handling of Syncfusion.Pdf and DocIORenderer: a PdfSharpCore font resolver that finds
-// sans fonts on Linux (Liberation Sans, else DejaVu Sans under /usr/share/fonts) and serves embedded font streams.
+// Stands in for the font handling of Syncfusion.Pdf/DocIORenderer: a PdfSharpCore font resolver finding sans fonts under /usr/share/fonts.
 using System.Security.Cryptography;
 using PdfSharpCore.Drawing;
 using PdfSharpCore.Fonts;

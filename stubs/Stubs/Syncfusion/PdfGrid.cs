@@ -1,5 +1,4 @@
-// Stands in for Syncfusion.Pdf.Grid: a table laid out row by row on the pages of the document, a new page when a
-// row does not fit.
+// Stands in for Syncfusion.Pdf.Grid: a table laid out row by row over the document's pages (a new page when a row does not fit).
 using Syncfusion.Pdf.Graphics;
 using RectangleF = Syncfusion.Drawing.RectangleF;
 

@@ -1,5 +1,4 @@
-// Stands in for Syncfusion.Maui.Buttons' SfSegmentedControl (a row of MAUI buttons, one per item), the licence
-// provider (accepts the key, nothing else), the core builder extension and the namespaces imported without use.
+// Stands in for Syncfusion.Maui.Buttons' SfSegmentedControl (MAUI buttons in a row), the licence provider (accepts the key, nothing more), ConfigureSyncfusionCore and unused namespaces.
 using System.Collections;
 
 namespace Syncfusion.Maui.Buttons

@@ -1,5 +1,4 @@
-// Stands in for CommunityToolkit.Maui: the builder extension, HideKeyboardAsync, SelectAllTextBehavior,
-// FileSaver, and the namespaces the app imports without using anything from them.
+// Stands in for CommunityToolkit.Maui: UseMauiCommunityToolkit, HideKeyboardAsync, SelectAllTextBehavior, FileSaver and the namespaces imported without use.
 namespace CommunityToolkit.Maui
 {
     public static class AppBuilderExtensions

@@ -1,5 +1,4 @@
-// Stands in for the Windows App SDK / WinRT names used outside src/WinUI: the Bindable attribute,
-// the save picker of DITStorage.cs (answered like the host's other dialogs) and the imported namespaces.
+// Stands in for the Windows-only names used outside src/WinUI: the Bindable attribute, WinRT interop, the save picker of DITStorage.cs and imported namespaces.
 using Stubs;
 
 namespace Microsoft.UI.Xaml.Data
