@@ -233,7 +233,7 @@ namespace Stubs
     }
 
     // Answers the page's DisplayAlert, DisplayActionSheet and DisplayPromptAsync (the window's alert manager).
-    public class AlertAnswerer : DispatchProxy
+    internal class AlertAnswerer : DispatchProxy
     {
         protected override object Invoke(MethodInfo targetMethod, object[] args)
         {
