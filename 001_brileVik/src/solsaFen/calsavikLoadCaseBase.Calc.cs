@@ -7,12 +7,12 @@ namespace solsaFen.Matrix
         /// <summary>Largest dead-load deflection of the left cantilever, mm.</summary>
         public double MaxDLOH1DD()
         {
-            throw new NotImplementedException("issue 4");
+            return MatrixResults == null ? 0 : MatrixResults.MaxDDPerSpan.OH1DD;
         }
 
         public double MaxDLOH2DD()
         {
-            throw new NotImplementedException("issue 4");
+            return MatrixResults == null ? 0 : MatrixResults.MaxDDPerSpan.OH2DD;
         }
     }
 }

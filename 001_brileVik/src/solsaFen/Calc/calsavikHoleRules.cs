@@ -19,8 +19,8 @@ namespace solsaFen.Calc
     /// Openings: an I-joist web opening keeps the web shear of the depth left and the flanges carry
     /// the Vierendeel moment V w / 4 each; a centred opening in a solid section keeps the net
     /// section modulus and shear area, its chords carrying the same Vierendeel moment.
-    /// Placement: not above the maximum height, clear of supports and point loads by the depth (or
-    /// the distance the shear requires), and twice the larger opening apart edge to edge.
+    /// Placement: not above the maximum height, clear of supports and point loads (by the depth of a
+    /// solid section, twice the size of a web opening), and twice the larger opening apart.
     /// </summary>
     internal static class calsavikHoleRules
     {
@@ -44,36 +44,40 @@ namespace solsaFen.Calc
             if (w > 0) vCap = Math.Min(vCap, 4 * phiFb * b * chord * chord / 6 / w);
         }
 
+        /// <summary>Clear distance an I-joist web opening keeps from supports and point loads: twice its larger size.</summary>
+        public static double WebClearance(calsavikHole h) => 2 * h.Largest;
+
         /// <summary>
-        /// Placement rules. supportFaces: (left face, right face) of each support (mm); returns one
-        /// message per broken rule, indexed by the hole.
+        /// Placement rules. supportFaces: (left face, right face) of each support (mm); clearance:
+        /// the clear distance a hole keeps from supports and point loads. Returns one message per
+        /// broken rule, indexed by the hole.
         /// </summary>
-        public static List<(int hole, string msg)> Placement(IList<calsavikHole> holes, double depth, double maxHeight, IList<(double x0, double x1)> supportFaces, IEnumerable<double> pointLoads, double length)
+        public static List<(int hole, string msg)> Placement(IList<calsavikHole> holes, Func<calsavikHole, double> clearance, double maxHeight, IList<(double x0, double x1)> supportFaces, IEnumerable<double> pointLoads, double length)
         {
             var errs = new List<(int, string)>();
             var pts = pointLoads?.ToList() ?? new List<double>();
             for (int i = 0; i < holes.Count; i++)
             {
                 var h = holes[i];
-                double x0 = h.X - h.W / 2, x1 = h.X + h.W / 2;
-                if (h.H <= 0) errs.Add((i, "Hole " + (i + 1) + " has no size"));
-                if (maxHeight > 0 && h.H > maxHeight) errs.Add((i, "Hole " + (i + 1) + " is higher than the maximum of " + maxHeight.ToString("0") + " mm"));
-                if (x0 < 0 || x1 > length) errs.Add((i, "Hole " + (i + 1) + " lies outside the member"));
+                double x0 = h.X - h.W / 2, x1 = h.X + h.W / 2, depth = clearance(h);
+                if (h.H <= 0) errs.Add((i, "Hole " + (char)('A' + i) + " has no size"));
+                if (maxHeight > 0 && h.H > maxHeight) errs.Add((i, "Hole " + (char)('A' + i) + " is higher than the maximum of " + maxHeight.ToString("0") + " mm"));
+                if (x0 < 0 || x1 > length) errs.Add((i, "Hole " + (char)('A' + i) + " lies outside the member"));
                 foreach (var s in supportFaces)
                 {
                     double gap = x1 <= s.x0 ? s.x0 - x1 : x0 >= s.x1 ? x0 - s.x1 : -1;
-                    if (gap < depth) errs.Add((i, "Hole " + (i + 1) + " is within " + depth.ToString("0") + " mm of a support"));
+                    if (gap < depth) errs.Add((i, "Hole " + (char)('A' + i) + " is within " + depth.ToString("0") + " mm of a support"));
                 }
                 foreach (double p in pts)
                 {
                     double gap = Math.Max(x0 - p, p - x1);
-                    if (gap < depth) errs.Add((i, "Hole " + (i + 1) + " is within " + depth.ToString("0") + " mm of a point load"));
+                    if (gap < depth) errs.Add((i, "Hole " + (char)('A' + i) + " is within " + depth.ToString("0") + " mm of a point load"));
                 }
                 for (int j = 0; j < i; j++)
                 {
                     var o = holes[j];
                     double gap = Math.Abs(h.X - o.X) - (h.W + o.W) / 2;
-                    if (gap < 2 * Math.Max(h.Largest, o.Largest)) errs.Add((i, "Holes " + (j + 1) + " and " + (i + 1) + " are closer than twice the larger hole"));
+                    if (gap < 2 * Math.Max(h.Largest, o.Largest)) errs.Add((i, "Holes " + (char)('A' + j) + " and " + (char)('A' + i) + " are closer than twice the larger hole"));
                 }
             }
             return errs;
@@ -110,9 +114,9 @@ namespace solsaFen.Calc
         /// further than limitX, at which the opening passes the placement distance and strength;
         /// -1 when no position does.
         /// </summary>
-        public static double MinimumDistance(calsavikMemberCheckResult run, calsavikHole h, Func<calsavikHole, (double m, double v)> capacity, double faceX, int dir, double limitX, double depth)
+        public static double MinimumDistance(calsavikMemberCheckResult run, calsavikHole h, Func<calsavikHole, (double m, double v)> capacity, double faceX, int dir, double limitX, double clearance)
         {
-            for (double gap = depth; ; gap += 5)
+            for (double gap = clearance; ; gap += 5)
             {
                 double x = faceX + dir * (gap + h.W / 2);
                 if ((dir > 0 && x > limitX) || (dir < 0 && x < limitX)) return -1;

@@ -6,6 +6,9 @@ namespace solsaFen.Calc
 {
     internal enum calsavikActionKind { Dead, FloorLive, RoofLive, Snow, WindUplift }
 
+    /// <summary>Which combination a case is: strength G, G+Q, G+Qr, G+S, G-W; serviceability short, long.</summary>
+    internal enum calsavikCaseKind { Dead, DeadLive, DeadRoofLive, DeadSnow, DeadWind, ShortTerm, LongTerm }
+
     /// <summary>One action (all its loads at characteristic value).</summary>
     internal sealed class calsavikAction
     {
@@ -59,7 +62,10 @@ namespace solsaFen.Calc
     internal sealed class calsavikCaseResult
     {
         public string Name;
+        public calsavikCaseKind Kind;
         public bool Strength;
+        /// <summary>Multiplies the deflections of a serviceability case (creep).</summary>
+        public double DeflectionFactor = 1;
         public double K1;
         public calsavikBeamResult Effects;
         public double[] BearingNoStiffener;
@@ -94,6 +100,9 @@ namespace solsaFen.Calc
         public double[] BearingStiffened;
         public double MaxMoment, MinMoment, MaxShear;
         public calsavikBeamSolver Solver;
+        /// <summary>Effects of the permanent action alone and the creep factor of the member.</summary>
+        public calsavikBeamResult Permanent;
+        public double Creep;
         public double StrengthRatio => Math.Min(StrengthMain, Math.Min(StrengthOH1, StrengthOH2));
         public double RigidityRatio => Math.Min(RigidityMain, Math.Min(RigidityOH1, RigidityOH2));
     }
@@ -120,8 +129,9 @@ namespace solsaFen.Calc
             var ei = m.Sections.Select(s => new calsavikEISegment(s.X0, s.X1, s.EI)).ToList();
             var solver = new calsavikBeamSolver(m.Length, m.SupportX, ei, breaks, Math.Min(100, m.Length / 40));
 
-            var res = new calsavikMemberCheckResult { Regions = regions, Solver = solver };
+            var res = new calsavikMemberCheckResult { Regions = regions, Solver = solver, Creep = m.Creep };
             calsavikBeamResult g = SolveKind(solver, m, calsavikActionKind.Dead, null);
+            res.Permanent = g;
             calsavikBeamResult qr = SolveKind(solver, m, calsavikActionKind.RoofLive, null);
             calsavikBeamResult sn = SolveKind(solver, m, calsavikActionKind.Snow, null);
             calsavikBeamResult wu = SolveKind(solver, m, calsavikActionKind.WindUplift, null);
@@ -131,10 +141,10 @@ namespace solsaFen.Calc
             var qAll = Sum(solver, qParts, (1 << regions.Count) - 1);
 
             // Strength
-            AddStrength(res, solver, m, "1.35G", calsavikDuration.Permanent, (g, 1.35));
+            AddStrength(res, solver, m, "1.35G", calsavikCaseKind.Dead, calsavikDuration.Permanent, (g, 1.35));
             foreach (int p in patterns)
             {
-                AddStrength(res, solver, m, "1.2G + 1.5Q" + PatternName(regions, p), calsavikDuration.LongTerm, (g, 1.2), (Sum(solver, qParts, p), 1.5));
+                AddStrength(res, solver, m, "1.2G + 1.5Q" + PatternName(regions, p), calsavikCaseKind.DeadLive, calsavikDuration.LongTerm, (g, 1.2), (Sum(solver, qParts, p), 1.5));
             }
             if (m.FloorPointLoad > 0)
             {
@@ -142,12 +152,12 @@ namespace solsaFen.Calc
                 {
                     double x = r.Span > 0 ? 0.5 * (r.X0 + r.X1) : (r.Span == -1 ? 0 : m.Length);
                     var pr = solver.Solve(null, new[] { new calsavikBeamPoint(x, m.FloorPointLoad) });
-                    AddStrength(res, solver, m, "1.2G + 1.5Qc (" + RegionName(r) + ")", calsavikDuration.LongTerm, (g, 1.2), (pr, 1.5));
+                    AddStrength(res, solver, m, "1.2G + 1.5Qc (" + RegionName(r) + ")", calsavikCaseKind.DeadLive, calsavikDuration.LongTerm, (g, 1.2), (pr, 1.5));
                 }
             }
-            if (qr != null) AddStrength(res, solver, m, "1.2G + 1.5Qr", calsavikDuration.ShortTerm, (g, 1.2), (qr, 1.5));
-            if (sn != null) AddStrength(res, solver, m, "1.2G + Su + " + m.PsiC.ToString("0.0#") + "Q", calsavikDuration.MediumTerm, (g, 1.2), (sn, 1.0), (qAll, m.PsiC));
-            if (wu != null) AddStrength(res, solver, m, "0.9G - Wu", calsavikDuration.Instant, (g, 0.9), (wu, 1.0));
+            if (qr != null) AddStrength(res, solver, m, "1.2G + 1.5Qr", calsavikCaseKind.DeadRoofLive, calsavikDuration.ShortTerm, (g, 1.2), (qr, 1.5));
+            if (sn != null) AddStrength(res, solver, m, "1.2G + Su + " + m.PsiC.ToString("0.0#") + "Q", calsavikCaseKind.DeadSnow, calsavikDuration.MediumTerm, (g, 1.2), (sn, 1.0), (qAll, m.PsiC));
+            if (wu != null) AddStrength(res, solver, m, "0.9G - Wu", calsavikCaseKind.DeadWind, calsavikDuration.Instant, (g, 0.9), (wu, 1.0));
 
             // Serviceability
             var lt = new List<(string, calsavikBeamResult)>();
@@ -162,8 +172,8 @@ namespace solsaFen.Calc
             if (qr != null) st.Add(("0.7Qr", Combine(solver, (qr, 0.7))));
             if (sn != null) st.Add(("0.7Su", Combine(solver, (sn, 0.7))));
             calsavikTimberCode.Limits(m.Use, m.GLTAA, out double ltDiv, out double ltMax, out double stDiv, out double stMax);
-            AddService(res, solver, regions, lt, "Long term", m.Creep, ltDiv, ltMax);
-            AddService(res, solver, regions, st, "Short term", 1.0, stDiv, stMax);
+            AddService(res, solver, regions, lt, calsavikCaseKind.LongTerm, m.Creep, ltDiv, ltMax);
+            AddService(res, solver, regions, st, calsavikCaseKind.ShortTerm, 1.0, stDiv, stMax);
             foreach (var r in regions) res.PermanentDeflection[r.Span] = m.Creep * MaxDeflection(solver, g, r);
 
             foreach (var row in res.Service)
@@ -279,11 +289,11 @@ namespace solsaFen.Calc
             return 0;
         }
 
-        private static void AddStrength(calsavikMemberCheckResult res, calsavikBeamSolver solver, calsavikMemberModel m, string name, calsavikDuration dur, params (calsavikBeamResult r, double f)[] terms)
+        private static void AddStrength(calsavikMemberCheckResult res, calsavikBeamSolver solver, calsavikMemberModel m, string name, calsavikCaseKind kind, calsavikDuration dur, params (calsavikBeamResult r, double f)[] terms)
         {
             double k1 = calsavikTimberCode.K1(m.NZ, dur);
             var eff = Combine(solver, terms);
-            var c = new calsavikCaseResult { Name = name, Strength = true, K1 = k1, Effects = eff };
+            var c = new calsavikCaseResult { Name = name, Kind = kind, Strength = true, K1 = k1, Effects = eff };
             res.Cases.Add(c);
             for (int s = 0; s < solver.StationCount; s++)
             {
@@ -359,8 +369,10 @@ namespace solsaFen.Calc
             return max;
         }
 
-        private static void AddService(calsavikMemberCheckResult res, calsavikBeamSolver solver, List<calsavikRegion> regions, List<(string name, calsavikBeamResult r)> cases, string kind, double factor, double div, double max)
+        private static void AddService(calsavikMemberCheckResult res, calsavikBeamSolver solver, List<calsavikRegion> regions, List<(string name, calsavikBeamResult r)> cases, calsavikCaseKind kind, double factor, double div, double max)
         {
+            string prefix = kind == calsavikCaseKind.LongTerm ? "Long term: " : "Short term: ";
+            foreach (var c in cases) res.Cases.Add(new calsavikCaseResult { Name = prefix + c.name, Kind = kind, Effects = c.r, DeflectionFactor = factor, K1 = 1 });
             foreach (var reg in regions)
             {
                 double span = reg.Span > 0 ? reg.Length : 2 * reg.Length;
@@ -371,7 +383,7 @@ namespace solsaFen.Calc
                     double d = factor * MaxDeflection(solver, c.r, reg);
                     if (worst == null || Math.Abs(d) > Math.Abs(worst.Actual))
                     {
-                        worst = new calsavikServiceRow { Case = kind + ": " + c.name, Span = reg.Span, Actual = d, Limit = limit };
+                        worst = new calsavikServiceRow { Case = prefix + c.name, Span = reg.Span, Actual = d, Limit = limit };
                     }
                 }
                 if (worst != null) res.Service.Add(worst);

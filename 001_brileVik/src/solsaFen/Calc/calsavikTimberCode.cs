@@ -8,7 +8,7 @@ namespace solsaFen.Calc
 
     /// <summary>
     /// Generic code factors: AS 1720.1 (AUS) and NZS 3603 (NZ) for timber, AS/NZS 1170.0/1/2/3 for
-    /// actions, AS 4055 and NZS 3604 wind classes, AS 1684.1 serviceability limits.
+    /// actions, AS 1684.1 serviceability limits.
     /// </summary>
     internal static class calsavikTimberCode
     {
@@ -81,26 +81,6 @@ namespace solsaFen.Calc
             if (x <= 10) return 1.0;
             if (x <= 20) return 1.5 - 0.05 * x;
             return 200 / (x * x);
-        }
-
-        /// <summary>Ultimate regional wind speed (m/s) of an AS 4055 / NZS 3604 wind class, 0 if unknown.</summary>
-        public static double WindSpeed(string windClass)
-        {
-            switch ((windClass ?? "").Trim().ToUpperInvariant())
-            {
-                case "N1": return 34;
-                case "N2": return 40;
-                case "N3": case "C1": return 50;
-                case "N4": case "C2": return 61;
-                case "N5": case "C3": return 74;
-                case "N6": case "C4": return 86;
-                case "LOW": case "L": return 32;
-                case "MEDIUM": case "M": return 37;
-                case "HIGH": case "H": return 44;
-                case "VERY HIGH": case "VH": return 50;
-                case "EXTRA HIGH": case "EH": return 55;
-                default: return 0;
-            }
         }
 
         /// <summary>Net roof uplift pressure (kPa, positive upward) for a wind speed: 0.6 V² Cp,n.</summary>
