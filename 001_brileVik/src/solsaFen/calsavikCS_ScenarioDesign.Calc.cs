@@ -233,17 +233,35 @@ namespace solsaFen
             r.LowestOH2RigRatio = (decimal)run.RigidityOH2;
             r.GoverningStrength = run.GoverningStrength;
             r.GoverningRigidity = run.GoverningRigidity;
-            r.ServiceabilityRows = run.Service.Select(s => new calsavikCS_ServiceabilityRow
+            r.ServiceabilityRows = ServiceRows(run);
+            r.ActionReactions = ActionRows(run);
+            FillCases(run, r.LoadCaseCollection, r.Reactions);
+            foreach (var grp in run.PointMoments.GroupBy(p => new { p.X, p.K1 }))
+            {
+                var worst = grp.OrderByDescending(p => Math.Abs(p.M)).First();
+                r.PointLoadResults.Add(new calsavikCS_PointLoadResults { Position = (decimal)Math.Round(worst.X), SupportM = Math.Round(worst.M, 3), kOne = worst.K1 });
+            }
+        }
+
+        internal static List<calsavikCS_ServiceabilityRow> ServiceRows(calsavikMemberCheckResult run)
+        {
+            return run.Service.Select(s => new calsavikCS_ServiceabilityRow
             {
                 Case = s.Case,
                 Location = s.Span == -1 ? "Cantilever A" : s.Span == -2 ? "Cantilever B" : "Span " + s.Span,
                 Actual = Math.Round(s.Actual, 2),
                 Limit = Math.Round(s.Limit, 2)
             }).ToList();
+        }
+
+        /// <summary>Every case of a run into the load case list, and the design reactions with the bearing they need.</summary>
+        internal static void FillCases(calsavikMemberCheckResult run, calsavikColl_LoadCases cases, calsavikCS_LoadCaseReactions reactions)
+        {
             var solver = run.Solver;
+            int ns = solver.SupportX.Length;
             foreach (var c in run.Cases)
             {
-                r.LoadCaseCollection.Add(new calsavikCS_LoadCase
+                cases.Add(new calsavikCS_LoadCase
                 {
                     LoadCaseId = LoadCaseId(c.Kind),
                     Description = c.Name,
@@ -259,7 +277,7 @@ namespace solsaFen
                     int node = solver.NodeAt(solver.SupportX[s]);
                     double left = node > 0 ? -c.Effects.V[2 * node - 1] : 0;
                     double right = node < solver.ElementCount ? c.Effects.V[2 * node] : 0;
-                    r.Reactions.AddReaction(s + 1, new calsavikCS_LoadCaseReaction
+                    reactions.AddReaction(s + 1, new calsavikCS_LoadCaseReaction
                     {
                         LoadCaseId = LoadCaseId(c.Kind),
                         Description = c.Name,
@@ -273,14 +291,14 @@ namespace solsaFen
                     });
                 }
             }
-            foreach (var grp in run.PointMoments.GroupBy(p => new { p.X, p.K1 }))
-            {
-                var worst = grp.OrderByDescending(p => Math.Abs(p.M)).First();
-                r.PointLoadResults.Add(new calsavikCS_PointLoadResults { Position = (decimal)Math.Round(worst.X), SupportM = Math.Round(worst.M, 3), kOne = worst.K1 });
-            }
         }
 
-        private static calsavikEnumLoadCases LoadCaseId(calsavikCaseKind kind)
+        internal static List<calsavikCS_ReactionRow> ActionRows(calsavikMemberCheckResult run)
+        {
+            return run.ActionReactions.SelectMany(kv => kv.Value.Select((v, i) => new calsavikCS_ReactionRow { Support = i + 1, Action = kv.Key, Reaction = Math.Round(v / 1000, 2) })).ToList();
+        }
+
+        internal static calsavikEnumLoadCases LoadCaseId(calsavikCaseKind kind)
         {
             switch (kind)
             {
@@ -365,11 +383,15 @@ namespace solsaFen
         /// <summary>Moment and shear capacity (N mm, N; k1 = 1) of the member at an opening.</summary>
         internal (double m, double v) HoleCapacity(calsavikHole h)
         {
-            var ps = ProductAndSection;
+            return HoleCapacity(ProductAndSection, Settings, h);
+        }
+
+        internal static (double m, double v) HoleCapacity(calsavikCS_ProductAndSection ps, calsavikCS_Settings settings, calsavikHole h)
+        {
             int n = Math.Max(1, ps.NumSections);
-            var full = calsavikDesignModel.Section(ps, Settings, 0, 0, 1, 0, 0);
-            double phi = ps.Product.Phi > 0 ? ps.Product.Phi : calsavikTimberCode.Phi(calsavikDesignModel.IsNZ(Country));
-            double k6 = Settings != null && Settings.K6HighTempFactor > 0 ? Settings.K6HighTempFactor : 1.0;
+            var full = calsavikDesignModel.Section(ps, settings, 0, 0, 1, 0, 0);
+            double phi = ps.Product.Phi > 0 ? ps.Product.Phi : calsavikTimberCode.Phi(calsavikDesignModel.IsNZ(ps.Country));
+            double k6 = settings != null && settings.K6HighTempFactor > 0 ? settings.K6HighTempFactor : 1.0;
             if (ps.Section is calsavikCS_IbeamSection ib)
             {
                 double flange = phi * k6 * ps.Product.Fb * ib.BreadthDisplay * ib.FlangeDepth * ib.FlangeDepth / 6;

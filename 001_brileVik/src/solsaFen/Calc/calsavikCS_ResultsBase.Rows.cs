@@ -13,8 +13,18 @@ namespace solsaFen
         public double Limit { get; set; }
     }
 
+    /// <summary>Unfactored reaction (kN) of one action at one support (1-based).</summary>
+    public class calsavikCS_ReactionRow
+    {
+        public int Support { get; set; }
+        public string Action { get; set; }
+        public double Reaction { get; set; }
+    }
+
     public abstract partial class calsavikCS_ResultsBase
     {
+        /// <summary>Reactions of each action (G, Q, Qr, Su, Wu) at each support, unfactored.</summary>
+        public List<calsavikCS_ReactionRow> ActionReactions { get; set; } = new List<calsavikCS_ReactionRow>();
         /// <summary>Deflections checked, one row per span and cantilever and per term (short, long).</summary>
         public List<calsavikCS_ServiceabilityRow> ServiceabilityRows { get; set; } = new List<calsavikCS_ServiceabilityRow>();
         /// <summary>Where the lowest strength and rigidity ratios come from.</summary>

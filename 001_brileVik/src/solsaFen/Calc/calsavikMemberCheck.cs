@@ -103,6 +103,8 @@ namespace solsaFen.Calc
         /// <summary>Effects of the permanent action alone and the creep factor of the member.</summary>
         public calsavikBeamResult Permanent;
         public double Creep;
+        /// <summary>Unfactored reactions (N) per support of each action present (G, Q, Qr, Su, Wu); Q takes the worst pattern.</summary>
+        public Dictionary<string, double[]> ActionReactions = new Dictionary<string, double[]>();
         public double StrengthRatio => Math.Min(StrengthMain, Math.Min(StrengthOH1, StrengthOH2));
         public double RigidityRatio => Math.Min(RigidityMain, Math.Min(RigidityOH1, RigidityOH2));
     }
@@ -139,6 +141,11 @@ namespace solsaFen.Calc
             bool hasQ = m.Actions.Any(a => a.Kind == calsavikActionKind.FloorLive && (a.Udls.Count > 0 || a.Points.Count > 0));
             var patterns = hasQ ? Patterns(regions.Count) : new List<int>();
             var qAll = Sum(solver, qParts, (1 << regions.Count) - 1);
+            res.ActionReactions["G"] = g.R;
+            if (hasQ) res.ActionReactions["Q"] = Enumerable.Range(0, solver.SupportX.Length).Select(i => patterns.Max(p => Sum(solver, qParts, p).R[i])).ToArray();
+            if (qr != null) res.ActionReactions["Qr"] = qr.R;
+            if (sn != null) res.ActionReactions["Su"] = sn.R;
+            if (wu != null) res.ActionReactions["Wu"] = wu.R;
 
             // Strength
             AddStrength(res, solver, m, "1.35G", calsavikCaseKind.Dead, calsavikDuration.Permanent, (g, 1.35));
