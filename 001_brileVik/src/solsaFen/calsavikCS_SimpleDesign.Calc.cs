@@ -80,6 +80,9 @@ namespace solsaFen.Engineering_Simple
             m.DesignInputs.Add(new calsavikCS_DesignInput("SUFFIX", m.MemberCode));
             foreach (var kv in mInputs.Where(kv => kv.Key != "SCREEN" && kv.Key != "MEMBER" && kv.Value != ""))
                 m.DesignInputs.Add(new calsavikCS_DesignInput(kv.Key, kv.Value));
+            var ps = Results.ProductAndSection;
+            if (Results.MemberLength > 0 && ps != null)
+                m.Quantities.Add(new calsavikCS_MemberQuantity { NumberOff = Math.Max(1, ps.NumSections), Length = Math.Ceiling(Results.MemberLength), Treatment = ps.Product.Durabilities.FirstOrDefault() ?? "" });
             return m;
         }
 
@@ -268,6 +271,7 @@ namespace solsaFen.Engineering_Simple
             var r = new calsavikCS_SimpleCalcResults
             {
                 ProductAndSection = ps,
+                MemberLength = run.Solver.Length,
                 CapacityRatio = Math.Round(run.StrengthRatio, 3),
                 RigidityRatioRaw = Math.Round(run.RigidityMain, 3),
                 RigidityRatioOH1 = run.Regions.Any(g => g.Span == -1) ? Math.Round(run.RigidityOH1, 3) : 0,

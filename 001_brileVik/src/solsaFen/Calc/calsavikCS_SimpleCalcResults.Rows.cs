@@ -7,5 +7,7 @@ namespace solsaFen.Engineering_Simple
         /// <summary>Design reactions of the candidate's strength cases per support, with the bearing needed.</summary>
         public calsavikCS_LoadCaseReactions SupportReactions { get; set; } = new calsavikCS_LoadCaseReactions();
         public calsavikColl_LoadCases LoadCaseCollection { get; set; } = new calsavikColl_LoadCases();
+        /// <summary>Length of the member designed (spans, bearings and overhang), mm.</summary>
+        public double MemberLength { get; set; }
     }
 }

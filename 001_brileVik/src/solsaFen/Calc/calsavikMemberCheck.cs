@@ -186,9 +186,10 @@ namespace solsaFen.Calc
             foreach (var row in res.Service)
             {
                 double ratio = row.Ratio;
+                if (ratio < res.RigidityRatio) res.GoverningRigidity = row.Case + ", " + RegionName(regions.First(r => r.Span == row.Span));
                 if (row.Span == -1) res.RigidityOH1 = Math.Min(res.RigidityOH1, ratio);
                 else if (row.Span == -2) res.RigidityOH2 = Math.Min(res.RigidityOH2, ratio);
-                else if (ratio < res.RigidityMain) { res.RigidityMain = ratio; res.GoverningRigidity = row.Case + ", span " + row.Span; }
+                else res.RigidityMain = Math.Min(res.RigidityMain, ratio);
             }
 
             int ns = m.SupportX.Length;
@@ -322,13 +323,10 @@ namespace solsaFen.Calc
                 double rv = Math.Abs(V) < 1e-3 ? 99 : sec.VCap * k1 / Math.Abs(V);
                 double ratio = Math.Min(99, Math.Min(rm, rv));
                 int zone = Zone(m, res.Regions, xm);
+                if (ratio < res.StrengthRatio) res.GoverningStrength = (rm <= rv ? "bending" : "shear") + ", " + name + ", " + x.ToString("0") + " mm";
                 if (zone == -1) res.StrengthOH1 = Math.Min(res.StrengthOH1, ratio);
                 else if (zone == -2) res.StrengthOH2 = Math.Min(res.StrengthOH2, ratio);
-                else if (ratio < res.StrengthMain)
-                {
-                    res.StrengthMain = ratio;
-                    res.GoverningStrength = (rm <= rv ? "bending" : "shear") + ", " + name + ", " + x.ToString("0") + " mm";
-                }
+                else res.StrengthMain = Math.Min(res.StrengthMain, ratio);
             }
             foreach (double x in m.PointsOfInterest)
             {
