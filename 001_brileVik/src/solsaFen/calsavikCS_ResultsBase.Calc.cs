@@ -101,7 +101,11 @@ namespace solsaFen
                 {
                     if (r.Reaction <= 0) continue;
                     double ratio = r.Reaction <= 0 ? 99 : cap * K1(r) / r.Reaction;
-                    if (ratio < worst) { worst = ratio; gov = r; }
+                    if (ratio < worst)
+                    {
+                        worst = ratio;
+                        gov = r;
+                    }
                 }
             }
             if (gov == null)

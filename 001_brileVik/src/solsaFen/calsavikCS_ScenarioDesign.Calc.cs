@@ -11,6 +11,7 @@ namespace solsaFen
     public partial class calsavikCS_ScenarioDesign
     {
         private calsavikMemberUse? mLastUse;
+        private bool mUpliftReported;
 
         /// <summary>Roof load on the member's roof area, kPa: the largest roof mass it carries.</summary>
         public double qRoof
@@ -44,7 +45,11 @@ namespace solsaFen
             {
                 var holes = SpanSupportList.Member_Holes.Select(ToHole).ToList();
                 var model = BuildModel(UseForRun());
-                foreach (var h in holes) { model.PointsOfInterest.Add(h.X - h.W / 2); model.PointsOfInterest.Add(h.X + h.W / 2); }
+                foreach (var h in holes)
+                {
+                    model.PointsOfInterest.Add(h.X - h.W / 2);
+                    model.PointsOfInterest.Add(h.X + h.W / 2);
+                }
                 var run = calsavikMemberCheck.Run(model);
                 FillResults(run, false);
                 var failed = new List<int> { 0 };
@@ -178,6 +183,12 @@ namespace solsaFen
             var run = calsavikMemberCheck.Run(BuildModel(use));
             Results = new calsavikCS_MatrixCollatedScenarioResults();
             FillResults(run, false);
+            var lift = Results.Reactions.SelectMany(x => x).Where(x => x.Reaction < 0).OrderBy(x => x.Reaction).FirstOrDefault();
+            if (lift != null && !mUpliftReported)
+            {
+                mUpliftReported = true;
+                SendScreenMessage("The member lifts off support " + (char)('A' + lift.SuNo - 1) + " (" + lift.Reaction.ToString("0.00") + " kN in " + lift.Description + "): tie it down to the support.");
+            }
             Message = "Strength " + run.StrengthRatio.ToString("0.00") + " (" + run.GoverningStrength + "); rigidity " + run.RigidityRatio.ToString("0.00") + " (" + run.GoverningRigidity + ")";
         }
 

@@ -8,21 +8,35 @@ namespace solsaFen.Calc
     internal struct calsavikBeamUDL
     {
         public double X0, X1, W;
-        public calsavikBeamUDL(double x0, double x1, double w) { X0 = Math.Min(x0, x1); X1 = Math.Max(x0, x1); W = w; }
+        public calsavikBeamUDL(double x0, double x1, double w)
+        {
+            X0 = Math.Min(x0, x1);
+            X1 = Math.Max(x0, x1);
+            W = w;
+        }
     }
 
     /// <summary>Point load (N, downward positive) at X (mm).</summary>
     internal struct calsavikBeamPoint
     {
         public double X, P;
-        public calsavikBeamPoint(double x, double p) { X = x; P = p; }
+        public calsavikBeamPoint(double x, double p)
+        {
+            X = x;
+            P = p;
+        }
     }
 
     /// <summary>Flexural rigidity EI (N mm²) from X0 to X1; later segments override earlier ones.</summary>
     internal struct calsavikEISegment
     {
         public double X0, X1, EI;
-        public calsavikEISegment(double x0, double x1, double ei) { X0 = x0; X1 = x1; EI = ei; }
+        public calsavikEISegment(double x0, double x1, double ei)
+        {
+            X0 = x0;
+            X1 = x1;
+            EI = ei;
+        }
     }
 
     /// <summary>
@@ -44,7 +58,11 @@ namespace solsaFen.Calc
         public void AddScaled(calsavikBeamResult other, double factor)
         {
             if (factor == 0) return;
-            for (int i = 0; i < M.Length; i++) { M[i] += factor * other.M[i]; V[i] += factor * other.V[i]; }
+            for (int i = 0; i < M.Length; i++)
+            {
+                M[i] += factor * other.M[i];
+                V[i] += factor * other.V[i];
+            }
             for (int i = 0; i < D.Length; i++) D[i] += factor * other.D[i];
             for (int i = 0; i < R.Length; i++) R[i] += factor * other.R[i];
         }
@@ -84,7 +102,11 @@ namespace solsaFen.Calc
 
             var keys = new List<double> { 0, length };
             keys.AddRange(SupportX);
-            foreach (var s in rigidity) { keys.Add(s.X0); keys.Add(s.X1); }
+            foreach (var s in rigidity)
+            {
+                keys.Add(s.X0);
+                keys.Add(s.X1);
+            }
             if (breakPoints != null) keys.AddRange(breakPoints);
             var sorted = keys.Where(x => x >= 0 && x <= length).OrderBy(x => x).ToList();
             var nodes = new List<double>();
@@ -209,7 +231,11 @@ namespace solsaFen.Calc
                 double h = mNodeX[e + 1] - mNodeX[e];
                 double[,] k = ElementStiffness(e);
                 double f1 = 0, m1 = 0;
-                for (int j = 0; j < 4; j++) { f1 += k[0, j] * u[2 * e + j]; m1 += k[1, j] * u[2 * e + j]; }
+                for (int j = 0; j < 4; j++)
+                {
+                    f1 += k[0, j] * u[2 * e + j];
+                    m1 += k[1, j] * u[2 * e + j];
+                }
                 f1 -= q[e] * h / 2; m1 -= q[e] * h * h / 12;
                 res.M[2 * e] = -m1; res.V[2 * e] = f1;
                 res.M[2 * e + 1] = f1 * h + q[e] * h * h / 2 - m1; res.V[2 * e + 1] = f1 + q[e] * h;

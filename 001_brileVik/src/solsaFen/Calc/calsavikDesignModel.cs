@@ -162,7 +162,11 @@ namespace solsaFen.Calc
         public static calsavikAction Get(calsavikMemberModel m, calsavikActionKind kind)
         {
             var a = m.Actions.FirstOrDefault(x => x.Kind == kind);
-            if (a == null) { a = new calsavikAction(kind); m.Actions.Add(a); }
+            if (a == null)
+            {
+                a = new calsavikAction(kind);
+                m.Actions.Add(a);
+            }
             return a;
         }
 

@@ -9,7 +9,13 @@ namespace solsaFen.Calc
     {
         public double X, H, W;
         public bool Round;
-        public calsavikHole(double x, double h, double w, bool round) { X = x; H = h; W = round ? h : w; Round = round; }
+        public calsavikHole(double x, double h, double w, bool round)
+        {
+            X = x;
+            H = h;
+            W = round ? h : w;
+            Round = round;
+        }
         /// <summary>Length of web taken by the opening for Vierendeel action (a round hole acts as half its diameter).</summary>
         public double VierendeelLength => Round ? 0.5 * H : W;
         public double Largest => Math.Max(H, W);
@@ -36,7 +42,12 @@ namespace solsaFen.Calc
         /// <summary>Moment (N mm) and shear (N) capacities, k1 = 1, of a b x d solid section with a centred opening.</summary>
         public static void SolidCapacities(double b, double d, calsavikHole h, double phiFb, double phiFs, out double mCap, out double vCap)
         {
-            if (h.H >= d) { mCap = 0; vCap = 0; return; }
+            if (h.H >= d)
+            {
+                mCap = 0;
+                vCap = 0;
+                return;
+            }
             mCap = phiFb * b * (d * d * d - h.H * h.H * h.H) / (6 * d);
             vCap = phiFs * 2.0 / 3.0 * b * (d - h.H);
             double chord = (d - h.H) / 2;

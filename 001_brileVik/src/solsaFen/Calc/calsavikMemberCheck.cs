@@ -15,7 +15,10 @@ namespace solsaFen.Calc
         public calsavikActionKind Kind;
         public List<calsavikBeamUDL> Udls = new List<calsavikBeamUDL>();
         public List<calsavikBeamPoint> Points = new List<calsavikBeamPoint>();
-        public calsavikAction(calsavikActionKind kind) { Kind = kind; }
+        public calsavikAction(calsavikActionKind kind)
+        {
+            Kind = kind;
+        }
     }
 
     /// <summary>
@@ -122,7 +125,11 @@ namespace solsaFen.Calc
             var breaks = new List<double>();
             foreach (var a in m.Actions)
             {
-                foreach (var u in a.Udls) { breaks.Add(u.X0); breaks.Add(u.X1); }
+                foreach (var u in a.Udls)
+                {
+                    breaks.Add(u.X0);
+                    breaks.Add(u.X1);
+                }
                 foreach (var p in a.Points) breaks.Add(p.X);
             }
             var regions = BuildRegions(m);
