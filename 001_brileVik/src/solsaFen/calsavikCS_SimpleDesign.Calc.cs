@@ -131,7 +131,10 @@ namespace solsaFen.Engineering_Simple
             }
         }
 
-        /// <summary>Products the screen offers (PRODUCT = id or ALL), each size for calculation, one ply (up to three for solid beams).</summary>
+        /// <summary>
+        /// Products the screen offers (PRODUCT = id or ALL; I-joists are not bearers or lintels),
+        /// each size for calculation, one ply (up to three for solid beams).
+        /// </summary>
         private IEnumerable<calsavikCS_ProductAndSection> Candidates(string screen, calsavikMemberUse use)
         {
             string pid = Text("PRODUCT");
@@ -139,7 +142,7 @@ namespace solsaFen.Engineering_Simple
                 ? Products.Where(p => p.Visible && p.DisplayInMenu && (string.IsNullOrEmpty(p.UseIn) || p.UseIn.Split(',').Any(u => u.Trim().Equals(screen, StringComparison.OrdinalIgnoreCase))))
                 : Products.Where(p => p.ProductId.Equals(pid, StringComparison.OrdinalIgnoreCase) || (p.ProductDescription ?? "").Equals(pid, StringComparison.OrdinalIgnoreCase)).Take(1);
             bool beam = use == calsavikMemberUse.Bearer || use == calsavikMemberUse.Lintel;
-            foreach (var p in products)
+            foreach (var p in products.Where(p => !(beam && p.CrossSection == calsavikEnumCrossSection.IBeam)))
             {
                 int plies = beam && p.CrossSection == calsavikEnumCrossSection.Solid ? 3 : 1;
                 foreach (var s in p.SizeList())

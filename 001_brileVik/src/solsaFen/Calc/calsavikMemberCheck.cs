@@ -170,7 +170,7 @@ namespace solsaFen.Calc
                 }
             }
             if (qr != null) AddStrength(res, solver, m, "1.2G + 1.5Qr", calsavikCaseKind.DeadRoofLive, calsavikDuration.ShortTerm, (g, 1.2), (qr, 1.5));
-            if (sn != null) AddStrength(res, solver, m, "1.2G + Su + " + m.PsiC.ToString("0.0#") + "Q", calsavikCaseKind.DeadSnow, calsavikDuration.MediumTerm, (g, 1.2), (sn, 1.0), (qAll, m.PsiC));
+            if (sn != null) AddStrength(res, solver, m, "1.2G + Su" + (hasQ ? " + " + m.PsiC.ToString("0.0#") + "Q" : ""), calsavikCaseKind.DeadSnow, calsavikDuration.MediumTerm, (g, 1.2), (sn, 1.0), (qAll, m.PsiC));
             if (wu != null) AddStrength(res, solver, m, "0.9G - Wu", calsavikCaseKind.DeadWind, calsavikDuration.Instant, (g, 0.9), (wu, 1.0));
 
             // Serviceability
