@@ -294,16 +294,16 @@ namespace solsaFen
             return false;
         }
 
-        /// <summary>The span (1..SpanCount) at the position; 0 on the left cantilever, SpanCount + 1 on the right, -1 on a support.</summary>
+        /// <summary>The span (1..SpanCount) at the position; -1 on cantilever A, -2 on cantilever B (as the app reads SpanNo); on a support, the span it starts.</summary>
         public int GetSpanAtPos(decimal Position)
         {
             if (mSupports.Count == 0) return 0;
-            if (Position < mSupports[0].Pos.StartPos) return 0;
+            if (Position < mSupports[0].Pos.StartPos) return -1;
+            if (Position > mSupports[mSupports.Count - 1].Pos.RightPosition) return -2;
             var spans = Spans;
             for (int i = 1; i < spans.Count; i++)
-                if (Position >= spans[i].Pos.StartPos && Position <= spans[i].Pos.RightPosition) return i;
-            if (Position > mSupports[mSupports.Count - 1].Pos.RightPosition) return SpanCount + 1;
-            return -1;
+                if (Position <= spans[i].Pos.RightPosition) return i;
+            return spans.Count - 1;
         }
 
         /// <summary>The centre of the support nearest the position; IsLeft tells whether that support lies left of it.</summary>

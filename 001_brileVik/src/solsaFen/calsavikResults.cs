@@ -90,6 +90,10 @@ namespace solsaFen
             LoadCaseCollection.AddRange(r.LoadCaseCollection);
             Reactions = r.Reactions.Clone();
             PointLoadResults = new List<calsavikCS_PointLoadResults>(r.PointLoadResults);
+            ActionReactions = new List<calsavikCS_ReactionRow>(r.ActionReactions);
+            ServiceabilityRows = new List<calsavikCS_ServiceabilityRow>(r.ServiceabilityRows);
+            GoverningStrength = r.GoverningStrength;
+            GoverningRigidity = r.GoverningRigidity;
         }
     }
 
