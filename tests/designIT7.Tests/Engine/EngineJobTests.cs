@@ -68,7 +68,7 @@ namespace designIT7.Tests.Engine
             Assert.Equal((3, 2, 600, 0), (s.SupportCount, s.SpanCount, s.CantileverALength, s.CantileverBLength));
             Assert.Equal("3000,2400", s.GetSpanString());
             Assert.Equal(1, s.GetSpanAtPos(1000));
-            Assert.Equal(0, s.GetSpanAtPos(100));
+            Assert.Equal(-1, s.GetSpanAtPos(100));
             Assert.True(s.IsIntermediateSupport(1));
             Assert.False(s.IsIntermediateSupport(3));
             Assert.True(s.IsValidFordrawing);
