@@ -13,31 +13,31 @@ using System.Collections.Frozen;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using static designIT7.CustomControls.chhLabelButton;
+using static designIT7.CustomControls.calsavikLabelButton;
 
 namespace designIT7.CustomControls
 {
-    public class chhEntryButton : Grid
+    public class calsavikEntryButton : Grid
     {
-        private chhButton mButton;
-        public chhEntry TheEntry;
+        private calsavikButton mButton;
+        public calsavikEntry TheEntry;
         public string Tag { get; set; }
         public string Name { get; set; }
         public delegate void TextChangedHandler(object sender, Microsoft.Maui.Controls.TextChangedEventArgs e);//Local event handler
         public event TextChangedHandler TextChanged;
         public event EventHandler Clicked;
         public event EventHandler EntryTapped;
-        public chhSCR_InputFieldLabelAndCommand chhInputFld { get; set; }
-        public chhEntryButton(chhSCR_InputFieldLabelAndCommand inp) 
+        public chhSCR_InputFieldLabelAndCommand calsavikInputFld { get; set; }
+        public calsavikEntryButton(chhSCR_InputFieldLabelAndCommand inp) 
         {
-            chhInputFld = inp;
+            calsavikInputFld = inp;
             // Each instance gets a new GUID, so no two controls share a Name.
             Name = Guid.NewGuid().ToString();
             // The button text from the input definition is only stored here. It reaches the entry
             // when SetText() is called.
             mText = inp.ButtonText;
         }
-        public chhEntryButton()
+        public calsavikEntryButton()
         {
             Name = Guid.NewGuid().ToString();
         }
@@ -48,14 +48,14 @@ namespace designIT7.CustomControls
         public static readonly BindableProperty TextProperty =
       BindableProperty.Create("Text",
         typeof(string),
-        typeof(chhEntryButton),
+        typeof(calsavikEntryButton),
         "",
         BindingMode.TwoWay,
         null,
         propertyChanged: (bindable, oldvalue, newvalue) =>
         {
 
-            var b = (chhEntryButton)bindable;
+            var b = (calsavikEntryButton)bindable;
             if (b != null)
             {
                 // Null clears the entry to an empty string instead of showing nothing from
@@ -117,9 +117,9 @@ namespace designIT7.CustomControls
         public void SetText()
         {
             TheEntry.Text = mText;
-            if (chhInputFld != null)
+            if (calsavikInputFld != null)
             {
-                chhInputFld.Value = mText;
+                calsavikInputFld.Value = mText;
             }
         }
 
@@ -135,7 +135,7 @@ namespace designIT7.CustomControls
         }
     }
 
-    public class chhExtendedButton : Label
+    public class calsavikExtendedButton : Label
     {
         public string Tag { get; set; }
         public int Index { get; set; }
@@ -147,7 +147,7 @@ namespace designIT7.CustomControls
         public Color BorderColor { get; set; }
         public double BorderWidth { get; set; }
         public event EventHandler Clicked;
-        public chhExtendedButton()
+        public calsavikExtendedButton()
         {
         }
         public string Text
@@ -187,17 +187,17 @@ namespace designIT7.CustomControls
             }
         }
     }
-    public partial class chhLabelButton : Grid
+    public partial class calsavikLabelButton : Grid
     {
-        private chhButton mButton;
-        public chhLabel TheLabel;
+        private calsavikButton mButton;
+        public calsavikLabel TheLabel;
         public string Tag { get; set; }
         public string Name { get; set; }
         public static readonly BindableProperty LabelTextAlignmentProperty =
        BindableProperty.Create(
        nameof(LabelTextAlignment),
        typeof(TextAlignment),
-       typeof(chhLabelButton),
+       typeof(calsavikLabelButton),
        TextAlignment.End,
        BindingMode.OneWay,
        propertyChanged: OnLabelTextAlignmentChanged);
@@ -208,7 +208,7 @@ namespace designIT7.CustomControls
         BindableProperty.Create(
         nameof(ButtonColor),
         typeof(Color),
-        typeof(chhLabelButton),
+        typeof(calsavikLabelButton),
         Colors.Black,
         BindingMode.OneWay,
         propertyChanged: OnButtonColorChanged);
@@ -218,7 +218,7 @@ namespace designIT7.CustomControls
             // Null values are ignored, so the previous colour stays. The setter calls SetValue
             // with the value already stored, and that raises no second change, so this does not
             // loop.
-            if (bindable is chhLabelButton b && newvalue != null && newvalue.ToString() != "...")
+            if (bindable is calsavikLabelButton b && newvalue != null && newvalue.ToString() != "...")
             {
                 b.ButtonColor = (Color)newvalue;
             }
@@ -230,28 +230,28 @@ namespace designIT7.CustomControls
         BindableProperty.Create(
         nameof(LabelColor),
         typeof(Color),
-        typeof(chhLabelButton),
+        typeof(calsavikLabelButton),
         Colors.Black,
         BindingMode.OneWay,
         propertyChanged: OnLabelColorChanged);
 
         static void OnLabelColorChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
-            if (bindable is chhLabelButton b && newvalue != null && newvalue.ToString() != "...")
+            if (bindable is calsavikLabelButton b && newvalue != null && newvalue.ToString() != "...")
             {
                 b.LabelColor = (Color)newvalue;
             }
         }
         private Color mLabelColor;
-        public chhSCR_InputFieldLabelAndCommand chhInputFld { get; set; }
-        public chhLabelButton(chhSCR_InputFieldLabelAndCommand inp)
+        public chhSCR_InputFieldLabelAndCommand calsavikInputFld { get; set; }
+        public calsavikLabelButton(chhSCR_InputFieldLabelAndCommand inp)
         {
-            chhInputFld = inp;
+            calsavikInputFld = inp;
             Name = Guid.NewGuid().ToString();
             mText = inp.ButtonText;
             ctor();
         }
-        public chhLabelButton()
+        public calsavikLabelButton()
         {
             Name = Guid.NewGuid().ToString();
             ctor();
@@ -273,7 +273,7 @@ namespace designIT7.CustomControls
         }
         private static void OnLabelTextAlignmentChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
-            if (bindable is chhLabelButton b && newvalue != null)
+            if (bindable is calsavikLabelButton b && newvalue != null)
             {
                 b.TheLabel.HorizontalTextAlignment = (TextAlignment)newvalue;
             }
@@ -309,14 +309,14 @@ namespace designIT7.CustomControls
           BindableProperty.Create(
             "Text",
             typeof(string),
-            typeof(chhLabelButton),
+            typeof(calsavikLabelButton),
             "",
             BindingMode.OneWay,
             null,
             OnTextChanged);
         private static void OnTextChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
-            var b = (chhLabelButton)bindable;
+            var b = (calsavikLabelButton)bindable;
             if (b != null)
             {
                 // A "..." value is never copied into the label, so the label keeps its current
@@ -331,7 +331,7 @@ namespace designIT7.CustomControls
         }
         private string mText;
         /// <summary>
-        /// As in chhEntryButton, a binding updates the label through OnTextChanged, while mText
+        /// As in calsavikEntryButton, a binding updates the label through OnTextChanged, while mText
         /// only changes through this setter or SetText.
         /// </summary>
         public string Text
@@ -399,9 +399,9 @@ namespace designIT7.CustomControls
                 TheLabel.Text = mText;
             }
             
-            if (chhInputFld != null)
+            if (calsavikInputFld != null)
             {
-                chhInputFld.Value = mText;
+                calsavikInputFld.Value = mText;
             }
         }
     }

@@ -14,31 +14,31 @@ using designIT7.Models;
     /// Switch tied to one screen input field; each instance gets its own GUID as Name so controls
     /// can be told apart.
     /// </summary>
-    public  class chhSwitch : Switch
+    public  class calsavikSwitch : Switch
 	{
-		public chhSwitch(chhSCR_InputField inp) {
-			chhInputFld = inp;
+		public calsavikSwitch(chhSCR_InputField inp) {
+			calsavikInputFld = inp;
             Name = Guid.NewGuid().ToString();
 		}
 
 		public string Tag { get; set;}
 		public string Name { get; set; }
-		public chhSCR_InputField chhInputFld { get; set; }
+		public chhSCR_InputField calsavikInputFld { get; set; }
     }
 
-		public class chhEntry : Entry
+		public class calsavikEntry : Entry
 		{
 
          
 
             public string Name { get; set; }
-            public chhSCR_InputField chhInputFld { get; set; }
+            public chhSCR_InputField calsavikInputFld { get; set; }
             /// <summary>
             /// Starts in the enabled colours, because OnPropertyChanged only recolours when
             /// IsEnabled changes.
             /// </summary>
-            public chhEntry(chhSCR_InputField inp) {
-                chhInputFld = inp;
+            public calsavikEntry(chhSCR_InputField inp) {
+                calsavikInputFld = inp;
                 this.BackgroundColor = (Color)Microsoft.Maui.Controls.Application.Current.Resources["TEXTENABLEDBACK"];
                 this.TextColor = (Color)Microsoft.Maui.Controls.Application.Current.Resources["TEXTENABLED"];
                 Name = Guid.NewGuid().ToString();
@@ -50,9 +50,9 @@ using designIT7.Models;
             }
 
         /// <summary>
-        /// Same setup as the field-bound constructor, but chhInputFld stays null.
+        /// Same setup as the field-bound constructor, but calsavikInputFld stays null.
         /// </summary>
-        public chhEntry() {
+        public calsavikEntry() {
             Name = Guid.NewGuid().ToString();
             this.BackgroundColor = (Color)Microsoft.Maui.Controls.Application.Current.Resources["TEXTENABLEDBACK"];
             this.TextColor = (Color)Microsoft.Maui.Controls.Application.Current.Resources["TEXTENABLED"];
@@ -95,7 +95,7 @@ using designIT7.Models;
         /// Defaults are black, 2 and curved; all bind two-way.
         /// </summary>
         public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(
-        nameof(BorderColor), typeof(Color), typeof(chhEntry), Colors.Black, BindingMode.TwoWay);
+        nameof(BorderColor), typeof(Color), typeof(calsavikEntry), Colors.Black, BindingMode.TwoWay);
 
         public Color BorderColor
         {
@@ -104,7 +104,7 @@ using designIT7.Models;
         }
 
         public static readonly BindableProperty BorderWidthProperty = BindableProperty.Create(
-        nameof(BorderWidth), typeof(int), typeof(chhEntry), 2, BindingMode.TwoWay);
+        nameof(BorderWidth), typeof(int), typeof(calsavikEntry), 2, BindingMode.TwoWay);
 
         public int BorderWidth
         {
@@ -113,7 +113,7 @@ using designIT7.Models;
         }
 
         public static readonly BindableProperty IsCurvedCornersEnabledProperty = BindableProperty.Create(
-        nameof(IsCurvedCornersEnabled), typeof(bool), typeof(chhEntry), true, BindingMode.TwoWay);
+        nameof(IsCurvedCornersEnabled), typeof(bool), typeof(calsavikEntry), true, BindingMode.TwoWay);
 
         public bool IsCurvedCornersEnabled
         {
@@ -128,13 +128,13 @@ using designIT7.Models;
     /// The Frame's Padding shows its BackgroundColor as a border around the inner StackLayout. For
     /// example, thickness 3 gives a 3-unit band of bordercolor around backgroundcolor.
     /// </summary>
-    public class chhFrame : Frame
+    public class calsavikFrame : Frame
     {
         private StackLayout InternalFrame;
 
         public int Index { get; set; }
 
-        public chhFrame(Color backgroundcolor, Color bordercolor, int borderthickness)
+        public calsavikFrame(Color backgroundcolor, Color bordercolor, int borderthickness)
         {
             this.Padding = borderthickness;
             this.BackgroundColor = bordercolor;
@@ -173,10 +173,10 @@ using designIT7.Models;
 
 
     }
-		public class chhLabelHeader : Label
+		public class calsavikLabelHeader : Label
 		{
 			public string Tag { get; set;}
-			public chhLabelHeader()
+			public calsavikLabelHeader()
 				{
 					// Style is applied first so the font size and alignment set after it take
 					// precedence.

@@ -7,14 +7,14 @@ using Microsoft.Maui.Graphics;
 
 namespace designIT7.CustomControls
 {
-    public class chhRadioButton : RadioButton, IButtonController
+    public class calsavikRadioButton : RadioButton, IButtonController
     {
         public string Name { get; set; }
         public string Tag { get; set; }
         public int Id { get; set; }
 
-        public chhSCR_InputField chhInputFld { get; set; }
-        public chhRadioButton()
+        public chhSCR_InputField calsavikInputFld { get; set; }
+        public calsavikRadioButton()
         {
             // A new GUID gives each instance a distinct default Name.
             Name = Guid.NewGuid().ToString();
@@ -23,9 +23,9 @@ namespace designIT7.CustomControls
         /// <summary>
         /// This constructor leaves TextColor unset and does not read the TEXTENABLED resource.
         /// </summary>
-        public chhRadioButton(chhSCR_InputField inp)
+        public calsavikRadioButton(chhSCR_InputField inp)
         {
-            chhInputFld = inp;
+            calsavikInputFld = inp;
             Name = Guid.NewGuid().ToString();
         }
 

@@ -59,7 +59,7 @@ namespace designIT7.ViewModels
                 {
                     // Each image is loaded, scaled so its longer side fits a 400 x 300 box, and
                     // added with its position as the index.
-                    imageAsBytes = CHHImagery.GetImageBytes(img.Value, Globals.CurrentJobElement.CurrentAnalysis.CountryNumber);
+                    imageAsBytes = CALSAVIKImagery.GetImageBytes(img.Value, Globals.CurrentJobElement.CurrentAnalysis.CountryNumber);
 
                     IImageResize service = DependencyService.Get<IImageResize>();
                     _size = this.GetImageSize(img.Value);

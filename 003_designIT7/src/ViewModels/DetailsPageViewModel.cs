@@ -208,7 +208,7 @@ public class DetailsPageViewModel : BaseViewModel
                     note.CheckDetailVisible = true;
                 }
                 // Only notes whose image resolves for the current country are shown.
-                if (CHHImagery.GetResourceId(note.ImageName, Globals.CurrentJobElement.CurrentCountryNumber) != null)
+                if (CALSAVIKImagery.GetResourceId(note.ImageName, Globals.CurrentJobElement.CurrentCountryNumber) != null)
                 {
                     AddToItemsEnd.Add(note);
                 }

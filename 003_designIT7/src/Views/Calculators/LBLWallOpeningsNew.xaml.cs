@@ -100,7 +100,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                 // One grid row per wall load. Entries start at grid row 2, below the header label
                 // and the checkbox.
                 grdWall.RowDefinitions.Add(new RowDefinition { Height = 50d });
-            var entry = new chhLabelNumericEntry { LabelText = "Wall " + pl.Text, MaximumValue = 10000, MinimumValue = 600, NumDecimalPlaces = 0, Margin = new Thickness(10), Tag = row.ToString(), HeightRequest = 40d, Col1Length = 1, Col2Length = 1, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand };
+            var entry = new calsavikLabelNumericEntry { LabelText = "Wall " + pl.Text, MaximumValue = 10000, MinimumValue = 600, NumDecimalPlaces = 0, Margin = new Thickness(10), Tag = row.ToString(), HeightRequest = 40d, Col1Length = 1, Col2Length = 1, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand };
             mOpenings.Add(0);
             mTags.Add(tag);                
 
@@ -144,7 +144,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
     }
     private void EntryWall_TextChanged(object sender, TextChangedEventArgs e)
     {
-        chhLabelNumericEntry _Entry = (chhLabelNumericEntry)sender;
+        calsavikLabelNumericEntry _Entry = (calsavikLabelNumericEntry)sender;
         int i;
         Int32.TryParse(_Entry.Tag, out i);	
 		btnAccept.IsEnabled = false;
@@ -636,8 +636,8 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                     {
                         lblOutput.Text += "\r\n";
                     }
-                    designIT7.CustomControls.chhLabel chhLabel = lblOutput;
-                    chhLabel.Text = ((chhLabel != null) ? chhLabel.Text : null) + "  - common floor joist suitable to support openings not greater than " + ((int)m_WallMembers[(int)i].Opening).ToString() + " mm in wall " + m_WallMembers[(int)i].Text;
+                    designIT7.CustomControls.calsavikLabel calsavikLabel = lblOutput;
+                    calsavikLabel.Text = ((calsavikLabel != null) ? calsavikLabel.Text : null) + "  - common floor joist suitable to support openings not greater than " + ((int)m_WallMembers[(int)i].Opening).ToString() + " mm in wall " + m_WallMembers[(int)i].Text;
                     postProcessAdditionalMember.InstallNotes = new List<chhCS_InstallationNote>();
                     // Load cases and reactions from each wall solved by the common joist are added
                     // into the copy's results, so one scenario holds all of them.
@@ -727,7 +727,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                             installationNote.ShortText = "End trimmer should be continuous for two or more  joist spacings beyond the joist supporting the concentrated load";
                             postProcessAdditionalMember2.InstallNotes.Add(installationNote);
                         }
-                        designIT7.CustomControls.chhLabel chhLabel2 = lblOutput;
+                        designIT7.CustomControls.calsavikLabel chhLabel2 = lblOutput;
                         chhLabel2.Text = string.Concat(new string[]
                         {
                             ((chhLabel2 != null) ? chhLabel2.Text : null),
@@ -746,7 +746,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                         {
                             if (m_WallMembers[(int)j].Opening > 0L && (((object)((chhCS_MatrixDesign)m_WallMembers[(int)j].Scenario).ProductAndSection).ToString() ?? "") == (text ?? ""))
                             {
-                                designIT7.CustomControls.chhLabel chhLabel3 = lblOutput;
+                                designIT7.CustomControls.calsavikLabel chhLabel3 = lblOutput;
                                 chhLabel3.Text = string.Concat(new string[]
                                 {
                                     ((chhLabel3 != null) ? chhLabel3.Text : null),

@@ -19,9 +19,9 @@ public partial class FastMenuView_Houses : ContentView
     {
         mViewModel.IsBusy = true;
 
-        // Every button wired to this handler must be a chhExtendedButton; the cast throws
+        // Every button wired to this handler must be a calsavikExtendedButton; the cast throws
         // otherwise. Its Tag is the key used to look up the menu entry.
-        var button = (CustomControls.chhExtendedButton)sender;
+        var button = (CustomControls.calsavikExtendedButton)sender;
         var menuItem = Globals.Menus.FindMenuItem(button.Tag);
         if (menuItem != null)
         {

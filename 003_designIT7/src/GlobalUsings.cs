@@ -1,0 +1,7 @@
+global using CommunityToolkit.Maui.Views;
+global using eDeviceDetail = designIT7.eDeviceType;
+global using DITDeviceDisplayType = designIT7.eDeviceType;
+global using DisplayType = designIT7.eDeviceType;
+global using DeviceDisplayTypes = designIT7.eDeviceType;
+global using eDeviceDisplayType = designIT7.eDeviceType;
+global using EDeviceDisplayDetail = designIT7.eDeviceType;

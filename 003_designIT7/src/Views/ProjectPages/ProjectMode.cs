@@ -1,0 +1,9 @@
+namespace designIT7.Views.ProjectPages
+{
+    public enum ProjectMode
+    {
+        New,
+        Open,
+        AlreadyOpen
+    }
+}
