@@ -149,6 +149,9 @@ namespace designIT7.CustomControls
         public event EventHandler Clicked;
         public calsavikExtendedButton()
         {
+            TapGestureRecognizer tap = new TapGestureRecognizer();
+            tap.Tapped += TapGestureRecognizer_Tapped;
+            GestureRecognizers.Add(tap);
         }
         public string Text
         {
@@ -256,6 +259,20 @@ namespace designIT7.CustomControls
             Name = Guid.NewGuid().ToString();
             ctor();
         }
+        /// <summary>
+        /// Builds the control: the label showing the value and the button beside it.
+        /// </summary>
+        private void ctor()
+        {
+            ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
+            ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
+            TheLabel = new calsavikLabel() { Text = mText, HorizontalTextAlignment = TextAlignment.End, VerticalTextAlignment = TextAlignment.Center };
+            mButton = new calsavikButton() { Text = "..." };
+            mButton.Clicked += MButton_Clicked;
+            Add(TheLabel, 0, 0);
+            Add(mButton, 1, 0);
+        }
+
         public TextAlignment LabelTextAlignment
         {
             get

@@ -90,6 +90,42 @@ public partial class TabbedRelativeView : ContentView
         }
     }
 
+    /// <summary>
+    /// Builds one tab (a frame holding its label) per item across the top, the content frame
+    /// below them and the selection marker.
+    /// </summary>
+    private void PositionTabs()
+    {
+        mRL.Children.Clear();
+        Labels.Clear();
+        Frames.Clear();
+        int count = mItems == null ? 0 : mItems.Count;
+        for (int i = 0; i < count; i++)
+        {
+            AddLabel(mItems[i], i);
+            calsavikFrame frame = new calsavikFrame(TabDeselectedColor, BorderColor, BorderWidth) { Index = i };
+            frame.AddContent(Labels[i]);
+            TapGestureRecognizer tap = new TapGestureRecognizer();
+            tap.Tapped += TapGesture_Tapped;
+            frame.GestureRecognizers.Add(tap);
+            Frames.Add(frame);
+            int index = i;
+            mRL.Children.Add(frame,
+                Constraint.RelativeToParent((parent) => index * (parent.Width / count + TabGap)),
+                Constraint.Constant(0),
+                Constraint.RelativeToParent((parent) => parent.Width / count - TabGap),
+                Constraint.Constant(TabHeight));
+        }
+        mMainFrame = new calsavikFrame(BackgroundColor, BorderColor, BorderWidth);
+        mRL.Children.Add(mMainFrame,
+            Constraint.Constant(0),
+            Constraint.Constant(TabHeight),
+            Constraint.RelativeToParent((parent) => parent.Width),
+            Constraint.RelativeToParent((parent) => parent.Height - TabHeight));
+        WhiteOut = new BoxView() { Color = BackgroundColor };
+        mRL.Children.Add(WhiteOut, Constraint.Constant(0), Constraint.Constant(TabHeight - BorderWidth), Constraint.Constant(0), Constraint.Constant(BorderWidth * 2));
+    }
+
     public void AddChild(View newchild)
     {
         mMainFrame.AddContent(newchild);

@@ -100,6 +100,29 @@ namespace designIT7.CustomControls
         #region Methods
 
         /// <summary>
+        /// Builds the control: the read-only entry showing the selection and, beside it, the
+        /// down arrow that opens the selection popup.
+        /// </summary>
+        private void DocTor()
+        {
+            Name = Guid.NewGuid().ToString();
+            ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
+            ColumnDefinitions.Add(new ColumnDefinition(new GridLength(30)));
+            mEntry = new calsavikEntry() { IsReadOnly = true, HorizontalOptions = LayoutOptions.Fill };
+            mEntry.TextChanged += MEntry_TextChanged;
+            mEntry.Unfocused += MEntry_Unfocused;
+            TapGestureRecognizer entryTap = new TapGestureRecognizer();
+            entryTap.Tapped += Tap_Tapped1;
+            mEntry.GestureRecognizers.Add(entryTap);
+            dwn = new Image() { Source = "down.png", HeightRequest = 20, WidthRequest = 20 };
+            TapGestureRecognizer arrowTap = new TapGestureRecognizer();
+            arrowTap.Tapped += Tap_Tapped;
+            dwn.GestureRecognizers.Add(arrowTap);
+            Add(mEntry, 0, 0);
+            Add(dwn, 1, 0);
+        }
+
+        /// <summary>
         /// Copies whatever the entry shows into SelectedItem as a string, which replaces any source
         /// object held there.
         /// </summary>

@@ -12,13 +12,13 @@ namespace designIT7.ViewModels;
 public class DetailsPageViewModel : BaseViewModel
 {
 
-    public enum chhSelectBy
+    public enum calsavikSelectBy
     { 
         InstallNumber,
         Usage,
     }
 
-    public enum chhStartUpDisplay
+    public enum calsavikStartUpDisplay
     { 
         All,
         Houses,
@@ -26,17 +26,17 @@ public class DetailsPageViewModel : BaseViewModel
     }
     private string mUsageSelected;
     private chhEnumSystem mWhichSystem;
-    private chhStartUpDisplay mStartupDisplay;
+    private calsavikStartUpDisplay mStartupDisplay;
     private chhCS_Analysis mAnalysis;
     private chhCS_InstallationNote item;
-    private chhSelectBy mSelectBy;
+    private calsavikSelectBy mSelectBy;
     private string mTheApplication;
     public ObservableRangeCollection<chhCS_InstallationNote> Items { get; set; }
     public ObservableRangeCollection<string> InstallGroups { get; set; }
     public ObservableRangeCollection<chhCS_InstallationNote> newlistItems { get; set; }
 
     
-    public DetailsPageViewModel(chhStartUpDisplay StartupDisplay)
+    public DetailsPageViewModel(calsavikStartUpDisplay StartupDisplay)
     {
         mStartupDisplay = StartupDisplay;
         Items = new ObservableRangeCollection<chhCS_InstallationNote>();
@@ -47,7 +47,7 @@ public class DetailsPageViewModel : BaseViewModel
     {
         get
         {
-            if (mStartupDisplay == chhStartUpDisplay.All)
+            if (mStartupDisplay == calsavikStartUpDisplay.All)
             {
                 return true;
             }
@@ -58,13 +58,13 @@ public class DetailsPageViewModel : BaseViewModel
         }
     }
 
-    public chhSelectBy SelectBy
+    public calsavikSelectBy SelectBy
     {
         get => mSelectBy;
         set
         {
             SetProperty(ref mSelectBy, value);
-            if (value == chhSelectBy.InstallNumber)
+            if (value == calsavikSelectBy.InstallNumber)
             {
                 LoadItems();
             }
@@ -167,7 +167,7 @@ public class DetailsPageViewModel : BaseViewModel
             {
                 if ((!string.IsNullOrEmpty(note.ImageName)) && (note.InMenu == true))
                 {
-                    if (mSelectBy == chhSelectBy.InstallNumber)
+                    if (mSelectBy == calsavikSelectBy.InstallNumber)
                     {
                         if (note.Product.ToUpper() == mTheApplication)
                         {
@@ -176,7 +176,7 @@ public class DetailsPageViewModel : BaseViewModel
 
                         }
                     }
-                    else if (mSelectBy == chhSelectBy.Usage)
+                    else if (mSelectBy == calsavikSelectBy.Usage)
                     {
                         // UsageSelected must be non-null in Usage mode. The group match ignores
                         // case, and a note is added once per matching entry, so a group listed
@@ -203,7 +203,7 @@ public class DetailsPageViewModel : BaseViewModel
             {
                 // Tick boxes are turned on for every matched note before the image check,
                 // including notes that are then dropped.
-                if (Globals.DeviceDisplayType == chhEnumDeviceType.Tablet)
+                if (Globals.DeviceDisplayType == eDeviceType.Tablet)
                 {
                     note.CheckDetailVisible = true;
                 }

@@ -7,7 +7,7 @@ namespace designIT7.ViewModels
 {
     public class InstallNotesViewModel : BaseViewModel 
     {
-        public ObservableRangeCollection<InstallNote> InstallNotes;
+        public ObservableRangeCollection<InstallNote> InstallNotes { get; } = new ObservableRangeCollection<InstallNote>();
         /// <summary>
         /// One note per line split on '\n'; a "\r\n" source leaves a trailing '\r' on each note,
         /// and an empty string still yields one empty note.

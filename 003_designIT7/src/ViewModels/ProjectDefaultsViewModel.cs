@@ -90,7 +90,7 @@ namespace designIT7.ViewModels
                 SelectedCountry = "New Zealand";
                 // In New Zealand the producer statement option is shown only on phone displays,
                 // while the environmental statement is always shown.
-                if (Globals.DeviceDisplayType == Globals.enumDeviceDisplayType.Phone)
+                if (Globals.DeviceDisplayType == eDeviceType.Phone)
                 {
                     ProducerStatementVisible = true;
                 }

@@ -338,6 +338,24 @@ public partial class BaseContentPage : ContentPage, INavigationActionBarConfig
 		NavigationPage.SetTitleView(this, s);
 	}
 
+	/// <summary>
+	/// The title view is the project's file name, kept up to date by ChangeProjectFileName.
+	/// </summary>
+	private void SetTitleProjectFileName()
+	{
+		lblTitle = new calsavikLabel()
+		{
+			HorizontalTextAlignment = TextAlignment.Start,
+			VerticalTextAlignment = TextAlignment.Center,
+			Padding = new Thickness(10, 0, 10, 0),
+			Style = (Style)Application.Current.Resources["ScreenTitle"],
+			TextColor = Colors.White,
+			HorizontalOptions = LayoutOptions.FillAndExpand
+		};
+		ChangeProjectFileName();
+		NavigationPage.SetTitleView(this, lblTitle);
+	}
+
 	private void SetTitleOnly()
 	{
 		StackLayout s = new StackLayout() { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand, HeightRequest = 40 };
@@ -565,7 +583,7 @@ public partial class BaseContentPage : ContentPage, INavigationActionBarConfig
 	/// </summary>
 	protected void OpenProjectPage()
 	{
-		Views.ProjectPages.PhoneProjectNew pg = new Views.ProjectPages.PhoneProjectNew(backbuttonstyle: designITNavigationPage.eBackButtonStyle.Back, mode: Views.ProjectPages.ProjectMode.AlreadyOpen);
+		Views.ProjectPages.PhoneProjectNew pg = new Views.ProjectPages.PhoneProjectNew(backbuttonstyle: designITNavigationPage.eBackButtonStyle.Back, projectmode: Views.ProjectPages.ProjectMode.AlreadyOpen);
 
 
 		pg.ProjectClosed += ProjectClosed;

@@ -49,6 +49,36 @@ public partial class MessagePage : OverlayContentView
 
   
 
+    /// <summary>
+    /// Builds the overlay: title, text, an entry when a value is asked for, and the buttons.
+    /// </summary>
+    void Build()
+    {
+        VerticalStackLayout stack = new VerticalStackLayout() { Spacing = 10, Padding = 20, BackgroundColor = Colors.White };
+        stack.Children.Add(new Label() { Text = titleText, FontAttributes = FontAttributes.Bold, AutomationId = WelcomeViewTitleLabel });
+        stack.Children.Add(new Label() { Text = bodyText, AutomationId = WelcomeViewBodyLabel });
+        if (isInput)
+        {
+            Entry entry = new Entry() { Text = InputValue };
+            entry.TextChanged += (s, e) => InputValue = e.NewTextValue;
+            stack.Children.Add(entry);
+            lblErr = new Label() { Text = "Please enter a value", TextColor = Colors.Red, IsVisible = false };
+            stack.Children.Add(lblErr);
+        }
+        HorizontalStackLayout buttons = new HorizontalStackLayout() { Spacing = 10, HorizontalOptions = LayoutOptions.End };
+        if (mShowCancel)
+        {
+            btnCancel = new Button() { Text = " Cancel " };
+            btnCancel.Clicked += BtnCancel_Clicked;
+            buttons.Children.Add(btnCancel);
+        }
+        Button btnOk = new Button() { Text = okButtonText, AutomationId = WelcomeViewOkButton };
+        btnOk.Clicked += OkButton_Clicked;
+        buttons.Children.Add(btnOk);
+        stack.Children.Add(buttons);
+        Content = stack;
+    }
+
     private void BtnCancel_Clicked(object sender, EventArgs e)
     {
         CancelPressed.Invoke(this, new EventArgs());

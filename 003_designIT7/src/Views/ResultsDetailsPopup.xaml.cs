@@ -3,6 +3,8 @@ using solsaFen.Databases;
 using solsaFen.Diagams;
 using solsaFen.Engineering_Simple;
 using solsaFen.Members;
+using Members = solsaFen.Members;
+using Results = solsaFen.Results;
 using solsaFen.Screens;
 using CommunityToolkit.Maui.Views;
 using designIT7.Views.ResultDetails;

@@ -414,7 +414,7 @@ namespace designIT7.Views.Calculators
 		{
 			// The pop-up numeric keypad is used only on tablets marked as small displays; every
 			// other device keeps the system keyboard.
-			if (Globals.DeviceDisplayDetail == eDeviceDetail.Tablet && Globals.DeviceDisplayType == CustomControls.eDeviceType.SmallDisplay)
+			if (Globals.DeviceDisplayDetail == eDeviceDetail.Tablet && Globals.DeviceDisplayType == eDeviceType.SmallDisplay)
 			{
 				try
 				{

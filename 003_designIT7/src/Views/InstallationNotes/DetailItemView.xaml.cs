@@ -40,6 +40,15 @@ public partial class DetailItemView : ContentView
 	private CustomControls.InteractiveSvg SVG;
 	public bool IsFullScreen;
 
+	public DetailItemView()
+	{
+		InitializeComponent();
+		ViewModel = new ViewModels.DetailItemViewModel();
+		BindingContext = ViewModel;
+		SVG = new CustomControls.InteractiveSvg();
+		mSvgHost.Add(SVG);
+	}
+
 	public void OpenDetail(List<calsavikCS_InstallationNote> lstrelated)
 	{
 		try

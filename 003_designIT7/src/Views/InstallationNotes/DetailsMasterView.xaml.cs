@@ -102,7 +102,7 @@ public partial class DetailsMasterView : ContentView
 
 
 			// The bulk-action buttons and the checkbox hint are shown only on Windows.
-			if (Globals.DeviceDisplayType == Globals.calsavikDeviceDisplays.Windows)
+			if (Globals.DeviceDisplayType == eDeviceType.Windows)
 			{
 				mstckbtn.IsVisible = true;
 				lblCheckBoxHint.IsVisible = true;

@@ -16,7 +16,7 @@ public partial class FullVersionRootPage : BaseContentPage
 
     bool mFTU = false;
     string mWebHome = "";
-    public FullVersionRootPage(bool showlicence, bool ftu)
+    public FullVersionRootPage(bool showlicence, bool ftu = false)
     {
         InitializeComponent();
         mShowLicence = showlicence;

@@ -42,12 +42,14 @@ public partial class SyncPDFNavView : ContentView
     {
         if (PageNumberEntry.Handler is not null)
         {
+#if WINDOWS
             var nativeHandler = (EntryHandler)PageNumberEntry.Handler;
             // Selecting everything on focus makes the typed number replace the shown one.
             nativeHandler.PlatformView.GotFocus += (s, b) =>
             {
                 nativeHandler.PlatformView.SelectAll();
             };
+#endif
         }
     }
     /// <summary>

@@ -43,6 +43,30 @@ namespace designIT7.Views.Popups;
             this.Anchor = theview;
         }
 
+        /// <summary>
+        /// The post-process choices: openings in the wall above, and a bracket at either or both
+        /// supports (the Tag tells the support, as the results view reads it).
+        /// </summary>
+        private void PopupButtons()
+        {
+            lstbtns = new List<calsavikButton>();
+            calsavikButton openings = new calsavikButton() { Text = "Openings" };
+            openings.Clicked += DesignOpening;
+            lstbtns.Add(openings);
+            foreach (var (text, tag) in new[] { ("Bracket for Support A", "Left"), ("Bracket for Support B", "Right"), ("Bracket for Both Supports", "Both") })
+            {
+                calsavikButton bracket = new calsavikButton() { Text = text, Tag = tag };
+                bracket.Clicked += DesignBracket;
+                lstbtns.Add(bracket);
+            }
+            VerticalStackLayout stack = new VerticalStackLayout() { Spacing = 2 };
+            foreach (calsavikButton btn in lstbtns)
+            {
+                stack.Children.Add(btn);
+            }
+            Content = stack;
+        }
+
         private async void DesignOpening(object? sender, EventArgs e)
         {
 

@@ -33,6 +33,55 @@ namespace designIT7.Views.ProjectPages
         protected MenuFlyoutItem mnuDesignCert;
         protected MenuFlyoutItem mnuProducerStmt;
 
+        public BaseProjectPage()
+        {
+        }
+
+        /// <summary>
+        /// A page of an open project: its system is the one every save uses, and on a desktop its
+        /// menu bar holds the project's commands.
+        /// </summary>
+        public BaseProjectPage(calsavikEnumSystem whichsystem, designITNavigationPage.eBackButtonStyle backbuttonstyle) : base(backbuttonstyle)
+        {
+            mWhichSystem = whichsystem;
+            CreateProjectMenus();
+        }
+
+        private void CreateProjectMenus()
+        {
+            mnuSave = ProjectMenuItem("Save", MnuSave_Clicked);
+            mnuSaveAs = ProjectMenuItem("Save As...", MnuSaveAs_Clicked);
+            mnuSaveAs.IsEnabled = !Globals.DESIGNIT_EXPIRED;
+            mnuDesignCert = ProjectMenuItem("Design Certificate", DCert_Clicked);
+            mnuProducerStmt = ProjectMenuItem("Producer Statement", ProdStmt_Clicked);
+            MenuBarItem file = new MenuBarItem() { Text = "File" };
+            file.Add(mnuSave);
+            file.Add(mnuSaveAs);
+            file.Add(ProjectMenuItem("Close Project", MnuCloseProject_Clicked));
+            file.Add(ProjectMenuItem("Quit", mnuQuit_Clicked));
+            MenuBarItem reports = new MenuBarItem() { Text = "Reports" };
+            reports.Add(mnuDesignCert);
+            reports.Add(mnuProducerStmt);
+            MenuBarItem tools = new MenuBarItem() { Text = "Tools" };
+            tools.Add(ProjectMenuItem("Web Hole Calculator", webHole_Clicked));
+            tools.Add(ProjectMenuItem("Slope Calculator", slopeCal_Clicked));
+            MenuBarItem info = new MenuBarItem() { Text = "Information" };
+            info.Add(ProjectMenuItem("Installation Details", mnuDetails_Clicked));
+            info.Add(ProjectMenuItem("Literature", mnuLit_Clicked));
+            info.Add(ProjectMenuItem("Health, Safety and Storage", mnuInfo_Clicked));
+            MenuBarItems.Add(file);
+            MenuBarItems.Add(reports);
+            MenuBarItems.Add(tools);
+            MenuBarItems.Add(info);
+        }
+
+        private static MenuFlyoutItem ProjectMenuItem(string text, EventHandler clicked)
+        {
+            MenuFlyoutItem item = new MenuFlyoutItem() { Text = text };
+            item.Clicked += clicked;
+            return item;
+        }
+
         private async void DCert_Clicked(object sender, System.EventArgs e)
         {
             try

@@ -46,10 +46,10 @@ public partial class DesignCertificatePage : BaseContentPage
 	/// </summary>
 	async void CreateOptionsPanel()
 	{
-		if (Globals.DeviceDisplayType == (int)Globals.eDeviceDisplayType.Phone)
+		if (Globals.DeviceDisplayType == eDeviceType.Phone)
 		{
 			pnlOptions.Children.Add(new AnimatedMenuButton("Print", (Color)Microsoft.Maui.Controls.Application.Current.Resources["CALSAVIK70"], (Color)Microsoft.Maui.Controls.Application.Current.Resources["CALSAVIK70"], (Color)Microsoft.Maui.Controls.Application.Current.Resources["CALSAVIK100"], PrintNow, -1d, null, 60));
-			if (Globals.DeviceDisplayType == (int)Globals.eDeviceDisplayType.Phone)
+			if (Globals.DeviceDisplayType == eDeviceType.Phone)
 			{
 				pnlOptions.Children.Add(new AnimatedMenuButton("Print to PDF", (Color)Microsoft.Maui.Controls.Application.Current.Resources["CALSAVIK70"], (Color)Microsoft.Maui.Controls.Application.Current.Resources["CALSAVIK70"], (Color)Microsoft.Maui.Controls.Application.Current.Resources["CALSAVIK100"], async () =>
 				{

@@ -40,6 +40,15 @@ public partial class ProjectDetailsView
         this.InitializeComponent();
     }
 
+    public void ProjectDetailsViewInit(solsaFen.Members.calsavikCS_Job job, Page host)
+    {
+        mProject = job;
+        mThisParent = host as ContentPage;
+        ViewModel = new designIT7.ViewModels.ProjectDetailsViewModel(job);
+        BindingContext = ViewModel;
+        SetMandatoryFields();
+    }
+
     /// <summary>
     /// Only New Zealand jobs are touched. For any other country the placeholders keep whatever they
     /// last had, including the XAML defaults. mProject must be set first, or the null-forgiving

@@ -29,6 +29,13 @@ public partial class SpecifierView : ContentView
         InitializeComponent();
     }
 
+    public void SpecifierViewInit(global::solsaFen.Members.calsavikCS_Job job, bool isSettings)
+    {
+        TheProject = job;
+        viewmodel = new global::designIT7.ViewModels.SpecifierViewModel(job, isSettings);
+        BindingContext = viewmodel;
+    }
+
     private void TxtSpecifierPhone_TextChanged(object sender, TextChangedEventArgs e)
     {
         viewmodel.SpecifierPhone = txtSpecifierPhone.Text;

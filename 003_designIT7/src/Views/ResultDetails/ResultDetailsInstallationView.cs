@@ -76,6 +76,25 @@ namespace designIT7.Views.ResultDetails
             }
         }
 
+        /// <summary>
+        /// The detail picker over the drawing of the chosen detail; the first detail shows at once.
+        /// </summary>
+        void CreateControls()
+        {
+            mPicker = new SfComboBox() { ItemsSource = Notes, HorizontalOptions = LayoutOptions.Fill };
+            mPicker.SelectionChanged += MPicker_SelectionChanged;
+            mSvgView = new InteractiveSvg() { HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Fill, MaxSize = new Size(600, 600) };
+            mStack = new StackLayout() { Spacing = 5 };
+            mStack.Children.Add(mPicker);
+            mStack.Children.Add(mSvgView);
+            Content = mStack;
+            if (Notes.Count > 0)
+            {
+                mPicker.SelectedIndex = 0;
+                LoadSVG(0);
+            }
+        }
+
         private void MPicker_SelectionChanged(object sender, Syncfusion.Maui.Inputs.SelectionChangedEventArgs e)
         {
 			try

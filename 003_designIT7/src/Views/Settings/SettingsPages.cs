@@ -20,6 +20,11 @@ public partial class AboutPage : BaseContentPage
 
     private solsaFen.calsavikCS_Analysis TempAnalysis;
 
+    public AboutPage() : base(CustomControls.designITNavigationPage.eBackButtonStyle.Back)
+    {
+        InitializeComponent();
+    }
+
 
 
 
@@ -132,6 +137,30 @@ public class ChangeTempSettingsPage : BaseContentPage
 
     private Dictionary<string, string> mPriorValues;
 
+    /// <summary>
+    /// The project defaults of a temporary job that only the next calculation uses; the
+    /// screen's values are handed back on Accept.
+    /// </summary>
+    public ChangeTempSettingsPage(Dictionary<string, string> priorValues) : base(CustomControls.designITNavigationPage.eBackButtonStyle.None)
+    {
+        mPriorValues = priorValues;
+        Title = "Settings for this calculation";
+        CreateTempJob();
+        mSettingsView = new designIT7.Views.ProjectPages.ProjectDefaultsView();
+        mSettingsView.ProjectDefaultsViewInit(Globals.CurrentJobElement.PhoneTempJob, this, false);
+        mbtnAccept = new Microsoft.Maui.Controls.Button() { Text = "Accept" };
+        mbtnAccept.Clicked += MbtnAccept_Clicked;
+        mbtnCancel = new Microsoft.Maui.Controls.Button() { Text = "Cancel" };
+        mbtnCancel.Clicked += MbtnCancel_Clicked;
+        Content = new ScrollView()
+        {
+            Content = new VerticalStackLayout()
+            {
+                Children = { mSettingsView, new HorizontalStackLayout() { Spacing = 10, HorizontalOptions = LayoutOptions.End, Children = { mbtnCancel, mbtnAccept } } }
+            }
+        };
+    }
+
     private async void CreateTempJob()
     {
 
@@ -187,7 +216,7 @@ public class ChangeTempSettingsPage : BaseContentPage
 
         public event EventHandler CancelPressed;
 
-        public FullScreenSettingsPage(bool isFTUE) : base(CustomControls.designITNavigationPage.eBackButtonStyle.None)
+        public FullScreenSettingsPage(bool isFTUE = false) : base(CustomControls.designITNavigationPage.eBackButtonStyle.None)
         {
             this.TitleType = eTitleType.ShowTitleImg;
             InitializeComponent();
