@@ -1,6 +1,5 @@
 using solsaFen;
 using CommunityToolkit.Maui.Storage;
-using designIT7.Backup;
 using designIT7.Views.Settings;
 using Microsoft.Maui.Controls;
 using Newtonsoft.Json;

@@ -1,8 +1,6 @@
-using calsavikNS_Maui;
 using BrileVik_MAUI;
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
-using designIT7.Backup;
 using designIT7.Helpers;
 using designIT7.Models;
 using Newtonsoft.Json;

@@ -1,6 +1,5 @@
-using BrileVik_MAUI.Specifiers;
 using designIT7;
-using designIT7.Enums;
+using solsaFen;
 using designIT7.Helpers;
 using designIT7.Models;
 using Microsoft.Win32;
@@ -9,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows;
-using calsavikNS_Maui;
 namespace designIT7
 {
     /// <summary>

@@ -1,4 +1,6 @@
 global using CommunityToolkit.Maui.Views;
+global using Microsoft.Maui.Layouts;
+global using eCountryEnum = solsaFen.calsavikEnumCountry;
 global using eDeviceDetail = designIT7.eDeviceType;
 global using DITDeviceDisplayType = designIT7.eDeviceType;
 global using DisplayType = designIT7.eDeviceType;

@@ -37,7 +37,9 @@ namespace designIT7
 
         public static void LoadPCLs(string country, calsavikEnumSystem system)
         {
-            mAllHousesScreens = new chhScrColl_Screens(country, system, new Dictionary<string, string>());
+            calsavikEnumSystems screens = IsCommercial(system) ? calsavikEnumSystems.DESIGNIT_COMMERCIAL : calsavikEnumSystems.designIT7;
+            eTargetDevice device = DeviceDisplayType == eDeviceType.SmallDisplay ? eTargetDevice.phone : DeviceDisplayType == eDeviceType.MediumDisplay ? eTargetDevice.tablet : eTargetDevice.desktop;
+            mAllHousesScreens = new chhScrColl_Screens(country, screens, new Dictionary<string, string>(), device);
             Menus = mAllHousesScreens.GetMenus();
         }
 
@@ -88,8 +90,18 @@ namespace designIT7
         /// </summary>
         public static Task<calsavikCS_Job> CreateNewProject()
         {
-            calsavikCS_Job job = new calsavikCS_Job(DITSettings.CountryEnum, DITSettings.ProjectRegionObject);
+            calsavikEnumCountry country = DITSettings.CountryEnum;
+            calsavikCS_Region region = DITSettings.ProjectRegionObject;
+            calsavikCS_Job job = new calsavikCS_Job()
+            {
+                ProjectCountry = country,
+                SpecifierCountry = country,
+                WhichSystem = calsavikEnumSystem.HOUSES,
+                ProjectRegion = new calsavikCS_Region(region?.Id ?? DITSettings.ProjectRegion, region?.Area),
+                ProjectWindClass = new calsavikCS_WindClass()
+            };
             DITSettings.LoadProjectAndSpecifierSettings(job);
+            job.ProjectWindClass = calsavikColl_Lists.GetWindClasses(country, job.ProjectRegion)?.GetItem(job.ProjectWindClass.Id) ?? job.ProjectWindClass;
             job.SupplierPreference = DITSettings.SuppPref;
             job.PrintProducerStatement = DITSettings.PrintProducer;
             job.PrintNotesInCertificate = DITSettings.PrintNotes;

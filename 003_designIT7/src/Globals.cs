@@ -93,7 +93,7 @@ namespace designIT7
         /// <summary>
         /// Logs the error and tells the user; never throws.
         /// </summary>
-        public static void HandleException(Exception ex, string where)
+        public static void HandleException(this Exception ex, string where)
         {
             try
             {
@@ -182,11 +182,7 @@ namespace designIT7
             SfSegmentedControl segments = new SfSegmentedControl();
             if (width > 0)
             {
-                segments.SegmentWidth = width;
-            }
-            if (Application.Current != null && Application.Current.Resources.TryGetValue("CALSAVIK70", out object color))
-            {
-                segments.SelectionIndicatorSettings = new SelectionIndicatorSettings() { Background = (Color)color };
+                segments.WidthRequest = width;
             }
             return segments;
         }
@@ -209,6 +205,19 @@ namespace designIT7
         #endregion Styles and resources
 
         #region Values
+
+        /// <summary>
+        /// Equal to three decimal places.
+        /// </summary>
+        public static bool Equals3DigitPrecision(this double value, double other)
+        {
+            return Math.Abs(value - other) < 0.001;
+        }
+
+        public static bool Equals3DigitPrecision(this float value, float other)
+        {
+            return Math.Abs(value - other) < 0.001;
+        }
 
         public static bool IsNumeric(string s)
         {

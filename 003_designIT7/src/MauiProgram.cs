@@ -1,8 +1,6 @@
 using CommunityToolkit.Maui;
 using designIT7.Helpers;
 using designIT7.Services;
-using SkiaSharp.Views.Maui.Controls.Hosting;
-using Syncfusion.Maui.Core.Hosting;
 
 namespace designIT7
 {
@@ -14,8 +12,6 @@ namespace designIT7
             builder
                 .UseMauiApp<App>()
                 .UseMauiCommunityToolkit()
-                .ConfigureSyncfusionCore()
-                .UseSkiaSharp()
                 .ConfigureFonts(fonts =>
                 {
                     fonts.AddFont("Roboto-Regular.ttf", "Roboto");

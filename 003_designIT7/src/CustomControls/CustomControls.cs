@@ -1,11 +1,5 @@
-using BrileVik;
-using chhScreen.Design.UWP;
-using chhScreen.Ex.Cam;
-using chhScreen.Ex.Controls;
-using chhScreen.Ex.ViewModel;
-using chhScreen.Standard;
+using galriTia;
 using CommunityToolkit.Maui.Converters;
-using FontAwesome;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Layouts;
 using System;
@@ -27,8 +21,8 @@ namespace designIT7.CustomControls
         public event TextChangedHandler TextChanged;
         public event EventHandler Clicked;
         public event EventHandler EntryTapped;
-        public chhSCR_InputFieldLabelAndCommand calsavikInputFld { get; set; }
-        public calsavikEntryButton(chhSCR_InputFieldLabelAndCommand inp) 
+        public calsavikSCR_InputFieldLabelAndCommand calsavikInputFld { get; set; }
+        public calsavikEntryButton(calsavikSCR_InputFieldLabelAndCommand inp) 
         {
             calsavikInputFld = inp;
             // Each instance gets a new GUID, so no two controls share a Name.
@@ -246,8 +240,8 @@ namespace designIT7.CustomControls
             }
         }
         private Color mLabelColor;
-        public chhSCR_InputFieldLabelAndCommand calsavikInputFld { get; set; }
-        public calsavikLabelButton(chhSCR_InputFieldLabelAndCommand inp)
+        public calsavikSCR_InputFieldLabelAndCommand calsavikInputFld { get; set; }
+        public calsavikLabelButton(calsavikSCR_InputFieldLabelAndCommand inp)
         {
             calsavikInputFld = inp;
             Name = Guid.NewGuid().ToString();
@@ -269,8 +263,8 @@ namespace designIT7.CustomControls
             TheLabel = new calsavikLabel() { Text = mText, HorizontalTextAlignment = TextAlignment.End, VerticalTextAlignment = TextAlignment.Center };
             mButton = new calsavikButton() { Text = "..." };
             mButton.Clicked += MButton_Clicked;
-            Add(TheLabel, 0, 0);
-            Add(mButton, 1, 0);
+            this.Add(TheLabel, 0, 0);
+            this.Add(mButton, 1, 0);
         }
 
         public TextAlignment LabelTextAlignment

@@ -32,7 +32,7 @@ namespace designIT7.CustomControls
             SetItem(file, new Size(WidthRequest, HeightRequest), allowResize);
         }
 
-        public void SetItem(string file, Size size, bool allowResize)
+        public void SetItem(string file, Size size, bool allowResize = true)
         {
             FileName = file;
             mSize = size;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Microsoft.Maui.Controls.Compatibility;
 using BrileVik_MAUI;
-using calsavikUI;
 
 namespace designIT7.CustomControls;
 

@@ -16,6 +16,24 @@ namespace designIT7.CustomControls
         {
             (LayoutView as IView)?.InvalidateMeasure();
         }
+
+        public bool IsVisible
+        {
+            get => LayoutView.IsVisible;
+            set => LayoutView.IsVisible = value;
+        }
+
+        public double HeightRequest
+        {
+            get => LayoutView.HeightRequest;
+            set => LayoutView.HeightRequest = value;
+        }
+
+        public LayoutOptions VerticalOptions
+        {
+            get => LayoutView.VerticalOptions;
+            set => LayoutView.VerticalOptions = value;
+        }
     }
 
     /// <summary>

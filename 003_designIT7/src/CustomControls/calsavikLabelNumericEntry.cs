@@ -161,9 +161,6 @@ namespace designIT7.CustomControls
 #endif
 
 
-            this.IsTabStop = true;
-            TheEntry.IsTabStop = true;
-            TheEntry.TabIndex = 0;
             TheEntry.Unfocused += MEntry_Unfocused;
             TheEntry.Focused += MEntry_Focused;
             TheEntry.TextChanged += MEntry_TextChanged;

@@ -118,8 +118,8 @@ namespace designIT7.CustomControls
             TapGestureRecognizer arrowTap = new TapGestureRecognizer();
             arrowTap.Tapped += Tap_Tapped;
             dwn.GestureRecognizers.Add(arrowTap);
-            Add(mEntry, 0, 0);
-            Add(dwn, 1, 0);
+            this.Add(mEntry, 0, 0);
+            this.Add(dwn, 1, 0);
         }
 
         /// <summary>

@@ -16,14 +16,14 @@ using designIT7.Models;
     /// </summary>
     public  class calsavikSwitch : Switch
 	{
-		public calsavikSwitch(chhSCR_InputField inp) {
+		public calsavikSwitch(calsavikSCR_InputField inp) {
 			calsavikInputFld = inp;
             Name = Guid.NewGuid().ToString();
 		}
 
 		public string Tag { get; set;}
 		public string Name { get; set; }
-		public chhSCR_InputField calsavikInputFld { get; set; }
+		public calsavikSCR_InputField calsavikInputFld { get; set; }
     }
 
 		public class calsavikEntry : Entry
@@ -32,12 +32,12 @@ using designIT7.Models;
          
 
             public string Name { get; set; }
-            public chhSCR_InputField calsavikInputFld { get; set; }
+            public calsavikSCR_InputField calsavikInputFld { get; set; }
             /// <summary>
             /// Starts in the enabled colours, because OnPropertyChanged only recolours when
             /// IsEnabled changes.
             /// </summary>
-            public calsavikEntry(chhSCR_InputField inp) {
+            public calsavikEntry(calsavikSCR_InputField inp) {
                 calsavikInputFld = inp;
                 this.BackgroundColor = (Color)Microsoft.Maui.Controls.Application.Current.Resources["TEXTENABLEDBACK"];
                 this.TextColor = (Color)Microsoft.Maui.Controls.Application.Current.Resources["TEXTENABLED"];

@@ -1,7 +1,5 @@
 using System.Runtime.CompilerServices;
-using chhNS_ChangeCapture;
 using galriTia;
-using chhNS_SystemLogger;
 using designIT7;
 using Microsoft.Maui.Graphics;
 
@@ -13,7 +11,7 @@ namespace designIT7.CustomControls
         public string Tag { get; set; }
         public int Id { get; set; }
 
-        public chhSCR_InputField calsavikInputFld { get; set; }
+        public calsavikSCR_InputField calsavikInputFld { get; set; }
         public calsavikRadioButton()
         {
             // A new GUID gives each instance a distinct default Name.
@@ -23,7 +21,7 @@ namespace designIT7.CustomControls
         /// <summary>
         /// This constructor leaves TextColor unset and does not read the TEXTENABLED resource.
         /// </summary>
-        public calsavikRadioButton(chhSCR_InputField inp)
+        public calsavikRadioButton(calsavikSCR_InputField inp)
         {
             calsavikInputFld = inp;
             Name = Guid.NewGuid().ToString();

@@ -92,7 +92,7 @@ namespace designIT7.Helpers
 
         private const string ProjectSnowDetailsNZKey = "ProjectSnowDetailsNZ";
         /// <summary>
-        /// The snow defaults are passed unchanged to chhCS_SnowLoad when a job is loaded.
+        /// The snow defaults are passed unchanged to calsavikCS_SnowLoad when a job is loaded.
         /// </summary>
         private static readonly string ProjectSnowDetailsNZDefault = "-|0";
 
@@ -305,10 +305,10 @@ namespace designIT7.Helpers
         /// wind and snow entries of the job's own country are written, so the other country's
         /// values are kept.
         /// </summary>
-        public static void SaveProjectAndSpecifierSettings(chhCS_Job TheProject)
+        public static void SaveProjectAndSpecifierSettings(calsavikCS_Job TheProject)
         {
             // Any country other than Australia is treated as New Zealand.
-            if (TheProject.ProjectCountry == chhEnumCountry.cAustralia)
+            if (TheProject.ProjectCountry == calsavikEnumCountry.cAustralia)
             {
                 Country = "Australia";
                 ProjectWindClassAUS = TheProject.ProjectWindClass.Id;
@@ -336,11 +336,11 @@ namespace designIT7.Helpers
             PrintNotes = TheProject.PrintNotesInCertificate;
             // Enum.GetName returns null when the job holds a value that is not a named member of
             // the enum, and that null is what gets stored.
-            ProjectGlulamClass = Enum.GetName(typeof(chhEnum_GLTAAServiceClass), TheProject.GLTAAServiceClass);
-            ProjectGlulamCriteria = Enum.GetName(typeof(chhEnum_GLTAAServiceabilityCriteria), TheProject.GLTAAServiceabilityCriteria);
+            ProjectGlulamClass = Enum.GetName(typeof(calsavikEnum_GLTAAServiceClass), TheProject.GLTAAServiceClass);
+            ProjectGlulamCriteria = Enum.GetName(typeof(calsavikEnum_GLTAAServiceabilityCriteria), TheProject.GLTAAServiceabilityCriteria);
 
             //We need to skim the supplier preference string to strip out useful text for designIT only - and this is normalised to only Meyer and NTT
-            if (TheProject.ProjectCountry == chhEnumCountry.cAustralia)
+            if (TheProject.ProjectCountry == calsavikEnumCountry.cAustralia)
             {
                 // A single | evaluates both Contains calls. The result is the same as with ||.
                 if ((TheProject.SupplierPreference.ToLower().Contains("newcastle")) | (TheProject.SupplierPreference.ToLower().Contains("ntt")))
@@ -362,21 +362,21 @@ namespace designIT7.Helpers
         /// Copies the stored settings onto a job. The job's own country picks which stored wind and
         /// snow entries are used.
         /// </summary>
-        public static void LoadProjectAndSpecifierSettings(chhCS_Job TheProject)
+        public static void LoadProjectAndSpecifierSettings(calsavikCS_Job TheProject)
         {
-            if (TheProject.ProjectCountry == chhEnumCountry.cAustralia)
+            if (TheProject.ProjectCountry == calsavikEnumCountry.cAustralia)
             {
-                var snowCountry = chhEnumCountry.cAustralia;
+                var snowCountry = calsavikEnumCountry.cAustralia;
                 TheProject.ProjectWindClass.Id = ProjectWindClassAUS;
-                // The stored text is handed straight to chhCS_SnowLoad, so it must stay in the
+                // The stored text is handed straight to calsavikCS_SnowLoad, so it must stay in the
                 // same form as the SnowString saved by SaveProjectAndSpecifierSettings.
-                TheProject.ProjectSnowClass = new chhCS_SnowLoad(snowCountry, ProjectSnowDetailsAUS);
+                TheProject.ProjectSnowClass = new calsavikCS_SnowLoad(snowCountry, ProjectSnowDetailsAUS);
             }
             else
             {
-                var snowCountry = chhEnumCountry.cNewZealand;
+                var snowCountry = calsavikEnumCountry.cNewZealand;
                 TheProject.ProjectWindClass.Id = ProjectWindClassNZ;
-                TheProject.ProjectSnowClass = new chhCS_SnowLoad(snowCountry, ProjectSnowDetailsNZ);
+                TheProject.ProjectSnowClass = new calsavikCS_SnowLoad(snowCountry, ProjectSnowDetailsNZ);
             }
 
             TheProject.SpecifierName = SpecifierName;
@@ -395,8 +395,8 @@ namespace designIT7.Helpers
             // the job's values are left as they were.
             if (Country == "Australia")
             {
-                TheProject.GLTAAServiceClass = chhEnum_GLTAAServiceClass.SC2;
-                TheProject.GLTAAServiceabilityCriteria = chhEnum_GLTAAServiceabilityCriteria.span_16;
+                TheProject.GLTAAServiceClass = calsavikEnum_GLTAAServiceClass.SC2;
+                TheProject.GLTAAServiceabilityCriteria = calsavikEnum_GLTAAServiceabilityCriteria.span_16;
             }
         }
 
@@ -455,17 +455,17 @@ namespace designIT7.Helpers
             }
         }
 
-        public static chhEnumCountry CountryEnum
+        public static calsavikEnumCountry CountryEnum
         {
             get
             {
                 if (CountryNumber == 0)
                 {
-                    return chhEnumCountry.cAustralia;
+                    return calsavikEnumCountry.cAustralia;
                 }
                 else
                 {
-                    return chhEnumCountry.cNewZealand;
+                    return calsavikEnumCountry.cNewZealand;
                 }
             }
         }
@@ -640,7 +640,7 @@ namespace designIT7.Helpers
         /// The region list is looked up for the country in CountryEnum. So changing Country without
         /// also changing ProjectRegion can look up an Id in the wrong list.
         /// </summary>
-        public static chhCS_Region ProjectRegionObject => chhColl_Lists.GetRegions(CountryEnum).GetItem(ProjectRegion, false);
+        public static calsavikCS_Region ProjectRegionObject => calsavikColl_Lists.GetRegions(CountryEnum).GetItem(ProjectRegion, false);
 
         #endregion Project Region
 
@@ -711,9 +711,9 @@ namespace designIT7.Helpers
         /// <summary>
         /// Any country other than Australia returns the New Zealand entry.
         /// </summary>
-        public static string ProjectWindClassForCountry(chhEnumCountry country)
+        public static string ProjectWindClassForCountry(calsavikEnumCountry country)
         {
-            if (country == chhEnumCountry.cAustralia)
+            if (country == calsavikEnumCountry.cAustralia)
             {
                 return ProjectWindClassAUS;
             }
@@ -726,9 +726,9 @@ namespace designIT7.Helpers
         /// <summary>
         /// Any country other than Australia returns the New Zealand entry.
         /// </summary>
-        public static string ProjectSnowDetailsForCountry(chhEnumCountry country)
+        public static string ProjectSnowDetailsForCountry(calsavikEnumCountry country)
         {
-            if (country == chhEnumCountry.cAustralia)
+            if (country == calsavikEnumCountry.cAustralia)
             {
                 return ProjectSnowDetailsAUS;
             }
@@ -946,22 +946,22 @@ namespace designIT7.Helpers
         /// Meyer is checked first, so "meyer" wins over any later "newcastle" in the same text. An
         /// empty or unrecognised value gives Undefined.
         /// </summary>
-        public static chhEnumUserContext SupplierPreferenceEnum
+        public static calsavikEnumUserContext SupplierPreferenceEnum
         {
             get
             {
                 var SuppPrefs = new List<string>();
                 if (SuppPref.ToLower().StartsWith("meyer"))
                 {
-                    return chhEnumUserContext.Meyer;
+                    return calsavikEnumUserContext.Meyer;
                 }
                 else if (SuppPref.ToLower().StartsWith("ntt") | SuppPref.ToLower().Contains("newcastle"))
                 {
-                    return chhEnumUserContext.NTT;
+                    return calsavikEnumUserContext.NTT;
                 }
                 else
                 {
-                    return chhEnumUserContext.Undefined;
+                    return calsavikEnumUserContext.Undefined;
                 }
             }
         }

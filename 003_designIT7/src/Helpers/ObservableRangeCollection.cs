@@ -14,6 +14,18 @@ namespace designIT7.Helpers
         {
         }
 
+        public void AddRange(IEnumerable<T> items, NotifyCollectionChangedAction notificationMode = NotifyCollectionChangedAction.Add)
+        {
+            CheckReentrancy();
+            foreach (T item in items.ToList())
+            {
+                Items.Add(item);
+            }
+            OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+            OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
         /// <summary>
         /// Replaces the whole contents and raises a single Reset.
         /// </summary>

@@ -25,13 +25,13 @@ namespace designIT7.Models
     /// </summary>
     public class AvailProdColl : List<AvailProd>
     {
-        public static AvailProdColl BuildList(chhEnumCountry country)
+        public static AvailProdColl BuildList(calsavikEnumCountry country)
         {
             try
             {
                 // Australia is the fallback for every country other than New Zealand.
                 string data = "";
-                if (country == chhEnumCountry.NEWZEALAND)
+                if (country == calsavikEnumCountry.NEWZEALAND)
                 {
                     data = DITSettings.AvailProdsNZ;
                 }
@@ -115,7 +115,7 @@ namespace designIT7.Models
         /// Writes the list in the format BuildList reads; any Id, SD or size containing '~', '|' or
         /// ',' would break the round trip.
         /// </summary>
-        public void SaveList(chhEnumCountry country)
+        public void SaveList(calsavikEnumCountry country)
         {
             string data = string.Empty;
             foreach (AvailProd item in this)
@@ -141,7 +141,7 @@ namespace designIT7.Models
             }
             // Every country other than Australia is saved to the New Zealand setting, which is the
             // mirror image of the fallback in BuildList.
-            if (country == chhEnumCountry.AUSTRALIA)
+            if (country == calsavikEnumCountry.AUSTRALIA)
             {
                 DITSettings.AvailProdsAus = data;
             }
@@ -170,16 +170,16 @@ namespace designIT7.Models
         /// New Zealand always gets one MGP8 entry with the full size list of the current analysis.
         /// Australia gets lists chosen by supplier preference, then by area.
         /// </summary>
-        public static AvailProdColl ResetProductDefaults(chhEnumCountry Country, string Region, string SuppPref)
+        public static AvailProdColl ResetProductDefaults(calsavikEnumCountry Country, string Region, string SuppPref)
         {
             AvailProdColl coll = new AvailProdColl();
             AvailProd availJoist;
-            if (Country == chhEnumCountry.NEWZEALAND)
+            if (Country == calsavikEnumCountry.NEWZEALAND)
             {
                 availJoist = new AvailProd() { Id = "MGP8", Use = true, TD = 480 };
                 // Needs a loaded job and analysis; without them this throws and the exception is
                 // not caught here.
-                foreach (chhCS_Section section in Globals.CurrentJobElement.CurrentAnalysis.ProductCollection.ItemByIDorDescription("MGP8", true, false).FullSizeList)
+                foreach (calsavikCS_Section section in Globals.CurrentJobElement.CurrentAnalysis.ProductCollection.ItemByIDorDescription("MGP8", true, false).FullSizeList)
                 {
                     availJoist.AvailSizes.Add(section.DisplayName);
                 }
@@ -189,11 +189,11 @@ namespace designIT7.Models
             else
             {
                 string areaPolicy = Region;
-                chhCS_Region regionPolicy = chhColl_Lists.GetRegions(chhEnumCountry.AUSTRALIA).GetItem(areaPolicy, true);
+                calsavikCS_Region regionPolicy = calsavikColl_Lists.GetRegions(calsavikEnumCountry.AUSTRALIA).GetItem(areaPolicy, true);
                 // An unknown region returns an empty collection, not null.
                 if (regionPolicy != null)
                 {
-                    string area = chhColl_Regions.GetQuadatoArea(regionPolicy);
+                    string area = calsavikColl_Regions.GetQuadatoArea(regionPolicy);
                     #region reset
 
                     // Supplier preference wins over area, so NTT and Newcastle get the same lists
@@ -352,7 +352,7 @@ namespace designIT7.Models
 
         public static void CreateAUSDefaults(string Region)
         {
-            if (DITSettings.CountryEnum == chhEnumCountry.AUSTRALIA)
+            if (DITSettings.CountryEnum == calsavikEnumCountry.AUSTRALIA)
             {
                 // Empty, "no i", "cydetra" and "quadato" preferences are all normalised to
                 // Quadato before the NTT check below.
@@ -369,7 +369,7 @@ namespace designIT7.Models
                 if (DITSettings.AUSProdInit == "0")
                 {
                     DITSettings.AUSProdInit = "1";
-                    ResetProductDefaults(chhEnumCountry.AUSTRALIA, Region, DITSettings.SuppPref).SaveList(chhEnumCountry.AUSTRALIA);
+                    ResetProductDefaults(calsavikEnumCountry.AUSTRALIA, Region, DITSettings.SuppPref).SaveList(calsavikEnumCountry.AUSTRALIA);
                 }
 
             }

@@ -31,7 +31,7 @@ namespace designIT7.Models
 
         public calsavikCS_MemberBase ReferenceMember { get; set; }
         public calsavikCS_Member RefForNonMem { get; set; }
-        public int Number { get; set; }
+        public double Number { get; set; }
         public string MemberCode { get; set; }
         public string Description { get; set; }
     }

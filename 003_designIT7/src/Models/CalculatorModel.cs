@@ -145,7 +145,7 @@ namespace designIT7.Models
                 // GLTAA mode is on only when GLTAA serviceability criteria were selected.
                 Settings.GLTAAMode = GLDesignCriteria == calsavikEnum_GLTAAServiceabilityCriteria.GLTAA;
                 Settings.GLTAAServiceClass = GTAAService;
-                calsavikCS_ScenarioDesign thisdit6Member = Globals.CurrentJobElement.CurrentAnalysis.CreateScenarioMember(totlen, ProductAndSection, 
+                calsavikCS_ScenarioDesign thisdit6Member = Globals.CurrentJobElement.CurrentAnalysis.CreateScenarioMember((decimal)totlen, ProductAndSection, 
                     Spacing, WindLoad, Snowload, Settings);
                 thisdit6Member.ScreenMessageEvent += new calsavikCS_ScenarioDesign.MessageEvent(HandleScenarioMessage); 
                 thisdit6Member.CeilingAttached = CeilingAttached;
@@ -572,7 +572,7 @@ namespace designIT7.Models
                 Settings = new calsavikCS_Settings(Globals.CurrentJobElement.CurrentJob.ProjectCountry, Globals.CurrentJobElement.CurrentJob.ProjectRegion);
                 Settings.GLTAAMode = GLDesignCriteria == calsavikEnum_GLTAAServiceabilityCriteria.GLTAA;
                 Settings.GLTAAServiceClass = GTAAService;
-                calsavikCS_ScenarioDesign  thisdit6Member = Globals.CurrentJobElement.CurrentAnalysis.CreateScenarioMember(totlen, ProductAndSection, 
+                calsavikCS_ScenarioDesign  thisdit6Member = Globals.CurrentJobElement.CurrentAnalysis.CreateScenarioMember((decimal)totlen, ProductAndSection, 
                     Spacing, WindLoad, Snowload, Settings);
                 thisdit6Member.ScreenMessageEvent += new calsavikCS_ScenarioDesign.MessageEvent(HandleScenarioMessage); 
                 thisdit6Member.CeilingAttached = CeilingAttached;
@@ -727,7 +727,7 @@ namespace designIT7.Models
                 Settings = new calsavikCS_Settings(Globals.CurrentJobElement.CurrentJob.ProjectCountry, Globals.CurrentJobElement.CurrentJob.ProjectRegion);
                 Settings.GLTAAMode = GLDesignCriteria == calsavikEnum_GLTAAServiceabilityCriteria.GLTAA;
                 Settings.GLTAAServiceClass = GTAAService;
-                calsavikCS_ScenarioDesign thisdit6Member = Globals.CurrentJobElement.CurrentAnalysis.CreateScenarioMember(totlen, ProductAndSection, 
+                calsavikCS_ScenarioDesign thisdit6Member = Globals.CurrentJobElement.CurrentAnalysis.CreateScenarioMember((decimal)totlen, ProductAndSection, 
                     Spacing, WindLoad, Snowload, Settings);
                 thisdit6Member.ScreenMessageEvent += new calsavikCS_ScenarioDesign.MessageEvent(HandleScenarioMessage); 
                 thisdit6Member.CeilingAttached = CeilingAttached;

@@ -52,7 +52,7 @@ namespace designIT7.Models
     /// </summary>
     public class CommercialFlooringEventArgs : EventArgs
     {
-        public CommercialFlooringEventArgs(calsavikCS_Product product, int thickness, string stressGrade, decimal eix, calsavikSCR_InputFieldLabelAndCommand field, string extra)
+        public CommercialFlooringEventArgs(string product, int thickness, string stressGrade, decimal eix, calsavikSCR_InputFieldLabelAndCommand field, string extra)
         {
             Product = product;
             Thickness = thickness;
@@ -62,7 +62,7 @@ namespace designIT7.Models
             Extra = extra;
         }
 
-        public calsavikCS_Product Product { get; }
+        public string Product { get; }
         public int Thickness { get; }
         public string StressGrade { get; }
         public decimal FlooringEIX { get; set; }
@@ -74,7 +74,7 @@ namespace designIT7.Models
         /// </summary>
         public string GetInputFields()
         {
-            return string.Join("|", Product?.ProductId, Thickness, StressGrade, FlooringEIX.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            return string.Join("|", Product, Thickness, StressGrade, FlooringEIX.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 
@@ -182,12 +182,12 @@ namespace designIT7.ViewModels
 {
     public class SpanSupportEventArgs : EventArgs
     {
-        public SpanSupportEventArgs(chhCS_SpanSupportCollection coll)
+        public SpanSupportEventArgs(calsavikCS_SpanSupportCollection coll)
         {
             SpanSuppColl = coll;
         }
 
-        public chhCS_SpanSupportCollection SpanSuppColl { get; }
+        public calsavikCS_SpanSupportCollection SpanSuppColl { get; }
         public byte[] SpanSupportImage { get; set; }
     }
 }

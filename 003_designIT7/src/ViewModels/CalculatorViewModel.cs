@@ -21,8 +21,8 @@ namespace designIT7.ViewModels
         public EventHandler<bool> EnableSpansSupport;
         public DITMenuItem MenuItem;
         public bool IsPostProcess;
-        chhEnumSystem mWhichSystem;
-        chhCS_MemberCalculator mMemberToReplace = null;
+        calsavikEnumSystem mWhichSystem;
+        calsavikCS_MemberCalculator mMemberToReplace = null;
         bool mValidEntry = false;
         /// <summary>
         /// Zero means spans have not been accepted since the screen opened or was cleared.
@@ -55,7 +55,7 @@ namespace designIT7.ViewModels
         bool mFloorVisible = false;
         string mPerpWallEntryText;
 
-        public CalculatorViewModel(DITMenuItem inMenuItem, eCalculatorType Calctype, chhEnumSystem whichsystem, bool ispostprocess, chhCS_MemberCalculator MemberToReplace = null) : base(inMenuItem, whichsystem)
+        public CalculatorViewModel(DITMenuItem inMenuItem, eCalculatorType Calctype, calsavikEnumSystem whichsystem, bool ispostprocess, calsavikCS_MemberCalculator MemberToReplace = null) : base(inMenuItem, whichsystem)
         {
             // Only FLW calculators and lintel tables show the FLW input. Restraint and
             // perpendicular-wall inputs are hidden for timber framing. Everything starts disabled
@@ -72,7 +72,7 @@ namespace designIT7.ViewModels
                 JoistSpacingVisible = false;
                 PostProcessLabelVisible = true;
                 PerpWallEntryText = "Bearer supports perpendicular load bearing walls";
-                if (whichsystem == chhEnumSystem.ESystemTimberFrame)
+                if (whichsystem == calsavikEnumSystem.ESystemTimberFrame)
                 {
                     RestVisible = false;
                     RestEnabled = false;
@@ -98,7 +98,7 @@ namespace designIT7.ViewModels
                 JoistSpacingVisible = false;
                 PostProcessLabelVisible = false;
                 PerpWallEntryText = "Lintel supports perpendicular load bearing walls";
-                if (whichsystem == chhEnumSystem.ESystemTimberFrame)
+                if (whichsystem == calsavikEnumSystem.ESystemTimberFrame)
                 {
                     RestVisible = false;
                     RestEnabled = false;
@@ -121,7 +121,7 @@ namespace designIT7.ViewModels
             {
                 JoistSpacingVisible = true;
                 PostProcessLabelVisible= true;
-                if (whichsystem == chhEnumSystem.ESystemTimberFrame)
+                if (whichsystem == calsavikEnumSystem.ESystemTimberFrame)
                 {
                     // In post-process mode the entry starts out valid and the perpendicular-wall
                     // and floor inputs start enabled, because the member being worked on already
@@ -298,7 +298,7 @@ namespace designIT7.ViewModels
         }
         
         //callback from CalculatorScreenView, from CalculatorMainView when calcEntry exits 
-        public async void AcceptSpans(chhCS_SpanSupportCollection SpanSuppControlColl)
+        public async void AcceptSpans(calsavikCS_SpanSupportCollection SpanSuppControlColl)
         {
             string warnmeg = "";
             //need to create new support controls as the entry screen has undergone some change
@@ -314,30 +314,30 @@ namespace designIT7.ViewModels
                 if (AllLoads == null)
                 {
                     //will happen the first time the screen is loaded
-                    AllLoads = new solsaFen.chhLoads.chhAllLoads();
+                    AllLoads = new solsaFen.calsavikLoads.calsavikAllLoads();
                 }
                 //final check on the dead loads so that the width and live loads are 100% accurate - must be done, or the checksum potentially fails at final
-                AllLoads.DeadLoadUDLColl = new List<solsaFen.chhLoads.chhDeadLoadUDL>();
+                AllLoads.DeadLoadUDLColl = new List<solsaFen.calsavikLoads.calsavikDeadLoadUDL>();
                 // The default dead load is 40 across the full length for steel and 50 for other
                 // systems. Both values are passed straight to the load constructor.
-                if (WhichSystem == chhEnumSystem.ESystemSteel)
-                    AllLoads.DeadLoadUDLColl.Add(new solsaFen.chhLoads.chhDeadLoadUDL(new chhCS_Position(0, SpanSuppColl.TotalLengthSpansAndSupports), 40.0));
+                if (WhichSystem == calsavikEnumSystem.ESystemSteel)
+                    AllLoads.DeadLoadUDLColl.Add(new solsaFen.calsavikLoads.calsavikDeadLoadUDL(new calsavikCS_Position(0, SpanSuppColl.TotalLengthSpansAndSupports), 40.0));
                 else
-                    AllLoads.DeadLoadUDLColl.Add(new solsaFen.chhLoads.chhDeadLoadUDL(new chhCS_Position(0, SpanSuppColl.TotalLengthSpansAndSupports), 50.0));
+                    AllLoads.DeadLoadUDLColl.Add(new solsaFen.calsavikLoads.calsavikDeadLoadUDL(new calsavikCS_Position(0, SpanSuppColl.TotalLengthSpansAndSupports), 50.0));
 
-                AllLoads.LiveLoadUDLColl = new List<solsaFen.chhLoads.chhLiveLoadUDL>();
-                chhCS_LiveLoad liveload;
+                AllLoads.LiveLoadUDLColl = new List<solsaFen.calsavikLoads.calsavikLiveLoadUDL>();
+                calsavikCS_LiveLoad liveload;
                 // Position arguments are read here as start and length. For example, line 324
                 // starts cantilever B at CantileverALength + TotalLengthSpansAndSupportsNoOH and
                 // runs it for CantileverBLength.
-                if (WhichSystem == chhEnumSystem.ESystemTimberFrame)
+                if (WhichSystem == calsavikEnumSystem.ESystemTimberFrame)
                 {
                     //need 185/125? for ofh - but this concept of using a live load for ofh
                     //does not work on a member with little ofh and a long span
                     //so instead for timber framing - the calculator model creates a point load 
                     //at supported lvl by ofh area * 1500 pascals.
                     liveload = LiveLoadList[0];
-                    AllLoads.LiveLoadUDLColl.Add(new solsaFen.chhLoads.chhLiveLoadUDL(new chhCS_Position(0, SpanSuppColl.TotalLengthSpansAndSupports), liveload));
+                    AllLoads.LiveLoadUDLColl.Add(new solsaFen.calsavikLoads.calsavikLiveLoadUDL(new calsavikCS_Position(0, SpanSuppColl.TotalLengthSpansAndSupports), liveload));
                 }
                 else
                 {
@@ -346,22 +346,22 @@ namespace designIT7.ViewModels
                     // the main spans use LiveLoadList[0]. For example, with A=600, spans=4000 and
                     // B=450 on steel, the segments start at 0, 600 and 4600 with lengths 600, 4000
                     // and 450.
-                    if (SpanSuppColl.CantileverALength > 0 && WhichSystem == chhEnumSystem.ESystemSteel)
+                    if (SpanSuppColl.CantileverALength > 0 && WhichSystem == calsavikEnumSystem.ESystemSteel)
                     {
                         //need 185/125? for ofh
                         liveload = Globals.CurrentJobElement.CurrentAnalysis.LiveLoadCollection[1];
-                        AllLoads.LiveLoadUDLColl.Add(new solsaFen.chhLoads.chhLiveLoadUDL(new chhCS_Position(0, SpanSuppColl.CantileverALength), liveload));
+                        AllLoads.LiveLoadUDLColl.Add(new solsaFen.calsavikLoads.calsavikLiveLoadUDL(new calsavikCS_Position(0, SpanSuppColl.CantileverALength), liveload));
                     }
 
                     liveload = LiveLoadList[0];
                     
-                    AllLoads.LiveLoadUDLColl.Add(new solsaFen.chhLoads.chhLiveLoadUDL(new chhCS_Position(SpanSuppColl.CantileverALength, SpanSuppColl.TotalLengthSpansAndSupportsNoOH), liveload));
+                    AllLoads.LiveLoadUDLColl.Add(new solsaFen.calsavikLoads.calsavikLiveLoadUDL(new calsavikCS_Position(SpanSuppColl.CantileverALength, SpanSuppColl.TotalLengthSpansAndSupportsNoOH), liveload));
 
                     if (SpanSuppColl.CantileverBLength > 0)
                     {
                         //need 185/125? for ofh
                         liveload = Globals.CurrentJobElement.CurrentAnalysis.LiveLoadCollection[1];
-                        AllLoads.LiveLoadUDLColl.Add(new solsaFen.chhLoads.chhLiveLoadUDL(new chhCS_Position(SpanSuppColl.CantileverALength + SpanSuppColl.TotalLengthSpansAndSupportsNoOH, SpanSuppColl.CantileverBLength), liveload));
+                        AllLoads.LiveLoadUDLColl.Add(new solsaFen.calsavikLoads.calsavikLiveLoadUDL(new calsavikCS_Position(SpanSuppColl.CantileverALength + SpanSuppColl.TotalLengthSpansAndSupportsNoOH, SpanSuppColl.CantileverBLength), liveload));
                     }
                 }
                 #endregion
@@ -371,12 +371,12 @@ namespace designIT7.ViewModels
                 // length, giving the inputs entries to edit.
                 if (CalculatorType == eCalculatorType.JbVal138_FLoad || CalculatorType == eCalculatorType.LintelTable)
                 {
-                    solsaFen.chhLoads.chhRLWLoadUDL newrlw = new solsaFen.chhLoads.chhRLWLoadUDL(new chhCS_Position(0, SpanSuppColl.TotalLengthSpansAndSupports), 0.0);
+                    solsaFen.calsavikLoads.calsavikRLWLoadUDL newrlw = new solsaFen.calsavikLoads.calsavikRLWLoadUDL(new calsavikCS_Position(0, SpanSuppColl.TotalLengthSpansAndSupports), 0.0);
                     AllLoads.AddRLWLoadUDL(newrlw);
-                    solsaFen.chhLoads.chhRMLoadUDL newrmload = new solsaFen.chhLoads.chhRMLoadUDL(new chhCS_Position(0, SpanSuppColl.TotalLengthSpansAndSupports), 0.0);
+                    solsaFen.calsavikLoads.calsavikRMLoadUDL newrmload = new solsaFen.calsavikLoads.calsavikRMLoadUDL(new calsavikCS_Position(0, SpanSuppColl.TotalLengthSpansAndSupports), 0.0);
                     AllLoads.AddRMLoadUDL(newrmload);
-                    chhCS_WallParameters wpar = new chhCS_WallParameters();
-                    solsaFen.chhLoads.chhWallLoadUDL newwall = new solsaFen.chhLoads.chhWallLoadUDL(new chhCS_Position(0, SpanSuppColl.TotalLengthSpansAndSupports), wpar);
+                    calsavikCS_WallParameters wpar = new calsavikCS_WallParameters();
+                    solsaFen.calsavikLoads.calsavikWallLoadUDL newwall = new solsaFen.calsavikLoads.calsavikWallLoadUDL(new calsavikCS_Position(0, SpanSuppColl.TotalLengthSpansAndSupports), wpar);
                     AllLoads.AddWallLoadUDL(newwall);
                 }
                 #endregion
@@ -689,7 +689,7 @@ namespace designIT7.ViewModels
         public void CheckFLW()
         {
             bool HasFLW = false;
-            foreach (solsaFen.chhLoads.chhFLWLoadUDL flwload in AllLoads.FLWLoadUDLColl)
+            foreach (solsaFen.calsavikLoads.calsavikFLWLoadUDL flwload in AllLoads.FLWLoadUDLColl)
             {
                 if (flwload.Value > 0)
                 {
@@ -737,7 +737,7 @@ namespace designIT7.ViewModels
         /// </summary>
         public void ClearEntryFields()
         {
-            SpanSuppColl = new chhCS_SpanSupportCollection();
+            SpanSuppColl = new calsavikCS_SpanSupportCollection();
             AllLoads.ClearPointLoads();
             AllLoads.ClearUDLs();
             AllLoads.ClearWallPointLoads();
@@ -767,20 +767,20 @@ namespace designIT7.ViewModels
             bool HasPoint = false;
             if (SpanSuppColl.CantileverALength > 0)
             {
-                foreach (solsaFen.chhLoads.chhPointLoad_Wall point in AllLoads.PointLoadWallColl)
+                foreach (solsaFen.calsavikLoads.calsavikPointLoad_Wall point in AllLoads.PointLoadWallColl)
                     if (point.SpanNo == -1 || point.SpanNo == -2)
                         HasPoint = true;
-                foreach (solsaFen.chhLoads.chhPointLoad_FloorConcentrated point in AllLoads.PointLoadFloorConcentratedColl)
+                foreach (solsaFen.calsavikLoads.calsavikPointLoad_FloorConcentrated point in AllLoads.PointLoadFloorConcentratedColl)
                     if (point.Position.StartPos < SpanSuppColl.CantileverALength)
                         HasPoint = true;
-                foreach (solsaFen.chhLoads.chhPointLoad_RoofConcentrated point in AllLoads.PointLoadRoofConcentratedColl)
+                foreach (solsaFen.calsavikLoads.calsavikPointLoad_RoofConcentrated point in AllLoads.PointLoadRoofConcentratedColl)
                     if (point.Position.StartPos < SpanSuppColl.CantileverALength)
                         HasPoint = true;
                 // Walks the RLW UDLs in order and adds up their lengths as integers to find where
                 // each one starts. Any UDL that starts before the end of cantilever A and has a
                 // value above zero counts as an overhang load.
                 int startcnt = 0;
-                foreach (solsaFen.chhLoads.chhRLWLoadUDL udl in AllLoads.RLWLoadUDLColl)
+                foreach (solsaFen.calsavikLoads.calsavikRLWLoadUDL udl in AllLoads.RLWLoadUDLColl)
                 {
                     if (startcnt >= SpanSuppColl.CantileverALength)
                         break;
@@ -795,19 +795,19 @@ namespace designIT7.ViewModels
 
             if (SpanSuppColl.CantileverBLength > 0)
             {
-                foreach (solsaFen.chhLoads.chhPointLoad_Wall point in AllLoads.PointLoadWallColl)
+                foreach (solsaFen.calsavikLoads.calsavikPointLoad_Wall point in AllLoads.PointLoadWallColl)
                 {
                     if (point.SpanNo == -2)
                         HasPoint = true;
                 }
-                foreach (solsaFen.chhLoads.chhPointLoad_FloorConcentrated point in AllLoads.PointLoadFloorConcentratedColl)
+                foreach (solsaFen.calsavikLoads.calsavikPointLoad_FloorConcentrated point in AllLoads.PointLoadFloorConcentratedColl)
                     if (point.Position.StartPos > (SpanSuppColl.TotalLengthSpansAndSupports - SpanSuppColl.CantileverBLength))
                         HasPoint = true;
-                foreach (solsaFen.chhLoads.chhPointLoad_RoofConcentrated point in AllLoads.PointLoadRoofConcentratedColl)
+                foreach (solsaFen.calsavikLoads.calsavikPointLoad_RoofConcentrated point in AllLoads.PointLoadRoofConcentratedColl)
                     if (point.Position.StartPos > (SpanSuppColl.TotalLengthSpansAndSupports-SpanSuppColl.CantileverBLength))
                         HasPoint = true;
                 int startcnt = 0;
-                foreach (solsaFen.chhLoads.chhRLWLoadUDL udl in AllLoads.RLWLoadUDLColl)
+                foreach (solsaFen.calsavikLoads.calsavikRLWLoadUDL udl in AllLoads.RLWLoadUDLColl)
                 {
                     // A UDL counts for cantilever B when its end passes the start of that
                     // cantilever, that is the total length minus CantileverBLength.
@@ -822,7 +822,7 @@ namespace designIT7.ViewModels
             }
 
             //get and set the messageField
-            galriTia.chhSCR_InputField field = ScreenObj.FindInputField("VALUE_ONLY_CALCULATOR", false);
+            galriTia.calsavikSCR_InputField field = ScreenObj.FindInputField("VALUE_ONLY_CALCULATOR", false);
             if (field != null)
             {
                 if (HasPoint)
@@ -852,31 +852,31 @@ namespace designIT7.ViewModels
         {
             //indicates that a member with brackets has already been selected.
             bool OrigMemberHasBracket = false;
-            chhColl_Brackets.enumDesignBracketsFor typ = chhColl_Brackets.enumDesignBracketsFor.Undefined;
+            calsavikColl_Brackets.enumDesignBracketsFor typ = calsavikColl_Brackets.enumDesignBracketsFor.Undefined;
             int id = 0;
 
             // A note whose UniqueID contains "Bracket" is read as "<text>_<id>". An id of 1 means
             // Web and 2 means WebParallel. Any other value, including a failed parse that leaves
             // 0, means Bottom. If several notes match, the last one wins.
-            foreach (chhCS_InstallationNote note in e.SelectedMember.ResultsBase().Notes)
+            foreach (calsavikCS_InstallationNote note in e.SelectedMember.ResultsBase().Notes)
             {
                 if (note.UniqueID.IndexOf("Bracket") >= 0)
                 {
                     OrigMemberHasBracket = true;
                     int.TryParse(note.UniqueID.Split(new char[] { '_' })[1], out id);
                     if (id == 1)
-                        typ = chhColl_Brackets.enumDesignBracketsFor.Web;
+                        typ = calsavikColl_Brackets.enumDesignBracketsFor.Web;
                     else if (id == 2)
-                        typ = chhColl_Brackets.enumDesignBracketsFor.WebParallel;
+                        typ = calsavikColl_Brackets.enumDesignBracketsFor.WebParallel;
                     else
-                        typ = chhColl_Brackets.enumDesignBracketsFor.Bottom;
+                        typ = calsavikColl_Brackets.enumDesignBracketsFor.Bottom;
                 }
             }
 
             if (e.SelectedMember.TransitorySubMembers == null)
-                e.SelectedMember.TransitorySubMembers = new List<chhCS_MemberCalculator>();
-            chhCS_ScenarioDesign CheckMember = e.PostProcessMember[0].Scenario;
-            List<chhCS_InstallationNote> InstNotes = e.PostProcessMember[0].InstallNotes;
+                e.SelectedMember.TransitorySubMembers = new List<calsavikCS_MemberCalculator>();
+            calsavikCS_ScenarioDesign CheckMember = e.PostProcessMember[0].Scenario;
+            List<calsavikCS_InstallationNote> InstNotes = e.PostProcessMember[0].InstallNotes;
             if (CheckMember != null)
             {
                 #region Special Case check for Walls supporting walls with openings
@@ -894,7 +894,7 @@ namespace designIT7.ViewModels
                     else
                     {
                         int s = 1;
-                        foreach (chhCS_MemberCalculator.chhColl_WebPenetrationCase wpc in e.SelectedMember.WebPenetrationCases)
+                        foreach (calsavikCS_MemberCalculator.calsavikColl_WebPenetrationCase wpc in e.SelectedMember.WebPenetrationCases)
                         {
                             wpc.Heading = "Common joists only - not supporting concentrated loads from jamb studs";
                             s += 1;
@@ -906,16 +906,16 @@ namespace designIT7.ViewModels
                 e.SelectedMember.PerpendicularWalls = true;
                 // Load cases and reactions from the check scenario are appended to the selected
                 // member's results; existing entries are not removed.
-                foreach (chhCS_LoadCase lc in ((chhCS_Results)CheckMember.Results).LoadCaseCollection)
-                    ((chhCS_Results)e.SelectedMember.ScenarioDesign.Results).LoadCaseCollection.Add(lc);
-                foreach (chhCS_LoadCaseSupportReactions suppreacts in ((chhCS_Results)CheckMember.Results).Reactions)
-                    foreach (chhCS_LoadCaseReaction react in suppreacts)
-                        ((chhCS_Results)e.SelectedMember.ScenarioDesign.Results).Reactions.AddReaction(react.SuNo, react);
+                foreach (calsavikCS_LoadCase lc in ((calsavikCS_Results)CheckMember.Results).LoadCaseCollection)
+                    ((calsavikCS_Results)e.SelectedMember.ScenarioDesign.Results).LoadCaseCollection.Add(lc);
+                foreach (calsavikCS_LoadCaseSupportReactions suppreacts in ((calsavikCS_Results)CheckMember.Results).Reactions)
+                    foreach (calsavikCS_LoadCaseReaction react in suppreacts)
+                        ((calsavikCS_Results)e.SelectedMember.ScenarioDesign.Results).Reactions.AddReaction(react.SuNo, react);
 
                 int notused;
                 notused = 0;
                 //processing for openings
-                foreach (solsaFen.chhLoads.chhPointLoad_Wall point in CheckMember.AllLoads.PointLoadWallColl)
+                foreach (solsaFen.calsavikLoads.calsavikPointLoad_Wall point in CheckMember.AllLoads.PointLoadWallColl)
                 {
                     if (point.Opening > 0)
                     {
@@ -927,10 +927,10 @@ namespace designIT7.ViewModels
 
                 // Notes are added only when no note with the same ShortText, compared
                 // case-insensitively, already exists on the selected member.
-                foreach (chhCS_InstallationNote inote in InstNotes)
+                foreach (calsavikCS_InstallationNote inote in InstNotes)
                 {
                     if (!NoteInMember(e.SelectedMember, inote))
-                        ((chhCS_Results)e.SelectedMember.ScenarioDesign.Results).Notes.Add(inote);
+                        ((calsavikCS_Results)e.SelectedMember.ScenarioDesign.Results).Notes.Add(inote);
                 }
 
                 //advise the user that the bracket of the common joist must be re-designed
@@ -956,14 +956,14 @@ namespace designIT7.ViewModels
                     // Each extra member starts from the selected scenario without results, then
                     // takes its loads, results and section from the check scenario. The loads are
                     // cloned, but the results object is assigned directly.
-                    chhCS_ScenarioDesign AddMemberScenario = e.SelectedMember.ScenarioDesign.CloneWithoutResults();
+                    calsavikCS_ScenarioDesign AddMemberScenario = e.SelectedMember.ScenarioDesign.CloneWithoutResults();
                     AddMemberScenario.AllLoads = CheckMember.AllLoads.Clone();
 
                     AddMemberScenario.Results = CheckMember.Results;
                     AddMemberScenario.ProductAndSection = CheckMember.ProductAndSection;
                     AddMemberScenario.Results.ProductAndSection = CheckMember.ProductAndSection;
                     designIT7.Models.CalculatorModel fp = new designIT7.Models.CalculatorModel(this, null);
-                    solsaFen.Members.chhCS_MemberCalculator AddMember = fp.CreateJoistMember(AddMemberScenario, e.SpansSupportImage, null, false);
+                    solsaFen.Members.calsavikCS_MemberCalculator AddMember = fp.CreateJoistMember(AddMemberScenario, e.SpansSupportImage, null, false);
                     // The sub-member is added before FinishJoistMember runs. FinishJoistMember
                     // takes the member by ref, so if it replaces the object, the list still holds
                     // the earlier reference.
@@ -973,10 +973,10 @@ namespace designIT7.ViewModels
 
 
                     // These notes go onto the selected member, not onto the sub-member.
-                    foreach (chhCS_InstallationNote inote in InstNotes)
+                    foreach (calsavikCS_InstallationNote inote in InstNotes)
                     {
                         if (!NoteInMember(e.SelectedMember, inote))
-                            ((chhCS_Results)e.SelectedMember.ScenarioDesign.Results).Notes.Add(inote);
+                            ((calsavikCS_Results)e.SelectedMember.ScenarioDesign.Results).Notes.Add(inote);
                     }
 
                     // A bracket is offered only when the common joist already had one and a
@@ -1017,26 +1017,26 @@ namespace designIT7.ViewModels
         {
             //indicates that a member with brackets has already been selected.
             bool OrigMemberHasBracket = false;
-            chhColl_Brackets.enumDesignBracketsFor typ = chhColl_Brackets.enumDesignBracketsFor.Undefined;
+            calsavikColl_Brackets.enumDesignBracketsFor typ = calsavikColl_Brackets.enumDesignBracketsFor.Undefined;
             int id = 0;
 
-            foreach (chhCS_InstallationNote note in e.SelectedMember.ResultsBase().Notes)
+            foreach (calsavikCS_InstallationNote note in e.SelectedMember.ResultsBase().Notes)
             {
                 if (note.UniqueID.IndexOf("Bracket") >= 0)
                 {
                     OrigMemberHasBracket = true;
                     int.TryParse(note.UniqueID.Split(new char[] { '_' })[1], out id);
                     if (id == 1)
-                        typ = chhColl_Brackets.enumDesignBracketsFor.Web;
+                        typ = calsavikColl_Brackets.enumDesignBracketsFor.Web;
                     else if (id == 2)
-                        typ = chhColl_Brackets.enumDesignBracketsFor.WebParallel;
+                        typ = calsavikColl_Brackets.enumDesignBracketsFor.WebParallel;
                     else
-                        typ = chhColl_Brackets.enumDesignBracketsFor.Bottom;
+                        typ = calsavikColl_Brackets.enumDesignBracketsFor.Bottom;
                 }
             }
 
             if (e.SelectedMember.TransitorySubMembers == null)
-                e.SelectedMember.TransitorySubMembers = new List<chhCS_MemberCalculator>();
+                e.SelectedMember.TransitorySubMembers = new List<calsavikCS_MemberCalculator>();
             e.SelectedMember.MemberDescription = " Floor joists supporting offset load bearing wall/s";
             foreach (designIT7.Models.PostProcessAdditionalMember PostAddMember in e.PostProcessMember)
             {
@@ -1055,9 +1055,9 @@ namespace designIT7.ViewModels
                     default:
                         break;
                 }
-                chhCS_ScenarioDesign CheckMember = PostAddMember.Scenario;
+                calsavikCS_ScenarioDesign CheckMember = PostAddMember.Scenario;
                 designIT7.Models.CalculatorModel fp = new designIT7.Models.CalculatorModel(this, null);
-                chhCS_MemberCalculator AddMember = fp.CreateJoistMember(CheckMember, e.SpansSupportImage, null, false);
+                calsavikCS_MemberCalculator AddMember = fp.CreateJoistMember(CheckMember, e.SpansSupportImage, null, false);
                 fp.FinishJoistMember(ref AddMember, CheckMember, "", "");
                 if (OrigMemberHasBracket && MemberHasBrackets(AddMember.ProductAndSection()))
                 {
@@ -1084,10 +1084,10 @@ namespace designIT7.ViewModels
                 }
                 // Duplicates are checked against the selected member's notes, but the new notes
                 // are added to the sub-member's results.
-                foreach (chhCS_InstallationNote note in PostAddMember.InstallNotes)
+                foreach (calsavikCS_InstallationNote note in PostAddMember.InstallNotes)
                 {
                     if (!NoteInMember(e.SelectedMember, note))
-                        ((chhCS_Results)AddMember.ScenarioDesign.Results).Notes.Add(note);
+                        ((calsavikCS_Results)AddMember.ScenarioDesign.Results).Notes.Add(note);
                 }
 
                 e.SelectedMember.TransitorySubMembers.Add(AddMember);
@@ -1098,9 +1098,9 @@ namespace designIT7.ViewModels
         /// <summary>
         /// Compares ShortText without regard to case. Returns false for a member that has no notes.
         /// </summary>
-        public bool NoteInMember(chhCS_MemberCalculator member, chhCS_InstallationNote note)
+        public bool NoteInMember(calsavikCS_MemberCalculator member, calsavikCS_InstallationNote note)
         {
-            foreach (chhCS_InstallationNote innote in ((chhCS_Results)member.ScenarioDesign.Results).Notes)
+            foreach (calsavikCS_InstallationNote innote in ((calsavikCS_Results)member.ScenarioDesign.Results).Notes)
             {
                 if (innote.ShortText.ToLower()==note.ShortText.ToLower())
                     return true;
@@ -1108,11 +1108,11 @@ namespace designIT7.ViewModels
             return false;
         }
         //indicates whether the member passed as ps has a bracket allocated to it.
-        public bool MemberHasBrackets(chhCS_ProductAndSection ps)
+        public bool MemberHasBrackets(calsavikCS_ProductAndSection ps)
         {
             // The "DesignationOrbetter" coverage means a bracket rated above the section still
             // counts as a match.
-            return Globals.CurrentJobElement.CurrentAnalysis.BracketCollection.GetBracketForSize(ps.NumSections, ps.Section, chhCS_Bracket.chhEnumBracketCoverage.DesignationOrbetter).Count > 0;
+            return Globals.CurrentJobElement.CurrentAnalysis.BracketCollection.GetBracketForSize(ps.NumSections, ps.Section, calsavikCS_Bracket.calsavikEnumBracketCoverage.DesignationOrbetter).Count > 0;
         }
         
 

@@ -33,7 +33,7 @@ namespace designIT7.ViewModels
                 string xPointLoadVal;
                 // Splits the stored live load text into its UDL and point load parts; each
                 // assignment calls SetLiveLoad.
-                chhCS_LiveLoad.GetLiveLoadValuesFromString(defaultvalue, out xUnformVal, out xPointLoadVal);
+                calsavikCS_LiveLoad.GetLiveLoadValuesFromString(defaultvalue, out xUnformVal, out xPointLoadVal);
                 //need to set the UDL and Point Load properties
                 UDLSelected = xUnformVal;
                 PointLoadSelected = xPointLoadVal;

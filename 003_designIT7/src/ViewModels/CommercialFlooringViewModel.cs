@@ -25,7 +25,7 @@ namespace designIT7.ViewModels
         /// </summary>
         public EventHandler<CommercialFlooringEventArgs> Accepted;
 
-        public CommercialFlooringViewModel(chhSCR_InputFieldLabelAndCommand chhfld, string inDeadLoad, string inLiveLoad, string Spacing)
+        public CommercialFlooringViewModel(calsavikSCR_InputFieldLabelAndCommand chhfld, string inDeadLoad, string inLiveLoad, string Spacing)
         {
             AcceptEnabled = false;
             this.mchhfld = chhfld;
@@ -43,7 +43,7 @@ namespace designIT7.ViewModels
             List<string> PlywoodTypes = new List<string>();
             // Collects distinct ply names in collection order; only the first name is offered as
             // the product.
-            foreach (chhCS_PlywoodSection ply in Globals.CurrentJobElement.CurrentAnalysis.PlywoodCollection)
+            foreach (calsavikCS_PlywoodSection ply in Globals.CurrentJobElement.CurrentAnalysis.PlywoodCollection)
             {
                 if (!PlywoodTypes.Contains(ply.PlyName)) { PlywoodTypes.Add(ply.PlyName); }
             }
@@ -60,8 +60,8 @@ namespace designIT7.ViewModels
 
             // These sections are matched by position to the analysis results, so their order must
             // follow the collection order.
-            mPlywoodItems = new List<chhCS_PlywoodSection>();
-            foreach (chhCS_PlywoodSection ply in Globals.CurrentJobElement.CurrentAnalysis.PlywoodCollection)
+            mPlywoodItems = new List<calsavikCS_PlywoodSection>();
+            foreach (calsavikCS_PlywoodSection ply in Globals.CurrentJobElement.CurrentAnalysis.PlywoodCollection)
             {
                 if (Product == ply.PlyName) { this.mPlywoodItems.Add(ply); }
             }
@@ -75,8 +75,8 @@ namespace designIT7.ViewModels
         private void PerformCalculate(int PlyThickness)
         {
             //Create report for display
-            chhCS_SimpleDesign simplist = Globals.CurrentJobElement.CurrentAnalysis.CreateSimpleDesign(Globals.CurrentJobElement.CurrentJob);
-            chhColl_CalcResults_AllSimple allres = null;
+            calsavikCS_SimpleDesign simplist = Globals.CurrentJobElement.CurrentAnalysis.CreateSimpleDesign(Globals.CurrentJobElement.CurrentJob);
+            calsavikColl_CalcResults_AllSimple allres = null;
 
             // The analysis input is a pipe-separated KEY=VALUE string; the last pair has no
             // trailing separator.
@@ -94,10 +94,10 @@ namespace designIT7.ViewModels
             int j = 0;
             // Result j is paired with the jth section of the chosen product, so the analysis must
             // return results in that same order and no more of them than there are sections.
-            foreach (chhCS_SimpleCalcResults res in allres)
+            foreach (calsavikCS_SimpleCalcResults res in allres)
             {
-                chhCS_PlywoodSection xply = this.mPlywoodItems[j];
-                chhCS_Product xpro = Globals.CurrentJobElement.CurrentAnalysis.ProductCollection.Item(xply.ProductId, true);
+                calsavikCS_PlywoodSection xply = this.mPlywoodItems[j];
+                calsavikCS_Product xpro = Globals.CurrentJobElement.CurrentAnalysis.ProductCollection.Item(xply.ProductId, true);
                 PlywoodFlooringResults flooritem = new PlywoodFlooringResults();
                 flooritem.StressGrade = xpro.ProductId;
                 flooritem.Thickness = xply.Thickness;
@@ -115,11 +115,11 @@ namespace designIT7.ViewModels
             }
         }
 
-        private chhSCR_InputFieldLabelAndCommand mchhfld;
+        private calsavikSCR_InputFieldLabelAndCommand mchhfld;
         private double mdblDeadLoad;
         private string mRawLiveLoad;
         private string mJoistSpacing;
-        private List<chhCS_PlywoodSection> mPlywoodItems;
+        private List<calsavikCS_PlywoodSection> mPlywoodItems;
         private string mProduct;
         public string Product
         {

@@ -7,7 +7,6 @@ using System.Collections.ObjectModel;
 
 
 using Microsoft.Maui.Storage;
-using calsavikScreen_MAUI.Models;
 using Microsoft.VisualBasic;
 
 namespace designIT7.ViewModels

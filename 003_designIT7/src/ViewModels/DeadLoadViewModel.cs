@@ -1,5 +1,5 @@
 using solsaFen;
-using solsaFen.chhLoads;
+using solsaFen.calsavikLoads;
 using designIT7.Helpers;
 using Microsoft.Maui.Controls;
 using System;
@@ -15,15 +15,15 @@ namespace designIT7.ViewModels
     /// </summary>
     public class DeadLoadViewModel : BaseViewModel
     {
-        public ObservableRangeCollection<chhDeadLoadUDL> DeadLoadItems { get; set; }
+        public ObservableRangeCollection<calsavikDeadLoadUDL> DeadLoadItems { get; set; }
         public ObservableRangeCollection<string> DeadLoadDropDownItems { get; set; }
 
         public decimal BeamLength;
 
-        public DeadLoadViewModel(chhEnumSystem whichsystem)
+        public DeadLoadViewModel(calsavikEnumSystem whichsystem)
         {
-            DeadLoadItems = new ObservableRangeCollection<chhDeadLoadUDL>();
-            if (whichsystem == chhEnumSystem.SYSTEM_JOIST)
+            DeadLoadItems = new ObservableRangeCollection<calsavikDeadLoadUDL>();
+            if (whichsystem == calsavikEnumSystem.SYSTEM_JOIST)
             {
                 // Preset dead load values depend on the system; joists offer 50 and 100, others 40
                 // and 100.
@@ -42,10 +42,10 @@ namespace designIT7.ViewModels
             // Copies are taken so edits here do not change the screen's loads until they are read
             // back with GetDeadLoads.
             BeamLength = screenviewmodel.SpanSuppColl.TotalLengthSpansAndSupports;
-            List<chhDeadLoadUDL> AllDead = new List<chhDeadLoadUDL>();
-            foreach (chhDeadLoadUDL deadload in screenviewmodel.AllLoads.DeadLoadUDLColl)
+            List<calsavikDeadLoadUDL> AllDead = new List<calsavikDeadLoadUDL>();
+            foreach (calsavikDeadLoadUDL deadload in screenviewmodel.AllLoads.DeadLoadUDLColl)
             {
-                AllDead.Add(new chhDeadLoadUDL(deadload));
+                AllDead.Add(new calsavikDeadLoadUDL(deadload));
             }
             DeadLoadItems.ReplaceRange(AllDead);
         }
@@ -60,9 +60,9 @@ namespace designIT7.ViewModels
             DeadLoadDropDownItems.ReplaceRange(neworc);
         }
 
-        public List<chhDeadLoadUDL> GetDeadLoads()
+        public List<calsavikDeadLoadUDL> GetDeadLoads()
         {
-            var deadlist = new List<chhDeadLoadUDL>(DeadLoadItems);
+            var deadlist = new List<calsavikDeadLoadUDL>(DeadLoadItems);
             return deadlist;
         }
 
@@ -96,7 +96,7 @@ namespace designIT7.ViewModels
             List<decimal> xEnd = new List<decimal>();
             List<double> xValue = new List<double>();
 
-            foreach (chhDeadLoadUDL udl in DeadLoadItems)
+            foreach (calsavikDeadLoadUDL udl in DeadLoadItems)
             {
                 xStart.Add(udl.StartPosition);
                 xEnd.Add(udl.RightPosition);
@@ -154,11 +154,11 @@ namespace designIT7.ViewModels
             xNew_d2.Add(this.BeamLength);
             xNew_val.Add(x1);
 
-            List<chhDeadLoadUDL> xudlNew = new List<chhDeadLoadUDL>();
+            List<calsavikDeadLoadUDL> xudlNew = new List<calsavikDeadLoadUDL>();
             for (int k = 0; k < Enumerable.Count(xNew_d1); k++)
             {
                 // Segments are stored as start and length, e.g. start 2 and end 5 give length 3.
-                xudlNew.Add(new chhDeadLoadUDL(new chhCS_Position(xNew_d1[k], (xNew_d2[k] - xNew_d1[k])), xNew_val[k]));
+                xudlNew.Add(new calsavikDeadLoadUDL(new calsavikCS_Position(xNew_d1[k], (xNew_d2[k] - xNew_d1[k])), xNew_val[k]));
             }
 
             DeadLoadItems.Clear();
@@ -168,11 +168,11 @@ namespace designIT7.ViewModels
 
         }
 
-        public Command<chhDeadLoadUDL> RemoveDeadLoadCommand
+        public Command<calsavikDeadLoadUDL> RemoveDeadLoadCommand
         {
             get
             {
-                return new Microsoft.Maui.Controls.Command<chhDeadLoadUDL>((pl) =>
+                return new Microsoft.Maui.Controls.Command<calsavikDeadLoadUDL>((pl) =>
                 {
                     DeadLoadItems.Remove(pl);
                 });

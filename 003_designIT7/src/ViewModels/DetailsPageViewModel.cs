@@ -25,23 +25,23 @@ public class DetailsPageViewModel : BaseViewModel
         Commercial 
     }
     private string mUsageSelected;
-    private chhEnumSystem mWhichSystem;
+    private calsavikEnumSystem mWhichSystem;
     private calsavikStartUpDisplay mStartupDisplay;
-    private chhCS_Analysis mAnalysis;
-    private chhCS_InstallationNote item;
+    private calsavikCS_Analysis mAnalysis;
+    private calsavikCS_InstallationNote item;
     private calsavikSelectBy mSelectBy;
     private string mTheApplication;
-    public ObservableRangeCollection<chhCS_InstallationNote> Items { get; set; }
+    public ObservableRangeCollection<calsavikCS_InstallationNote> Items { get; set; }
     public ObservableRangeCollection<string> InstallGroups { get; set; }
-    public ObservableRangeCollection<chhCS_InstallationNote> newlistItems { get; set; }
+    public ObservableRangeCollection<calsavikCS_InstallationNote> newlistItems { get; set; }
 
     
     public DetailsPageViewModel(calsavikStartUpDisplay StartupDisplay)
     {
         mStartupDisplay = StartupDisplay;
-        Items = new ObservableRangeCollection<chhCS_InstallationNote>();
+        Items = new ObservableRangeCollection<calsavikCS_InstallationNote>();
         InstallGroups = new ObservableRangeCollection<string>();
-        newlistItems = new ObservableRangeCollection<chhCS_InstallationNote>();
+        newlistItems = new ObservableRangeCollection<calsavikCS_InstallationNote>();
     }
     public Boolean SystemComboVisible
     {
@@ -71,7 +71,7 @@ public class DetailsPageViewModel : BaseViewModel
 
         }
     }
-    public chhEnumSystem WhichSystem
+    public calsavikEnumSystem WhichSystem
     {
         set
         {
@@ -114,10 +114,10 @@ public class DetailsPageViewModel : BaseViewModel
 
             // Until this line has run, mAnalysis is null, so an earlier LoadItems call ends in
             // HandleException and leaves Items unchanged.
-            mAnalysis = new chhCS_Analysis(DITSettings.CountryEnum, mWhichSystem, chhEnumDevice.Unknown);
+            mAnalysis = new calsavikCS_Analysis(DITSettings.CountryEnum, mWhichSystem, calsavikEnumDevice.Unknown);
 
             
-            foreach (chhCS_InstallationNote note in mAnalysis.AllInstallationNotes)
+            foreach (calsavikCS_InstallationNote note in mAnalysis.AllInstallationNotes)
             {
                 
                 if (note.Product.ToUpper() == mTheApplication && !string.IsNullOrEmpty(note.Group))
@@ -153,9 +153,9 @@ public class DetailsPageViewModel : BaseViewModel
         
         try
         {
-            ObservableRangeCollection<chhCS_InstallationNote> AddToItems = new ObservableRangeCollection<chhCS_InstallationNote>();
-            List<chhCS_InstallationNote> Notes = new List<chhCS_InstallationNote>();
-            if (mWhichSystem == chhEnumSystem.Commercial)
+            ObservableRangeCollection<calsavikCS_InstallationNote> AddToItems = new ObservableRangeCollection<calsavikCS_InstallationNote>();
+            List<calsavikCS_InstallationNote> Notes = new List<calsavikCS_InstallationNote>();
+            if (mWhichSystem == calsavikEnumSystem.Commercial)
             {
                 Notes = mAnalysis.AllInstallationNotes.GetCommercialNotes();
             }
@@ -163,7 +163,7 @@ public class DetailsPageViewModel : BaseViewModel
             {
                 Notes = mAnalysis.AllInstallationNotes;
             }
-            foreach (chhCS_InstallationNote note in Notes)
+            foreach (calsavikCS_InstallationNote note in Notes)
             {
                 if ((!string.IsNullOrEmpty(note.ImageName)) && (note.InMenu == true))
                 {
@@ -198,8 +198,8 @@ public class DetailsPageViewModel : BaseViewModel
                     }
                 }
             }
-            ObservableRangeCollection<chhCS_InstallationNote> AddToItemsEnd = new ObservableRangeCollection<chhCS_InstallationNote>();
-            foreach (chhCS_InstallationNote note in AddToItems)
+            ObservableRangeCollection<calsavikCS_InstallationNote> AddToItemsEnd = new ObservableRangeCollection<calsavikCS_InstallationNote>();
+            foreach (calsavikCS_InstallationNote note in AddToItems)
             {
                 // Tick boxes are turned on for every matched note before the image check,
                 // including notes that are then dropped.
@@ -229,8 +229,8 @@ public class DetailsPageViewModel : BaseViewModel
     /// </summary>
     public void ReLoadItems()
     {
-        ObservableRangeCollection<chhCS_InstallationNote> AddToItems = new ObservableRangeCollection<chhCS_InstallationNote>();
-        foreach (chhCS_InstallationNote item in Items)
+        ObservableRangeCollection<calsavikCS_InstallationNote> AddToItems = new ObservableRangeCollection<calsavikCS_InstallationNote>();
+        foreach (calsavikCS_InstallationNote item in Items)
         {
             AddToItems.Add(item);
         }
@@ -238,7 +238,7 @@ public class DetailsPageViewModel : BaseViewModel
     }
     public void CheckAllDetails(Boolean checkAll)
     {
-        foreach (chhCS_InstallationNote note in Items)
+        foreach (calsavikCS_InstallationNote note in Items)
         {
             note.CheckDetail = checkAll;
         }
@@ -250,10 +250,10 @@ public class DetailsPageViewModel : BaseViewModel
     /// With two ticked, the count passes 1 (true) and then 2 (false). With none ticked, savEnb is
     /// left as the caller passed it.
     /// </summary>
-    public void CheckIndiItem(chhCS_InstallationNote item, Boolean checkd, ref Boolean savEnb)
+    public void CheckIndiItem(calsavikCS_InstallationNote item, Boolean checkd, ref Boolean savEnb)
     {
         int countChecked = 0;
-        foreach (chhCS_InstallationNote note in Items) 
+        foreach (calsavikCS_InstallationNote note in Items) 
         {
             if(item == note)
                 note.CheckDetail = checkd;
@@ -273,11 +273,11 @@ public class DetailsPageViewModel : BaseViewModel
     /// This returns a copy of newlistItems whatever their CheckDetail. Changing the returned list
     /// does not touch newlistItems.
     /// </summary>
-    public List<chhCS_InstallationNote> CheckedNotes()                                                                                                                 
+    public List<calsavikCS_InstallationNote> CheckedNotes()                                                                                                                 
     {
-        List<chhCS_InstallationNote> checkednotes = new List<chhCS_InstallationNote>();
+        List<calsavikCS_InstallationNote> checkednotes = new List<calsavikCS_InstallationNote>();
         
-        foreach (chhCS_InstallationNote note in newlistItems)
+        foreach (calsavikCS_InstallationNote note in newlistItems)
         {
             checkednotes.Add(note);
         }

@@ -11,7 +11,6 @@ using System.ComponentModel;
 
 using Microsoft.Maui.Storage;
 using Microsoft.VisualBasic;
-using calsavikScreen_MAUI.Models;
 
 namespace designIT7.ViewModels
 {

@@ -1,5 +1,5 @@
 using solsaFen;
-using solsaFen.chhLoads;
+using solsaFen.calsavikLoads;
 using solsaFen.Parameters;
 using designIT7.Helpers;
 using Microsoft.Maui.Controls;
@@ -14,14 +14,14 @@ namespace designIT7.ViewModels
     /// </summary>
     public class FloorAreaViewModel : BaseViewModel
     {
-        public ObservableRangeCollection<chhPointLoad_FloorConcentrated> FloorAreaItems { get; set; }
+        public ObservableRangeCollection<calsavikPointLoad_FloorConcentrated> FloorAreaItems { get; set; }
         public ObservableRangeCollection<string> FloorMassDropDownItems { get; set; }
         public ObservableRangeCollection<string> LiveLoads { get; set; }
         public ObservableRangeCollection<string> PosFromList { get; set; }
 
         public FloorAreaViewModel(bool isCommercial, string defaultLL = "")
         {
-            FloorAreaItems = new ObservableRangeCollection<chhPointLoad_FloorConcentrated>();
+            FloorAreaItems = new ObservableRangeCollection<calsavikPointLoad_FloorConcentrated>();
             FloorMassDropDownItems = new ObservableRangeCollection<string>() { "40", "100" };
             LiveLoads = new ObservableRangeCollection<string>();
             LiveLoads.AddRange(Globals.CurrentJobElement.CurrentAnalysis.LiveLoadCollection.LiveLoadList(), NotifyCollectionChangedAction.Add);
@@ -43,13 +43,13 @@ namespace designIT7.ViewModels
         public void SetFloorAreas(ScreenViewModel screenviewmodel)
         {
             BeamLength = screenviewmodel.SpanSuppColl.TotalLengthSpansAndSupports;
-            List<chhPointLoad_FloorConcentrated> AllFloor = new List<chhPointLoad_FloorConcentrated>();
+            List<calsavikPointLoad_FloorConcentrated> AllFloor = new List<calsavikPointLoad_FloorConcentrated>();
             //Copy the floor elements not the reference
-            foreach (chhPointLoad_FloorConcentrated floorload in screenviewmodel.AllLoads.PointLoadFloorConcentratedColl)
+            foreach (calsavikPointLoad_FloorConcentrated floorload in screenviewmodel.AllLoads.PointLoadFloorConcentratedColl)
             {
                 // Clones are stored so edits here leave the screen's loads unchanged until
                 // GetFloorAreas is read back.
-                AllFloor.Add((chhPointLoad_FloorConcentrated)floorload.Clone());
+                AllFloor.Add((calsavikPointLoad_FloorConcentrated)floorload.Clone());
             }
             FloorAreaItems.ReplaceRange(AllFloor);
 
@@ -67,9 +67,9 @@ namespace designIT7.ViewModels
             FloorMassDropDownItems.ReplaceRange(neworc);
         }
 
-        public List<chhPointLoad_FloorConcentrated> GetFloorAreas()
+        public List<calsavikPointLoad_FloorConcentrated> GetFloorAreas()
         {
-            var floorlist = new List<chhPointLoad_FloorConcentrated>(FloorAreaItems);
+            var floorlist = new List<calsavikPointLoad_FloorConcentrated>(FloorAreaItems);
             return floorlist;
         }
 
@@ -171,21 +171,21 @@ namespace designIT7.ViewModels
         /// </summary>
         public void AddConcentratedFloorArea()
         {
-            chhPointLoad_FloorConcentrated xNewFloor = new chhPointLoad_FloorConcentrated();
+            calsavikPointLoad_FloorConcentrated xNewFloor = new calsavikPointLoad_FloorConcentrated();
             xNewFloor.LocateFrom = this.mLocateFrom;
             int xr;
             // Unparsable position, mass or area becomes 0.
             int.TryParse(this.mPosition, out xr);
             if (this.mLocateFrom == "From left")
             {
-                xNewFloor.Position = new chhCS_Position(xr, 0);
+                xNewFloor.Position = new calsavikCS_Position(xr, 0);
 
             }
             else
             {
                 // Any choice other than "From left" is measured from the right end, so 2 on a 10
                 // unit beam sits at 8; DistToSupp keeps the distance as entered.
-                xNewFloor.Position = new chhCS_Position(BeamLength - xr, 0);
+                xNewFloor.Position = new calsavikCS_Position(BeamLength - xr, 0);
             }
             xNewFloor.DistToSupp = xr;
             int.TryParse(this.mFloorMass, out xr);
@@ -193,7 +193,7 @@ namespace designIT7.ViewModels
             decimal xd;
             decimal.TryParse(this.mFloorArea, out xd);
             xNewFloor.Area = xd;
-            xNewFloor.LiveLoad = new chhCS_LiveLoad(this.mSelectedLiveLoad);
+            xNewFloor.LiveLoad = new calsavikCS_LiveLoad(this.mSelectedLiveLoad);
             // Labels are P1, P2, ... in list order; removal renumbers them to stay contiguous.
             xNewFloor.Text = "P" + (FloorAreaItems.Count + 1).ToString();
             FloorAreaItems.Add(xNewFloor);
@@ -210,11 +210,11 @@ namespace designIT7.ViewModels
             SelectedLiveLoad = LiveLoads[0];
         }
 
-        public Microsoft.Maui.Controls.Command<chhPointLoad_FloorConcentrated> RemovePointLoadCommand
+        public Microsoft.Maui.Controls.Command<calsavikPointLoad_FloorConcentrated> RemovePointLoadCommand
         {
             get
             {
-                return new Microsoft.Maui.Controls.Command<chhPointLoad_FloorConcentrated>((pl) =>
+                return new Microsoft.Maui.Controls.Command<calsavikPointLoad_FloorConcentrated>((pl) =>
                 {
                     FloorAreaItems.Remove(pl);
                     RenumberPointLoads();

@@ -23,6 +23,11 @@ namespace designIT7.ViewModels
         ObservableRangeCollection<solsaFen.Members.calsavikCS_MemberBase> mDesigns;
         private solsaFen.Members.calsavikCS_MemberBase mLastViewedMember;
 
+        public MemberListViewModel(object view, EventHandler performRefresh) : this()
+        {
+            PerformRefresh = performRefresh;
+        }
+
         public MemberListViewModel()
         {
             Designs = new ObservableRangeCollection<solsaFen.Members.calsavikCS_MemberBase>();

@@ -13,7 +13,6 @@ using SkiaSharp.Extended.Svg;
 using Microsoft.Maui.Storage;
 
 using Microsoft.VisualBasic;
-using calsavikScreen_MAUI.Models;
 
 namespace designIT7.ViewModels
 {

@@ -12,7 +12,7 @@ using solsaFen.Matrix;
 using solsaFen.Parameters;
 using galriTia;
 using solsaFen.Engineering_Simple;
-using solsaFen.chhLoads;
+using solsaFen.calsavikLoads;
 
 using Syncfusion;
 
@@ -31,7 +31,7 @@ namespace designIT7.ViewModels
         /// <summary>
         /// Screen ViewModel
         /// </summary>
-        public ScreenViewModel(DITMenuItem inMenuItem, chhEnumSystem whichsystem)
+        public ScreenViewModel(DITMenuItem inMenuItem, calsavikEnumSystem whichsystem)
         {
             // Any failure during construction is passed to the global handler, so a caught
             // exception leaves the remaining collections null.
@@ -39,15 +39,15 @@ namespace designIT7.ViewModels
             {
                 WhichSystem = whichsystem;
                 MenuItemSelected = inMenuItem;
-                SpanSuppColl = new chhCS_SpanSupportCollection();
-                TempLoadsForDLLLEntry = new chhAllLoads();
-                this.LiveLoadList = new ObservableRangeCollection<chhCS_LiveLoad>();
+                SpanSuppColl = new calsavikCS_SpanSupportCollection();
+                TempLoadsForDLLLEntry = new calsavikAllLoads();
+                this.LiveLoadList = new ObservableRangeCollection<calsavikCS_LiveLoad>();
 
-                if (whichsystem == chhEnumSystem.Commercial)
+                if (whichsystem == calsavikEnumSystem.Commercial)
                 {
                     // Commercial floors get one fixed live load instead of the analysis
                     // collection, so edits to the analysis live loads never reach this list.
-                    this.LiveLoadList.Add(new chhCS_LiveLoad(Globals.CurrentJobElement.CurrentCountry, 3, 2.7, 0.4, 0.7, 1, 0.6));
+                    this.LiveLoadList.Add(new calsavikCS_LiveLoad(Globals.CurrentJobElement.CurrentCountry, 3, 2.7, 0.4, 0.7, 1, 0.6));
                 }
                 else
                 {
@@ -60,8 +60,8 @@ namespace designIT7.ViewModels
                 this.WebHoleGeometryList = new ObservableRangeCollection<string> { "Circular", "Square", "Rectangular" };
                 this.LeftOrRig = new ObservableRangeCollection<string>();
 
-                this.CalculatorMembers = new ObservableRangeCollection<chhCS_MemberCalculator>();
-                mDeadLoadLoadCases = new List<chhLoadCaseBase>();
+                this.CalculatorMembers = new ObservableRangeCollection<calsavikCS_MemberCalculator>();
+                mDeadLoadLoadCases = new List<calsavikLoadCaseBase>();
 
                 // A screen name starting with "ENG_" returns to the spans and loads view; any
                 // other screen, or no menu item, returns to the project.
@@ -86,29 +86,29 @@ namespace designIT7.ViewModels
         #region Public Properties
 
         public DITMenuItem MenuItemSelected { get; set; }
-        public chhCS_SpanSupportCollection SpanSuppColl { get; set; }
-        public chhAllLoads TempLoadsForDLLLEntry { get; set; }
-        public chhAllLoads AllLoads { get; set; }
-        public ObservableRangeCollection<chhCS_MemberCalculator> CalculatorMembers { get; set; }
+        public calsavikCS_SpanSupportCollection SpanSuppColl { get; set; }
+        public calsavikAllLoads TempLoadsForDLLLEntry { get; set; }
+        public calsavikAllLoads AllLoads { get; set; }
+        public ObservableRangeCollection<calsavikCS_MemberCalculator> CalculatorMembers { get; set; }
         public ObservableRangeCollection<string> DeadLoadList { get; set; }
-        public ObservableRangeCollection<chhCS_LiveLoad> LiveLoadList { get; set; }    
+        public ObservableRangeCollection<calsavikCS_LiveLoad> LiveLoadList { get; set; }    
         public ObservableRangeCollection<HoleModel> HoleItems { get; set; }
         public ObservableRangeCollection<string> WebHoleGeometryList { get; set; }
         public ObservableRangeCollection<string> LocateFrm { get; set; }
         public ObservableRangeCollection<string> LeftOrRig { get; set; }                                                   
 
         public bool OutriggerSelected = false;
-        public event EventHandler<chhCS_MemberCalculator> PostProcessRequested;
+        public event EventHandler<calsavikCS_MemberCalculator> PostProcessRequested;
         public event EventHandler RefreshMembers;
-        public chhEnumSystem WhichSystem;
+        public calsavikEnumSystem WhichSystem;
         public CommercialFlooringEventArgs mCommercialFlooring;
 
         #endregion
 
         #region Private fields
 
-        private chhSCR_Screen mScreenObj;
-        public List<chhLoadCaseBase> mDeadLoadLoadCases;
+        private calsavikSCR_Screen mScreenObj;
+        public List<calsavikLoadCaseBase> mDeadLoadLoadCases;
         private string mStartLoadEntry;
         private string mEndLoadEntry;
         private int mNumSupports = 2;
@@ -130,7 +130,7 @@ namespace designIT7.ViewModels
         /// <summary>
         /// Get a list of spans or supports for localising a web hole
         /// </summary>
-        public void GetSupportList(chhCS_MemberCalculator member)
+        public void GetSupportList(calsavikCS_MemberCalculator member)
         {
             // Builds labels such as "<kind> 1", "<kind> 2" for each support after the first.
             // CalculateLeftPos and ValidateLeftRight split the chosen label on a space and read
@@ -139,9 +139,9 @@ namespace designIT7.ViewModels
             ObservableRangeCollection<string> TempSupports = new ObservableRangeCollection<string>();
             this.LocateFrm = new ObservableRangeCollection<string>();
 
-            for (int i = 0; i < ((chhCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.Supports.Count; i++)
+            for (int i = 0; i < ((calsavikCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.Supports.Count; i++)
             {
-                var s = ((chhCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.Supports[i];
+                var s = ((calsavikCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.Supports[i];
                 // Index 0 is skipped, so the lowest support offered is 1 and the numbers in the
                 // labels match the Supports indices.
                 if (i != 0)
@@ -158,7 +158,7 @@ namespace designIT7.ViewModels
         {
             get
             {
-                return WhichSystem == chhEnumSystem.Commercial;
+                return WhichSystem == calsavikEnumSystem.Commercial;
             }
         }
         public void ClearCalculatorResults()
@@ -170,7 +170,7 @@ namespace designIT7.ViewModels
 
         #region Screen Object
 
-        public chhSCR_Screen ScreenObj
+        public calsavikSCR_Screen ScreenObj
         {
             get
             {
@@ -242,7 +242,7 @@ namespace designIT7.ViewModels
             this.TempLoadsForDLLLEntry = this.AllLoads.Clone();
         }
 
-        public List<chhDeadLoadUDL> DeadLoadUDLColl
+        public List<calsavikDeadLoadUDL> DeadLoadUDLColl
         {
             get
             {
@@ -254,7 +254,7 @@ namespace designIT7.ViewModels
             }
         }
 
-        public List<chhLiveLoadUDL> LiveLoadUDLColl
+        public List<calsavikLiveLoadUDL> LiveLoadUDLColl
         {
             get
             {
@@ -266,7 +266,7 @@ namespace designIT7.ViewModels
             }
         }
 
-        public chhAllLoads AllLoadsImageColl
+        public calsavikAllLoads AllLoadsImageColl
         {
             get
             {
@@ -417,13 +417,13 @@ namespace designIT7.ViewModels
         /// entered position is moved by half the width, so the stored value is the centre. Example:
         /// position 300 with a square side of 100 gives 350.
         /// </summary>
-        public void AddWebHole(string inWebHoleGeometry, chhCS_MemberCalculator member)
+        public void AddWebHole(string inWebHoleGeometry, calsavikCS_MemberCalculator member)
         {
             ResetNumWebHoles();
             int ID = 0;
             int IDT;
             int iP = 0;
-            chhEnumHoleShape LVHoleShape = chhEnumHoleShape.Ellipse;
+            calsavikEnumHoleShape LVHoleShape = calsavikEnumHoleShape.Ellipse;
 
             int.TryParse(HolePositionEntry, out iP);
             int.TryParse(HoleHeightDiamEntry, out IDT);
@@ -432,20 +432,20 @@ namespace designIT7.ViewModels
             switch (inWebHoleGeometry)
             {
                 case CIRCULAR_HOLE: // circular
-                    LVHoleShape = chhEnumHoleShape.Ellipse;
+                    LVHoleShape = calsavikEnumHoleShape.Ellipse;
                     // A circle uses its diameter as both height and width.
                     ID = IDT;
                     break;
                 case SQUARE_HOLE: // Square
                     iP = iP + (IDT / 2);
-                    LVHoleShape = chhEnumHoleShape.Rectangle;
+                    LVHoleShape = calsavikEnumHoleShape.Rectangle;
                     ID = IDT;
                     break;
                 case RECT_HOLE: // 'Rectangular'
                     iP = iP + (ID / 2);
                     // The shape values look swapped between the "Square" and "Rectangular" cases.
                     // They are left as they stand, since the calculator reads the enum values.
-                    LVHoleShape = chhEnumHoleShape.Square;
+                    LVHoleShape = calsavikEnumHoleShape.Square;
                     break;
             }
 
@@ -519,7 +519,7 @@ namespace designIT7.ViewModels
         /// <param name="SpanImage"></param>
         /// <param name="WebHoleImage"></param>
         /// <returns></returns>
-        public async Task<chhCS_MemberCalculator> AddJoistToProject(chhCS_MemberCalculator Member, string Title, byte[] SpanImage, byte[] WebHoleImage = null)
+        public async Task<calsavikCS_MemberCalculator> AddJoistToProject(calsavikCS_MemberCalculator Member, string Title, byte[] SpanImage, byte[] WebHoleImage = null)
         {
             // Creates a project first if none is open. It returns null when the member is not
             // added or an exception is raised.
@@ -553,7 +553,7 @@ namespace designIT7.ViewModels
         /// Stores a snapshot of the current holes and image as a new web penetration case on the
         /// member. The heading is empty unless the member has perpendicular walls.
         /// </summary>
-        public void AddWebHoleCase(ref chhCS_MemberCalculator memb, byte[] WebHoleImage, bool CalcWithOpenings = false)
+        public void AddWebHoleCase(ref calsavikCS_MemberCalculator memb, byte[] WebHoleImage, bool CalcWithOpenings = false)
         {
             var HeadingStr = "";
 
@@ -569,14 +569,14 @@ namespace designIT7.ViewModels
                 }
             }
 
-            chhCS_MemberCalculator.chhColl_WebPenetrationCase TempCase = new chhCS_MemberCalculator.chhColl_WebPenetrationCase();
+            calsavikCS_MemberCalculator.calsavikColl_WebPenetrationCase TempCase = new calsavikCS_MemberCalculator.calsavikColl_WebPenetrationCase();
 
             TempCase.Heading = HeadingStr;
-            TempCase.Image = new chhCS_Image();
+            TempCase.Image = new calsavikCS_Image();
             TempCase.Image.ImageBytes = WebHoleImage;
             foreach (var Hole in HoleItems)
             {
-                TempCase.Holes.Add(new chhMemberHole(Hole));
+                TempCase.Holes.Add(new calsavikMemberHole(Hole));
             }
             memb.WebPenetrationCases.Add(TempCase);
         }
@@ -586,7 +586,7 @@ namespace designIT7.ViewModels
         /// <summary>
         /// Internal Use  here to rebuild members as required from member inputs for design certificates
         /// </summary>
-        void AddDesignCertWalls(ref chhCS_MemberCalculator member, chhCS_DesignInput[] AdditionalWallSection = null, string sAdditionalSectionTitle = "")
+        void AddDesignCertWalls(ref calsavikCS_MemberCalculator member, calsavikCS_DesignInput[] AdditionalWallSection = null, string sAdditionalSectionTitle = "")
         {
 
             // Wall inputs are appended to the member's design inputs in the order given; a null
@@ -680,18 +680,18 @@ namespace designIT7.ViewModels
         #region Joist solid section design
 
         //=========================================================================================
-        public bool ValidateHoleEntry(chhCS_MemberCalculator member)
+        public bool ValidateHoleEntry(calsavikCS_MemberCalculator member)
         {
 
             // Only web-member and solid cross sections can be checked; any other section reports
             // the entry as invalid.
             switch (member.ProductAndSection().Product.CrossSection)
             {
-                case chhEnumCrossSection.WebMember:
+                case calsavikEnumCrossSection.WebMember:
                     {
                         return ValidateWebHoleEntry(member);
                     }
-                case chhEnumCrossSection.Solid:
+                case calsavikEnumCrossSection.Solid:
                     {
                         return ValidateSolidHoleEntry(member.ProductAndSection());
                     }
@@ -702,7 +702,7 @@ namespace designIT7.ViewModels
 
         }
         //=========================================================================================
-        bool ValidateSolidHoleEntry(chhCS_ProductAndSection PandS)
+        bool ValidateSolidHoleEntry(calsavikCS_ProductAndSection PandS)
         {
 
             // Returns true when the entry is not yet complete: no height, or a square hole with no
@@ -725,7 +725,7 @@ namespace designIT7.ViewModels
             NewHole.HoleErrorMessage = "";
 
 
-            if ((IDT == 0) || ((NewHole.HoleShape == chhEnumHoleShape.Square) && (ID == 0)))
+            if ((IDT == 0) || ((NewHole.HoleShape == calsavikEnumHoleShape.Square) && (ID == 0)))
             {
                 return true;
             }
@@ -741,11 +741,11 @@ namespace designIT7.ViewModels
             char myChar = (char)(64 + HoleItems.Count + 1);
             NewHole.HoleLabel = myChar.ToString();
 
-            var Thelist = new List<chhMemberHole>(HoleItems);
+            var Thelist = new List<calsavikMemberHole>(HoleItems);
 
             // Fills in error messages on the listed holes and on NewHole; the status flags below
             // are derived only from those messages.
-            chhCS_SpanSupportCollection.ValidateSolidHoles((chhCS_SolidSection)PandS.Section, this.SpanSuppColl, Thelist, NewHole, this.TempLoadsForDLLLEntry.PointLoadColl);
+            calsavikCS_SpanSupportCollection.ValidateSolidHoles((calsavikCS_SolidSection)PandS.Section, this.SpanSuppColl, Thelist, NewHole, this.TempLoadsForDLLLEntry.PointLoadColl);
 
             if (!string.IsNullOrEmpty(NewHole.HoleErrorMessage))
             {
@@ -762,20 +762,20 @@ namespace designIT7.ViewModels
 
             return Res;
         }
-        public void ValidateLeftRight(string LocateFrom, chhCS_MemberCalculator member)
+        public void ValidateLeftRight(string LocateFrom, calsavikCS_MemberCalculator member)
         {
             // Reads the support index from a "<text> <index>" label made by GetSupportList.
             var Supindex = int.Parse((LocateFrom.Split(' '))[1]);
             ObservableRangeCollection<string> validLR = new ObservableRangeCollection<string>();
 
             // don"t let the user chose left enters like U15, L0
-            chhSpanItem Supp = ((chhCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.Supports[Supindex];
+            calsavikSpanItem Supp = ((calsavikCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.Supports[Supindex];
             // The first and last supports offer the outer side only when an overhang exists at
             // that end.
             if (Supindex == 1)
             {
                 // OHA is the overhang read at the first support.
-                if (((chhCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.OHA.Length > 0m)
+                if (((calsavikCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.OHA.Length > 0m)
                 {
                     validLR = new ObservableRangeCollection<string> { "Left", "Right" };
                 }
@@ -784,10 +784,10 @@ namespace designIT7.ViewModels
                     validLR = new ObservableRangeCollection<string> { "Right" };
                 }
             }
-            else if (Supindex == ((chhCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.SupportsZeroBased.Count)
+            else if (Supindex == ((calsavikCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.SupportsZeroBased.Count)
             {
                 // OHB is the overhang read at the last support.
-                if (((chhCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.OHB.Length > 0m)
+                if (((calsavikCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.OHB.Length > 0m)
                 {
                     validLR = new ObservableRangeCollection<string> { "Left", "Right" };
                 }
@@ -810,9 +810,9 @@ namespace designIT7.ViewModels
         #region Joist holes section design
 
         //=========================================================================================
-        bool ValidateWebHoleEntry(chhCS_MemberCalculator member)
+        bool ValidateWebHoleEntry(calsavikCS_MemberCalculator member)
         {
-            chhCS_ProductAndSection PandS = member.ProductAndSection();
+            calsavikCS_ProductAndSection PandS = member.ProductAndSection();
 
             ResetNumWebHoles();
 
@@ -831,7 +831,7 @@ namespace designIT7.ViewModels
 
             // The height limit is checked before the entry is known to be complete, so an
             // oversized hole fails even with no position entered.
-            if (NewHole.HeightDiameter > (decimal)((chhCS_IbeamSection)PandS.Section).MaximumHoleHeight)
+            if (NewHole.HeightDiameter > (decimal)((calsavikCS_IbeamSection)PandS.Section).MaximumHoleHeight)
             {
                 NewHole.HoleErrorMessage = "The height/diameter is too large for this section size";
                 return false;
@@ -840,7 +840,7 @@ namespace designIT7.ViewModels
             if (string.IsNullOrEmpty(HolePositionEntry))
                 return true;
 
-            if ((IDT == 0) || ((NewHole.HoleShape == chhEnumHoleShape.Square) && (ID == 0)))
+            if ((IDT == 0) || ((NewHole.HoleShape == calsavikEnumHoleShape.Square) && (ID == 0)))
             {
                 return true;
             }
@@ -855,10 +855,10 @@ namespace designIT7.ViewModels
             char myChar = (char)(64 + HoleItems.Count + 1);
             NewHole.HoleLabel = myChar.ToString();
 
-            var Thelist = new List<chhMemberHole>(HoleItems);
+            var Thelist = new List<calsavikMemberHole>(HoleItems);
             // Web holes are checked against AllLoads, while solid holes use the temporary loads,
             // so AllLoads must be set before this runs.
-            chhCS_SpanSupportCollection.ValidateHoles(((chhCS_MatrixDesign)member.ScenarioDesign).SpanSupportList, Thelist, NewHole, AllLoads.PointLoadWallColl);
+            calsavikCS_SpanSupportCollection.ValidateHoles(((calsavikCS_MatrixDesign)member.ScenarioDesign).SpanSupportList, Thelist, NewHole, AllLoads.PointLoadWallColl);
 
             if (!string.IsNullOrEmpty(NewHole.HoleErrorMessage))
             {
@@ -878,7 +878,7 @@ namespace designIT7.ViewModels
 
 
         //=========================================================================================
-        public void CalculateLeftPos(chhCS_MemberCalculator member)
+        public void CalculateLeftPos(calsavikCS_MemberCalculator member)
         {
             // Converts a distance from the chosen support face into a centre position. Left
             // measures back from the support start and right measures forward from its right edge.
@@ -886,7 +886,7 @@ namespace designIT7.ViewModels
             // 200 and width 100 gives 1250.
             var Supindex = int.Parse((NewHole.LocateFrom.Split(' '))[1]);
             bool Circ = false;
-            if (NewHole.HoleShape == chhEnumHoleShape.Ellipse)
+            if (NewHole.HoleShape == calsavikEnumHoleShape.Ellipse)
             {
                 Circ = true;
             }
@@ -900,7 +900,7 @@ namespace designIT7.ViewModels
             {
                 // Throws if the position text is not a number.
                 var ent = decimal.Parse(HolePositionEntry);
-                var Supp = ((chhCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.Supports[Supindex];
+                var Supp = ((calsavikCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.Supports[Supindex];
 
                 if (NewHole.LeftOrRight.ToLower() == "left")
                 {
@@ -937,7 +937,7 @@ namespace designIT7.ViewModels
             //------------------------------------------------------
             HoleHeightDiamEntry = Orighole.HeightDiameter.ToString();
           
-            if (Orighole.HoleShape == chhEnumHoleShape.Square || Orighole.HoleShape == chhEnumHoleShape.Rectangle)
+            if (Orighole.HoleShape == calsavikEnumHoleShape.Square || Orighole.HoleShape == calsavikEnumHoleShape.Rectangle)
             {
                 HoleLengthEntry = Orighole.Width.ToString();
                 HolePositionEntry = Orighole.EnteredDimension.ToString();

@@ -22,14 +22,14 @@ namespace designIT7.ViewModels
         /// <summary>
         /// Snow settings ViewModel
         /// </summary>
-        public SnowSettingsViewModel (chhCS_Job inJob)
+        public SnowSettingsViewModel (calsavikCS_Job inJob)
         {
             mJob = inJob;
             this.SnowZones = new ObservableRangeCollection<string>();
 
-            foreach (chhCS_SnowLoad nextSnowZone in chhColl_Lists.GetSnowZones(mJob.ProjectCountry, mJob.ProjectRegion))
+            foreach (calsavikCS_SnowLoad nextSnowZone in calsavikColl_Lists.GetSnowZones(mJob.ProjectCountry, mJob.ProjectRegion))
             {
-                chhCS_SnowLoad chSL;
+                calsavikCS_SnowLoad chSL;
                 if (mJob.ProjectSnowClass.SnowZone == nextSnowZone.SnowZone)
                 {
                     chSL = mJob.ProjectSnowClass;
@@ -42,7 +42,7 @@ namespace designIT7.ViewModels
 
                 // For Australia only the listed region and zone pairs are shown, plus the "-" or
                 // empty zone; every other country shows all zones.
-                if (mJob.ProjectCountry == chhEnumCountry.Australia)
+                if (mJob.ProjectCountry == calsavikEnumCountry.Australia)
                 {
                     bool Display = false;
 
@@ -91,7 +91,7 @@ namespace designIT7.ViewModels
 
         #region Public Properties
         public ObservableRangeCollection<string> SnowZones { get; set; }
-        private chhCS_Job mJob;
+        private calsavikCS_Job mJob;
         #endregion
         #endregion
     }

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Maui.Graphics.Platform;
 using CommunityToolkit.Mvvm.ComponentModel;
 using solsaFen;
-using galriTiaControl;
 using Windows.UI.ViewManagement;
 using CommunityToolkit.Maui.Views;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using designIT7.Models;
-using designIT7.Graphics;
 using designIT7.Helpers;
 using Microsoft.Maui.Controls.PlatformConfiguration;
 using Exception = System.Exception;

@@ -19,7 +19,7 @@ public partial class CalculatorContentPage : BaseProjectPage
 
 	private DITMenuItem mMenuItem;
 
-	private solsaFen.chhEnumSystem mWhichSystem;
+	private solsaFen.calsavikEnumSystem mWhichSystem;
 
 	private CalculatorViewModel mViewModel;
 
@@ -54,17 +54,17 @@ public partial class CalculatorContentPage : BaseProjectPage
 	private bool mIsPostProcess;
 
 	//summary: When calcs are done from MemberCommonJoist, this is the member that should replace the calculated values; typically, this will be the member that is being looked at in comparison with the proposed common member
-	private solsaFen.Members.chhCS_MemberCalculator mCommonMember;
+	private solsaFen.Members.calsavikCS_MemberCalculator mCommonMember;
 
 	//summary: When calcs are done from MemberCommonJoist, this is the member that is being looked at in comparison with the proposed common member
-	private solsaFen.Members.chhCS_MemberCalculator mPostProcessMember;
+	private solsaFen.Members.calsavikCS_MemberCalculator mPostProcessMember;
 
 	//Summary: When doing calcs in context, the this is the member that should be replaced WHEN THE USER SAYS SO
-	private solsaFen.Members.chhCS_MemberCalculator mMemberToReplace;
+	private solsaFen.Members.calsavikCS_MemberCalculator mMemberToReplace;
 
 	private bool DataEntryIsExpanded = true;
 
-	public CalculatorContentPage(solsaFen.Members.chhCS_MemberCalculator CommonMember, CalculatorViewModel commonViewModel, solsaFen.chhEnumSystem whichsystem, string supplierpreference, DITMenuItem inMenuItem, designIT7.CustomControls.designITNavigationPage.eBackButtonStyle backbuttonstyle, bool ispostprocess, solsaFen.Members.chhCS_MemberCalculator MemberToReplace = null) : base(whichsystem, backbuttonstyle)
+	public CalculatorContentPage(solsaFen.Members.calsavikCS_MemberCalculator CommonMember, CalculatorViewModel commonViewModel, solsaFen.calsavikEnumSystem whichsystem, string supplierpreference, DITMenuItem inMenuItem, designIT7.CustomControls.designITNavigationPage.eBackButtonStyle backbuttonstyle, bool ispostprocess, solsaFen.Members.calsavikCS_MemberCalculator MemberToReplace = null) : base(whichsystem, backbuttonstyle)
 	{
 		mCommonMember = CommonMember;
 		mMemberToReplace = MemberToReplace;
@@ -74,10 +74,10 @@ public partial class CalculatorContentPage : BaseProjectPage
 		// Passes the first dead load case of the common member (serviceability or strength,
 		// whichever comes first) to the calculation view; stays null if the member has no dead
 		// load case.
-		solsaFen.Matrix.chhLoadCaseBase DLCollObj = null;
-		foreach (solsaFen.Matrix.chhLoadCaseBase LCObj in mCommonMember.ScenarioDesign.LoadCases())
+		solsaFen.Matrix.calsavikLoadCaseBase DLCollObj = null;
+		foreach (solsaFen.Matrix.calsavikLoadCaseBase LCObj in mCommonMember.ScenarioDesign.LoadCases())
 		{
-			if (LCObj.LoadCaseId == solsaFen.chhEnumLoadCases.SERVICIBILITY_DEAD || LCObj.LoadCaseId == solsaFen.chhEnumLoadCases.STRENGTH_DEAD)
+			if (LCObj.LoadCaseId == solsaFen.calsavikEnumLoadCases.SERVICIBILITY_DEAD || LCObj.LoadCaseId == solsaFen.calsavikEnumLoadCases.STRENGTH_DEAD)
 			{
 				DLCollObj = LCObj;
 				break;
@@ -96,7 +96,7 @@ public partial class CalculatorContentPage : BaseProjectPage
 		mViewModel.IsPostProcess = true;
 	}
 
-	public CalculatorContentPage(solsaFen.chhEnumSystem whichsystem, solsaFen.eCalculatorType Calctype, string supplierpreference, DITMenuItem inMenuItem, designIT7.CustomControls.designITNavigationPage.eBackButtonStyle backbuttonstyle, bool ispostprocess, solsaFen.Members.chhCS_MemberCalculator MemberToReplace = null) : base(whichsystem, backbuttonstyle)
+	public CalculatorContentPage(solsaFen.calsavikEnumSystem whichsystem, solsaFen.eCalculatorType Calctype, string supplierpreference, DITMenuItem inMenuItem, designIT7.CustomControls.designITNavigationPage.eBackButtonStyle backbuttonstyle, bool ispostprocess, solsaFen.Members.calsavikCS_MemberCalculator MemberToReplace = null) : base(whichsystem, backbuttonstyle)
 	{
 		mMemberToReplace = MemberToReplace;
 		ctor(whichsystem, Calctype, supplierpreference, inMenuItem, null, null);
@@ -107,7 +107,7 @@ public partial class CalculatorContentPage : BaseProjectPage
 	/// common-joist calculation. Any exception is reported through Globals.HandleException, which
 	/// can leave later fields null for OnAppearing and OnSizeAllocated.
 	/// </summary>
-	private void ctor(solsaFen.chhEnumSystem whichsystem, solsaFen.eCalculatorType Calctype, string supplierpreference, DITMenuItem inMenuItem, solsaFen.Members.chhCS_MemberCalculator CommonMember, solsaFen.Matrix.chhLoadCaseBase LCDL)
+	private void ctor(solsaFen.calsavikEnumSystem whichsystem, solsaFen.eCalculatorType Calctype, string supplierpreference, DITMenuItem inMenuItem, solsaFen.Members.calsavikCS_MemberCalculator CommonMember, solsaFen.Matrix.calsavikLoadCaseBase LCDL)
 	{
 		try
 		{
@@ -142,7 +142,7 @@ public partial class CalculatorContentPage : BaseProjectPage
 			// every child view and the binding context take this instance.
 			mViewModel = new CalculatorViewModel(mMenuItem, Calctype, whichsystem, CommonMember != null, mMemberToReplace);
 
-			mViewModel.AllLoads = new solsaFen.chhLoads.chhAllLoads();
+			mViewModel.AllLoads = new solsaFen.calsavikLoads.calsavikAllLoads();
 
 			BindingContext = mViewModel;
 
@@ -190,10 +190,10 @@ public partial class CalculatorContentPage : BaseProjectPage
 			// the combo's existing choices.
 			if (Calctype == solsaFen.eCalculatorType.BearerCalculator | Calctype == solsaFen.eCalculatorType.LinteldesignIT)
 			{
-				galriTia.chhSCR_InputField SCRI = mViewModel.ScreenObj.FindInputField("NUM_SECTIONS");
+				galriTia.calsavikSCR_InputField SCRI = mViewModel.ScreenObj.FindInputField("NUM_SECTIONS");
 				if (SCRI != null)
 				{
-					galriTia.chhSCR_InputFieldCombo ISC = (galriTia.chhSCR_InputFieldCombo)SCRI;
+					galriTia.calsavikSCR_InputFieldCombo ISC = (galriTia.calsavikSCR_InputFieldCombo)SCRI;
 					ISC.AddCaptionAndValue("3", "3");
 					// RefreshUIValue makes the screen field push its new list of choices to the
 					// control.
@@ -218,7 +218,7 @@ public partial class CalculatorContentPage : BaseProjectPage
 
 		// The snow message appears on every OnAppearing for floor joist jobs with a positive
 		// overhang snow load, not just the first time.
-		if (Globals.CurrentJobElement.CurrentSnowClass.Ground_SnowLoad_Overhang_Strength > 0 & Globals.CurrentJobElement.CurrentJob.WhichSystem == solsaFen.chhEnumSystem.SystemFloorJoists)
+		if (Globals.CurrentJobElement.CurrentSnowClass.Ground_SnowLoad_Overhang_Strength > 0 & Globals.CurrentJobElement.CurrentJob.WhichSystem == solsaFen.calsavikEnumSystem.SystemFloorJoists)
 		{
 			await Globals.MessageBox($"Snow loads will be applied for roofs over structures only, the design of exposed floors/decks are not covered by designIT", "designIT7");
 		}
@@ -366,7 +366,7 @@ public partial class CalculatorContentPage : BaseProjectPage
 		mViewModel.AllLoads.DeadLoadUDLColl = mDeadLoadView.ViewModel.GetDeadLoads().ToList();
 
 		//Clear any flooring calc comm option, it's state is now out of sync
-		galriTia.chhSCR_InputFieldLabelAndCommand LC = (galriTia.chhSCR_InputFieldLabelAndCommand)mViewModel.ScreenObj.FindInputFieldByToken("MINIMUM_FLOORING_COMM");
+		galriTia.calsavikSCR_InputFieldLabelAndCommand LC = (galriTia.calsavikSCR_InputFieldLabelAndCommand)mViewModel.ScreenObj.FindInputFieldByToken("MINIMUM_FLOORING_COMM");
 
 		if (LC != null)
 		{
@@ -433,7 +433,7 @@ public partial class CalculatorContentPage : BaseProjectPage
 		mtwoDImageView.canvasView.InvalidateSurface();
 
 		//Clear any flooring calc comm option, it's state is now out of sync
-		galriTia.chhSCR_InputFieldLabelAndCommand LC = (galriTia.chhSCR_InputFieldLabelAndCommand)mViewModel.ScreenObj.FindInputFieldByToken("MINIMUM_FLOORING_COMM");
+		galriTia.calsavikSCR_InputFieldLabelAndCommand LC = (galriTia.calsavikSCR_InputFieldLabelAndCommand)mViewModel.ScreenObj.FindInputFieldByToken("MINIMUM_FLOORING_COMM");
 
 		if (LC != null)
 		{
@@ -524,7 +524,7 @@ public partial class CalculatorContentPage : BaseProjectPage
 	{
 		try
 		{
-			mFloorAreaView = new FloorAreaView((mWhichSystem == solsaFen.chhEnumSystem.SystemDeckJoists), mViewModel.LiveLoadList[0].ToString())
+			mFloorAreaView = new FloorAreaView((mWhichSystem == solsaFen.calsavikEnumSystem.SystemDeckJoists), mViewModel.LiveLoadList[0].ToString())
 			{
 				HorizontalOptions = LayoutOptions.Fill,
 				VerticalOptions = LayoutOptions.Fill,
@@ -695,7 +695,7 @@ public partial class CalculatorContentPage : BaseProjectPage
 
 		// The dialog always uses the floor joist system and current job supplier, whatever system
 		// this page was opened for; its returned value fills the roof area.
-		DataEntryPopup DEP = new DataEntryPopup(solsaFen.chhEnumSystem.SystemFloorJoists, Globals.CurrentJobElement.CurrentJob.SupplierPreference, MI, Width, Height);
+		DataEntryPopup DEP = new DataEntryPopup(solsaFen.calsavikEnumSystem.SystemFloorJoists, Globals.CurrentJobElement.CurrentJob.SupplierPreference, MI, Width, Height);
 		DEP.GetReturnValue += GetDialogReturnValue;
 
 		await Application.Current.MainPage.ShowPopupAsync(DEP);
@@ -980,7 +980,7 @@ public partial class CalculatorContentPage : BaseProjectPage
 	{
 		// A new empty span collection replaces the old one, and last beam length returns to 0 so
 		// the next entry is treated as a fresh beam.
-		mSpanSupportView.TheViewModel.SpanSupportColl = new solsaFen.chhCS_SpanSupportCollection();
+		mSpanSupportView.TheViewModel.SpanSupportColl = new solsaFen.calsavikCS_SpanSupportCollection();
 		mSpanSupportView.ResetSpans();
 
 		mViewModel.ClearEntryFields();
@@ -1000,7 +1000,7 @@ public partial class CalculatorContentPage : BaseProjectPage
 		mSpansEdited = false;
 	}
 
-	public void LoadScreenFields(solsaFen.Members.chhCS_MemberCalculator member)
+	public void LoadScreenFields(solsaFen.Members.calsavikCS_MemberCalculator member)
 	{
 		// Copies are taken of the member's loads and spans, so edits on this page do not change
 		// the member itself; the span view gets a separate copy from the view model's.

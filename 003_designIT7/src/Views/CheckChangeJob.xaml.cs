@@ -5,10 +5,7 @@ using CommunityToolkit.Maui.Views;
 
 using designIT7.CustomControls;
 
-using calsavikHardware_Library;
-using calsavikNS_User;
 using galriTia;
-using calsavikNS_Data;
 
 namespace designIT7.Views;
 public partial class CheckChangeJob : Popup

@@ -1,6 +1,4 @@
-using calsavikMAUITypes;
 using galriTia;
-using designIT7.Models.DataTypes;
 using designIT7.ViewModels;
 
 namespace designIT7.Views;

@@ -23,8 +23,6 @@ using Syncfusion.Maui.ListView;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using BrileVik_MAUI.Screen;
-using designIT7.Views.Models;
 using Microsoft.Maui.Graphics;
 using Microsoft.VisualBasic;
 

@@ -1,5 +1,6 @@
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Controls.PlatformConfiguration.WindowsSpecific;
+using Application = Microsoft.Maui.Controls.Application;
 using designIT7.ViewModels;
 using designIT7.Helpers;
 using designIT7.Models;

@@ -1,8 +1,6 @@
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Graphics;
 using solsaFen;
-using calsavikNS_Definition;
-using calsavikNS_Review;
 using galriTia;
 using BrileVik_MAUI;
 using calsavikScreen_MAUI;

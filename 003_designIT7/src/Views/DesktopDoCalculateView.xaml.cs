@@ -1,4 +1,3 @@
-using calsavikEnumsAndStructs;
 using solsaFen;
 using solsaFen.Members;
 using solsaFen.Matrix;

@@ -23,6 +23,23 @@ public class DownLoadProgressPage : BaseContentPage
     private Label lblFileName;
 
     List<DownLoadItem> mList;
+
+    public DownLoadProgressPage(List<DownLoadItem> list) : base(designITNavigationPage.eBackButtonStyle.None)
+    {
+        mList = list;
+        titleText = "Downloading";
+        prog = new ProgressBar();
+        lblFileName = new Label();
+        lblCancelling = new Label() { Text = "Cancelling...", IsVisible = false };
+        btnCancel = new Button() { Text = "Cancel" };
+        btnCancel.Clicked += BtnCancel_Clicked;
+        Content = new VerticalStackLayout()
+        {
+            Padding = 20,
+            Spacing = 10,
+            Children = { new Label() { Text = titleText, FontAttributes = FontAttributes.Bold }, prog, lblFileName, btnCancel, lblCancelling }
+        };
+    }
     private void BtnCancel_Clicked(object sender, EventArgs e)
     {
         // Cancelling the token stops the running download; the flag and label swap let the page

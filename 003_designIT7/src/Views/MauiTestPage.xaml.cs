@@ -1,5 +1,3 @@
-using BrileVik_MAUI.Database;
-using calsavikNS_DBAnalysis;
 using calsavikScreen_MAUI;
 using System.Net.Http;
 

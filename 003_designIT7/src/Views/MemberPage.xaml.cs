@@ -2,13 +2,9 @@ using CommunityToolkit.Maui.Views;
 using solsaFen;
 using solsaFen.Members;
 using designIT7.ViewModels;
-using ScreenPackage.dataModels;
-using ScreenPackage;
 using designIT7.Models;
 using CommunityToolkit.Mvvm.ComponentModel;
 using SkiaSharp;
-using ScreenPackage.Devices;
-using CALSAVIK.TransferModels;
 
 namespace designIT7.Views;
 

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
-using car_hb;
 using designIT7.Helpers;
 
 namespace designIT7.Views;

@@ -1,9 +1,6 @@
 using calsavikScreen_MAUI;
-using BusinessLayer.Enums;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
-using BusinessLayer;
-using BusinessLayer.Statistics;
 using designIT7.CustomControls;
 using System.Runtime.CompilerServices;
 using CommunityToolkit.Maui;

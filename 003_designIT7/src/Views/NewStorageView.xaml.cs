@@ -1,8 +1,6 @@
-using BrileVik_MAUI.POCO.Internal;
 using calsavikScreen_MAUI;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Controls;
-using designIT7.Services.Session;
 using designIT7.Views.PDFViews;
 using Syncfusion.Maui.PdfViewer;
 using Newtonsoft.Json;

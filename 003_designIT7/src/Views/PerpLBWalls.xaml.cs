@@ -1,5 +1,4 @@
 using designIT7.CustomControls;
-using designIT7.Views.Calculators.Full;
 using CommunityToolkit.Maui.Views;
 using solsaFen.calsavikLoads;
 using static System.Collections.Specialized.BitVector32;

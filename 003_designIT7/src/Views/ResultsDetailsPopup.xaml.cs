@@ -8,7 +8,6 @@ using Results = solsaFen.Results;
 using solsaFen.Screens;
 using CommunityToolkit.Maui.Views;
 using designIT7.Views.ResultDetails;
-using zalleto;
 using Newtonsoft.Json;
 using Syncfusion.Maui.Buttons;
 using System;

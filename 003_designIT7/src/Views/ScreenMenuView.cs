@@ -8,19 +8,19 @@ public class ScreenMenuView : ContentView
 {
 	#region Fields
 	galriTia.chhScrColl_Screens mScreens;
-    galriTia.chhSCRColl_Menu mMenus;
+    galriTia.calsavikSCRColl_Menu mMenus;
     #endregion Fields
 
     #region Constructor
-    public ScreenMenuView(chhEnumSystem forsystem)
+    public ScreenMenuView(calsavikEnumSystem forsystem)
     {
         Color color;
-        chhEnumSystems menuSystem;
+        calsavikEnumSystems menuSystem;
         // EtherSystem gets its own menu set. Every other system falls back to the PowerPen menu.
-        if (forsystem == chhEnumSystem.EtherSystem)
-            menuSystem = chhEnumSystems.EtherSystemMenu;
+        if (forsystem == calsavikEnumSystem.EtherSystem)
+            menuSystem = calsavikEnumSystems.EtherSystemMenu;
         else
-            menuSystem = chhEnumSystems.PowerPenMenu;
+            menuSystem = calsavikEnumSystems.PowerPenMenu;
         mScreens = new chhScrColl_Screens(Helpers.DITSettings.Country, menuSystem, new());
         mMenus = mScreens.GetMenus();
 
@@ -73,7 +73,7 @@ public class ScreenMenuView : ContentView
         };
         var width2 = 0D;
         var width3 = 0D;
-        chhSCRColl_Menu lvl2;
+        calsavikSCRColl_Menu lvl2;
         // The wall and roof sections, their headers and the divider bars are built only when the
         // menu holds more than one top-level entry. Otherwise width2 and width3 stay 0, so their
         // star columns take no space and the floor section fills the row.
@@ -113,7 +113,7 @@ public class ScreenMenuView : ContentView
             }
         }
         var width = width1 + width2 + width3;
-        if (menuSystem == chhEnumSystems.PowerPenMenu)
+        if (menuSystem == calsavikEnumSystems.PowerPenMenu)
             width *= 3;
 
         var grid = new Grid
@@ -180,7 +180,7 @@ public class ScreenMenuView : ContentView
     #endregion Constructor
 
     #region Properties
-    public EventHandler<chhSCR_MenuItem>? MenuItemSelected;
+    public EventHandler<calsavikSCR_MenuItem>? MenuItemSelected;
     #endregion Properties
 
     #region Methods - private
@@ -188,7 +188,7 @@ public class ScreenMenuView : ContentView
     /// Re-raises a submenu selection with this view as sender. Nothing is raised when there is no
     /// subscriber.
     /// </summary>
-    void MenuItemHasSelected(object? sender, galriTia.chhSCR_MenuItem mnuitm)
+    void MenuItemHasSelected(object? sender, galriTia.calsavikSCR_MenuItem mnuitm)
     {
         if(MenuItemSelected!=null)
             MenuItemSelected(this, mnuitm);

@@ -3,7 +3,6 @@ using solsaFen.Engineering_Simple;
 using solsaFen.Members;
 using galriTia;
 
-using brileVik_MAUI;
 using calsavikScreen_MAUI;
 
 using CommunityToolkit.Maui.Views;

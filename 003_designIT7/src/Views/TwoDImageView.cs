@@ -3,8 +3,8 @@ using SkiaSharp;
 using SkiaSharp.Views.Maui;
 using SkiaSharp.Views.Maui.Controls;
 using solsaFen;
+using calsavikLoads = solsaFen.calsavikLoads;
 using galriTia;
-using chhNS_Globals;
 using solsaFen.Matrix;
 using solsaFen.Parameters;
 
@@ -51,9 +51,9 @@ public class TwoDImageView : ContentView {
     public event EventHandler ForceReDraw;
     private SKImageInfo info;
     private ScreenViewModel mScreenViewModel;
-    private chhCS_SpanSupportCollection mSpanSuppColl;
-    public chhCS_SpanSupportCollection mAltSpanSuppColl;
-    private chhLoads.chhAllLoads mAllLoads;
+    private calsavikCS_SpanSupportCollection mSpanSuppColl;
+    public calsavikCS_SpanSupportCollection mAltSpanSuppColl;
+    private calsavikLoads.calsavikAllLoads mAllLoads;
     public SKCanvasView canvasView;
     private SKBitmap saveBitmap;
 	private bool infoset=false;
@@ -84,7 +84,7 @@ public class TwoDImageView : ContentView {
     private float BeamLength;
     private HoleModel mTempHole;
     private int mTempWallPos=-1;
-    public chhCS_ProductAndSection ProductAndSection;
+    public calsavikCS_ProductAndSection ProductAndSection;
 	public TwoDImageView()
     {
         
@@ -393,14 +393,14 @@ public class TwoDImageView : ContentView {
 
                 if (ProductAndSection != null)
                 {
-                    if (ProductAndSection.Section is chhCS_IbeamSection)
+                    if (ProductAndSection.Section is calsavikCS_IbeamSection)
                     {
                         // The flange depth is first taken in section units. It is then replaced by
                         // a height proportional to the drawn beam, so the flange lines keep the
                         // section's true flange-to-depth ratio.
-                        flangeh = (int)((chhCS_IbeamSection)ProductAndSection.Section).FlangeDepth;
-                        var ratio = ((chhCS_IbeamSection)ProductAndSection.Section).FlangeDepth /
-                                    ((chhCS_IbeamSection)ProductAndSection.Section).DepthDisplay;
+                        flangeh = (int)((calsavikCS_IbeamSection)ProductAndSection.Section).FlangeDepth;
+                        var ratio = ((calsavikCS_IbeamSection)ProductAndSection.Section).FlangeDepth /
+                                    ((calsavikCS_IbeamSection)ProductAndSection.Section).DepthDisplay;
 
                         if (scalex >= 1)
                         {
@@ -500,7 +500,7 @@ public class TwoDImageView : ContentView {
                                     var startpos = BeamTop - 1 / scalex;
 
 
-                                    chhCombinedLoads item;
+                                    calsavikCombinedLoads item;
                                     float height = 0;
                                     float deadloadheight = 0;
                                     float liveloadheight = 0;
@@ -530,23 +530,23 @@ public class TwoDImageView : ContentView {
 
 
                                     // Each combined context draws only its own load types. A fresh
-                                    // chhAllLoads is filled with just the matching collections,
+                                    // calsavikAllLoads is filled with just the matching collections,
                                     // and all other collections are left empty.
-                                    chhLoads.chhAllLoads theloads = null;
+                                    calsavikLoads.calsavikAllLoads theloads = null;
                                     if (Context == eContext.FLW)
                                     {
-                                        theloads = new chhLoads.chhAllLoads();
+                                        theloads = new calsavikLoads.calsavikAllLoads();
                                         theloads.FLWLoadUDLColl = this.mScreenViewModel.AllLoads.FLWLoadUDLColl;
                                     }
                                     else if (Context == eContext.DeadAndLiveLoads)
                                     {
-                                        theloads = new chhLoads.chhAllLoads();
+                                        theloads = new calsavikLoads.calsavikAllLoads();
                                         theloads.DeadLoadUDLColl = this.mScreenViewModel.AllLoads.DeadLoadUDLColl;
                                         theloads.LiveLoadUDLColl = this.mScreenViewModel.AllLoads.LiveLoadUDLColl;
                                     }
                                     else if (Context == eContext.RoofLoads)
                                     {
-                                        theloads = new chhLoads.chhAllLoads();
+                                        theloads = new calsavikLoads.calsavikAllLoads();
                                         theloads.RLWLoadUDLColl = this.mScreenViewModel.AllLoads.RLWLoadUDLColl;
                                         theloads.RMLoadUDLColl = this.mScreenViewModel.AllLoads.RMLoadUDLColl;
                                         theloads.WallLoadUDLColl = this.mScreenViewModel.AllLoads.WallLoadUDLColl;
@@ -609,7 +609,7 @@ public class TwoDImageView : ContentView {
                                             (Context == eContext.LiveLoads))
                                         {
                                             //Draws Live Load
-                                            var lload = new chhCS_LiveLoad(item.LiveLoadId);
+                                            var lload = new calsavikCS_LiveLoad(item.LiveLoadId);
                                             // Live load height is the UDL of the live load type
                                             // looked up by LiveLoadId, times 8 and the scale
                                             // factor.
@@ -949,7 +949,7 @@ public class TwoDImageView : ContentView {
                         textpaint.Color = SKColors.Black;
                         textpaint.StrokeWidth = (1f / scalex);
 
-                        chhSpanItem supp;
+                        calsavikSpanItem supp;
 
 
                         var beamh = BeamHeight;
@@ -1172,7 +1172,7 @@ public class TwoDImageView : ContentView {
                 paintLabelBold.StrokeWidth = 1f / scalex;
 
                 string text;
-                chhSpanItem supp;
+                calsavikSpanItem supp;
 
 
                 var beamh = BeamHeight;
@@ -1701,12 +1701,12 @@ public class TwoDImageView : ContentView {
 
                                 SKRect rect;
 
-                                List<chhCS_Position> all_wallconcentratedloadinvalidareas =
+                                List<calsavikCS_Position> all_wallconcentratedloadinvalidareas =
                                     mSpanSuppColl.GetConsolidatedInvalidRegions(
                                         mScreenViewModel.AllLoads.PointLoadWallColl);
 
                                 //Draw Invalid Areas
-                                if (ProductAndSection.Product.CrossSection == chhEnumCrossSection.Hollow)
+                                if (ProductAndSection.Product.CrossSection == calsavikEnumCrossSection.Hollow)
                                 {
                                     foreach (var item in all_wallconcentratedloadinvalidareas)
                                     {
@@ -1715,7 +1715,7 @@ public class TwoDImageView : ContentView {
                                         canvas.DrawRect(rect, paintFailed);
                                     }
 
-                                    foreach (chhCS_Position item in mSpanSuppColl.GetInvalidBackSpanRegions(mScreenViewModel.AllLoads.PointLoadWallColl))
+                                    foreach (calsavikCS_Position item in mSpanSuppColl.GetInvalidBackSpanRegions(mScreenViewModel.AllLoads.PointLoadWallColl))
                                     {
                                         rect = new SKRect((float)item.StartPos, BeamTop,
                                             (float)item.RightPosition, BeamTop + beamh);
@@ -1749,7 +1749,7 @@ public class TwoDImageView : ContentView {
 
                                     // Circular holes are measured to their centre. Other shapes
                                     // are measured to the edge that faces the nearest support.
-                                    if (hle.HoleShape == chhEnumHoleShape.Circle)
+                                    if (hle.HoleShape == calsavikEnumHoleShape.Circle)
                                     {
                                         righttohole = true;
                                     }
@@ -1787,7 +1787,7 @@ public class TwoDImageView : ContentView {
 
                                     float distbetweensupports = 0;
 
-                                    if (hle.HoleShape == chhEnumHoleShape.Circle)
+                                    if (hle.HoleShape == calsavikEnumHoleShape.Circle)
                                     {
                                         distbetweensupports = (float)hle.CentrePosition;
                                     }
@@ -1942,14 +1942,14 @@ public class TwoDImageView : ContentView {
                         var holewidth = (float)hle.Width * ratio - paintInvalid.StrokeWidth;
 
 
-                        if (hle.HoleShape == chhEnumHoleShape.Circle)
+                        if (hle.HoleShape == calsavikEnumHoleShape.Circle)
                         {
                             canvas.DrawCircle(new SKPoint((float)hle.CentrePosition, BeamTop + (thisbeamhgt / 2)),
                                 holeheight / 2, fill);
                             canvas.DrawCircle(new SKPoint((float)hle.CentrePosition, BeamTop + (thisbeamhgt / 2)),
                                 holeheight / 2, paintInvalid);
                         }
-                        else if (hle.HoleShape == chhEnumHoleShape.Rectangle)
+                        else if (hle.HoleShape == calsavikEnumHoleShape.Rectangle)
                         {
                             rect = new SKRect((float)hle.CentrePosition - (holewidth / 2),
                                 BeamTop + (BeamHeight / 2) - (holeheight / 2),
@@ -1958,7 +1958,7 @@ public class TwoDImageView : ContentView {
                             canvas.DrawRect(rect, fill);
                             canvas.DrawRect(rect, paintInvalid);
                         }
-                        else if (hle.HoleShape == chhEnumHoleShape.Square)
+                        else if (hle.HoleShape == calsavikEnumHoleShape.Square)
                         {
                             // Square holes use the height for both sides. Width is ignored.
                             rect = new SKRect((float)hle.CentrePosition - (holeheight / 2),
@@ -2101,7 +2101,7 @@ public class TwoDImageView : ContentView {
                                         if ((Context == eContext.PerpWalls) | (Context == eContext.AllLoads) |
                                             (Context == eContext.JoistHoles))
                                         {
-                                            foreach (chhLoads.chhPointLoad_Wall wall in mAllLoads.PointLoadWallColl)
+                                            foreach (calsavikLoads.calsavikPointLoad_Wall wall in mAllLoads.PointLoadWallColl)
                                             {
                                                 Wall_ItemCollect = new Wall_Concentrated();
                                                 Wall_ItemCollect.Pos = wall.Position.MidPoint;
@@ -2121,7 +2121,7 @@ public class TwoDImageView : ContentView {
                                         if ((Context == eContext.FloorAreaConcentrated) |
                                             (Context == eContext.AllLoads))
                                         {
-                                            foreach (chhLoads.chhPointLoad_FloorConcentrated concentrated in
+                                            foreach (calsavikLoads.calsavikPointLoad_FloorConcentrated concentrated in
                                                      mAllLoads.PointLoadFloorConcentratedColl)
                                             {
                                                 Wall_ItemCollect = new Wall_Concentrated();
@@ -2153,7 +2153,7 @@ public class TwoDImageView : ContentView {
 
                                         if ((Context == eContext.RoofAreaConcentrated) | (Context == eContext.AllLoads))
                                         {
-                                            foreach (chhLoads.chhPointLoad_RoofConcentrated concentrated in
+                                            foreach (calsavikLoads.calsavikPointLoad_RoofConcentrated concentrated in
                                                      mAllLoads.PointLoadRoofConcentratedColl)
                                             {
                                                 Wall_ItemCollect = new Wall_Concentrated();

@@ -3,7 +3,6 @@ using solsaFen.Matrix;
 using solsaFen.Members;
 using solsaFen.Output;
 using solsaFen.Results;
-using calsavikNS_Common;
 using CommunityToolkit.Maui.Views;
 using designIT7.CustomControls;
 using designIT7.Models;

@@ -3,7 +3,6 @@ using solsaFen.ViewModels;
 using solsaFen.Members;
 using designIT7.ViewModels;
 using solsaFen;
-using CALSAVIK.TransferModels;
 
 namespace designIT7.Views;
 

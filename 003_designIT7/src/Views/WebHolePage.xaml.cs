@@ -3,7 +3,6 @@ using solsaFen.Members;
 using designIT7.ViewModels;
 using solsaFen;
 using designIT7.Views.Calculators;
-using CALSAVIK.TransferModels;
 
 
 namespace designIT7.Views;

@@ -7,7 +7,6 @@ using designIT7.Helpers;
 using designIT7.ViewModels;
 using designIT7.CustomControls;
 using galriTia;
-using calsavikNS_Report;
 using solsaFen;
 using solsaFen.calsavikLoads;
 using System.Xml.Serialization;

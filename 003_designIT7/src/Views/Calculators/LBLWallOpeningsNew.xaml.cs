@@ -3,12 +3,11 @@ using CommunityToolkit.Maui.Views;
 using designIT7.CustomControls;
 using designIT7.Helpers;
 using designIT7.Models;
-using designIT7.Services.BLJoistArrangements;
 using designIT7.ViewModels;
 using designIT7.Views.Calculators;
 using WinRT;
 using solsaFen;
-using solsaFen.chhLoads;
+using solsaFen.calsavikLoads;
 using solsaFen.Matrix;
 using galriTia;
 using Microsoft.Maui.Graphics.Platform;
@@ -28,7 +27,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
 		public bool PointLoadPassed;
 		public bool ExitLoop;
 		public bool IncreaseIBeam ;
-		public chhCS_MatrixCollatedScenarioResults SaveResults;
+		public calsavikCS_MatrixCollatedScenarioResults SaveResults;
 	}
 	private struct structWallMembers
 	{
@@ -36,15 +35,15 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
 		public string Text;
 		public int SpanNo;
 		public decimal EquivRLW;
-		public chhCS_ScenarioDesign Scenario;
+		public calsavikCS_ScenarioDesign Scenario;
 	}
 	private List<PostProcessAdditionalMember> m_AdditionalMembers ;
 	ScreenViewModel mViewModel;
-	private chhCS_MemberCalculator mMemberCalculator;
-	private chhCS_ScenarioDesign CopyOfMemberScenario;
+	private calsavikCS_MemberCalculator mMemberCalculator;
+	private calsavikCS_ScenarioDesign CopyOfMemberScenario;
 	private TwoDImageView mImage;
 	private TwoDImageView.Wall_Concentrated Wall_;
-	private chhAllLoads mAllloads;
+	private calsavikAllLoads mAllloads;
 	private ImageContentView ImagesView;
 	public eCloseJob PopupResult;
 	private List<int> mOpenings = new List<int>();
@@ -68,7 +67,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
 
 	private structWallMembers[] m_WallMembers;
 	private ResultsStuff mResultsStuff ;
-	public LBLWallOpeningsNew(ScreenViewModel aViewModel, chhCS_MemberCalculator aMember, byte[] SpansSupportImage, double parentwidth, double parentheight)
+	public LBLWallOpeningsNew(ScreenViewModel aViewModel, calsavikCS_MemberCalculator aMember, byte[] SpansSupportImage, double parentwidth, double parentheight)
 	{
 		Size = new Microsoft.Maui.Graphics.Size(parentwidth * 0.8, parentheight * 0.95);
 		InitializeComponent();
@@ -77,12 +76,12 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
         mViewModel = aViewModel;
         mMemberCalculator = aMember;
         BindingContext = mViewModel;
-        stckTitle.Text = ((chhCS_MatrixDesign)aMember.ScenarioDesign).ProductAndSection.ToStringPretty() + " as the common floor joist ";
+        stckTitle.Text = ((calsavikCS_MatrixDesign)aMember.ScenarioDesign).ProductAndSection.ToStringPretty() + " as the common floor joist ";
 		string text = "Walls supporting floor loads only";
         int row = 0;
         mAllloads = aViewModel.AllLoads;
         string tag = "";
-        foreach (chhPointLoad_Wall pl  in mAllloads.PointLoadWallColl)
+        foreach (calsavikPointLoad_Wall pl  in mAllloads.PointLoadWallColl)
         {
             if (pl.RLW > 0d)
             {
@@ -284,26 +283,26 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
 	{
         mResultsStuff = new ResultsStuff();
         mResultsStuff.IncreaseIBeam = chkDoubleIJ.IsChecked;
-        chhPointLoad_Wall pl;
-        chhPointLoad_Wall tpl;
-        chhPointLoad_Wall spl;
+        calsavikPointLoad_Wall pl;
+        calsavikPointLoad_Wall tpl;
+        calsavikPointLoad_Wall spl;
         short spanNo;
         bool passed;
-		chhCS_MaxDDPerSpan MaxDDForOpening = null;
+		calsavikCS_MaxDDPerSpan MaxDDForOpening = null;
 		double[] EIEQ = new double[1];
 		decimal EIEQOH1 = 0;
 		decimal EIEQOH2 = 0;
-		mResultsStuff.SaveResults = new chhCS_MatrixCollatedScenarioResults();
-        chhCS_ScenarioDesign DuplicateOfMemberScenario;
+		mResultsStuff.SaveResults = new calsavikCS_MatrixCollatedScenarioResults();
+        calsavikCS_ScenarioDesign DuplicateOfMemberScenario;
         string mess = "";
 		// Work on a clone so the calculator's own scenario keeps its loads and results; openings
 		// are written only onto the copy's wall loads.
 		CopyOfMemberScenario = mMemberCalculator.ScenarioDesign.CloneWithoutResults();
-		CopyOfMemberScenario.Results = new chhCS_MatrixCollatedScenarioResults();
-        CopyOfMemberScenario.Results.Reactions = new chhCS_LoadCaseReactions(((chhCS_MatrixDesign)mMemberCalculator.ScenarioDesign).SpanSupportList.SupportCount);
-        CopyOfMemberScenario.Results.LoadCaseCollection = new chhColl_LoadCases();
+		CopyOfMemberScenario.Results = new calsavikCS_MatrixCollatedScenarioResults();
+        CopyOfMemberScenario.Results.Reactions = new calsavikCS_LoadCaseReactions(((calsavikCS_MatrixDesign)mMemberCalculator.ScenarioDesign).SpanSupportList.SupportCount);
+        CopyOfMemberScenario.Results.LoadCaseCollection = new calsavikColl_LoadCases();
 		lblOutput.Text = "";
-        foreach (chhPointLoad_Wall p in ((chhCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl)
+        foreach (calsavikPointLoad_Wall p in ((calsavikCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl)
         {
             pl = p;
             // Clear every opening first so a wall whose entry was emptied or invalid (stored as 0)
@@ -312,7 +311,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
         }
 		for(int i = 0; i <= mOpenings.Count - 1; i++)
 		{
-			foreach (chhPointLoad_Wall p in ((chhCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl)
+			foreach (calsavikPointLoad_Wall p in ((calsavikCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl)
 			{
 				pl = p;
 				string tag = mTags[i] ;
@@ -336,12 +335,12 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
         try
         {
            passed = true;
-            for (int i = 0, loopTo = ((chhCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl.Count - 1; i <= loopTo; i++)
+            for (int i = 0, loopTo = ((calsavikCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl.Count - 1; i <= loopTo; i++)
 			{
                 // Each wall with an opening is tested on its own: a fresh scenario holds this
                 // wall's load with its opening, plus the other walls on the same span with their
                 // openings set to 0.
-                pl = (chhPointLoad_Wall)((chhPointLoad)((chhCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl[(int)i]).Clone();
+                pl = (calsavikPointLoad_Wall)((calsavikPointLoad)((calsavikCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl[(int)i]).Clone();
 				if (pl.Opening > 0)
 				{
                     DuplicateOfMemberScenario = mMemberCalculator.ScenarioDesign.CloneWithoutResults();
@@ -351,21 +350,21 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                     Array.Copy(EIEQ, DuplicateOfMemberScenario.EIEQ, EIEQ.Length);
                     DuplicateOfMemberScenario.EIEQOH1 = (double)EIEQOH1;
                     DuplicateOfMemberScenario.EIEQOH2 = (double)EIEQOH2;
-                    chhCS_MatrixDesign matrixDesign = DuplicateOfMemberScenario;
+                    calsavikCS_MatrixDesign matrixDesign = DuplicateOfMemberScenario;
                     // Clearing the wall load list before adding the tested load keeps walls on
                     // other spans out of this test.
                     matrixDesign.AllLoads.PointLoadWallColl.Clear();                    
                     matrixDesign.AllLoads.PointLoadWallColl.Add(pl);				
 					pl.TestThisOpening = true;
 					spanNo = (short)pl.SpanNo;
-					for(int j = 0,loopTo1 = ((chhCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl.Count - 1; j <= loopTo1; j++)
+					for(int j = 0,loopTo1 = ((calsavikCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl.Count - 1; j <= loopTo1; j++)
 					{
-						tpl = ((chhCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl[j];
+						tpl = ((calsavikCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl[j];
 						if(tpl.SpanNo == spanNo)
 						{
 							if(j != i)
 							{
-                                spl = (chhPointLoad_Wall)((chhPointLoad)tpl).Clone();
+                                spl = (calsavikPointLoad_Wall)((calsavikPointLoad)tpl).Clone();
                                 spl.Opening = 0;
                                 matrixDesign.AllLoads.PointLoadWallColl.Add(spl);
                             }
@@ -444,17 +443,17 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
 	/// the common joist. The allowed difference is 2 × Spacing / 275, e.g. 2 × 450 / 275 ≈ 3.27 at
 	/// a spacing of 450. If the member fails, it picks the next member to try.
 	/// </summary>
-	private async void CheckResults(chhPointLoad_Wall PointLoad, chhCS_ScenarioDesign CheckMember, chhCS_MaxDDPerSpan MaxDDForOpening)
+	private async void CheckResults(calsavikPointLoad_Wall PointLoad, calsavikCS_ScenarioDesign CheckMember, calsavikCS_MaxDDPerSpan MaxDDForOpening)
 	{
         try
         {
             short i;
             short count;
-            chhCS_MaxDDPerSpan MaxDDForOpening1 = null;
-            chhCS_MaxDDPerSpan MaxDDForOpening2 = null;
-            chhPointLoad_Wall wallLoad;
-            chhCS_ScenarioDesign testscenario;
-            string defaultsolid = chhSCR_General.GetDefaultSolidProduct(mViewModel.ScreenObj.Country,mViewModel.ScreenObj);
+            calsavikCS_MaxDDPerSpan MaxDDForOpening1 = null;
+            calsavikCS_MaxDDPerSpan MaxDDForOpening2 = null;
+            calsavikPointLoad_Wall wallLoad;
+            calsavikCS_ScenarioDesign testscenario;
+            string defaultsolid = calsavikSCR_General.GetDefaultSolidProduct(mViewModel.ScreenObj.Country,mViewModel.ScreenObj);
             if (mResultsStuff.PointLoadPassed)
             {
                 // A fresh clone is needed for each of the two deflection runs so the first run's
@@ -512,7 +511,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
             }
             // A doubled non-solid member counts as a pass only when the double I-joist box is
             // ticked; otherwise the search moves straight on to solid members.
-            if (CheckMember.Product().CrossSection != chhEnumCrossSection.Solid && CheckMember.ProductAndSection.NumSections == 2 && mResultsStuff.PointLoadPassed)
+            if (CheckMember.Product().CrossSection != calsavikEnumCrossSection.Solid && CheckMember.ProductAndSection.NumSections == 2 && mResultsStuff.PointLoadPassed)
             {
                 if (mResultsStuff.IncreaseIBeam == false)
                 {
@@ -531,10 +530,10 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                 int width = (int)Math.Round(CheckMember.Section().DepthDisplay);
                 int depth = 0;
                 int numSections;
-                chhCS_Product solidProduct;
+                calsavikCS_Product solidProduct;
 
-                chhCS_Product _Io_jProduct = null;
-                if (CheckMember.Product().CrossSection == chhEnumCrossSection.Solid)
+                calsavikCS_Product _Io_jProduct = null;
+                if (CheckMember.Product().CrossSection == calsavikEnumCrossSection.Solid)
                 {
                     _Io_jProduct = CheckMember.Product();
                 }
@@ -542,13 +541,13 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                 // Order of fallback: single non-solid, then doubled non-solid, then the country's
                 // default solid product at the next depth, then deeper solid sizes until none is
                 // left.
-                if (CheckMember.Product().CrossSection != chhEnumCrossSection.Solid && CheckMember.ProductAndSection.NumSections == 1)
+                if (CheckMember.Product().CrossSection != calsavikEnumCrossSection.Solid && CheckMember.ProductAndSection.NumSections == 1)
                 {
                     CheckMember.ProductAndSection.NumSections = 2;
                 }
-                else if (CheckMember.Product().CrossSection != chhEnumCrossSection.Solid && CheckMember.ProductAndSection.NumSections == 2)
+                else if (CheckMember.Product().CrossSection != calsavikEnumCrossSection.Solid && CheckMember.ProductAndSection.NumSections == 2)
                 {
-                    mResultsStuff.SaveResults = new chhCS_MatrixCollatedScenarioResults();
+                    mResultsStuff.SaveResults = new calsavikCS_MatrixCollatedScenarioResults();
                     numSections = 1;
                     CheckMember.ProductAndSection.NumSections = 1;
                     solidProduct = Globals.CurrentJobElement.CurrentAnalysis.ProductCollection.Item(defaultsolid, true);
@@ -580,7 +579,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
             Globals.HandleException(e, "CheckResults");
         }
 	}
-    private async System.Threading.Tasks.Task<bool> CheckForDouble(chhCS_ScenarioDesign CheckMember, string defaultsolid)
+    private async System.Threading.Tasks.Task<bool> CheckForDouble(calsavikCS_ScenarioDesign CheckMember, string defaultsolid)
     {
         YesNoPopup popup = new YesNoPopup("Single " + ((object)CheckMember.ProductAndSection.Section).ToString() + " is not suitable beneath the studs supporting openings. To use 2/" + ((object)CheckMember.ProductAndSection.Section).ToString() + "beneath openings (where suitable) press 'Yes' or, to use " + defaultsolid + " beneath studs supporting openings, press 'No'.", "Yes", "No", "");
         object result = await Microsoft.Maui.Controls.Application.Current.MainPage.ShowPopupAsync(popup, new CancellationToken());
@@ -609,15 +608,15 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
 		short i;
 		bool flag;
 		short j;
-		chhCS_InstallationNote installationNote;
-        List<chhCS_InstallationNote> list = new List<chhCS_InstallationNote>();
+		calsavikCS_InstallationNote installationNote;
+        List<calsavikCS_InstallationNote> list = new List<calsavikCS_InstallationNote>();
         m_AdditionalMembers = new List<PostProcessAdditionalMember>();
         m_AdditionalMembers.Add(new PostProcessAdditionalMember());
         // Slot 0 of this array is never used; the loop that checks for products already handled
         // starts at index 1.
         string[] array = new string[1];
         lblOutputHeader.Text = stckTitle.Text;
-        foreach (chhPointLoad_Wall point_Wall in ((chhCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl)
+        foreach (calsavikPointLoad_Wall point_Wall in ((calsavikCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl)
         {
             // Openings on the copy are cleared and then set again only for walls solved by the
             // common joist, so its scenario carries just those openings.
@@ -628,8 +627,8 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
         {
             if (m_WallMembers[(int)i].Opening > 0L)
             {
-                text = ((object)((chhCS_MatrixDesign)m_WallMembers[(int)i].Scenario).ProductAndSection).ToString();
-                if ((text ?? "") == (((object)((chhCS_MatrixDesign)CopyOfMemberScenario).ProductAndSection).ToString() ?? ""))
+                text = ((object)((calsavikCS_MatrixDesign)m_WallMembers[(int)i].Scenario).ProductAndSection).ToString();
+                if ((text ?? "") == (((object)((calsavikCS_MatrixDesign)CopyOfMemberScenario).ProductAndSection).ToString() ?? ""))
                 {
                     PostProcessAdditionalMember postProcessAdditionalMember = m_AdditionalMembers[0];
                     if (!string.IsNullOrEmpty(lblOutput.Text))
@@ -638,18 +637,18 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                     }
                     designIT7.CustomControls.calsavikLabel calsavikLabel = lblOutput;
                     calsavikLabel.Text = ((calsavikLabel != null) ? calsavikLabel.Text : null) + "  - common floor joist suitable to support openings not greater than " + ((int)m_WallMembers[(int)i].Opening).ToString() + " mm in wall " + m_WallMembers[(int)i].Text;
-                    postProcessAdditionalMember.InstallNotes = new List<chhCS_InstallationNote>();
+                    postProcessAdditionalMember.InstallNotes = new List<calsavikCS_InstallationNote>();
                     // Load cases and reactions from each wall solved by the common joist are added
                     // into the copy's results, so one scenario holds all of them.
-                    foreach (chhCS_LoadCase loadCase in (List<chhCS_LoadCase>)((chhCS_Results)m_WallMembers[(int)i].Scenario.Results).LoadCaseCollection)
+                    foreach (calsavikCS_LoadCase loadCase in (List<calsavikCS_LoadCase>)((calsavikCS_Results)m_WallMembers[(int)i].Scenario.Results).LoadCaseCollection)
                     {
-                        ((chhCS_Results)CopyOfMemberScenario.Results).LoadCaseCollection.Add(loadCase);
+                        ((calsavikCS_Results)CopyOfMemberScenario.Results).LoadCaseCollection.Add(loadCase);
                     }
-                    foreach (chhCS_LoadCaseSupportReactions loadCaseSupportReactions in (List<chhCS_LoadCaseSupportReactions>)((chhCS_Results)m_WallMembers[(int)i].Scenario.Results).Reactions)
+                    foreach (calsavikCS_LoadCaseSupportReactions loadCaseSupportReactions in (List<calsavikCS_LoadCaseSupportReactions>)((calsavikCS_Results)m_WallMembers[(int)i].Scenario.Results).Reactions)
                     {
-                        foreach (chhCS_LoadCaseReaction loadCaseReaction in (List<chhCS_LoadCaseReaction>)loadCaseSupportReactions)
+                        foreach (calsavikCS_LoadCaseReaction loadCaseReaction in (List<calsavikCS_LoadCaseReaction>)loadCaseSupportReactions)
                         {
-                            ((chhCS_Results)CopyOfMemberScenario.Results).Reactions.AddReaction((int)loadCaseReaction.SuNo, loadCaseReaction);
+                            ((calsavikCS_Results)CopyOfMemberScenario.Results).Reactions.AddReaction((int)loadCaseReaction.SuNo, loadCaseReaction);
                         }
                     }
                     list = CalculatorModel.BearingNotes(m_WallMembers[(int)i].Scenario);
@@ -663,11 +662,11 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                     // code treats these walls as sitting beyond the supports.
                     if (m_WallMembers[(int)i].SpanNo < 0)
                     {
-                        installationNote = new chhCS_InstallationNote();
+                        installationNote = new calsavikCS_InstallationNote();
                         installationNote.ShortText = "End trimmer should be continuous for two or more  joist spacings beyond the joist supporting the concentrated load";
                         postProcessAdditionalMember.InstallNotes.Add(installationNote);
                     }
-                    foreach (chhPointLoad_Wall point_Wall2 in ((chhCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl)
+                    foreach (calsavikPointLoad_Wall point_Wall2 in ((calsavikCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl)
                     {
                         if ((point_Wall2.Text ?? "") == (m_WallMembers[(int)i].Text ?? ""))
                         {
@@ -694,14 +693,14 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                         Array.Resize<string>(ref array, Information.UBound(array, 1) + 1 + 1);
                         array[Information.UBound(array, 1)] = text;
                         PostProcessAdditionalMember postProcessAdditionalMember2 = new PostProcessAdditionalMember();
-                        chhCS_ScenarioDesign chhCS_ScenarioDesign = new chhCS_ScenarioDesign();
-                        chhCS_ScenarioDesign.ProductAndSection = m_WallMembers[(int)i].Scenario.ProductAndSection;
+                        calsavikCS_ScenarioDesign calsavikCS_ScenarioDesign = new calsavikCS_ScenarioDesign();
+                        calsavikCS_ScenarioDesign.ProductAndSection = m_WallMembers[(int)i].Scenario.ProductAndSection;
                         // The extra member takes the calculator's loads and supports, not the test
                         // scenario's, so it keeps every wall; only walls that use this product get
                         // their opening set.
-                        chhCS_ScenarioDesign.AllLoads = mMemberCalculator.ScenarioDesign.AllLoads.Clone();
-                        chhCS_ScenarioDesign.SpanSupportList = mMemberCalculator.ScenarioDesign.SpanSupportList.Clone();
-                        foreach (chhPointLoad_Wall point_Wall3 in ((chhCS_MatrixDesign)chhCS_ScenarioDesign).AllLoads.PointLoadWallColl)
+                        calsavikCS_ScenarioDesign.AllLoads = mMemberCalculator.ScenarioDesign.AllLoads.Clone();
+                        calsavikCS_ScenarioDesign.SpanSupportList = mMemberCalculator.ScenarioDesign.SpanSupportList.Clone();
+                        foreach (calsavikPointLoad_Wall point_Wall3 in ((calsavikCS_MatrixDesign)calsavikCS_ScenarioDesign).AllLoads.PointLoadWallColl)
                         {
                             if ((point_Wall3.Text ?? "") == (m_WallMembers[(int)i].Text ?? ""))
                             {
@@ -710,10 +709,10 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                         }
                         // This value is replaced on the next line by a clone of the wall's own
                         // results.
-                        chhCS_ScenarioDesign.Results = new chhCS_MatrixCollatedScenarioResults(mMemberCalculator);
-                        chhCS_ScenarioDesign.Results = m_WallMembers[(int)i].Scenario.Results.Clone();
-                        postProcessAdditionalMember2.Scenario = chhCS_ScenarioDesign;
-                        postProcessAdditionalMember2.InstallNotes = new List<chhCS_InstallationNote>();
+                        calsavikCS_ScenarioDesign.Results = new calsavikCS_MatrixCollatedScenarioResults(mMemberCalculator);
+                        calsavikCS_ScenarioDesign.Results = m_WallMembers[(int)i].Scenario.Results.Clone();
+                        postProcessAdditionalMember2.Scenario = calsavikCS_ScenarioDesign;
+                        postProcessAdditionalMember2.InstallNotes = new List<calsavikCS_InstallationNote>();
                         list = CalculatorModel.BearingNotes(postProcessAdditionalMember2.Scenario);
                         short num4 = (short)(list.Count - 1);
                         for (j = 0; j <= num4; j++)
@@ -723,7 +722,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                         }
                         if (m_WallMembers[(int)i].SpanNo < 0)
                         {
-                            installationNote = new chhCS_InstallationNote();
+                            installationNote = new calsavikCS_InstallationNote();
                             installationNote.ShortText = "End trimmer should be continuous for two or more  joist spacings beyond the joist supporting the concentrated load";
                             postProcessAdditionalMember2.InstallNotes.Add(installationNote);
                         }
@@ -736,7 +735,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                             " mm in wall ",
                             m_WallMembers[(int)i].Text,
                             " use ",
-                            ((object)((chhCS_MatrixDesign)m_WallMembers[(int)i].Scenario).ProductAndSection).ToString(),
+                            ((object)((calsavikCS_MatrixDesign)m_WallMembers[(int)i].Scenario).ProductAndSection).ToString(),
                             " under each jamb stud"
                         });
                         short num5 = (short)Information.UBound(m_WallMembers, 1);
@@ -744,7 +743,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                         // above stops them from creating another member.
                         for (j = (short)(i + 1); j <= num5; j++)
                         {
-                            if (m_WallMembers[(int)j].Opening > 0L && (((object)((chhCS_MatrixDesign)m_WallMembers[(int)j].Scenario).ProductAndSection).ToString() ?? "") == (text ?? ""))
+                            if (m_WallMembers[(int)j].Opening > 0L && (((object)((calsavikCS_MatrixDesign)m_WallMembers[(int)j].Scenario).ProductAndSection).ToString() ?? "") == (text ?? ""))
                             {
                                 designIT7.CustomControls.calsavikLabel chhLabel3 = lblOutput;
                                 chhLabel3.Text = string.Concat(new string[]
@@ -755,7 +754,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                                     " in wall ",
                                     m_WallMembers[(int)j].Text
                                 });
-                                foreach (chhPointLoad_Wall point_Wall4 in ((chhCS_MatrixDesign)chhCS_ScenarioDesign).AllLoads.PointLoadWallColl)
+                                foreach (calsavikPointLoad_Wall point_Wall4 in ((calsavikCS_MatrixDesign)calsavikCS_ScenarioDesign).AllLoads.PointLoadWallColl)
                                 {
                                     if ((point_Wall4.Text ?? "") == (m_WallMembers[(int)j].Text ?? ""))
                                     {
@@ -784,7 +783,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
             m_WallMembers[i].Opening = mOpenings[i];
             // SpanNo is read by index from the calculator's wall list, so this relies on that list
             // being in the same order as the entries built in the constructor.
-            m_WallMembers[i].SpanNo = ((chhCS_MatrixDesign)mMemberCalculator.ScenarioDesign).AllLoads.PointLoadWallColl[i].SpanNo;
+            m_WallMembers[i].SpanNo = ((calsavikCS_MatrixDesign)mMemberCalculator.ScenarioDesign).AllLoads.PointLoadWallColl[i].SpanNo;
         } 
     }
 

@@ -1,15 +1,7 @@
 using solsaFen.BoundaryLoad;
 using CommunityToolkit.Maui.Core.Extensions;
-using designIT7.CustomControls.DrawableCustomControls;
-using designIT7.DrawableCustomControls;
-using designIT7.DrawableCustomControls.Load;
 using designIT7.Models;
-using designIT7.Models.ClassExtensions;
-using designIT7.Models.ClassExtensions.HelperClasses;
-using designIT7.Platforms.Windows;
-using designIT7.Result;
 using designIT7.ViewModels;
-using designIT7.ViewModels.Load;
 using Microsoft.Maui;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
@@ -28,6 +20,22 @@ public class LiveLoadPage : BaseContentPage
     private LiveLoadView mLiveLoadsView;
     private ScreenViewModel mScreenViewModel;
     private Button btnAccept;
+
+    /// <summary>
+    /// The phone's live-load editor: the beam with its loads above the load list.
+    /// </summary>
+    public LiveLoadPage(ScreenViewModel viewModel, CustomControls.designITNavigationPage.eBackButtonStyle backbuttonstyle) : base(backbuttonstyle)
+    {
+        mScreenViewModel = viewModel;
+        Title = "Live loads";
+        BeamImage = new TwoDImageView(viewModel, 60) { HeightRequest = 150 };
+        mLiveLoadsView = new LiveLoadView(viewModel.WhichSystem, "");
+        mLiveLoadsView.UpdateMainPage += RedrawBeam;
+        btnAccept = new Button() { Text = "Accept" };
+        btnAccept.Clicked += BtnAccept_Clicked;
+        Content = new ScrollView() { Content = new VerticalStackLayout() { Children = { BeamImage, mLiveLoadsView, btnAccept } } };
+    }
+
     public void ParentResized()
     {
         BeamImage.Rebuild();

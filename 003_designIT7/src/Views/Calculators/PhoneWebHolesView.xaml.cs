@@ -447,6 +447,25 @@ namespace designIT7.Views.Calculators
         bool mPDFFinished;
 
         string pdffilename;
+
+        /// <summary>
+        /// The hole distance report of the simple web-hole calculator, with PDF and close buttons.
+        /// </summary>
+        public SimpleHoleView(solsaFen.Engineering_Simple.calsavikCS_hyJOISTHoles hyjoistHoles, int width)
+        {
+            mhyjoistHoles = hyjoistHoles;
+            mWidth = width;
+            holereport = hyjoistHoles.hyJOISTHoleReport();
+            mbtnEmail = new calsavikButton() { Text = "PDF" };
+            mbtnEmail.Clicked += MbtnEmail_Clicked;
+            mbtnClose = new calsavikButton() { Text = "Close" };
+            mbtnClose.Clicked += MbtnClose_Clicked;
+            mGrid = new Grid() { RowDefinitions = { new RowDefinition(GridLength.Star), new RowDefinition(GridLength.Auto) } };
+            mGrid.Add(new WebView() { Source = new HtmlWebViewSource() { Html = Globals.CreateHtmlFromReportElements(holereport, width) } }, 0, 0);
+            mGrid.Add(new HorizontalStackLayout() { Spacing = 10, HorizontalOptions = LayoutOptions.End, Children = { mbtnEmail, mbtnClose } }, 0, 1);
+            Content = mGrid;
+        }
+
 		private async void MbtnClose_Clicked(object sender, EventArgs e)
 		{
             await Application.Current.MainPage.Navigation.PopAsync();

@@ -1,9 +1,7 @@
-using calsavikBrileVik;
 using solsaFen;
 using solsaFen.Intermediates;
 using solsaFen.Members;
 using solsaFen.Results;
-using calsavikScreen;
 using CommunityToolkit.Maui.Converters;
 using designIT7.CustomControls;
 using designIT7.Models;

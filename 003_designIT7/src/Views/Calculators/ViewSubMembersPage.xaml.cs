@@ -2,7 +2,6 @@ using CommunityToolkit.Maui.Views;
 using solsaFen.Members;
 using solsaFen.Sections;
 using designIT7.CustomControls;
-using designIT7.CustomControls.DrawableCustomControls;
 using designIT7.Models;
 using designIT7.ViewModels;
 using designIT7.Views.Popups;

@@ -3,7 +3,6 @@ using solsaFen.Members;
 using solsaFen.Results;
 using calsavikScreen_MAUI;
 using designIT7.CustomControls;
-using designIT7.images.icondata;
 using designIT7.Models;
 using designIT7.ViewModels;
 using designIT7.Views.Calculators;
@@ -439,6 +438,30 @@ namespace designIT7.Views.Calculators
 
 		calsavikCS_MemberCalculator mMember;
 
+		/// <summary>
+		/// The phone's result of the joist-and-hole calculator: the beam, the chosen member and
+		/// its options (details, holes, add to the project).
+		/// </summary>
+		public CalcResultsPage(ScreenViewModel viewModel, calsavikCS_MemberCalculator member, byte[] spanBytes) : base(designITNavigationPage.eBackButtonStyle.Back)
+		{
+			mViewModel = viewModel;
+			mMember = member;
+			mSpanBytes = spanBytes;
+			Title = "Results";
+			mSpanImg = new TwoDImageView(viewModel, 60) { HeightRequest = 150 };
+			mgrdResults = new Grid() { ColumnDefinitions = { new ColumnDefinition(GridLength.Star) } };
+			mgrdResults.Add(CreateGridLabel(member.ProductAndSection().ToStringPretty(), true), 0, 0);
+			CustomControls.calsavikButton btnView = new CustomControls.calsavikButton() { Text = "View" };
+			btnView.Clicked += View_Clicked;
+			CustomControls.calsavikButton btnHoles = new CustomControls.calsavikButton() { Text = "Web holes" };
+			btnHoles.Clicked += BtnHoles_Clicked;
+			btnAddMember = new CustomControls.calsavikButton() { Text = Globals.CurrentJobElement.CurrentJob is null ? Constants.Add_Member_NewProject : Constants.Add_Member_CurrentProject };
+			btnAddMember.Clicked += BtnAddMember_Clicked;
+			mStckButtons = new StackLayout() { Children = { btnView, btnHoles, btnAddMember } };
+			Content = new ScrollView() { Content = new VerticalStackLayout() { Children = { mSpanImg, mgrdResults, mStckButtons } } };
+			DoRedrawBeam();
+		}
+
 		private async void BtnHoles_Clicked(object? sender, EventArgs e)
 		{
 			mViewModel.ResetHoles();
@@ -637,6 +660,21 @@ namespace designIT7.Views.Calculators
 
 		Button btnAccept;
 		public TwoDImageView? BeamImage;
+
+		/// <summary>
+		/// The phone's dead-load editor: the beam with its loads above the load list.
+		/// </summary>
+		public DeadLoadsPage(ScreenViewModel viewModel, designITNavigationPage.eBackButtonStyle backbuttonstyle) : base(backbuttonstyle)
+		{
+			mScreenViewModel = viewModel;
+			Title = "Dead loads";
+			BeamImage = new TwoDImageView(viewModel, 60) { HeightRequest = 150 };
+			mDeadLoadsView = new DeadLoadView(viewModel.WhichSystem);
+			mDeadLoadsView.UpdateMainPage += RedrawBeam;
+			btnAccept = new Button() { Text = "Accept" };
+			btnAccept.Clicked += BtnAccept_Clicked;
+			Content = new ScrollView() { Content = new VerticalStackLayout() { Children = { BeamImage, mDeadLoadsView, btnAccept } } };
+		}
 
 		public void ParentResized()
 		{

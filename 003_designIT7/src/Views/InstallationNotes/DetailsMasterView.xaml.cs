@@ -3,7 +3,6 @@ using solsaFen.Params;
 using solsaFen.Results;
 using solsaFen.Test;
 using calsavikScreen_MAUI;
-using calsavikScreen_MAUI.Base;
 using designIT7.CustomControls;
 using designIT7.Helpers;
 using designIT7.Models;

@@ -7,7 +7,6 @@ using designIT7.Models;
 using designIT7.Helpers;
 using designIT7.CustomControls;
 using designIT7.ViewModels;
-using Helpers;
 
 namespace designIT7.Views.Literature
 {

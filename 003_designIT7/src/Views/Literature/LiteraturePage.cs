@@ -11,7 +11,6 @@ using SkiaSharp.Views.Maui;
 using SkiaSharp;
 using Newtonsoft.Json;
 using calsavikScreen_MAUI;
-using calsavikScreen_MAUI.Base;
 using designIT7.Models;
 using designIT7.ViewModels;
 using designIT7.CustomControls;

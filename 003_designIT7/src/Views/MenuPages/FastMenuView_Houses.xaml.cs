@@ -4,8 +4,8 @@ namespace designIT7.Views.MenuPages;
 
 public partial class FastMenuView_Houses : ContentView
 {
-	galriTia.chhSCRColl_Menu mMenus;
-    public EventHandler<galriTia.chhSCR_MenuItem> MenuItemSelected;
+	galriTia.calsavikSCRColl_Menu mMenus;
+    public EventHandler<galriTia.calsavikSCR_MenuItem> MenuItemSelected;
 
 	ViewModels.BaseViewModel mViewModel;
 

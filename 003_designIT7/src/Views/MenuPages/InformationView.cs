@@ -4,6 +4,31 @@ namespace designIT7.Views.MenuPages
 {
     public class InformationView : ContentView
     {
+        /// <summary>
+        /// The texts named by keys (strings of the engine), each a paragraph or, marked [TABLE], a
+        /// table, under up to three heading lines.
+        /// </summary>
+        public InformationView(List<string> keys, string heading1, string heading2, string heading3)
+        {
+            VerticalStackLayout stack = new VerticalStackLayout() { Spacing = 10, Padding = 10 };
+            foreach (string heading in new[] { heading1, heading2, heading3 })
+            {
+                if (!string.IsNullOrEmpty(heading))
+                {
+                    stack.Children.Add(new Label() { Text = heading, FontAttributes = FontAttributes.Bold, TextColor = Colors.Black });
+                }
+            }
+            foreach (string key in keys)
+            {
+                string text = solsaFen.CALSAVIKExternal.GetStringForAll(key);
+                if (!string.IsNullOrEmpty(text))
+                {
+                    stack.Children.Add(text.Contains("[TABLE]") ? DisplayTable(text) : DisplayParagraph(text));
+                }
+            }
+            Content = stack;
+        }
+
         private Grid DisplayParagraph(string Para)
         {
             var g = new Grid

@@ -7,5 +7,10 @@ namespace designIT7.Views.MenuPages;
 /// </summary>
 public class OHSPage : BaseContentPage
 {
-    
+    public OHSPage(CustomControls.designITNavigationPage.eBackButtonStyle backbuttonstyle) : base(backbuttonstyle)
+    {
+        Title = "Health and safety";
+        Content = new NewOSHPage();
+    }
+
 }

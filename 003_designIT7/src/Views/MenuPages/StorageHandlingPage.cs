@@ -7,5 +7,10 @@ namespace designIT7.Views.MenuPages;
 /// </summary>
 public class StorageHandlingPage : BaseContentPage
 {
-    
+    public StorageHandlingPage(CustomControls.designITNavigationPage.eBackButtonStyle backbuttonstyle) : base(backbuttonstyle)
+    {
+        Title = "Storage and handling";
+        Content = new NewStorageView();
+    }
+
 }

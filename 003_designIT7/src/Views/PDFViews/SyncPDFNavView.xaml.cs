@@ -1,7 +1,5 @@
 using System.ComponentModel;
-using designIT7.Views.AdminViews;
 using Microsoft.Maui.Handlers;
-using static designIT7.Views.AdminViews.LayoutAdminView;
 namespace designIT7.Views.PDFViews;
 
 public partial class SyncPDFNavView : ContentView
@@ -209,7 +207,7 @@ public partial class SyncPDFNavView : ContentView
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
-    private void PageLayoutModeChanged(object sender, SyncfusionViewBase.ItemTappedEventArgs e)
+    private void PageLayoutModeChanged(object sender, ItemTappedEventArgs e)
     {
         if (this.BindingContext is ViewModels.PdfViewerViewModel viewModel)
         {

@@ -1,7 +1,6 @@
 using CommunityToolkit.Maui.Views;
 
 using designIT7.CustomControls;
-using designIT7.UnitsConversions;
 using designIT7.ViewModels;
 
 using solsaFen.Explorer.Data;

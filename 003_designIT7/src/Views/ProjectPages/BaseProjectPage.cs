@@ -10,7 +10,6 @@ using designIT7.CustomControls;
 using designIT7.Helpers;
 using designIT7.Models;
 using designIT7.Services;
-using designIT7.Services.ServiceTools;
 using designIT7.ViewModels;
 using designIT7.Views.Literature;
 using Microsoft.Maui.ApplicationModel;

@@ -9,13 +9,8 @@ using Microsoft.Maui.Storage;
 using Syncfusion.Maui.ListView;
 using Syncfusion.Pdf;
 
-using BrileVik_MAUI.Configuration;
 using designIT7.CustomControls;
 
-using designIT7.Classes;
-using BrileVik_MAUI.ViewModels;
-using BrileVik_MAUI.CustomControls;
-using BrileVik_MAUI.Classes;
 
 namespace designIT7.Views.ProjectPages;
 

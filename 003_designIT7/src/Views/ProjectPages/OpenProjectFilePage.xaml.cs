@@ -6,7 +6,6 @@ using designIT7.Helpers;
 using designIT7.Models;
 using designIT7.ViewModels;
 using designIT7.Views;
-using designIT7.Views.ProjectPages.Controls;
 using Newtonsoft.Json;
 
 namespace designIT7.Views.ProjectPages;

@@ -1,10 +1,8 @@
 using BrileVik_MAUI;
 using solsaFen.Members;
 
-using designIT7.AttachmentMgr;
 using designIT7.CustomControls;
 using designIT7.Models;
-using designIT7.Sections;
 using designIT7.Services;
 using Microsoft.Maui.Controls.PlatformConfiguration;
 

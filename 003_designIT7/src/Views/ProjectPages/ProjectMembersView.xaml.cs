@@ -38,7 +38,7 @@ public partial class ProjectMembersView : ContentView
 		this.Content = ItemsListView;
 		// A null member collection and an empty one both count as no members.
 		if (mProject.Members == null || mProject.Members.Count == 0)
-			if (this.scrlItems.Children.Contains(ItemsListView))
+			if (((IVisualTreeElement)this.scrlItems).GetVisualChildren().Contains(ItemsListView))
                 this.Content = this.mlblNoMembers;
     }
 

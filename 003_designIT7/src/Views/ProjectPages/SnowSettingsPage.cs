@@ -1,6 +1,4 @@
-using BrileVik_MAUI.Extensions;
 using designIT7.CustomControls;
-using designIT7.Members;
 using designIT7.ViewModels;
 using Syncfusion.Maui.Buttons;
 using static designIT7.CustomControls.calsavikLineEntry;
@@ -35,6 +33,48 @@ public class SnowSettingsPage : BaseContentPage
 	private Label lblNoteIndicies;
 	private solsaFen.Members.calsavikCS_Job mJob;
     private SVGView imgMap;
+
+	/// <summary>
+	/// The snow zone and altitude of a job: the zone map, the ground snow load they give and
+	/// its notes; Accept hands the snow load back.
+	/// </summary>
+	public SnowSettingsPage(solsaFen.Members.calsavikCS_Job job) : base(designITNavigationPage.eBackButtonStyle.Back)
+	{
+		mJob = job;
+		Title = "Snow load";
+		ViewModel = new SnowSettingsViewModel(job);
+		BindingContext = ViewModel;
+		cmbZones = new calsavikPicker() { ItemsSource = ViewModel.SnowZones };
+		cmbZones.SelectionChanged += CmbZones_SelectedIndexChanged;
+		txtAltitude = new calsavikEntry() { Keyboard = Keyboard.Numeric };
+		txtAltitude.TextChanged += TxtAltitude_TextChanged;
+		lblError = new Label() { TextColor = Colors.Red };
+		lblCalcResult = new Label();
+		slCalcResult = new StackLayout() { Children = { new Label() { Text = "Ground snow load" }, lblCalcResult } };
+		lblNote1 = new calsavikLabel() { Text = "1. The ground snow load is for the zone and the site altitude entered." };
+		lblNote2 = new calsavikLabel() { Text = "2. Check the site altitude against the local authority's records." };
+		lblNote3 = new calsavikLabel() { Text = "3. A ground snow load of @ kPa or more applies to the roof members." };
+		gridNotes = new Grid() { RowDefinitions = { new RowDefinition(GridLength.Auto), new RowDefinition(GridLength.Auto), new RowDefinition(GridLength.Auto), new RowDefinition(0) } };
+		gridNotes.Add(lblNote1, 0, 1);
+		gridNotes.Add(lblNote2, 0, 2);
+		gridNotes.Add(lblNote3, 0, 3);
+		lblNoteIndicies = new Label();
+		slNoteIndicies = new StackLayout() { Children = { lblNoteIndicies } };
+		slNotes = new StackLayout() { Children = { gridNotes, slNoteIndicies } };
+		imgMap = new SVGView() { WidthRequest = 300, HeightRequest = 300 };
+		slMap = new StackLayout();
+		btnAccept = new Button() { Text = "Accept", IsEnabled = false };
+		btnAccept.Clicked += bob;
+		mGrid = new Grid() { ColumnDefinitions = { new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Star) } };
+		mGrid.Add(new VerticalStackLayout()
+		{
+			Spacing = 5,
+			Padding = 10,
+			Children = { new Label() { Text = "Snow zone" }, cmbZones, new Label() { Text = "Altitude (m)" }, txtAltitude, lblError, slCalcResult, slNotes, btnAccept }
+		}, 0, 0);
+		mGrid.Add(slMap, 1, 0);
+		Content = new ScrollView() { Content = mGrid };
+	}
 
 
 

@@ -16,11 +16,9 @@ using Syncfusion.Maui.Buttons;
 using solsaFen.Members;
 using solsaFen.Engineering_Simple;
 
-using designIT7.Designs.CostComparison;
 using designIT7.ViewModels;
 using designIT7.CustomControls;
 using designIT7.Views;
-using designIT7.Commands;
 
 namespace designIT7.Views.ResultDetails
 {
@@ -83,7 +81,7 @@ namespace designIT7.Views.ResultDetails
         /// Here the match is on the note image name, not its caption, and notes without an image
         /// are skipped.
         /// </summary>
-        public ResultDetailsPhonePage(calsavikCS_MemberBase member, bool FromCertificate) : base(designITNavigationPage.eBackButtonStyle.Back)
+        public ResultDetailsPhonePage(calsavikCS_MemberBase member, bool FromCertificate = false) : base(designITNavigationPage.eBackButtonStyle.Back)
         {
             mMemberView = new ResultDetailsMemberView(member, FromCertificate) { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand };
             mServiceabilityView = new ResultDetailsServiceabilityView(member) { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand };

@@ -2,7 +2,6 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using System;
 using System.Collections.Generic;
-using designIT7.Designs;
 using solsaFen.Members;
 using solsaFen.Engineering_Simple;
 

@@ -50,7 +50,7 @@ public partial class UserProductView : ContentView
 
     #region "Constructor"
 
-    public UserProductView(solsaFen.chhCS_Product Product)
+    public UserProductView(solsaFen.calsavikCS_Product Product)
     {
         InitializeComponent();
 

@@ -53,6 +53,41 @@ namespace designIT7.Views.Settings.Phone
 		/// </summary>
 		bool mFTUE;
 
+		/// <summary>
+		/// A two-page wizard: the specifier's details, then the project defaults (and, outside
+		/// the first run, the general settings and the product choice).
+		/// </summary>
+		public PhoneSettingsPage(bool isFTUE) : base(isFTUE ? designITNavigationPage.eBackButtonStyle.None : designITNavigationPage.eBackButtonStyle.Back)
+		{
+			mFTUE = isFTUE;
+			Title = isFTUE ? "Welcome To DesignIT 7" : "Settings";
+			SettingsProject = Task.Run(() => Globals.CreateNewProject()).Result;
+			mSpecifierView = new SpecifierView();
+			mSpecifierView.SpecifierViewInit(SettingsProject, true);
+			mStackSpecifier = new StackLayout() { Children = { mSpecifierView } };
+			mProjectDefaultsView = new ProjectDefaultsView();
+			mProjectDefaultsView.ProjectDefaultsViewInit(SettingsProject, this, true);
+			ProjectsSL = new StackLayout() { IsVisible = false, Children = { mProjectDefaultsView } };
+			if (!isFTUE)
+			{
+				mGeneralSettingsView = new GeneralSettingsView();
+				mGeneralSettingsView.Init(SettingsProject);
+				ProjectsSL.Children.Add(mGeneralSettingsView);
+				btnProducts = new Button() { Text = "Products" };
+				btnProducts.Clicked += BtnProducts_Clicked;
+				ProjectsSL.Children.Add(btnProducts);
+			}
+			mbtnBack = new Button() { Text = "Back", IsEnabled = false };
+			mbtnBack.Clicked += mbtnBack_Clicked;
+			mbtnNext = new Button() { Text = "Next" };
+			mbtnNext.Clicked += mbtnNext_Clicked;
+			mPageNo = 1;
+			mGrid = new Grid() { RowDefinitions = { new RowDefinition(GridLength.Star), new RowDefinition(GridLength.Auto) } };
+			mGrid.Add(new ScrollView() { Content = new VerticalStackLayout() { Children = { mStackSpecifier, ProjectsSL } } }, 0, 0);
+			mGrid.Add(new HorizontalStackLayout() { Spacing = 10, HorizontalOptions = LayoutOptions.End, Children = { mbtnBack, mbtnNext } }, 0, 1);
+			Content = mGrid;
+		}
+
         /// <summary>
         /// Keeps the general settings view in step with project default changes; it may not exist,
         /// hence the null check.
