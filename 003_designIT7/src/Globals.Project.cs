@@ -316,6 +316,80 @@ namespace designIT7
             }
         }
 
+        /// <summary>
+        /// The NZ producer statement (PS1) of the open project: its details, each member, and the
+        /// specifier's signature line, in the certificate's words.
+        /// </summary>
+        public static async void ShowProducerStatement(double width, double height)
+        {
+            try
+            {
+                calsavikCS_Job job = CurrentJobElement.CurrentJob;
+                List<calsavikCS_DCElement> elements = new List<calsavikCS_DCElement>()
+                {
+                    new calsavikCS_DCElementHeader(job.ProjectCountry),
+                    new calsavikCS_DCElementParagraph(calsavikCS_GlobalProcedures.GetDCertString("PS1_1")),
+                    new calsavikCS_DCElementTitleValuePair("Project", job.ProjectName),
+                    new calsavikCS_DCElementTitleValuePair("Address", job.FullProjectAddress()),
+                    new calsavikCS_DCElementTitleValuePair("Building authority", job.BuildingAuthority),
+                    new calsavikCS_DCElementParagraph(calsavikCS_GlobalProcedures.GetDCertString("PS1_2"))
+                };
+                foreach (calsavikCS_MemberBase member in job.Members)
+                {
+                    elements.Add(new calsavikCS_DCElementTitleValuePair(member.MemberCode, member.MemberDescription));
+                }
+                elements.Add(new calsavikCS_DCElementParagraph(calsavikCS_GlobalProcedures.GetDCertString("PS1_3")));
+                elements.Add(new calsavikCS_DCElementTitleValuePair(calsavikCS_GlobalProcedures.GetDCertString("PS1_SIGNED"), job.SpecifierName + ", " + job.SpecifierBusiness));
+                elements.Add(new calsavikCS_DCElementTitleValuePair("Date", DateTime.Now.ToShortDateString()));
+                string pdf = GetTempPDFName();
+                await new Services.PrintReport(elements, pdf).WritePDF();
+                await ShowCertificate(pdf, false, width, height);
+            }
+            catch (Exception ex)
+            {
+                HandleException(ex, "ShowProducerStatement");
+            }
+        }
+
+        /// <summary>
+        /// A report as an HTML page of the width given (or the page's own width when -1), its
+        /// images and logos inline.
+        /// </summary>
+        public static string CreateHtmlFromReportElements(List<calsavikCS_DCElement> elements, int width)
+        {
+            int country = CurrentJobElement.CurrentCountryNumber;
+            System.Text.StringBuilder html = new System.Text.StringBuilder("<html><head><meta charset=\"utf-8\"/><style>body{font-family:sans-serif;font-size:12px;");
+            if (width > 0)
+            {
+                html.Append("width:").Append(width).Append("px;");
+            }
+            html.Append("}table{border-collapse:collapse}td,th{padding:2px 4px;text-align:left}");
+            for (int w = 5; w <= 100; w += 5)
+            {
+                html.Append(".w").Append(w).Append("{width:").Append(w).Append("%}");
+            }
+            html.Append("</style></head><body>");
+            foreach (calsavikCS_DCElement element in elements)
+            {
+                if (element is calsavikCS_DCElementHeader header)
+                {
+                    calsavikCS_Analysis analysis = CurrentJobElement.CurrentAnalysis;
+                    html.Append(header.Header(CALSAVIKImagery.GetImageBytes(analysis?.GetString("LOGO", DITSettings.SupplierPreferenceEnum), country),
+                        CALSAVIKImagery.GetImageBytes(analysis?.GetString("CHHIMAGE", DITSettings.SupplierPreferenceEnum), country)));
+                }
+                else if (element is calsavikCS_DCElementImage image)
+                {
+                    byte[] bytes = CALSAVIKImagery.GetImageBytes(image.ImageName, country, false, width > 0 ? width : -1);
+                    html.Append(bytes == null ? "" : "<img src=\"data:image/png;base64," + Convert.ToBase64String(bytes) + "\"/>");
+                }
+                else
+                {
+                    html.Append(element.Html());
+                }
+            }
+            return html.Append("</body></html>").ToString();
+        }
+
         public static async void EmailDesignCertificate(string pdfPath, bool isDesignCertificate)
         {
             try

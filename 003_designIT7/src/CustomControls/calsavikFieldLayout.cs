@@ -68,8 +68,28 @@ namespace designIT7.CustomControls
             LayoutGrid.Add(v, LayoutGrid.ColumnDefinitions.Count - 1, 0);
         }
 
+        /// <summary>
+        /// Puts the caption in a first column, before the row's controls.
+        /// </summary>
+        public void AddCaption(View v)
+        {
+            foreach (View child in LayoutGrid.Children.OfType<View>())
+            {
+                Grid.SetColumn(child, Grid.GetColumn(child) + 1);
+            }
+            LayoutGrid.ColumnDefinitions.Insert(0, new ColumnDefinition(GridLength.Star));
+            LayoutGrid.Add(v, 0, 0);
+        }
+
+        /// <summary>
+        /// Adds a view in a row of its own under the others, across every column.
+        /// </summary>
         public void AddEntryItemFullWidth(View v)
         {
+            if (LayoutGrid.Children.Count > 0 && LayoutGrid.RowDefinitions.Count == 0)
+            {
+                LayoutGrid.RowDefinitions.Add(new RowDefinition(GridLength.Auto));
+            }
             LayoutGrid.RowDefinitions.Add(new RowDefinition(GridLength.Auto));
             LayoutGrid.Add(v, 0, LayoutGrid.RowDefinitions.Count - 1);
             Grid.SetColumnSpan(v, Math.Max(1, LayoutGrid.ColumnDefinitions.Count));

@@ -45,6 +45,50 @@ public partial class ImageContentView : ContentView
         List<string> List1 = new List<string>();
         return ProcessAction(ActionId, ParentSz, List1, setasmaxsize);
     }
+    /// <summary>
+    /// Shows the action's images (one per file path, each tappable for its child action) under
+    /// its caption, with a back link while there is a trail.
+    /// </summary>
+    public calsavikSCR_DisplayAction ProcessAction(string ActionId, Size ParentSz, List<string> BackActionIds, bool setasmaxsize = false)
+    {
+        mActionObj = Globals.AllHousesScreens.GetActionObject(ActionId);
+        mBackActionId = BackActionIds ?? new List<string>();
+        ParentSize = ParentSz;
+        SVGList.Clear();
+        VerticalStackLayout stack = new VerticalStackLayout() { Spacing = mPadding };
+        lblComment = new Label() { Text = mActionObj?.Caption, FontAttributes = FontAttributes.Bold };
+        stack.Children.Add(lblComment);
+        if (mBackActionId.Count > 0)
+        {
+            Label back = new Label() { Text = "< Back", TextDecorations = TextDecorations.Underline };
+            TapGestureRecognizer tap = new TapGestureRecognizer();
+            tap.Tapped += BackPressed;
+            back.GestureRecognizers.Add(tap);
+            stack.Children.Add(back);
+        }
+        string[] files = mActionObj?.FilePaths ?? new string[0];
+        Size each = new Size(ParentSz.Width, files.Length > 0 ? (ParentSz.Height - mPadding * (files.Length + 1)) / files.Length : ParentSz.Height);
+        for (int i = 0; i < files.Length; i++)
+        {
+            SVGView svg = new SVGView();
+            if (mActionObj.ChildActions != null && i < mActionObj.ChildActions.Length)
+            {
+                svg.InputFieldAction = mActionObj.ChildActions[i];
+                svg.Tapped += svgTapped;
+            }
+            if (setasmaxsize)
+            {
+                svg.MaximumWidthRequest = each.Width;
+                svg.MaximumHeightRequest = each.Height;
+            }
+            SVGList.Add(svg);
+            stack.Children.Add(svg);
+        }
+        Content = stack;
+        DisplayAction(each);
+        return mActionObj;
+    }
+
     private void svgTapped(object sender, EventArgs e)
     {
         // display the content

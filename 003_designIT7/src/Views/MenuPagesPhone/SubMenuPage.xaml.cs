@@ -86,6 +86,27 @@ public partial class SubMenuPage : BaseContentPage
         }
     }//OnSizeAllocated
 
+    /// <summary>
+    /// One menu entry: its text on the colour named by colourKey; a tap opens the screen whose id
+    /// is the Tag.
+    /// </summary>
+    private calsavikLabel CreateMenuItem(string text, string key, string colourKey)
+    {
+        calsavikLabel item = new calsavikLabel()
+        {
+            Text = text,
+            Tag = key,
+            TextColor = Colors.White,
+            FontSize = 18,
+            Padding = new Thickness(15, 12),
+            BackgroundColor = (Color)Application.Current.Resources[colourKey]
+        };
+        TapGestureRecognizer tap = new TapGestureRecognizer();
+        tap.Tapped += (s, e) => ButtonClicked(item, e);
+        item.GestureRecognizers.Add(tap);
+        return item;
+    }
+
     //====================================================================
     private async void ButtonClicked(object Sender, EventArgs e)
     {
