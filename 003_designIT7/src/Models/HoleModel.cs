@@ -22,7 +22,6 @@ namespace designIT7.Models
         public HoleModel(HoleModel copy) : base(copy)
         {
             HoleStatus = copy.HoleStatus;
-            HoleErrorMessage = copy.HoleErrorMessage;
             HoleLabel = copy.HoleLabel;
             LocateFrom = copy.LocateFrom;
             LeftOrRight = copy.LeftOrRight;
@@ -44,8 +43,6 @@ namespace designIT7.Models
         }
 
         public eHoleStatus HoleStatus { get; set; } = eHoleStatus.notDesigned;
-
-        public string HoleErrorMessage { get; set; } = "";
 
         /// <summary>
         /// "A", "B", ... in order of position.

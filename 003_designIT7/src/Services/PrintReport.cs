@@ -8,6 +8,7 @@ using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;
 using Syncfusion.Drawing;
 using Syncfusion.Pdf.Grid;
+using Color = Syncfusion.Drawing.Color;
 
 namespace designIT7.Services
 {

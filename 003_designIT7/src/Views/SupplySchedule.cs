@@ -5,6 +5,8 @@ using Syncfusion.Pdf;
 using solsaFen.Members;
 using designIT7.Helpers;
 
+using Color = Syncfusion.Drawing.Color;
+using HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment;
 namespace designIT7.Views;
 
 /// <summary>
@@ -160,8 +162,8 @@ public class SupplySchedule
                 // The images are fetched once for each section, inside the loop. The country code
                 // and the supplier preference are passed through to the image lookup.
                 int iCountry = (int)Globals.CurrentJobElement.CurrentAnalysis.Country;
-                byte[] imageStream = CALSAVIKImagery.GetImageBytes(Globals.CurrentJobElement.CurrentAnalysis.GetString("LOGO", DITSettings.SupplierPreferenceEnum.IUSED), iCountry, false);
-                byte[] chhimageStream = CALSAVIKImagery.GetImageBytes(Globals.CurrentJobElement.CurrentAnalysis.GetString("CHHIMAGE", DITSettings.SupplierPreferenceEnum.IUSED), iCountry, false);
+                byte[] imageStream = CALSAVIKImagery.GetImageBytes(Globals.CurrentJobElement.CurrentAnalysis.GetString("LOGO", solsaFen.calsavikEnumUserContext.IUSED), iCountry, false);
+                byte[] chhimageStream = CALSAVIKImagery.GetImageBytes(Globals.CurrentJobElement.CurrentAnalysis.GetString("CHHIMAGE", solsaFen.calsavikEnumUserContext.IUSED), iCountry, false);
 
                 IWTable HeaderTable = section.HeadersFooters.Header.AddTable();
                 HeaderTable.TableFormat.Borders.BorderType = BorderStyle.None;

@@ -226,6 +226,75 @@ namespace designIT7.Views.Calculators
         }
 
 
+        /// <summary>
+        /// The brackets that fit the I-joist: face mount of its size, face mount of any fitting
+        /// size and, where allowed, top mount; one row per manufacturer.
+        /// </summary>
+        void AddBracketsToJoistGrid()
+        {
+            List<string[]> rows = new List<string[]>();
+            List<calsavikCS_Bracket> exact = FittingBrackets(calsavikCS_Bracket.calsavikEnumBracketCoverage.DesignationOrbetter);
+            List<calsavikCS_Bracket> any = FittingBrackets(calsavikCS_Bracket.calsavikEnumBracketCoverage.Any);
+            AddBracketsToArray(exact.FindAll(b => !b.TopMount), 1, ref rows);
+            AddBracketsToArray(any.FindAll(b => !b.TopMount && !exact.Contains(b)), 2, ref rows);
+            if (mViewModel.showTopMount)
+            {
+                AddBracketsToArray(any.FindAll(b => b.TopMount), 3, ref rows);
+            }
+            FillBracketGrid(grdJstBrackets, new[] { "Manufacturer", "Face mount", "Face mount (fits)", "Top mount" }, rows);
+        }
+
+        /// <summary>
+        /// The brackets that fit the solid section: face mount, and top mount under its own header
+        /// where allowed; one row per manufacturer.
+        /// </summary>
+        void AddBracketToSolidGrid()
+        {
+            List<string[]> rows = new List<string[]>();
+            List<calsavikCS_Bracket> any = FittingBrackets(calsavikCS_Bracket.calsavikEnumBracketCoverage.Any);
+            AddBracketsToArray(any.FindAll(b => !b.TopMount), 1, ref rows);
+            AddBracketsToArray(any.FindAll(b => b.TopMount), 2, ref rows);
+            FillBracketGrid(grdSolidBracketsHdr, new[] { "Manufacturer", "Face mount", "Top mount" }, new List<string[]>());
+            FillBracketGrid(grdSolidBrackets, null, rows);
+        }
+
+        List<calsavikCS_Bracket> FittingBrackets(calsavikCS_Bracket.calsavikEnumBracketCoverage coverage)
+        {
+            calsavikCS_ProductAndSection ps = mCalculator.ProductAndSection();
+            return Globals.CurrentJobElement.CurrentAnalysis.BracketCollection.GetBracketForSize(ps.NumSections, ps.Section, coverage);
+        }
+
+        /// <summary>
+        /// A header row, then a row per manufacturer with a tappable label per bracket id.
+        /// </summary>
+        void FillBracketGrid(Microsoft.Maui.Controls.Grid grid, string[] headers, List<string[]> rows)
+        {
+            mBrLabels ??= new List<CustomControls.calsavikLabel>();
+            int row = 0;
+            if (headers != null)
+            {
+                for (int c = 0; c < headers.Length; c++)
+                {
+                    grid.Add(new CustomControls.calsavikLabel() { Text = headers[c], FontAttributes = Microsoft.Maui.Controls.FontAttributes.Bold }, c, row);
+                }
+                row++;
+            }
+            foreach (string[] bracketRow in rows)
+            {
+                grid.Add(new CustomControls.calsavikLabel() { Text = bracketRow[0] }, 0, row);
+                for (int c = 1; c < bracketRow.Length; c++)
+                {
+                    CustomControls.calsavikLabel lbl = new CustomControls.calsavikLabel() { Text = bracketRow[c] ?? "", Tag = bracketRow[0], BackgroundColor = Microsoft.Maui.Graphics.Colors.White };
+                    tap = new Microsoft.Maui.Controls.TapGestureRecognizer();
+                    tap.Tapped += Tap_Tapped;
+                    lbl.GestureRecognizers.Add(tap);
+                    mBrLabels.Add(lbl);
+                    grid.Add(lbl, c, row);
+                }
+                row++;
+            }
+        }
+
         private async void btnDesignBrackets_Clicked(object sender, EventArgs e)
         {
             try
