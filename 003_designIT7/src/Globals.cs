@@ -134,11 +134,19 @@ namespace designIT7
             return await page.DisplayAlert("", question, button1, button2) ? button1 : button2;
         }
 
+        /// <summary>
+        /// The full licence text, to read.
+        /// </summary>
         public static void ShowLicence()
         {
             if (CurrentPage != null)
             {
-                _ = CurrentPage.Navigation.PushAsync(new DITLicencePage(true));
+                ContentPage page = new ContentPage()
+                {
+                    Title = "Licence agreement",
+                    Content = new WebView() { Source = new HtmlWebViewSource() { Html = galriTia.calsavikStaticProcedures.designITLicenceAgreement(false) } }
+                };
+                _ = CurrentPage.Navigation.PushAsync(page);
             }
         }
 
