@@ -138,6 +138,10 @@ namespace designIT7.CustomControls
         public static readonly BindableProperty CheckedProperty = BindableProperty.Create(nameof(Checked), typeof(bool), typeof(CustomCheckBox), false, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((CustomCheckBox)b).OnCheckedChanged((bool)n));
 
+        public static readonly BindableProperty IsCheckedProperty = CheckedProperty;
+
+        public static readonly BindableProperty ItemNoProperty = BindableProperty.Create(nameof(ItemNo), typeof(int), typeof(CustomCheckBox), 0);
+
         public static readonly BindableProperty DefaultTextProperty = BindableProperty.Create(nameof(DefaultText), typeof(string), typeof(CustomCheckBox), "",
             propertyChanged: (b, o, n) => ((CustomCheckBox)b).mLabel.Text = (string)n);
 
@@ -179,7 +183,11 @@ namespace designIT7.CustomControls
             set => SetValue(TextColorProperty, value);
         }
 
-        public int ItemNo { get; set; }
+        public int ItemNo
+        {
+            get => (int)GetValue(ItemNoProperty);
+            set => SetValue(ItemNoProperty, value);
+        }
 
         void OnCheckedChanged(bool value)
         {
@@ -213,6 +221,127 @@ namespace designIT7.CustomControls
                 onClick?.Invoke();
             };
             Content = button;
+        }
+    }
+}
+
+namespace designIT7.CustomControls
+{
+    /// <summary>
+    /// Width as a settable width request, for the product panel's controls.
+    /// </summary>
+    static class PanelWidth
+    {
+        public static BindableProperty Create(Type owner)
+        {
+            return BindableProperty.Create("Width", typeof(double), owner, -1d, propertyChanged: (b, o, n) => ((VisualElement)b).WidthRequest = (double)n);
+        }
+    }
+
+    /// <summary>
+    /// The panel holding one section's details.
+    /// </summary>
+    public class ExpanderView : ContentView
+    {
+    }
+
+    public class PanelLabel : Label
+    {
+        public static new readonly BindableProperty WidthProperty = PanelWidth.Create(typeof(PanelLabel));
+    }
+
+    public class PanelLabelSmall : Label
+    {
+        public static new readonly BindableProperty WidthProperty = PanelWidth.Create(typeof(PanelLabelSmall));
+
+        public PanelLabelSmall()
+        {
+            FontSize = 11;
+        }
+    }
+
+    public class PanelImage : Image
+    {
+    }
+
+    /// <summary>
+    /// A value entry of the product panel: HasChanged is set once the user edits it, and IsFocused
+    /// follows the focus both ways.
+    /// </summary>
+    public class ittEntry : Entry
+    {
+        public static new readonly BindableProperty WidthProperty = PanelWidth.Create(typeof(ittEntry));
+        public static readonly BindableProperty HasChangedProperty = BindableProperty.Create(nameof(HasChanged), typeof(bool), typeof(ittEntry), false, BindingMode.TwoWay);
+        public static new readonly BindableProperty IsFocusedProperty = BindableProperty.Create("IsFocused", typeof(bool), typeof(ittEntry), false, BindingMode.TwoWay);
+
+        public ittEntry()
+        {
+            TextChanged += (s, e) => HasChanged = IsFocused;
+            Focused += (s, e) => SetValue(IsFocusedProperty, true);
+            Unfocused += (s, e) => SetValue(IsFocusedProperty, false);
+        }
+
+        public string InEntryMode { get; set; }
+        public string OutFocusMode { get; set; }
+
+        public bool HasChanged
+        {
+            get => (bool)GetValue(HasChangedProperty);
+            set => SetValue(HasChangedProperty, value);
+        }
+    }
+
+    /// <summary>
+    /// A choice of values: Source the values, ValueSelection the chosen one, IsChanged set when the
+    /// user picks.
+    /// </summary>
+    public class iitValuePicker : Picker
+    {
+        public static new readonly BindableProperty WidthProperty = PanelWidth.Create(typeof(iitValuePicker));
+        public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(System.Collections.IList), typeof(iitValuePicker),
+            propertyChanged: (b, o, n) => ((Picker)b).ItemsSource = (System.Collections.IList)n);
+        public static readonly BindableProperty ValueSelectionProperty = BindableProperty.Create(nameof(ValueSelection), typeof(object), typeof(iitValuePicker), null, BindingMode.TwoWay,
+            propertyChanged: (b, o, n) => ((Picker)b).SelectedItem = n);
+        public static readonly BindableProperty IsChangedProperty = BindableProperty.Create(nameof(IsChanged), typeof(bool), typeof(iitValuePicker), false, BindingMode.TwoWay);
+
+        public iitValuePicker()
+        {
+            SelectedIndexChanged += (s, e) =>
+            {
+                if (!Equals(ValueSelection, SelectedItem))
+                {
+                    ValueSelection = SelectedItem;
+                    IsChanged = true;
+                }
+            };
+        }
+
+        public System.Collections.IList Source
+        {
+            get => (System.Collections.IList)GetValue(SourceProperty);
+            set => SetValue(SourceProperty, value);
+        }
+
+        public object ValueSelection
+        {
+            get => GetValue(ValueSelectionProperty);
+            set => SetValue(ValueSelectionProperty, value);
+        }
+
+        public bool IsChanged
+        {
+            get => (bool)GetValue(IsChangedProperty);
+            set => SetValue(IsChangedProperty, value);
+        }
+    }
+
+    public class iitButton : Button
+    {
+        public event EventHandler ButtonPressed;
+
+        public iitButton()
+        {
+            Clicked += (s, e) => ButtonPressed?.Invoke(this, e);
         }
     }
 }

@@ -24,7 +24,7 @@ public partial class UserProductView : ContentView
         }
     }
 
-    private void chkSelectItem_CheckedChanged(object sender, CheckedChangedEventArgs e)
+    private void chkSelectItem_CheckedChanged(object sender, EventArgs<bool> e)
     {
 
         var allChecked = true;
