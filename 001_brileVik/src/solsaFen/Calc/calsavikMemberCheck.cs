@@ -6,13 +6,19 @@ namespace solsaFen.Calc
 {
     internal enum calsavikActionKind { Dead, FloorLive, RoofLive, Snow, WindUplift }
 
+    /// <summary>Which combination a case is: strength G, G+Q, G+Qr, G+S, G-W; serviceability short, long.</summary>
+    internal enum calsavikCaseKind { Dead, DeadLive, DeadRoofLive, DeadSnow, DeadWind, ShortTerm, LongTerm }
+
     /// <summary>One action (all its loads at characteristic value).</summary>
     internal sealed class calsavikAction
     {
         public calsavikActionKind Kind;
         public List<calsavikBeamUDL> Udls = new List<calsavikBeamUDL>();
         public List<calsavikBeamPoint> Points = new List<calsavikBeamPoint>();
-        public calsavikAction(calsavikActionKind kind) { Kind = kind; }
+        public calsavikAction(calsavikActionKind kind)
+        {
+            Kind = kind;
+        }
     }
 
     /// <summary>
@@ -59,7 +65,10 @@ namespace solsaFen.Calc
     internal sealed class calsavikCaseResult
     {
         public string Name;
+        public calsavikCaseKind Kind;
         public bool Strength;
+        /// <summary>Multiplies the deflections of a serviceability case (creep).</summary>
+        public double DeflectionFactor = 1;
         public double K1;
         public calsavikBeamResult Effects;
         public double[] BearingNoStiffener;
@@ -94,6 +103,11 @@ namespace solsaFen.Calc
         public double[] BearingStiffened;
         public double MaxMoment, MinMoment, MaxShear;
         public calsavikBeamSolver Solver;
+        /// <summary>Effects of the permanent action alone and the creep factor of the member.</summary>
+        public calsavikBeamResult Permanent;
+        public double Creep;
+        /// <summary>Unfactored reactions (N) per support of each action present (G, Q, Qr, Su, Wu); Q takes the worst pattern.</summary>
+        public Dictionary<string, double[]> ActionReactions = new Dictionary<string, double[]>();
         public double StrengthRatio => Math.Min(StrengthMain, Math.Min(StrengthOH1, StrengthOH2));
         public double RigidityRatio => Math.Min(RigidityMain, Math.Min(RigidityOH1, RigidityOH2));
     }
@@ -111,7 +125,11 @@ namespace solsaFen.Calc
             var breaks = new List<double>();
             foreach (var a in m.Actions)
             {
-                foreach (var u in a.Udls) { breaks.Add(u.X0); breaks.Add(u.X1); }
+                foreach (var u in a.Udls)
+                {
+                    breaks.Add(u.X0);
+                    breaks.Add(u.X1);
+                }
                 foreach (var p in a.Points) breaks.Add(p.X);
             }
             var regions = BuildRegions(m);
@@ -120,8 +138,9 @@ namespace solsaFen.Calc
             var ei = m.Sections.Select(s => new calsavikEISegment(s.X0, s.X1, s.EI)).ToList();
             var solver = new calsavikBeamSolver(m.Length, m.SupportX, ei, breaks, Math.Min(100, m.Length / 40));
 
-            var res = new calsavikMemberCheckResult { Regions = regions, Solver = solver };
+            var res = new calsavikMemberCheckResult { Regions = regions, Solver = solver, Creep = m.Creep };
             calsavikBeamResult g = SolveKind(solver, m, calsavikActionKind.Dead, null);
+            res.Permanent = g;
             calsavikBeamResult qr = SolveKind(solver, m, calsavikActionKind.RoofLive, null);
             calsavikBeamResult sn = SolveKind(solver, m, calsavikActionKind.Snow, null);
             calsavikBeamResult wu = SolveKind(solver, m, calsavikActionKind.WindUplift, null);
@@ -129,12 +148,17 @@ namespace solsaFen.Calc
             bool hasQ = m.Actions.Any(a => a.Kind == calsavikActionKind.FloorLive && (a.Udls.Count > 0 || a.Points.Count > 0));
             var patterns = hasQ ? Patterns(regions.Count) : new List<int>();
             var qAll = Sum(solver, qParts, (1 << regions.Count) - 1);
+            res.ActionReactions["G"] = g.R;
+            if (hasQ) res.ActionReactions["Q"] = Enumerable.Range(0, solver.SupportX.Length).Select(i => patterns.Max(p => Sum(solver, qParts, p).R[i])).ToArray();
+            if (qr != null) res.ActionReactions["Qr"] = qr.R;
+            if (sn != null) res.ActionReactions["Su"] = sn.R;
+            if (wu != null) res.ActionReactions["Wu"] = wu.R;
 
             // Strength
-            AddStrength(res, solver, m, "1.35G", calsavikDuration.Permanent, (g, 1.35));
+            AddStrength(res, solver, m, "1.35G", calsavikCaseKind.Dead, calsavikDuration.Permanent, (g, 1.35));
             foreach (int p in patterns)
             {
-                AddStrength(res, solver, m, "1.2G + 1.5Q" + PatternName(regions, p), calsavikDuration.LongTerm, (g, 1.2), (Sum(solver, qParts, p), 1.5));
+                AddStrength(res, solver, m, "1.2G + 1.5Q" + PatternName(regions, p), calsavikCaseKind.DeadLive, calsavikDuration.LongTerm, (g, 1.2), (Sum(solver, qParts, p), 1.5));
             }
             if (m.FloorPointLoad > 0)
             {
@@ -142,12 +166,12 @@ namespace solsaFen.Calc
                 {
                     double x = r.Span > 0 ? 0.5 * (r.X0 + r.X1) : (r.Span == -1 ? 0 : m.Length);
                     var pr = solver.Solve(null, new[] { new calsavikBeamPoint(x, m.FloorPointLoad) });
-                    AddStrength(res, solver, m, "1.2G + 1.5Qc (" + RegionName(r) + ")", calsavikDuration.LongTerm, (g, 1.2), (pr, 1.5));
+                    AddStrength(res, solver, m, "1.2G + 1.5Qc (" + RegionName(r) + ")", calsavikCaseKind.DeadLive, calsavikDuration.LongTerm, (g, 1.2), (pr, 1.5));
                 }
             }
-            if (qr != null) AddStrength(res, solver, m, "1.2G + 1.5Qr", calsavikDuration.ShortTerm, (g, 1.2), (qr, 1.5));
-            if (sn != null) AddStrength(res, solver, m, "1.2G + Su + " + m.PsiC.ToString("0.0#") + "Q", calsavikDuration.MediumTerm, (g, 1.2), (sn, 1.0), (qAll, m.PsiC));
-            if (wu != null) AddStrength(res, solver, m, "0.9G - Wu", calsavikDuration.Instant, (g, 0.9), (wu, 1.0));
+            if (qr != null) AddStrength(res, solver, m, "1.2G + 1.5Qr", calsavikCaseKind.DeadRoofLive, calsavikDuration.ShortTerm, (g, 1.2), (qr, 1.5));
+            if (sn != null) AddStrength(res, solver, m, "1.2G + Su" + (hasQ ? " + " + m.PsiC.ToString("0.0#") + "Q" : ""), calsavikCaseKind.DeadSnow, calsavikDuration.MediumTerm, (g, 1.2), (sn, 1.0), (qAll, m.PsiC));
+            if (wu != null) AddStrength(res, solver, m, "0.9G - Wu", calsavikCaseKind.DeadWind, calsavikDuration.Instant, (g, 0.9), (wu, 1.0));
 
             // Serviceability
             var lt = new List<(string, calsavikBeamResult)>();
@@ -162,16 +186,17 @@ namespace solsaFen.Calc
             if (qr != null) st.Add(("0.7Qr", Combine(solver, (qr, 0.7))));
             if (sn != null) st.Add(("0.7Su", Combine(solver, (sn, 0.7))));
             calsavikTimberCode.Limits(m.Use, m.GLTAA, out double ltDiv, out double ltMax, out double stDiv, out double stMax);
-            AddService(res, solver, regions, lt, "Long term", m.Creep, ltDiv, ltMax);
-            AddService(res, solver, regions, st, "Short term", 1.0, stDiv, stMax);
+            AddService(res, solver, regions, lt, calsavikCaseKind.LongTerm, m.Creep, ltDiv, ltMax);
+            AddService(res, solver, regions, st, calsavikCaseKind.ShortTerm, 1.0, stDiv, stMax);
             foreach (var r in regions) res.PermanentDeflection[r.Span] = m.Creep * MaxDeflection(solver, g, r);
 
             foreach (var row in res.Service)
             {
                 double ratio = row.Ratio;
+                if (ratio < res.RigidityRatio) res.GoverningRigidity = row.Case + ", " + RegionName(regions.First(r => r.Span == row.Span));
                 if (row.Span == -1) res.RigidityOH1 = Math.Min(res.RigidityOH1, ratio);
                 else if (row.Span == -2) res.RigidityOH2 = Math.Min(res.RigidityOH2, ratio);
-                else if (ratio < res.RigidityMain) { res.RigidityMain = ratio; res.GoverningRigidity = row.Case + ", span " + row.Span; }
+                else res.RigidityMain = Math.Min(res.RigidityMain, ratio);
             }
 
             int ns = m.SupportX.Length;
@@ -279,11 +304,11 @@ namespace solsaFen.Calc
             return 0;
         }
 
-        private static void AddStrength(calsavikMemberCheckResult res, calsavikBeamSolver solver, calsavikMemberModel m, string name, calsavikDuration dur, params (calsavikBeamResult r, double f)[] terms)
+        private static void AddStrength(calsavikMemberCheckResult res, calsavikBeamSolver solver, calsavikMemberModel m, string name, calsavikCaseKind kind, calsavikDuration dur, params (calsavikBeamResult r, double f)[] terms)
         {
             double k1 = calsavikTimberCode.K1(m.NZ, dur);
             var eff = Combine(solver, terms);
-            var c = new calsavikCaseResult { Name = name, Strength = true, K1 = k1, Effects = eff };
+            var c = new calsavikCaseResult { Name = name, Kind = kind, Strength = true, K1 = k1, Effects = eff };
             res.Cases.Add(c);
             for (int s = 0; s < solver.StationCount; s++)
             {
@@ -305,13 +330,10 @@ namespace solsaFen.Calc
                 double rv = Math.Abs(V) < 1e-3 ? 99 : sec.VCap * k1 / Math.Abs(V);
                 double ratio = Math.Min(99, Math.Min(rm, rv));
                 int zone = Zone(m, res.Regions, xm);
+                if (ratio < res.StrengthRatio) res.GoverningStrength = (rm <= rv ? "bending" : "shear") + ", " + name + ", " + x.ToString("0") + " mm";
                 if (zone == -1) res.StrengthOH1 = Math.Min(res.StrengthOH1, ratio);
                 else if (zone == -2) res.StrengthOH2 = Math.Min(res.StrengthOH2, ratio);
-                else if (ratio < res.StrengthMain)
-                {
-                    res.StrengthMain = ratio;
-                    res.GoverningStrength = (rm <= rv ? "bending" : "shear") + ", " + name + ", " + x.ToString("0") + " mm";
-                }
+                else res.StrengthMain = Math.Min(res.StrengthMain, ratio);
             }
             foreach (double x in m.PointsOfInterest)
             {
@@ -359,8 +381,10 @@ namespace solsaFen.Calc
             return max;
         }
 
-        private static void AddService(calsavikMemberCheckResult res, calsavikBeamSolver solver, List<calsavikRegion> regions, List<(string name, calsavikBeamResult r)> cases, string kind, double factor, double div, double max)
+        private static void AddService(calsavikMemberCheckResult res, calsavikBeamSolver solver, List<calsavikRegion> regions, List<(string name, calsavikBeamResult r)> cases, calsavikCaseKind kind, double factor, double div, double max)
         {
+            string prefix = kind == calsavikCaseKind.LongTerm ? "Long term: " : "Short term: ";
+            foreach (var c in cases) res.Cases.Add(new calsavikCaseResult { Name = prefix + c.name, Kind = kind, Effects = c.r, DeflectionFactor = factor, K1 = 1 });
             foreach (var reg in regions)
             {
                 double span = reg.Span > 0 ? reg.Length : 2 * reg.Length;
@@ -371,7 +395,7 @@ namespace solsaFen.Calc
                     double d = factor * MaxDeflection(solver, c.r, reg);
                     if (worst == null || Math.Abs(d) > Math.Abs(worst.Actual))
                     {
-                        worst = new calsavikServiceRow { Case = kind + ": " + c.name, Span = reg.Span, Actual = d, Limit = limit };
+                        worst = new calsavikServiceRow { Case = prefix + c.name, Span = reg.Span, Actual = d, Limit = limit };
                     }
                 }
                 if (worst != null) res.Service.Add(worst);
