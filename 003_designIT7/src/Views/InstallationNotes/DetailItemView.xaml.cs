@@ -4,7 +4,6 @@ using solsaFen.Params;
 using solsaFen.Results;
 using solsaFen.Test;
 using calsavikScreen_MAUI;
-using calsavikScreen_MAUI.Base;
 using designIT7.Helpers;
 using designIT7.Models;
 using designIT7.ViewModels;
@@ -39,6 +38,15 @@ public partial class DetailItemView : ContentView
 	public Size NewSz { get { return mNewSz; } set { mNewSz = value; SVG.MaxSize = value; } }
 	private CustomControls.InteractiveSvg SVG;
 	public bool IsFullScreen;
+
+	public DetailItemView()
+	{
+		InitializeComponent();
+		ViewModel = new ViewModels.DetailItemViewModel();
+		BindingContext = ViewModel;
+		SVG = new CustomControls.InteractiveSvg();
+		mSvgHost.Add(SVG);
+	}
 
 	public void OpenDetail(List<calsavikCS_InstallationNote> lstrelated)
 	{

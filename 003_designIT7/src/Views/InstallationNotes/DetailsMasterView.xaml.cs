@@ -3,7 +3,6 @@ using solsaFen.Params;
 using solsaFen.Results;
 using solsaFen.Test;
 using calsavikScreen_MAUI;
-using calsavikScreen_MAUI.Base;
 using designIT7.CustomControls;
 using designIT7.Helpers;
 using designIT7.Models;
@@ -102,7 +101,7 @@ public partial class DetailsMasterView : ContentView
 
 
 			// The bulk-action buttons and the checkbox hint are shown only on Windows.
-			if (Globals.DeviceDisplayType == Globals.calsavikDeviceDisplays.Windows)
+			if (Globals.DeviceDisplayType == eDeviceType.Windows)
 			{
 				mstckbtn.IsVisible = true;
 				lblCheckBoxHint.IsVisible = true;

@@ -9,13 +9,8 @@ using Microsoft.Maui.Storage;
 using Syncfusion.Maui.ListView;
 using Syncfusion.Pdf;
 
-using BrileVik_MAUI.Configuration;
 using designIT7.CustomControls;
 
-using designIT7.Classes;
-using BrileVik_MAUI.ViewModels;
-using BrileVik_MAUI.CustomControls;
-using BrileVik_MAUI.Classes;
 
 namespace designIT7.Views.ProjectPages;
 
@@ -46,10 +41,10 @@ public partial class DesignCertificatePage : BaseContentPage
 	/// </summary>
 	async void CreateOptionsPanel()
 	{
-		if (Globals.DeviceDisplayType == (int)Globals.eDeviceDisplayType.Phone)
+		if (Globals.DeviceDisplayType == eDeviceType.Phone)
 		{
 			pnlOptions.Children.Add(new AnimatedMenuButton("Print", (Color)Microsoft.Maui.Controls.Application.Current.Resources["CALSAVIK70"], (Color)Microsoft.Maui.Controls.Application.Current.Resources["CALSAVIK70"], (Color)Microsoft.Maui.Controls.Application.Current.Resources["CALSAVIK100"], PrintNow, -1d, null, 60));
-			if (Globals.DeviceDisplayType == (int)Globals.eDeviceDisplayType.Phone)
+			if (Globals.DeviceDisplayType == eDeviceType.Phone)
 			{
 				pnlOptions.Children.Add(new AnimatedMenuButton("Print to PDF", (Color)Microsoft.Maui.Controls.Application.Current.Resources["CALSAVIK70"], (Color)Microsoft.Maui.Controls.Application.Current.Resources["CALSAVIK70"], (Color)Microsoft.Maui.Controls.Application.Current.Resources["CALSAVIK100"], async () =>
 				{

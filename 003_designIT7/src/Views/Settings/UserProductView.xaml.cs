@@ -24,7 +24,7 @@ public partial class UserProductView : ContentView
         }
     }
 
-    private void chkSelectItem_CheckedChanged(object sender, CheckedChangedEventArgs e)
+    private void chkSelectItem_CheckedChanged(object sender, EventArgs<bool> e)
     {
 
         var allChecked = true;
@@ -50,7 +50,7 @@ public partial class UserProductView : ContentView
 
     #region "Constructor"
 
-    public UserProductView(solsaFen.chhCS_Product Product)
+    public UserProductView(solsaFen.calsavikCS_Product Product)
     {
         InitializeComponent();
 

@@ -1,0 +1,25 @@
+using CommunityToolkit.Maui;
+using designIT7.Helpers;
+using designIT7.Services;
+
+namespace designIT7
+{
+    public static class MauiProgram
+    {
+        public static MauiApp CreateMauiApp()
+        {
+            MauiAppBuilder builder = MauiApp.CreateBuilder();
+            builder
+                .UseMauiApp<App>()
+                .UseMauiCommunityToolkit()
+                .ConfigureFonts(fonts =>
+                {
+                    fonts.AddFont("Roboto-Regular.ttf", "Roboto");
+                });
+
+            DependencyService.Register<IImageResize, SkiaImageService>();
+            DependencyService.Register<IImageMetrics, SkiaImageService>();
+            return builder.Build();
+        }
+    }
+}
