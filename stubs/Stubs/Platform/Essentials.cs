@@ -118,7 +118,7 @@ namespace Stubs
 
         public Version Version => Environment.OSVersion.Version;
 
-        public DevicePlatform Platform => DevicePlatform.WinUI;
+        public DevicePlatform Platform => mPhone ? DevicePlatform.Android : DevicePlatform.WinUI;
 
         public DeviceIdiom Idiom => mPhone ? DeviceIdiom.Phone : DeviceIdiom.Desktop;
 

@@ -38,6 +38,7 @@ namespace Stubs
             SetEssential(typeof(Browser), "SetDefault", new StandInLauncher());
             SetEssential(typeof(FilePicker), "SetDefault", new StandInFilePicker());
             DispatcherProvider.SetCurrent(sDispatcher);
+            DependencyService.RegisterSingleton<IFontNamedSizeService>(new StandInNamedSizes());
             typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)
                 .Invoke(null, new object[] { (Func<bool>)(() => !sDispatcher.IsDispatchRequired), (Action<Action>)(a => sDispatcher.Dispatch(a)) });
         }
@@ -199,6 +200,20 @@ namespace Stubs
         }
 
         // The services of the MAUI app, with animations that finish at once (no screen to show them on).
+        // The named font sizes (Default, Small, Large...) of a desktop, in device-independent units.
+        sealed class StandInNamedSizes : IFontNamedSizeService
+        {
+            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+            {
+                return size switch
+                {
+                    NamedSize.Micro => 10, NamedSize.Small => 12, NamedSize.Medium => 16, NamedSize.Large => 20,
+                    NamedSize.Body => 14, NamedSize.Caption => 12, NamedSize.Header => 46, NamedSize.Subtitle => 20, NamedSize.Title => 24,
+                    _ => 14,
+                };
+            }
+        }
+
         sealed class StandInServices : IServiceProvider
         {
             readonly IServiceProvider mInner;
