@@ -1,3 +1,5 @@
+using designIT7.Helpers;
+using FileServer;
 using Stubs;
 
 namespace designIT7.Host
@@ -10,12 +12,14 @@ namespace designIT7.Host
     {
         /// <summary>
         /// Starts the app as a desktop (or as a phone) with its settings and files under the data
-        /// folder; a project file given is opened after the licence is agreed, as on Windows.
+        /// folder, and the local file server at the address the app's setting names; a project
+        /// file given is opened after the licence is agreed, as on Windows.
         /// Call it on the UI thread (inside PlatformStandIn.Run).
         /// </summary>
         public static Window Start(string dataFolder, bool phone = false, string fileToOpen = null)
         {
             PlatformStandIn.Install(dataFolder, phone);
+            LocalFileServer.Start(DITSettings.ServerAddress);
             Globals.FileToOpen = fileToOpen;
             MauiApp mauiApp = MauiProgram.CreateMauiApp();
             return PlatformStandIn.OpenWindow(mauiApp);

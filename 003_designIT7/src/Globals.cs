@@ -35,7 +35,7 @@ namespace designIT7
         public static bool ADVERT_READY_FOR_DISPLAY = false;
         public static bool SHOW_COMMERCIAL_LICENCE = true;
         public static bool COMMERCIAL_LICENCE_ACCEPTED = false;
-        public static string HOME_WEB_PAGE = "";
+        public static string HOME_WEB_PAGE = DITSettings.ServerAddress;
         public static bool PICKER_IS_SHOWING = false;
         public static int DATA_ENTRY_WIDTH = 450;
 
@@ -170,7 +170,8 @@ namespace designIT7
         {
             try
             {
-                return mAppResources.GetString(key) ?? "";
+                string value = mAppResources.GetString(key) ?? "";
+                return value.StartsWith("~/") ? DITSettings.ServerAddress + value.Substring(2) : value;
             }
             catch (MissingManifestResourceException)
             {

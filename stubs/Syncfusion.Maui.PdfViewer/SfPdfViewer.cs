@@ -22,7 +22,8 @@ namespace Syncfusion.Maui.PdfViewer
 
     public class SfPdfViewer : ContentView
     {
-        object mDocumentSource;
+        public static readonly BindableProperty DocumentSourceProperty = BindableProperty.Create(nameof(DocumentSource), typeof(object), typeof(SfPdfViewer), null,
+            propertyChanged: (bindable, oldValue, newValue) => ((SfPdfViewer)bindable).Load(newValue as Stream));
 
         public bool IsOutlineViewVisible { get; set; } = true;
 
@@ -36,12 +37,8 @@ namespace Syncfusion.Maui.PdfViewer
 
         public object DocumentSource
         {
-            get => mDocumentSource;
-            set
-            {
-                mDocumentSource = value;
-                Load(value as Stream);
-            }
+            get => GetValue(DocumentSourceProperty);
+            set => SetValue(DocumentSourceProperty, value);
         }
 
         public void LoadDocument(byte[] bytes)

@@ -118,6 +118,10 @@ namespace designIT7.Helpers
         private const string ShowAdvertKey = "ShowAdvert";
         private static readonly string ShowAdvertDefault = "yes";
 
+        // The web server every address of the app is on (a reset keeps it)
+        private const string ServerAddressKey = "ServerAddress";
+        private static readonly string ServerAddressDefault = "http://127.0.0.1:8089/";
+
         //Supplier Preference
         private const string SuppPrefKey = "SuppPref";
         /// <summary>
@@ -849,6 +853,13 @@ namespace designIT7.Helpers
         }
 
         #endregion ShowAdvert
+
+        public static string ServerAddress
+        {
+            get => Preferences.Get(ServerAddressKey, ServerAddressDefault);
+
+            set => Preferences.Set(ServerAddressKey, value);
+        }
 
         #region SuppPref
 

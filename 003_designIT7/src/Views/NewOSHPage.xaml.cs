@@ -23,9 +23,9 @@ public partial class NewOSHPage : ContentView
 
         // Each button opens its URL in a new SyncPDFNavPage pushed onto this view's Navigation, so
         // the view has to sit inside a navigation stack.
-        var pdfName = "https://timber-docs.example/wp-content/uploads/Quadato-Timber-LVL-H2-Treated-SDS-CW-5292-76.pdf";
-        var pdfName1 = "https://timber-docs.example/wp-content/uploads/Lorsatec_5308024221_SDS_PT-76.pdf";
-        var pdfName2 = "https://timber-docs.example/wp-content/uploads/Lorsatec-Plytie-Live-PT-LVL_88-kg-m3_-17-12-2018.pdf";
+        var pdfName = Globals.GetResourceString("DOCUMENTSURI") + "Quadato-Timber-LVL-H2-Treated-SDS-CW-5292-76.pdf";
+        var pdfName1 = Globals.GetResourceString("DOCUMENTSURI") + "Lorsatec_5308024221_SDS_PT-76.pdf";
+        var pdfName2 = Globals.GetResourceString("DOCUMENTSURI") + "Lorsatec-Plytie-Live-PT-LVL_88-kg-m3_-17-12-2018.pdf";
         // This button wires both Commond and ButtonActionCommand to the same PDF. The action
         // command pushes through Application.Current.MainPage, not this view's Navigation.
         var button4 = new GradientButton
@@ -46,7 +46,7 @@ public partial class NewOSHPage : ContentView
             ButtonActionCommand = (s, e) =>
             {
 
-                Application.Current.MainPage.Navigation.PushAsync(new SyncPDFNavPage("https://timber-docs.example/wp-content/uploads/Quadato-Timber-LVL-H2-Treated-SDS-CW-5292-76.pdf")); // Opens the URL
+                Application.Current.MainPage.Navigation.PushAsync(new SyncPDFNavPage(Globals.GetResourceString("DOCUMENTSURI") + "Quadato-Timber-LVL-H2-Treated-SDS-CW-5292-76.pdf")); // Opens the URL
             }
         };
         SLBtn.Add(button4);
@@ -102,7 +102,7 @@ public partial class NewOSHPage : ContentView
             ButtonActionCommand = (s, e) =>
             {
 
-                Navigation.PushAsync(new SyncPDFNavPage("https://timber-docs.example/wp-content/uploads/meyspan_storage_handling.pdf")); // Opens the URL
+                Navigation.PushAsync(new SyncPDFNavPage(Globals.GetResourceString("DOCUMENTSURI") + "meyspan_storage_handling.pdf")); // Opens the URL
             }
         };
         SLBtn.Add(button3);

@@ -32,7 +32,7 @@ public partial class NewStorageView : ContentView
         // navigation-capable page.
         NewSupport.Clicked += (s, e) => {
 
-            Application.Current.MainPage.Navigation.PushAsync(new SyncPDFNavPage("https://timber-docs.example/wp-content/uploads/meyspan_storage_handling.pdf"));
+            Application.Current.MainPage.Navigation.PushAsync(new SyncPDFNavPage(Globals.GetResourceString("DOCUMENTSURI") + "meyspan_storage_handling.pdf"));
         };
         // The button goes into row 0, the same cell as lblTitle. Because it is added later, it is
         // drawn above the label.

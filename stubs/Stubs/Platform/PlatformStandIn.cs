@@ -1,4 +1,4 @@
-// Stands in for the platform's part of the host (Windows head or phone): Essentials, UI loop, window handlers, animations, dialogs, e-mail, launcher, printing.
+// Stands in for the platform's part of the host (Windows head or phone): Essentials, UI loop, window handlers, web views, animations, dialogs, e-mail, launcher, printing.
 using System.Reflection;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Animations;
@@ -77,10 +77,10 @@ namespace Stubs
             Type alertManager = typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManager");
             object proxy = DispatchProxy.Create(alertManager, typeof(AlertAnswerer));
             typeof(Window).GetProperty("AlertManager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window, proxy);
-            window.DescendantAdded += (s, e) => Enable(e.Element);
+            window.DescendantAdded += (s, e) => Enable(e.Element, context);
             foreach (IVisualTreeElement element in ((IVisualTreeElement)window).GetVisualTreeDescendants())
             {
-                Enable(element as Element);
+                Enable(element as Element, context);
             }
         }
 
@@ -176,11 +176,17 @@ namespace Stubs
             return handler;
         }
 
-        static void Enable(Element element)
+        static void Enable(Element element, IMauiContext context)
         {
             if (element is Page page)
             {
                 page.IsPlatformEnabled = true;
+            }
+            else if (element is WebView webView && webView.Handler == null)
+            {
+                StandInWebViewHandler handler = new StandInWebViewHandler();
+                handler.SetMauiContext(context);
+                webView.Handler = handler;
             }
         }
 

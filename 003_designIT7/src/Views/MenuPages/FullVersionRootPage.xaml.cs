@@ -718,6 +718,7 @@ public partial class FullVersionRootPage : BaseContentPage
                 AvailProdColl.CreateAUSDefaults(DITSettings.ProjectRegion);
                 
             }
+            Globals.ResetAnalysis(DITSettings.CountryEnum, DITSettings.ProjectRegionObject);
 
 
 

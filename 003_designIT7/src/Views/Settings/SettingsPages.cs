@@ -77,7 +77,7 @@ public partial class AboutPage : BaseContentPage
 
     async void Register_Clicked(object sender, EventArgs e)
     {
-        WebView webView = new() { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand, Source = "https://register.example/register_designIT_sITe" };
+        WebView webView = new() { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand, Source = Globals.GetResourceString("REGISTERURI") };
         ContentPage contentPage = new ContentPage
         {
             Content = webView
