@@ -1,0 +1,175 @@
+using System.Reflection;
+using designIT7.Helpers;
+using designIT7.Host;
+using designIT7.Views;
+using designIT7.Views.MenuPages;
+using designIT7.Views.MenuPagesPhone;
+using Microsoft.Maui.Controls;
+using Stubs;
+using Syncfusion.Maui.PdfViewer;
+using Xunit;
+
+namespace designIT7.Tests.Jobs
+{
+    /// <summary>
+    /// Settings, user products, About, literature, installation details, documents and web pages,
+    /// driven from the start as a user would, with the local file server the host starts.
+    /// </summary>
+    [Collection("App")]
+    public class SettingsAndInformationTests
+    {
+        readonly string mData = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
+        Window mWindow;
+
+        Page Showing => AppHost.ShowingPage(mWindow);
+
+        // The desktop start: agree to the licence and close What's New.
+        async Task<FullVersionRootPage> StartDesktop(string country = null)
+        {
+            PlatformStandIn.Install(mData);
+            DITSettings.Country = country ?? "";
+            mWindow = AppHost.Start(mData);
+            FullVersionRootPage root = (FullVersionRootPage)Showing;
+            root.FindByName<Button>("btnAgree").SendClicked();
+            await Until(() => PlatformStandIn.OpenPopups.Count > 0);
+            Press(PlatformStandIn.OpenPopups[0], "Close");
+            await Until(() => !root.FindByName<View>("absLicence").IsVisible);
+            return root;
+        }
+
+        // The phone start with a country stored: agree on the licence page, the phone menu follows.
+        async Task<PhoneRootPage> StartPhone(string country)
+        {
+            PlatformStandIn.Install(mData, true);
+            DITSettings.Country = country;
+            mWindow = AppHost.Start(mData, true);
+            Showing.FindByName<Button>("btnAgree").SendClicked();
+            await Until(() => Showing is PhoneRootPage);
+            return (PhoneRootPage)Showing;
+        }
+
+        static async Task Until(Func<bool> done)
+        {
+            for (int i = 0; i < 500 && !done(); i++)
+            {
+                await Task.Delay(10);
+            }
+            Assert.True(done(), "timed out: " + string.Join(" | ", PlatformStandIn.Asked));
+        }
+
+        static T Find<T>(Element root, Func<T, bool> which = null) where T : Element
+        {
+            return ((IVisualTreeElement)root).GetVisualTreeDescendants().OfType<T>().First(which ?? (_ => true));
+        }
+
+        static void Press(Element root, string text)
+        {
+            Find<Button>(root, b => b.Text == text).SendClicked();
+        }
+
+        static void Tap(View view)
+        {
+            MethodInfo sendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic);
+            sendTapped.Invoke(view.GestureRecognizers.OfType<TapGestureRecognizer>().First(), new object[] { view, null });
+        }
+
+        // The specifier's name, business and e-mail, which the settings require.
+        static void EnterSpecifier(Page settings)
+        {
+            string[] values = { "Ann Lee", "Lee Framing", "ann@lee.example" };
+            List<Entry> mandatory = ((IVisualTreeElement)settings).GetVisualTreeDescendants().OfType<Entry>().Where(e => e.Placeholder == "Mandatory Field").ToList();
+            for (int i = 0; i < values.Length; i++)
+            {
+                mandatory[i].Text = values[i];
+            }
+        }
+
+        // The calculator's entry of an input field.
+        static CustomControls.calsavikEntry InputOf(Page screen, string id)
+        {
+            return Find<CustomControls.calsavikEntry>(screen, e => e.calsavikInputFld?.ID == id);
+        }
+
+        // A handler the menu wires to its button, as the button's Clicked runs it.
+        static void Click(object page, string handler)
+        {
+            page.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { page, EventArgs.Empty });
+        }
+
+        [Fact]
+        public void DesktopSettingsAreStoredAndTheNextProjectIsDesignedWithThem()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                FullVersionRootPage root = await StartDesktop();
+                Tap(root.FindByName<Label>("lblSettings"));
+                await Until(() => Showing is Views.Settings.FullScreenSettingsPage);
+                Page settings = Showing;
+                EnterSpecifier(settings);
+                Picker wind = Find<Picker>(settings, p => p.ItemsSource is IEnumerable<solsaFen.calsavikCS_WindClass>);
+                wind.SelectedIndex = wind.Items.Count - 1;
+                string chosen = ((solsaFen.calsavikCS_WindClass)wind.SelectedItem).Id;
+                Press(settings, "Save");
+                await Until(() => Showing == root);
+
+                Assert.Equal(chosen, DITSettings.ProjectWindClassNZ);
+                Assert.Contains("Ann Lee", File.ReadAllText(Path.Combine(mData, "preferences.json")));
+                Tap(root.FindByName<Label>("lblNewDITHouses"));
+                await Until(() => Globals.CurrentJobElement.CurrentJob != null);
+                Assert.Equal(chosen, Globals.CurrentJobElement.CurrentJob.ProjectWindClass.Id);
+                Assert.Equal("Ann Lee", Globals.CurrentJobElement.CurrentJob.SpecifierName);
+            });
+        }
+
+        [Fact]
+        public void PhoneRoofPitchSettingIsTheNextRafterCalculationsPitch()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                PhoneRootPage menu = await StartPhone("New Zealand");
+                Click(menu, "SettingsClicked");
+                await Until(() => Showing is Views.Settings.Phone.PhoneSettingsPage);
+                Page settings = Showing;
+                EnterSpecifier(settings);
+                Press(settings, "Next");
+                Find<Entry>(Find<Views.Settings.GeneralSettingsView>(settings)).Text = "35";
+                Press(settings, "Save");
+                await Until(() => Showing == menu);
+
+                Assert.Equal("35", DITSettings.RoofPitch);
+                Click(menu, "RafterClicked");
+                await Until(() => Showing is SimpleContentPage);
+                Assert.Equal("35", InputOf(Showing, "ROOF_PITCH").Text);
+            });
+        }
+    
+        [Fact]
+        public void UserProductSwitchedOffIsNoLongerOfferedToTheCalculators()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                PhoneRootPage menu = await StartPhone("New Zealand");
+                Click(menu, "SettingsClicked");
+                await Until(() => Showing is Views.Settings.Phone.PhoneSettingsPage);
+                Page settings = Showing;
+                EnterSpecifier(settings);
+                Press(settings, "Next");
+                Press(settings, "Products");
+                await Until(() => Showing is UserProductPageSingle);
+                Page products = Showing;
+                products.FindByName<Picker>("cmbProduct").SelectedItem = "hySPAN";
+                Find<CheckBox>(Find<CustomControls.CustomCheckBox>(products, c => c.DefaultText == "Use")).IsChecked = false;
+                await products.Navigation.PopAsync();
+                Press(settings, "Save");
+                await Until(() => Showing == menu);
+
+                Assert.Contains("HYSPAN|False", DITSettings.AvailProdsNZ);
+                Click(menu, "RafterClicked");
+                await Until(() => Showing is SimpleContentPage);
+                solsaFen.calsavikColl_Products offered = ((SimpleContentPage)Showing).ViewModel.ScreenObj.Analysis.ProductCollection;
+                Assert.False(offered.ItemByIDorDescription("hySPAN", true, false).Visible);
+                Assert.True(offered.ItemByIDorDescription("hyJOIST", true, false).Visible);
+            });
+        }
+    }
+}
