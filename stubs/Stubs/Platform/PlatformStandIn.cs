@@ -22,12 +22,16 @@ namespace Stubs
 
         public static IReadOnlyList<Popup> OpenPopups => PopupExtensions.sOpen;
 
+        // Every page the web views loaded, with the outcome ("address Success").
+        public static List<string> Browsed { get; } = new List<string>();
+
         public static void Install(string dataFolder, bool phone = false)
         {
             DataFolder = Path.GetFullPath(dataFolder);
             Directory.CreateDirectory(DataFolder);
             sAnswers.Clear();
             Asked.Clear();
+            Browsed.Clear();
             SetEssential(typeof(Preferences), "SetDefault", new FilePreferences(Path.Combine(DataFolder, "preferences.json")));
             SetEssential(typeof(DeviceInfo), "SetCurrent", new StandInDeviceInfo(phone));
             SetEssential(typeof(DeviceDisplay), "SetCurrent", new StandInDeviceDisplay(phone));

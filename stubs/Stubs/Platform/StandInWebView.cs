@@ -70,7 +70,9 @@ namespace Stubs
             }
             view.CanGoBack = mIndex > 0;
             view.CanGoForward = mIndex < mHistory.Count - 1;
-            view.Navigated(navigation, url, loaded ? WebNavigationResult.Success : WebNavigationResult.Failure);
+            WebNavigationResult result = loaded ? WebNavigationResult.Success : WebNavigationResult.Failure;
+            PlatformStandIn.Browsed.Add(url + " " + result);
+            view.Navigated(navigation, url, result);
         }
 
         // An address on this machine answers; any other one fails as it would with no outside network.

@@ -54,7 +54,7 @@ namespace designIT7.Tests.Jobs
             {
                 await Task.Delay(10);
             }
-            Assert.True(done(), "timed out: " + string.Join(" | ", PlatformStandIn.Asked));
+            Assert.True(done(), "timed out: " + string.Join(" | ", PlatformStandIn.Asked.Concat(PlatformStandIn.Browsed)));
         }
 
         static T Find<T>(Element root, Func<T, bool> which = null) where T : Element
@@ -169,6 +169,54 @@ namespace designIT7.Tests.Jobs
                 solsaFen.calsavikColl_Products offered = ((SimpleContentPage)Showing).ViewModel.ScreenObj.Analysis.ProductCollection;
                 Assert.False(offered.ItemByIDorDescription("hySPAN", true, false).Visible);
                 Assert.True(offered.ItemByIDorDescription("hyJOIST", true, false).Visible);
+            });
+        }
+    
+        [Fact]
+        public void AboutLinksOpenTheLocalServerPagesAndTheMailer()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                PhoneRootPage menu = await StartPhone("New Zealand");
+                menu.ToolbarItems.First(t => t.IconImageSource.ToString().Contains("about.png")).Command.Execute(null);
+                await Until(() => Showing is Views.Settings.AboutPage);
+                Page about = Showing;
+                PlatformStandIn.Browsed.Clear();
+                Tap(about.FindByName<Label>("lblWeb"));
+                await Until(() => PlatformStandIn.Browsed.Count == 1);
+                await about.Navigation.PopAsync();
+                Press(about, "Register");
+                await Until(() => PlatformStandIn.Browsed.Count == 2);
+                await about.Navigation.PopAsync();
+                Tap(about.FindByName<Label>("lblEmail"));
+
+                Assert.Equal(new[] { DITSettings.ServerAddress + " Success", DITSettings.ServerAddress + "register.html Success" }, PlatformStandIn.Browsed);
+                Assert.StartsWith("http://127.0.0.1:", DITSettings.ServerAddress);
+                string mail = Directory.GetFiles(Path.Combine(mData, "Outbox"), "message.txt", SearchOption.AllDirectories).Single();
+                Assert.Contains("To: support@home.example", File.ReadAllLines(mail));
+            });
+        }
+
+        [Fact]
+        public void ResetClearsTheSettingsAndAsksForTheAgreementAgain()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                FullVersionRootPage root = await StartDesktop();
+                DITSettings.SpecifierName = "Ann Lee";
+                MenuFlyoutItem webHoles = (MenuFlyoutItem)root.MenuBarItems.First(m => m.Text == "Tools").First(i => ((MenuFlyoutItem)i).Text == "Web Holes");
+                ((IMenuItemController)webHoles).Activate();
+                await Until(() => Showing is SimpleContentPage);
+                Showing.ToolbarItems.First(t => t.IconImageSource.ToString().Contains("about.png")).Command.Execute(null);
+                await Until(() => Showing is Views.Settings.AboutPage);
+                PlatformStandIn.Answer("Yes");
+                Press(Showing, "Reset");
+                await Until(() => Showing != root && Showing is FullVersionRootPage);
+
+                Assert.Contains("Are you sure? This will re-start the app.", PlatformStandIn.Asked.Single());
+                Assert.True(Showing.FindByName<View>("absLicence").IsVisible);
+                Assert.Equal("", DITSettings.SpecifierName);
+                Assert.Equal(DateTime.MinValue, DITSettings.LastAgreeDate);
             });
         }
     }
