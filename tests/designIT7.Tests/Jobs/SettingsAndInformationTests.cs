@@ -219,5 +219,52 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(DateTime.MinValue, DITSettings.LastAgreeDate);
             });
         }
+    
+        [Fact]
+        public void LiteratureIsDownloadedFromTheServerViewedAndRemoved()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                FullVersionRootPage root = await StartDesktop();
+                Tap(root.FindByName<Label>("lblLiterature"));
+                await Until(() => Showing is Views.Literature.NewLiteraturePage);
+                Page literature = Showing;
+                Views.Literature.DownloadsView downloads = literature.FindByName<Views.Literature.DownloadsView>("mDownloads");
+                PlatformStandIn.Answer("Yes");
+                Press(downloads, "Download all");
+                await Until(() => downloads.FindByName<Button>("btnDownload").Text == "None to download");
+
+                string folder = Globals.GetDownloadsFolder().FullName;
+                Assert.Equal(3, Directory.GetFiles(folder, "*.pdf").Length);
+                Assert.All(((ViewModels.DownLoadsViewModel)downloads.BindingContext).Items, item => Assert.True(item.DownLoaded));
+                ListView library = Find<ListView>(literature, l => l.IsGroupingEnabled);
+                library.SelectedItem = ((IEnumerable<Models.LiteratureItemSubGroup>)library.ItemsSource).First().First();
+                Assert.True(Find<SfPdfViewer>(literature).PageCount > 0);
+
+                PlatformStandIn.Answer("Yes");
+                Press(downloads, "Remove all");
+                await Until(() => downloads.FindByName<Button>("btnDownload").Text == "Download all");
+                Assert.Empty(Directory.GetFiles(folder, "*.pdf"));
+            });
+        }
+
+        [Fact]
+        public void DownloadWithTheServerDownTakesTheCodesMessage()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                FullVersionRootPage root = await StartDesktop();
+                FileServer.LocalFileServer.Stop();
+                Tap(root.FindByName<Label>("lblLiterature"));
+                await Until(() => Showing is Views.Literature.NewLiteraturePage);
+                Views.Literature.DownloadsView downloads = Showing.FindByName<Views.Literature.DownloadsView>("mDownloads");
+                PlatformStandIn.Answer("Yes");
+                Press(downloads, "Download all");
+                await Until(() => PlatformStandIn.Asked.Count == 2);
+
+                Assert.Contains("The designIT server cannot be reached", PlatformStandIn.Asked[1]);
+                Assert.Empty(Directory.GetFiles(Globals.GetDownloadsFolder().FullName));
+            });
+        }
     }
 }
