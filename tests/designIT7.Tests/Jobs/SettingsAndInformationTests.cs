@@ -90,6 +90,12 @@ namespace designIT7.Tests.Jobs
             return Find<CustomControls.calsavikEntry>(screen, e => e.calsavikInputFld?.ID == id);
         }
 
+        // What the window does with the page showing: lays it out at the window's size.
+        static void LayOut(Page page, double width = 1920, double height = 1080)
+        {
+            page.Layout(new Rect(0, 0, width, height));
+        }
+
         // A handler the menu wires to its button, as the button's Clicked runs it.
         static void Click(object page, string handler)
         {
@@ -264,6 +270,30 @@ namespace designIT7.Tests.Jobs
 
                 Assert.Contains("The designIT server cannot be reached", PlatformStandIn.Asked[1]);
                 Assert.Empty(Directory.GetFiles(Globals.GetDownloadsFolder().FullName));
+            });
+        }
+    
+        [Fact]
+        public void InstallationDetailIsDrawnAndTheProductInformationShown()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                FullVersionRootPage root = await StartDesktop();
+                Tap(root.FindByName<Label>("lblInstallDetails"));
+                await Until(() => Showing is Views.InstallationNotes.DetailsPage);
+                Page details = Showing;
+                LayOut(details);
+                CollectionView list = Find<CollectionView>(details);
+                solsaFen.Results.calsavikCS_InstallationNote note = ((IEnumerable<solsaFen.Results.calsavikCS_InstallationNote>)list.ItemsSource).First();
+                list.SelectedItem = note;
+                CustomControls.InteractiveSvg drawing = Find<CustomControls.InteractiveSvg>(details);
+                SkiaSharp.SKImage picture = Find<SkiaSharp.Views.Maui.Controls.SKCanvasView>(drawing).Snapshot();
+
+                Assert.EndsWith(Path.GetFileNameWithoutExtension(note.ImageName) + ".svg", drawing.ResourceId);
+                Assert.NotNull(picture);
+                details.ToolbarItems.Single(t => t.IconImageSource.ToString().Contains("ijoistinfo.png")).Command.Execute(null);
+                await Until(() => Showing is Views.InstallationNotes.ProductInfoPage);
+                Assert.Contains("I-joists", ((IVisualTreeElement)Showing).GetVisualTreeDescendants().OfType<Label>().Select(l => l.Text));
             });
         }
     }
