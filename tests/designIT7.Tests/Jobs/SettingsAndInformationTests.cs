@@ -296,5 +296,70 @@ namespace designIT7.Tests.Jobs
                 Assert.Contains("I-joists", ((IVisualTreeElement)Showing).GetVisualTreeDescendants().OfType<Label>().Select(l => l.Text));
             });
         }
+    
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void HealthAndSafetyDocumentOpensFromTheServer(bool phone)
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                if (phone)
+                {
+                    Click(await StartPhone("New Zealand"), "HealthAndSafetyClicked");
+                    await Until(() => Showing is OHSPage);
+                }
+                else
+                {
+                    Tap((await StartDesktop()).FindByName<Label>("lblInformation"));
+                    await Until(() => Showing is NewInformationView);
+                }
+                Tap(Find<Border>(Find<GradientButton>(Showing)));
+                await Until(() => Showing is Views.PDFViews.SyncPDFNavPage);
+                SfPdfViewer viewer = Find<SfPdfViewer>(Showing);
+                await Until(() => viewer.PageCount > 0);
+            });
+        }
+    
+        [Fact]
+        public void DocumentMissingOnTheServerTakesTheCodesMessage()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                Tap((await StartDesktop()).FindByName<Label>("lblInformation"));
+                await Until(() => Showing is NewInformationView);
+                DITSettings.ServerAddress += "missing/";
+                Press(Showing, "Storage And Handling View");
+                await Until(() => PlatformStandIn.Asked.Count > 0);
+
+                Assert.StartsWith("Alert 'Error in PdfViewerViewModel': Response status code does not indicate success: 404", PlatformStandIn.Asked.Single());
+                Assert.Equal(0, Find<SfPdfViewer>(Showing).PageCount);
+            });
+        }
+
+        [Fact]
+        public void BrowserPaneGoesHomeBackAndToTheAddressTyped()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                FullVersionRootPage root = await StartDesktop();
+                string home = DITSettings.ServerAddress;
+                Entry address = root.FindByName<Entry>("txtAddressBar");
+                LayOut(root);
+                LayOut(root, 1600, 900);
+                await Until(() => address.Text == home);
+                PlatformStandIn.Browsed.Clear();
+                address.Text = home + "register.html";
+                address.SendCompleted();
+                await Until(() => PlatformStandIn.Browsed.Contains(home + "register.html Success"));
+                Press(root, "Back");
+                await Until(() => address.Text == home);
+                Press(root, "Refresh");
+                Press(root, "Home");
+                await Until(() => PlatformStandIn.Browsed.Count == 4);
+
+                Assert.Equal(new[] { home + "register.html", home, home, home }.Select(u => u + " Success"), PlatformStandIn.Browsed);
+            });
+        }
     }
 }
