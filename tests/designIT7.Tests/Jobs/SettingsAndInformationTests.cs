@@ -361,5 +361,24 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(new[] { home + "register.html", home, home, home }.Select(u => u + " Success"), PlatformStandIn.Browsed);
             });
         }
+    
+        [Fact]
+        public void AgreeingAgainAfterAnIdleNightFetchesTheNewAdvert()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                await StartPhone("New Zealand");
+                ((IWindow)mWindow).Stopped();
+                DITSettings.LastAgreeDate = DateTime.Now.AddHours(-9);
+                ((IWindow)mWindow).Resumed();
+                await Until(() => Showing is DITLicencePage);
+                Press(Showing, "I Agree");
+                string advert = Path.Combine(Globals.GetDownloadsFolder().FullName, "advertisement.svg");
+                await Until(() => File.Exists(advert) && Globals.ADVERT_READY_FOR_DISPLAY);
+
+                Assert.Contains("for NZ", File.ReadAllText(advert));
+                Assert.Equal("2026-12-01", DITSettings.AdvertVersion);
+            });
+        }
     }
 }
