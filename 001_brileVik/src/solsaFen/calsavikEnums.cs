@@ -220,7 +220,8 @@ namespace solsaFen
         None = 0,
         SDGroup = 1,
         Treatment = 2,
-        Both = 3
+        Both = 3,
+        Sections = 4
     }
 
     public enum calsavikEnumAlignment

@@ -79,7 +79,7 @@ namespace solsaFen
             SDGroupSelected = SDGroupDefault;
             TDDefault = TDList.FirstOrDefault();
             TDSelected = TDDefault;
-            UserSelectionOption = UserSelectsSD ? (UserSelectsTD ? eUserSelectionOption.Both : eUserSelectionOption.SDGroup) : (UserSelectsTD ? eUserSelectionOption.Treatment : eUserSelectionOption.None);
+            UserSelectionOption = UserSelectsSD ? (UserSelectsTD ? eUserSelectionOption.Both : eUserSelectionOption.SDGroup) : (UserSelectsTD ? eUserSelectionOption.Treatment : calsavikCS_Data.Bool(p, "SIZES") ? eUserSelectionOption.Sections : eUserSelectionOption.None);
             foreach (XElement g in p.Elements("GWP"))
                 CarbonFactors[calsavikCS_Data.Str(g, "TREATMENT")] = new double[] { calsavikCS_Data.Dbl(g, "FOSSIL"), calsavikCS_Data.Dbl(g, "BIOGENIC") };
             foreach (XElement s in p.Elements("SECTION"))
@@ -399,10 +399,10 @@ namespace solsaFen
                 ?? list.FirstOrDefault(p => string.Equals(p.ProductDescription, IdOrDescription, cmp));
         }
 
-        /// <summary>The visible products a user can set preferences for, in menu order.</summary>
+        /// <summary>The menu products a user can set preferences for (switched off or not), in menu order.</summary>
         public IEnumerable<calsavikCS_Product> ProductsForPreferences()
         {
-            return this.Where(p => p.Visible && p.DisplayInMenu).OrderBy(p => p.MenuGroup ?? "");
+            return this.Where(p => p.DisplayInMenu).OrderBy(p => p.MenuGroup ?? "");
         }
     }
 

@@ -149,35 +149,50 @@ namespace designIT7.Tests.Jobs
             });
         }
     
-        [Fact]
-        public void UserProductSwitchedOffIsNoLongerOfferedToTheCalculators()
+        [Theory]
+        [InlineData(false, "MEYSPAN13")]
+        [InlineData(true, "hySPAN")]
+        public void UserProductSwitchedOffIsNoLongerOfferedToTheCalculators(bool phone, string product)
         {
             PlatformStandIn.Run(async () =>
             {
-                PhoneRootPage menu = await StartPhone("New Zealand");
-                Click(menu, "SettingsClicked");
-                await Until(() => Showing is Views.Settings.Phone.PhoneSettingsPage);
-                Page settings = Showing;
-                EnterSpecifier(settings);
-                Press(settings, "Next");
-                Press(settings, "Products");
-                await Until(() => Showing is UserProductPageSingle);
+                PlatformStandIn.Install(mData, phone);
+                DITSettings.ProjectRegion = "VIC";
+                Page settings;
+                if (phone)
+                {
+                    Click(await StartPhone("New Zealand"), "SettingsClicked");
+                    await Until(() => Showing is Views.Settings.Phone.PhoneSettingsPage);
+                    settings = Showing;
+                    EnterSpecifier(settings);
+                    Press(settings, "Next");
+                    Press(settings, "Products");
+                    await Until(() => Showing is UserProductPageSingle);
+                    Showing.FindByName<Picker>("cmbProduct").SelectedItem = product;
+                }
+                else
+                {
+                    Tap((await StartDesktop("Australia")).FindByName<Label>("lblSettings"));
+                    await Until(() => Showing is Views.Settings.FullScreenSettingsPage);
+                    settings = Showing;
+                    EnterSpecifier(settings);
+                    Press(settings, "Product selection");
+                    await Until(() => Showing is TabbedUserProductPage);
+                }
                 Page products = Showing;
-                products.FindByName<Picker>("cmbProduct").SelectedItem = "hySPAN";
-                Find<CheckBox>(Find<CustomControls.CustomCheckBox>(products, c => c.DefaultText == "Use")).IsChecked = false;
+                Views.Settings.UserProductView choice = Find<Views.Settings.UserProductView>(products, v => v.ViewModel.ProductDescription == product);
+                Find<CheckBox>(Find<CustomControls.CustomCheckBox>(choice, c => c.DefaultText == "Use")).IsChecked = false;
                 await products.Navigation.PopAsync();
                 Press(settings, "Save");
-                await Until(() => Showing == menu);
+                await Until(() => Showing is not Views.Settings.FullScreenSettingsPage and not Views.Settings.Phone.PhoneSettingsPage);
 
-                Assert.Contains("HYSPAN|False", DITSettings.AvailProdsNZ);
-                Click(menu, "RafterClicked");
-                await Until(() => Showing is SimpleContentPage);
-                solsaFen.calsavikColl_Products offered = ((SimpleContentPage)Showing).ViewModel.ScreenObj.Analysis.ProductCollection;
-                Assert.False(offered.ItemByIDorDescription("hySPAN", true, false).Visible);
-                Assert.True(offered.ItemByIDorDescription("hyJOIST", true, false).Visible);
+                Assert.Contains(product.ToUpper() + "|False", phone ? DITSettings.AvailProdsNZ : DITSettings.AvailProdsAus);
+                solsaFen.calsavikColl_Products offered = Globals.CurrentJobElement.CurrentAnalysis.ProductCollection;
+                Assert.False(offered.ItemByIDorDescription(product, true, false).Visible);
+                Assert.Contains(offered.ProductsForPreferences(), p => p.ProductId == product.ToUpper() || p.ProductDescription == product);
             });
         }
-    
+
         [Fact]
         public void AboutLinksOpenTheLocalServerPagesAndTheMailer()
         {
