@@ -121,7 +121,6 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(chosen, DITSettings.ProjectWindClassNZ);
                 Assert.Contains("Ann Lee", File.ReadAllText(Path.Combine(mData, "preferences.json")));
                 Tap(root.FindByName<Label>("lblNewDITHouses"));
-                await Until(() => Globals.CurrentJobElement.CurrentJob != null);
                 Assert.Equal(chosen, Globals.CurrentJobElement.CurrentJob.ProjectWindClass.Id);
                 Assert.Equal("Ann Lee", Globals.CurrentJobElement.CurrentJob.SpecifierName);
             });
@@ -148,7 +147,7 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal("35", InputOf(Showing, "ROOF_PITCH").Text);
             });
         }
-    
+
         [Theory]
         [InlineData(false, "MEYSPAN13")]
         [InlineData(true, "hySPAN")]
@@ -240,7 +239,7 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(DateTime.MinValue, DITSettings.LastAgreeDate);
             });
         }
-    
+
         [Fact]
         public void LiteratureIsDownloadedFromTheServerViewedAndRemoved()
         {
@@ -287,7 +286,7 @@ namespace designIT7.Tests.Jobs
                 Assert.Empty(Directory.GetFiles(Globals.GetDownloadsFolder().FullName));
             });
         }
-    
+
         [Fact]
         public void InstallationDetailIsDrawnAndTheProductInformationShown()
         {
@@ -311,7 +310,7 @@ namespace designIT7.Tests.Jobs
                 Assert.Contains("I-joists", ((IVisualTreeElement)Showing).GetVisualTreeDescendants().OfType<Label>().Select(l => l.Text));
             });
         }
-    
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -335,7 +334,7 @@ namespace designIT7.Tests.Jobs
                 await Until(() => viewer.PageCount > 0);
             });
         }
-    
+
         [Fact]
         public void DocumentMissingOnTheServerTakesTheCodesMessage()
         {
@@ -376,7 +375,7 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(new[] { home + "register.html", home, home, home }.Select(u => u + " Success"), PlatformStandIn.Browsed);
             });
         }
-    
+
         [Fact]
         public void AgreeingAgainAfterAnIdleNightFetchesTheNewAdvert()
         {
