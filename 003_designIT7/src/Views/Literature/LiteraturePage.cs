@@ -59,6 +59,7 @@ namespace designIT7.Views.Literature
 			Constraint.Constant(0);
 
 			root.Children.Add(literatureListView);
+			root.Children.Add(new DownloadsView());
 			Content = root;
 			
 		}
