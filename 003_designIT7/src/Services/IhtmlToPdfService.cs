@@ -15,6 +15,8 @@ namespace designIT7.Services
         {
             try
             {
+                // The conversion finishes after the call returns, as a platform's does.
+                await Task.Yield();
                 string body = Regex.Replace(html ?? "", "<(style|script)[^>]*>.*?</\\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
                 body = Regex.Replace(body, "<(br|/p|/h[1-6]|/tr|hr)[^>]*>", "\n", RegexOptions.IgnoreCase);
                 body = Regex.Replace(body, "</t[dh]>", "  ", RegexOptions.IgnoreCase);

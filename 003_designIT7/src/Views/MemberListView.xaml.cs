@@ -21,6 +21,8 @@ public partial class MemberListView : ContentView
 	{
 		InitializeComponent();
         ViewModel = new ViewModels.MemberListViewModel(this, DoPerformRefreash);
+        ViewModel.OpenDesign += DoOpenDesign;
+        ViewModel.RemoveDesign += DoRemoveDesign;
         BindingContext = ViewModel;
         stckUseFastMenu.IsVisible = Globals.CurrentUser.ShowFastMenu;
 	}

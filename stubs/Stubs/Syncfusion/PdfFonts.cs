@@ -31,6 +31,11 @@ namespace Syncfusion.Pdf.Graphics
 
         public static string Register(byte[] font)
         {
+            // PdfSharpCore holds one font per name: a font named as a system face is that face.
+            if (new[] { "Liberation Sans", "DejaVu Sans" }.Any(f => font.AsSpan().IndexOf(System.Text.Encoding.BigEndianUnicode.GetBytes(f)) >= 0))
+            {
+                return "Arial";
+            }
             string name = "Embedded" + Convert.ToHexString(SHA256.HashData(font), 0, 8);
             lock (sPrivate)
             {

@@ -67,7 +67,7 @@ namespace CommunityToolkit.Maui.Storage
         }
     }
 
-    // No dialog here: the file goes where the caller proposes, as a user accepting the proposal would.
+    // The save dialog: a scripted answer gives the path (null: cancel); unanswered, the file goes where the caller proposes.
     public sealed class FileSaver : IFileSaver
     {
         public static IFileSaver Default { get; } = new FileSaver();
@@ -76,8 +76,12 @@ namespace CommunityToolkit.Maui.Storage
         {
             try
             {
-                Directory.CreateDirectory(initialPath);
-                string path = Path.Combine(initialPath, fileName);
+                string path = Stubs.PlatformStandIn.Ask("Save file: " + fileName, Path.Combine(initialPath, fileName));
+                if (path == null)
+                {
+                    return new FileSaverResult(null, new OperationCanceledException("The save was cancelled."));
+                }
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
                 using (FileStream fs = File.Create(path))
                 {
                     await stream.CopyToAsync(fs, cancellationToken);

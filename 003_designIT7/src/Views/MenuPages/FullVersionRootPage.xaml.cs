@@ -734,15 +734,27 @@ public partial class FullVersionRootPage : BaseContentPage
                 }
                 var recentfiles = Globals.GetRecentFiles(whichSystem);
 
-
-                await Globals.OpenProject(Globals.FileToOpen, whichSystem, recentfiles);
+                // A commercial project file passes the commercial licence as New and Open do.
+                if (whichSystem == solsaFen.calsavikEnumSystem.COMMERCIAL && Globals.SHOW_COMMERCIAL_LICENCE)
+                {
+                    if (!(await Application.Current.MainPage.ShowPopupAsync(new LicencePopup(true, true)) is true))
+                    {
+                        return;
+                    }
+                    Globals.SHOW_COMMERCIAL_LICENCE = false;
+                    Globals.COMMERCIAL_LICENCE_ACCEPTED = true;
+                }
+                if (!await Globals.OpenProject(Globals.FileToOpen, whichSystem, recentfiles))
+                {
+                    return;
+                }
                 if (Globals.DevicePlatform == DevicePlatform.Android)
                 {
                     await Navigation.PopModalAsync();
                 }
                 else
                 {
-                    await Navigation.PopAsync();
+                    await Navigation.PushAsync(new NewDesktopProjectPage(whichSystem));
                 }
             }
         }

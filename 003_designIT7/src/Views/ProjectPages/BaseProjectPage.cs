@@ -216,6 +216,14 @@ namespace designIT7.Views.ProjectPages
                     return retVal;
                 }
                 sstr = Globals.CurrentJobElement.FullFileName;
+                // A phone names a new project on its own page, which saves it in the project folder.
+                if (Globals.DevicePlatform == DevicePlatform.Android && string.IsNullOrEmpty(sstr))
+                {
+                    AndroidSaveProjectPage pg = new AndroidSaveProjectPage(Globals.CurrentJobElement.CurrentJob.ProjectName ?? "");
+                    pg.ProjectSaved += Pg_ProjectSaved;
+                    await Navigation.PushAsync(pg);
+                    return false;
+                }
                 if (string.IsNullOrEmpty(sstr))
                 {
                     if (!string.IsNullOrEmpty(Globals.CurrentJobElement.CurrentJob.ProjectName))
