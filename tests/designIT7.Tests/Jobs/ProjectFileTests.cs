@@ -1,0 +1,491 @@
+using System.Reflection;
+using designIT7.CustomControls;
+using designIT7.Helpers;
+using designIT7.Host;
+using designIT7.Models;
+using designIT7.Views;
+using designIT7.Views.MenuPages;
+using designIT7.Views.MenuPagesPhone;
+using designIT7.Views.ProjectPages;
+using Microsoft.Maui.Controls;
+using Newtonsoft.Json.Linq;
+using solsaFen.Members;
+using Stubs;
+using Syncfusion.Maui.ListView;
+using Xunit;
+
+namespace designIT7.Tests.Jobs
+{
+    /// <summary>
+    /// The project-file jobs (issue 10) driven as a user drives them, from the host's start.
+    /// </summary>
+    [Collection("App")]
+    public class ProjectFileTests
+    {
+        #region Driving the app
+
+        static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
+
+        static Page Showing => AppHost.ShowingPage(Application.Current.Windows[0]);
+
+        static calsavikCS_Job Job => Globals.CurrentJobElement.CurrentJob;
+
+        static void Settle()
+        {
+            for (int i = 0; i < 10; i++)
+            {
+                PlatformStandIn.DoEvents();
+                Thread.Sleep(2);
+            }
+        }
+
+        static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 500 && !done(); i++)
+            {
+                Settle();
+            }
+        }
+
+        // A user leaving an entry after typing in it.
+        static void Type(Entry entry, string text)
+        {
+            ((IView)entry).IsFocused = true;
+            entry.Text = text;
+            ((IView)entry).IsFocused = false;
+            Settle();
+        }
+
+        static void Press(Button button)
+        {
+            button.SendClicked();
+            Settle();
+        }
+
+        static void Press(Element root, string text)
+        {
+            Press(root.GetVisualTreeDescendants().OfType<Button>().First(b => b.Text?.Trim() == text && b.IsEnabled));
+        }
+
+        static void Press(ImageButton button)
+        {
+            ((IButtonController)button).SendClicked();
+            Settle();
+        }
+
+        static void Choose(MenuItem item)
+        {
+            ((IMenuItemController)item).Activate();
+            Settle();
+        }
+
+        static void Menu(Page page, string text)
+        {
+            Choose(page.MenuBarItems.SelectMany(m => m.OfType<MenuFlyoutItem>()).First(i => i.Text == text));
+        }
+
+        static void Tap(View view)
+        {
+            MethodInfo send = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            send.Invoke(view.GestureRecognizers.OfType<TapGestureRecognizer>().First(), new object[] { view, null });
+            Settle();
+        }
+
+        // The row a list shows for an item (the list's own cells, as a screen would realise them).
+        static View Row(Microsoft.Maui.Controls.ListView list, int index)
+        {
+            return ((ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[index]).View;
+        }
+
+        static ImageButton RowButton(View row, string image)
+        {
+            return row.GetVisualTreeDescendants().OfType<ImageButton>().First(b => ((FileImageSource)b.Source).File == image);
+        }
+
+        // What a new process holds before the host starts it.
+        static void NewProcess(string data, bool phone)
+        {
+            PlatformStandIn.Install(data, phone);
+            Globals.CurrentJobElement = new JobElement();
+            Globals.SHOW_COMMERCIAL_LICENCE = true;
+            Globals.COMMERCIAL_LICENCE_ACCEPTED = false;
+        }
+
+        // Started as the host starts a desktop, the licence agreed and What's New closed.
+        static FullVersionRootPage StartDesktop(string data, string fileToOpen = null)
+        {
+            NewProcess(data, false);
+            AppHost.Start(data, false, fileToOpen);
+            FullVersionRootPage root = (FullVersionRootPage)Showing;
+            Press(root.FindByName<Button>("btnAgree"));
+            Press(PlatformStandIn.OpenPopups.Single(), "Close");
+            return root;
+        }
+
+        // Started as a phone in New Zealand, agreed, and the project page opened from the menu.
+        static PhoneProjectNew StartPhone(string data)
+        {
+            NewProcess(data, true);
+            DITSettings.Country = "New Zealand";
+            DITSettings.ProjectWindClassNZ = "Medium";
+            AppHost.Start(data, true);
+            Press(Showing.FindByName<Button>("btnAgree"));
+            // The menu's Open Project button is issue 8's (PhoneRootPage builds no buttons yet): its handler.
+            typeof(PhoneRootPage).GetMethod("OpenProjectClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Showing, new object[] { null, EventArgs.Empty });
+            Settle();
+            return (PhoneProjectNew)Showing;
+        }
+
+        // A quick-menu screen of the project page: span typed, calculated, the first result added.
+        static void AddMember(NewDesktopProjectPage project, string screen, string span)
+        {
+            Tap(project.GetVisualTreeDescendants().OfType<calsavikExtendedButton>().First(b => b.Tag == screen));
+            SimpleContentPage page = (SimpleContentPage)Showing;
+            page.DataEntryView.GetVisualTreeDescendants().OfType<Entry>().First(e => e.IsEnabled && string.IsNullOrEmpty(e.Text)).Text = span;
+            Press(page.DataEntryView.FindByName<Button>("btnCalc"));
+            ResultsSummaryDesktopView results = page.GetVisualTreeDescendants().OfType<ResultsSummaryDesktopView>().Single();
+            results.GetVisualTreeDescendants().OfType<CollectionView>().Single().SelectedItem = results.viewModel.ResultsItems[0];
+            PlatformStandIn.Answer("Back");
+            Press(results, "Add to project");
+        }
+
+        static NewDesktopProjectPage NewHousesProject(FullVersionRootPage root, params string[] screens)
+        {
+            Menu(root, "New Houses Project");
+            NewDesktopProjectPage project = (NewDesktopProjectPage)Showing;
+            foreach (string screen in screens)
+            {
+                AddMember(project, screen, "3.6");
+            }
+            return project;
+        }
+
+        // A project file of floor joists designed by the engine as the quick menu's screen designs them.
+        static void WriteProject(string file, params string[] codes)
+        {
+            calsavikCS_Job job = Globals.CreateNewProject().Result;
+            job.ProjectName = Path.GetFileNameWithoutExtension(file);
+            Globals.CurrentJobElement = new JobElement() { CurrentJob = job };
+            Globals.ResetAnalysis(job);
+            foreach (string code in codes)
+            {
+                var design = Globals.CurrentJobElement.CurrentAnalysis.CreateSimpleDesign(job.ProjectWindClass, job.ProjectSnowClass);
+                design.AnalyseMember("SCREENüFLOORJOISTNOLOADþMEMBERü" + code + "þPRODUCTüALLþSPAN_Mü3.6þSPANTYPEüSINGLEþJOIST_SPACINGü400þFLOORDLü40þLIVELOADü1.5", out _, false);
+                job.Members.Add(design.CreateMember(design.RefinedResults[0]));
+            }
+            File.WriteAllText(file, JObject.FromObject(job).ToString());
+            Globals.CreateNewJobElement();
+        }
+
+        static MemberListView MemberList(Page project) => project.GetVisualTreeDescendants().OfType<MemberListView>().Single();
+
+        static string Json(calsavikCS_Job job) => JObject.FromObject(job).ToString();
+
+        #endregion
+
+        [Fact]
+        public void NewHousesProjectSavedClosedAndOpenedFromTheRecentListIsTheSame()
+        {
+            string data = NewDataFolder();
+            PlatformStandIn.Run(() =>
+            {
+                FullVersionRootPage root = StartDesktop(data);
+                NewDesktopProjectPage project = NewHousesProject(root, "FLOORJOISTNOLOAD", "DECKJOIST");
+                Assert.True(Globals.CurrentJobElement.Dirty());
+                string file = Path.Combine(PlatformStandIn.DocumentsFolder, "House.dit");
+                PlatformStandIn.Answer(file);
+                Menu(project, "Save");
+                Assert.False(Globals.CurrentJobElement.Dirty());
+                string saved = File.ReadAllText(file);
+                Assert.Equal(Json(Job), saved);
+
+                Menu(project, "Close Project");
+                Assert.Same(root, Showing);
+                Assert.Null(Job);
+                Menu(root, "Open Houses Project");
+                SfListView recent = Showing.FindByName<SfListView>("lstView");
+                recent.Tap(recent.ItemsSource.Cast<RecentFile>().Single(f => f.FileName == file));
+                Settle();
+
+                Assert.IsType<NewDesktopProjectPage>(Showing);
+                Assert.Equal(new[] { "FJ", "DJ" }, MemberList(Showing).ViewModel.Designs.Select(m => m.MemberCode));
+                Assert.True(((calsavikCS_Member)Job.Members[0]).Results.CapacityRatio > 0);
+                Assert.Equal(saved, Json(Job));
+                Assert.False(Globals.CurrentJobElement.Dirty());
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void NewCommercialProjectOpensOnlyAfterTheCommercialLicence()
+        {
+            string data = NewDataFolder();
+            PlatformStandIn.Run(() =>
+            {
+                FullVersionRootPage root = StartDesktop(data);
+                Menu(root, "New Commercial Project");
+                Press(PlatformStandIn.OpenPopups.Single().FindByName<Button>("btnNotAgree"));
+                Assert.Same(root, Showing);
+                Assert.Null(Job);
+
+                Menu(root, "New Commercial Project");
+                Press(PlatformStandIn.OpenPopups.Single().FindByName<Button>("btnAgree"));
+                Page project = Showing;
+                Assert.IsType<NewDesktopProjectPage>(project);
+                Assert.Equal(solsaFen.calsavikEnumSystem.COMMERCIAL, Job.WhichSystem);
+                Assert.Single(project.GetVisualTreeDescendants().OfType<FastMenuView_Commercial>());
+                Menu(project, "Save As...");
+                Assert.EndsWith(Constants.FILENAME_SUFFIX_COMMERCIAL, Globals.CurrentJobElement.FullFileName);
+                Assert.Equal(Globals.CurrentJobElement.FullFileName, Globals.GetRecentFiles(solsaFen.calsavikEnumSystem.COMMERCIAL).Single());
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void AProjectNamedAtStartOpensAfterTheAgreementAndOneBrowsedForOpensToo()
+        {
+            string data = NewDataFolder();
+            string file = Path.Combine(data, "Two joists.dit");
+            PlatformStandIn.Run(() =>
+            {
+                NewProcess(data, false);
+                WriteProject(file, "FJ1", "FJ2");
+                FullVersionRootPage root = StartDesktop(data, file);
+                Assert.IsType<NewDesktopProjectPage>(Showing);
+                Assert.Equal(file, Globals.CurrentJobElement.FullFileName);
+                Assert.Equal(2, Job.Members.Count);
+
+                Menu(Showing, "Close Project");
+                Menu(root, "Open Houses Project");
+                PlatformStandIn.Answer(file);
+                Press(Showing.FindByName<Button>("btnBrowse"));
+                Assert.IsType<NewDesktopProjectPage>(Showing);
+                Assert.Equal(File.ReadAllText(file), Json(Job));
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void ACommercialProjectNamedAtStartWaitsForTheCommercialLicence()
+        {
+            string data = NewDataFolder();
+            string file = Path.Combine(data, "Floor" + Constants.FILENAME_SUFFIX_COMMERCIAL);
+            PlatformStandIn.Run(() =>
+            {
+                NewProcess(data, false);
+                WriteProject(file);
+                FullVersionRootPage root = StartDesktop(data, file);
+                Press(PlatformStandIn.OpenPopups.OfType<LicencePopup>().Single().FindByName<Button>("btnNotAgree"));
+                Assert.Same(root, Showing);
+                Assert.Null(Job);
+                return Task.CompletedTask;
+            });
+        }
+
+        [Theory]
+        [InlineData("Save", true, true)]
+        [InlineData("Don't Save", true, false)]
+        [InlineData("Cancel", false, false)]
+        public void ClosingAChangedProjectAsksWhetherToSave(string answer, bool closes, bool saved)
+        {
+            string data = NewDataFolder();
+            PlatformStandIn.Run(() =>
+            {
+                FullVersionRootPage root = StartDesktop(data);
+                Menu(root, "New Houses Project");
+                NewDesktopProjectPage project = (NewDesktopProjectPage)Showing;
+                Press(MemberList(project), "Options");
+                Showing.GetVisualTreeDescendants().OfType<ProjectDetailsView>().Single().FindByName<Entry>("txtProjectName").Text = "Shed";
+                Showing.Navigation.PopAsync();
+                Settle();
+
+                Menu(project, "Close Project");
+                Press(PlatformStandIn.OpenPopups.OfType<CheckChangeJob>().Single(), answer);
+                Assert.Equal(closes ? root : project, Showing);
+                Assert.Equal(closes, Job == null);
+                Assert.Equal(saved, File.Exists(Path.Combine(data, "AppData", "Shed.dit")));
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void DetailsSpecifierDefaultsAndSnowEnteredAreSavedWithTheProject()
+        {
+            string data = NewDataFolder();
+            PlatformStandIn.Run(() =>
+            {
+                FullVersionRootPage root = StartDesktop(data);
+                Menu(root, "New Houses Project");
+                NewDesktopProjectPage project = (NewDesktopProjectPage)Showing;
+                Press(MemberList(project), "Options");
+                Page options = Showing;
+                ProjectDetailsView details = options.GetVisualTreeDescendants().OfType<ProjectDetailsView>().Single();
+                details.FindByName<Entry>("txtProjectName").Text = "Smith house";
+                details.FindByName<Entry>("txtAddress1").Text = "1 High Street";
+                options.GetVisualTreeDescendants().OfType<SpecifierView>().Single().FindByName<Entry>("txtSpecifier").Text = "A Designer";
+                ProjectDefaultsView defaults = options.GetVisualTreeDescendants().OfType<ProjectDefaultsView>().Single();
+                Picker wind = defaults.GetVisualTreeDescendants().OfType<Picker>().First(p => p.ItemsSource?.Cast<object>().FirstOrDefault() is solsaFen.calsavikCS_WindClass);
+                wind.SelectedItem = wind.ItemsSource.Cast<solsaFen.calsavikCS_WindClass>().Last();
+                defaults.GetVisualTreeDescendants().OfType<Button>().Single(b => b.Command != null).Command.Execute(null);
+                Settle();
+                Page snow = Showing;
+                snow.GetVisualTreeDescendants().OfType<calsavikPicker>().Single().SelectedItem = "N3";
+                snow.GetVisualTreeDescendants().OfType<Entry>().Single(e => e.Keyboard == Keyboard.Numeric).Text = "500";
+                Press(snow, "Accept");
+                Showing.Navigation.PopAsync();
+                Settle();
+                PlatformStandIn.Answer(Path.Combine(data, "smith.dit"));
+                Menu(project, "Save");
+
+                calsavikCS_Job saved = Newtonsoft.Json.JsonConvert.DeserializeObject<calsavikCS_Job>(File.ReadAllText(Path.Combine(data, "smith.dit")));
+                Assert.Equal(("Smith house", "1 High Street", "A Designer"), (saved.ProjectName, saved.ProjectAddress1, saved.SpecifierName));
+                Assert.Equal(((solsaFen.calsavikCS_WindClass)wind.SelectedItem).Id, saved.ProjectWindClass.Id);
+                Assert.Equal(("N3", 500), (saved.ProjectSnowClass.SnowZone, saved.ProjectSnowClass.Altitude));
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void MemberListRenamesReordersCountsShowsAndRemovesMembers()
+        {
+            string data = NewDataFolder();
+            PlatformStandIn.Run(() =>
+            {
+                FullVersionRootPage root = StartDesktop(data);
+                NewDesktopProjectPage project = NewHousesProject(root, "FLOORJOISTNOLOAD", "DECKJOIST", "DECKJOIST");
+                MemberListView list = MemberList(project);
+                Microsoft.Maui.Controls.ListView rows = (Microsoft.Maui.Controls.ListView)list.FindByName<SfListView>("ItemsListView").Content;
+                Type(Row(rows, 0).GetVisualTreeDescendants().OfType<Entry>().Single(), "FJ7");
+                RowButton(Row(rows, 0), "down.png").Command.Execute(Job.Members[0]);
+                Assert.Equal(new[] { "DJ", "FJ7", "DJ" }, Job.Members.Select(m => m.MemberCode));
+                Assert.All(Job.Members.Where(m => m.MemberCode == "DJ"), m => Assert.True(m.DuplicateMember));
+                list.FindByName<SfListView>("ItemsListView").Move(2, 0);
+                Assert.Equal(new[] { "DJ", "DJ", "FJ7" }, Job.Members.Select(m => m.MemberCode));
+
+                calsavikCS_MemberBase joist = Job.Members[2];
+                Press(RowButton(Row(rows, 2), "projects.png"));
+                EnvironmentImpactItem quantities = PlatformStandIn.OpenPopups.Single().GetVisualTreeDescendants().OfType<EnvironmentImpactItem>().Single();
+                List<Entry> entries = quantities.GetVisualTreeDescendants().OfType<Entry>().ToList();
+                entries[0].Text = "12";
+                entries[1].Text = "3.6";
+                Picker treatment = quantities.GetVisualTreeDescendants().OfType<Picker>().Single();
+                treatment.SelectedItem = treatment.ItemsSource[0];
+                Press(quantities, "Add");
+                Press(PlatformStandIn.OpenPopups.Single(), "Close");
+                Assert.Contains(joist.Quantities, q => q.NumberOff == 12 && q.Length == 3.6);
+
+                Press(RowButton(Row(rows, 2), "notemagnify.png"));
+                Assert.IsType<Views.Popups.MemberPopView>(PlatformStandIn.OpenPopups.Single());
+                PlatformStandIn.OpenPopups.Single().Close();
+                Press(RowButton(Row(rows, 2), "ditfile.png"));
+                Assert.Equal("FJ7", Showing.GetVisualTreeDescendants().OfType<ResultDetailsDesktopView>().Single().FindByName<Label>("lblMemberID").Text);
+                Showing.Navigation.PopAsync();
+                Settle();
+
+                PlatformStandIn.Answer("Yes");
+                RowButton(Row(rows, 0), "x.png").Command.Execute(Job.Members[0]);
+                Settle();
+                Assert.Equal(new[] { "DJ", "FJ7" }, list.ViewModel.Designs.Select(m => m.MemberCode));
+                PlatformStandIn.Answer(Path.Combine(data, "list.dit"));
+                Menu(project, "Save");
+                calsavikCS_Job saved = Newtonsoft.Json.JsonConvert.DeserializeObject<calsavikCS_Job>(File.ReadAllText(Path.Combine(data, "list.dit")), new solsaFen.calsavikCS_ResultsConverter());
+                Assert.Equal(new[] { "DJ", "FJ7" }, saved.Members.Select(m => m.MemberCode));
+                Assert.Contains(saved.Members[1].Quantities, q => q.NumberOff == 12);
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void PhoneSavesANewProjectByNameAndEmailsItsFile()
+        {
+            string data = NewDataFolder();
+            PlatformStandIn.Run(() =>
+            {
+                PhoneProjectNew project = StartPhone(data);
+                Press(project, "New Project");
+                project.FindByName<ProjectDetailsView>("mProjectDetailsView").FindByName<Entry>("txtProjectName").Text = "Deck";
+                Press(project, "Email");
+                Assert.Contains("Please save the project first", PlatformStandIn.Asked.Last());
+
+                Press(project.FindByName<Button>("mbtnSaveProject"));
+                Press(Assert.IsType<AndroidSaveProjectPage>(Showing).FindByName<Button>("btnSave"));
+                Assert.Same(project, Showing);
+                string file = Path.Combine(Globals.GetProjectFolder().FullName, "Deck" + Constants.FILENAME_SUFFIX);
+                Assert.Equal(file, Globals.CurrentJobElement.FullFileName);
+                PlatformStandIn.Answer(Constants.The_Project_File);
+                Press(project, "Email");
+
+                string sent = Directory.GetDirectories(Path.Combine(data, "Outbox")).Single();
+                Assert.Equal(File.ReadAllText(file), File.ReadAllText(Path.Combine(sent, "Deck.dit")));
+                Assert.Contains("Subject: Deck", File.ReadAllLines(Path.Combine(sent, "message.txt")));
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void PhoneOpensAProjectViewsAndDeletesAMemberAndEmailsTheCertificate()
+        {
+            string data = NewDataFolder();
+            string file = Path.Combine(data, "Joists.dit");
+            PlatformStandIn.Run(() =>
+            {
+                PhoneProjectNew project = StartPhone(data);
+                WriteProject(file, "FJ1", "FJ2");
+                PlatformStandIn.Answer(file);
+                Press(project, "Open Project");
+                project.GetVisualTreeDescendants().OfType<Syncfusion.Maui.Buttons.SfSegmentedControl>().First().SelectedIndex = 2;
+                Settle();
+                Microsoft.Maui.Controls.ListView rows = project.GetVisualTreeDescendants().OfType<ProjectMembersView>().Single().FindByName<Microsoft.Maui.Controls.ListView>("ItemsListView");
+                ViewCell first = (ViewCell)((ITemplatedItemsView<Cell>)rows).TemplatedItems[0];
+                Choose(first.ContextActions.Single(m => m.Text == "View"));
+                Assert.IsType<Views.ResultDetails.ResultDetailsPhonePage>(Showing);
+                Showing.Navigation.PopAsync();
+                Settle();
+                PlatformStandIn.Answer("Yes");
+                Choose(first.ContextActions.Single(m => m.Text == "Delete"));
+                Assert.Equal("FJ2", Job.Members.Single().MemberCode);
+
+                Press(project, "Save Project");
+                PlatformStandIn.Answer(Constants.The_Design_Certificate);
+                Press(project, "Email");
+                WaitFor(() => Directory.Exists(Path.Combine(data, "Outbox")));
+                string sent = Directory.GetDirectories(Path.Combine(data, "Outbox")).Single();
+                Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(sent, "Joists.pdf")));
+                Assert.Single(Newtonsoft.Json.JsonConvert.DeserializeObject<calsavikCS_Job>(File.ReadAllText(file), new solsaFen.calsavikCS_ResultsConverter()).Members);
+                return Task.CompletedTask;
+            });
+        }
+
+        [Theory]
+        [InlineData("", "is not a designIT project")]
+        [InlineData("{ \"ProjectName\": \"cut sho", "could not be opened")]
+        [InlineData("%PDF-1.4 binary", "could not be opened")]
+        public void AnUnreadableOrForeignFileIsReportedAndTheAppGoesOn(string content, string message)
+        {
+            string data = NewDataFolder();
+            string file = Path.Combine(data, "other.dit");
+            Directory.CreateDirectory(data);
+            File.WriteAllText(file, content);
+            PlatformStandIn.Run(() =>
+            {
+                FullVersionRootPage root = StartDesktop(data, file);
+                Assert.Contains(message, PlatformStandIn.Asked.Last());
+                Assert.Same(root, Showing);
+
+                DITSettings.RecentFilesList = file;
+                Menu(root, "Open Houses Project");
+                SfListView recent = Showing.FindByName<SfListView>("lstView");
+                RecentFile row = recent.ItemsSource.Cast<RecentFile>().Single();
+                Assert.True(row.Error);
+                recent.Tap(row);
+                Settle();
+                PlatformStandIn.Answer(file);
+                Press(Showing.FindByName<Button>("btnBrowse"));
+                Assert.Contains(message, PlatformStandIn.Asked.Last());
+                Assert.IsType<OpenProjectFilePage>(Showing);
+                Assert.Null(Job);
+                return Task.CompletedTask;
+            });
+        }
+    }
+}
