@@ -133,7 +133,7 @@ public partial class App : Application
             // page is never shown there.
             if ((Globals.DevicePlatform == DevicePlatform.WinUI) || (Globals.DevicePlatform == DevicePlatform.MacCatalyst) || (Globals.DevicePlatform == DevicePlatform.macOS))
             {
-
+                bool ftu = string.IsNullOrEmpty(DITSettings.Country);
                 if (string.IsNullOrEmpty(DITSettings.Country))
                 {
                     // The wind class and region settings are cleared whenever no country is
@@ -144,7 +144,7 @@ public partial class App : Application
                     DITSettings.Country = "New Zealand";
                 }
 
-                var navPage = new designITNavigationPage(new Views.MenuPages.FullVersionRootPage(true));
+                var navPage = new designITNavigationPage(new Views.MenuPages.FullVersionRootPage(true, ftu));
                 Current.MainPage = navPage;
 
             }

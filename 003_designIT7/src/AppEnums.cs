@@ -36,7 +36,7 @@ namespace designIT7
 
     public class UserInfo
     {
-        public bool ShowFastMenu { get; set; } = Helpers.DITSettings.UseFastMenu;
+        public bool ShowFastMenu { get; set; } = true;
     }
 
     public class EventArgs<T> : EventArgs

@@ -19,7 +19,8 @@ namespace designIT7
         static chhScrColl_Screens mAllHousesScreens;
 
         /// <summary>
-        /// The screens of the stored country, loaded on first use or by LoadPCLs.
+        /// The screens of the stored country, loaded on first use or by LoadPCLs; loaded again for
+        /// another country or system (houses or commercial) of the open project.
         /// </summary>
         public static chhScrColl_Screens AllHousesScreens
         {
@@ -29,17 +30,30 @@ namespace designIT7
                 {
                     LoadPCLs(DITSettings.CountryEnum);
                 }
+                if (mScreensCountry != CurrentJobElement.CurrentCountry || IsCommercial(mScreensSystem) != IsCommercial(CurrentJobElement.CurrentSystem))
+                {
+                    LoadPCLs(CurrentJobElement.CurrentCountry.ToString(), CurrentJobElement.CurrentSystem);
+                }
                 return mAllHousesScreens;
             }
         }
 
-        public static calsavikSCRColl_Menu Menus { get; private set; }
+        static calsavikEnumSystem mScreensSystem;
+        static calsavikEnumCountry mScreensCountry;
+        static calsavikSCRColl_Menu mMenus;
+
+        /// <summary>
+        /// The menus of the screens in use: those of the open project's system (houses or commercial).
+        /// </summary>
+        public static calsavikSCRColl_Menu Menus { get { _ = AllHousesScreens; return mMenus; } private set { mMenus = value; } }
 
         public static void LoadPCLs(string country, calsavikEnumSystem system)
         {
             calsavikEnumSystems screens = IsCommercial(system) ? calsavikEnumSystems.DESIGNIT_COMMERCIAL : calsavikEnumSystems.designIT7;
             eTargetDevice device = DeviceDisplayType == eDeviceType.SmallDisplay ? eTargetDevice.phone : DeviceDisplayType == eDeviceType.MediumDisplay ? eTargetDevice.tablet : eTargetDevice.desktop;
             mAllHousesScreens = new chhScrColl_Screens(country, screens, new Dictionary<string, string>(), device);
+            mScreensSystem = system;
+            mScreensCountry = country.ToUpper().StartsWith("AUS") ? calsavikEnumCountry.Australia : calsavikEnumCountry.NewZealand;
             Menus = mAllHousesScreens.GetMenus();
         }
 
@@ -71,7 +85,7 @@ namespace designIT7
         public static void SetupProductDefaults(calsavikCS_Analysis analysis)
         {
             AvailProdColl available = AvailProdColl.BuildList(analysis.Country);
-            foreach (AvailProd prod in available)
+            foreach (AvailProd prod in available ?? new AvailProdColl())
             {
                 calsavikCS_Product product = analysis.ProductCollection.ItemByIDorDescription(prod.Id, true, false);
                 if (product != null)

@@ -188,7 +188,13 @@ namespace Stubs
         {
             readonly object mPlatformView;
 
-            public StandInHandler(object platformView) : base(new PropertyMapper<IElement, StandInHandler>())
+            // The application's CloseWindow (File > Exit) closes the window as the platform does: it is destroyed.
+            static readonly CommandMapper<IElement, StandInHandler> sCommands = new CommandMapper<IElement, StandInHandler>()
+            {
+                [nameof(IApplication.CloseWindow)] = (handler, element, window) => (window as IWindow)?.Destroying()
+            };
+
+            public StandInHandler(object platformView) : base(new PropertyMapper<IElement, StandInHandler>(), sCommands)
             {
                 mPlatformView = platformView;
             }

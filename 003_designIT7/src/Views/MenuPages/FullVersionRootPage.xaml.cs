@@ -19,6 +19,7 @@ public partial class FullVersionRootPage : BaseContentPage
     public FullVersionRootPage(bool showlicence, bool ftu = false)
     {
         InitializeComponent();
+        BindingContext = new ViewModels.DeskTopRootPageViewModel();
         mShowLicence = showlicence;
         mFTU = ftu;
     }
@@ -42,6 +43,10 @@ public partial class FullVersionRootPage : BaseContentPage
     {
         base.OnAppearing();
         absLicence.IsVisible = mShowLicence;
+        foreach (MenuBarItem menu in MenuBarItems)
+        {
+            menu.IsEnabled = !mShowLicence;
+        }
         stckActivity.IsVisible = false;
         actInd.IsRunning = false;
     }
@@ -579,7 +584,7 @@ public partial class FullVersionRootPage : BaseContentPage
         {
             DITMenuItem dmmi = new DITMenuItem();
             dmmi.Screen = "FLOORJOIST_SIMPLEHOLES";
-            await Navigation.PushAsync(new SimpleContentPage(solsaFen.calsavikEnumSystem.HOUSES, Globals.CurrentJobElement.CurrentJob.SupplierPreference, dmmi, CustomControls.designITNavigationPage.eBackButtonStyle.Back, "", null, -1, ""));
+            await Navigation.PushAsync(new SimpleContentPage(solsaFen.calsavikEnumSystem.HOUSES, Globals.CurrentJobElement.CurrentJob?.SupplierPreference ?? "", dmmi, CustomControls.designITNavigationPage.eBackButtonStyle.Back, "", null, -1, ""));
         }
         catch (Exception ex)
         {
@@ -682,8 +687,8 @@ public partial class FullVersionRootPage : BaseContentPage
         {
             if (DITSettings.LastUsedVersion != Globals.GetMajorMinorRevisionVersion())
             {
-                await Application.Current.MainPage.ShowPopupAsync(new WhatsNew(false));
                 DITSettings.DontShow = false;
+                await Application.Current.MainPage.ShowPopupAsync(new WhatsNew(false));
             }
             else
             {
@@ -697,6 +702,10 @@ public partial class FullVersionRootPage : BaseContentPage
             DITSettings.LastAgreeDate = DateTime.Now;
             absLicence.IsVisible = false;
             mShowLicence = false;
+            foreach (MenuBarItem menu in MenuBarItems)
+            {
+                menu.IsEnabled = true;
+            }
 
             Globals.AddToLog("Licencepage", "NeedGetDefaultSettings");
             if (mFTU)
@@ -718,6 +727,7 @@ public partial class FullVersionRootPage : BaseContentPage
                 AvailProdColl.CreateAUSDefaults(DITSettings.ProjectRegion);
                 
             }
+            Globals.ResetAnalysis(DITSettings.CountryEnum, DITSettings.ProjectRegionObject);
 
 
 
@@ -734,8 +744,15 @@ public partial class FullVersionRootPage : BaseContentPage
                 }
                 var recentfiles = Globals.GetRecentFiles(whichSystem);
 
-
-                await Globals.OpenProject(Globals.FileToOpen, whichSystem, recentfiles);
+                // A commercial project opened at start needs the commercial licence, as from the menu.
+                bool cont = whichSystem == solsaFen.calsavikEnumSystem.HOUSES || Globals.COMMERCIAL_LICENCE_ACCEPTED;
+                if (!cont && Globals.SHOW_COMMERCIAL_LICENCE && (bool)await Application.Current.MainPage.ShowPopupAsync(new LicencePopup(true, true)))
+                {
+                    cont = true;
+                    Globals.SHOW_COMMERCIAL_LICENCE = false;
+                    Globals.COMMERCIAL_LICENCE_ACCEPTED = true;
+                }
+                bool opened = cont && await Globals.OpenProject(Globals.FileToOpen, whichSystem, recentfiles);
                 if (Globals.DevicePlatform == DevicePlatform.Android)
                 {
                     await Navigation.PopModalAsync();
@@ -743,6 +760,10 @@ public partial class FullVersionRootPage : BaseContentPage
                 else
                 {
                     await Navigation.PopAsync();
+                }
+                if (opened)
+                {
+                    await Navigation.PushAsync(new NewDesktopProjectPage(whichSystem));
                 }
             }
         }

@@ -91,6 +91,58 @@ namespace designIT7.Views.MenuPagesPhone
        
 
         /// <summary>
+        /// The menu is built again only when the size changes (rotation): a button for each menu of
+        /// the screen data (its sub-menu lists the calculator screens), then the project,
+        /// information and settings buttons.
+        /// </summary>
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+            if (this.width == width && this.height == height)
+            {
+                return;
+            }
+            this.width = width;
+            this.height = height;
+            BackImg.Source = width > height ? "mnuimg_land.png" : "mnuimg_port.png";
+            Dictionary<string, EventHandler> menuHandlers = new Dictionary<string, EventHandler>
+            {
+                { "Floor Joists", FloorJoistClicked }, { "Joist holes", WebHoleCalculator }, { "Deck Joists", DeckJoistClicked },
+                { "Bearers", BearerClicked }, { "Lintels", LintelClicked }, { "Rafters", RafterClicked }
+            };
+            string[] colors = { "CALSAVIK66", "CALSAVIK60", "CALSAVIK53", "CALSAVIK45", "CALSAVIK38" };
+            Grid grid = new Grid() { RowSpacing = 1 };
+            int row = 0;
+            void Add(string text, string clr, EventHandler clicked)
+            {
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                Button btn = CreateMenuItem(text, "", clr, ref row);
+                btn.Clicked += clicked;
+                grid.Add(btn, 0, row - 1);
+            }
+            for (int t = 0; t < Globals.Menus.SubMenu.Count; t++)
+            {
+                foreach (galriTia.calsavikSCRColl_Menu menu in Globals.Menus.SubMenu[t].SubMenu)
+                {
+                    if (!menuHandlers.TryGetValue(menu.MenuText, out EventHandler clicked))
+                    {
+                        clicked = async (s, e) => await Navigation.PushAsync(new SubMenuPage(menu.MenuText, menu.MenuItems.ToDictionary(i => i.ScreenID, i => i.Text), eBackButtonStyle.Back));
+                    }
+                    Add(menu.MenuText, colors[t % colors.Length], clicked);
+                }
+            }
+            Add("Open Project", "CALSAVIK80", OpenProjectClicked);
+            Add("Installation Details", "CALSAVIK80", ShowDetailsClicked);
+            Add("Literature", "CALSAVIK80", ShowLiteraturePage);
+            Add("Health and Safety", "CALSAVIK80", HealthAndSafetyClicked);
+            Add("Storage and Handling", "CALSAVIK80", StorageHandlingClicked);
+            Add("Environmental Statement", "CALSAVIK80", EnvironmentStmt);
+            Add("Settings", "CALSAVIK80", SettingsClicked);
+            StackMenu.Children.Clear();
+            StackMenu.Children.Add(grid);
+        }
+
+        /// <summary>
         /// rowcntr is passed by reference and goes up by one per button, so each call moves the
         /// caller's row on by one.
         /// </summary>

@@ -9,14 +9,17 @@ using solsaFen.Members;
 namespace designIT7.Views.ProjectPages;
 
 /// <summary>
-/// Desktop workspace of the open project: its member list beside the quick menu of the project's
-/// system and a search over every calculator screen. A picked screen opens its calculator.
+/// Desktop workspace of the open project: its member list beside the quick or the full menu of the
+/// project's system and a search over every calculator screen. A picked screen opens its calculator.
 /// </summary>
 public class NewDesktopProjectPage : BaseProjectPage
 {
 	private calsavikEnumSystem mSystem;
 	private MemberListView mMemberList;
 	private DesktopProjectViewModel mSearchModel;
+	private View mFastMenu;
+	private ScreenMenuView mFullMenu;
+	private ContentView mMenuHost = new ContentView();
 
 	public NewDesktopProjectPage(calsavikEnumSystem system) : base(system, designITNavigationPage.eBackButtonStyle.Back)
 	{
@@ -46,9 +49,18 @@ public class NewDesktopProjectPage : BaseProjectPage
 			menu = houses;
 		}
 
+		mFastMenu = menu;
+		mFullMenu = new ScreenMenuView(system);
+		mFullMenu.MenuItemSelected += MenuItemSelected;
+		mMemberList.FastMenuSelected += (s, e) => ShowMenu(mMemberList.ViewModel.UseFastMenu);
+
 		mSearchModel = new DesktopProjectViewModel();
 		SearchBar search = new SearchBar { Placeholder = "Search calculators" };
-		mMemberList.AddMember += (s, useFastMenu) => search.Focus();
+		mMemberList.AddMember += (s, useFastMenu) =>
+		{
+			ShowMenu(useFastMenu);
+			search.Focus();
+		};
 		search.TextChanged += (s, e) => mSearchModel.RefreshMenuList(e.NewTextValue);
 		CollectionView results = new CollectionView { SelectionMode = SelectionMode.Single, ItemsSource = mSearchModel.SearchResults, MaximumHeightRequest = 200 };
 		results.ItemTemplate = new DataTemplate(() =>
@@ -78,8 +90,17 @@ public class NewDesktopProjectPage : BaseProjectPage
 		Grid.SetRowSpan(mMemberList, 3);
 		grd.Add(search, 1, 0);
 		grd.Add(results, 1, 1);
-		grd.Add(menu, 1, 2);
+		grd.Add(mMenuHost, 1, 2);
+		ShowMenu(mMemberList.ViewModel.UseFastMenu);
 		Content = grd;
+	}
+
+	/// <summary>
+	/// The quick menu of the project's system, or the full menu of every calculator screen.
+	/// </summary>
+	private void ShowMenu(bool useFastMenu)
+	{
+		mMenuHost.Content = useFastMenu ? mFastMenu : mFullMenu;
 	}
 
 	protected override void OnAppearing()
