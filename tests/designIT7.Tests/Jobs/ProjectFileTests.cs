@@ -1,4 +1,3 @@
-using System.Reflection;
 using designIT7.CustomControls;
 using designIT7.Helpers;
 using designIT7.Host;
@@ -86,8 +85,7 @@ namespace designIT7.Tests.Jobs
 
         static void Tap(View view)
         {
-            MethodInfo send = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            send.Invoke(view.GestureRecognizers.OfType<TapGestureRecognizer>().First(), new object[] { view, null });
+            StartMenuTests.Tap(view);
             Settle();
         }
 
@@ -102,38 +100,38 @@ namespace designIT7.Tests.Jobs
             return row.GetVisualTreeDescendants().OfType<ImageButton>().First(b => ((FileImageSource)b.Source).File == image);
         }
 
-        // What a new process holds before the host starts it.
-        static void NewProcess(string data, bool phone)
+        // A country stored (not the first use) and the quick menu chosen.
+        static void Settings()
         {
-            PlatformStandIn.Install(data, phone);
-            Globals.CurrentJobElement = new JobElement();
-            Globals.SHOW_COMMERCIAL_LICENCE = true;
-            Globals.COMMERCIAL_LICENCE_ACCEPTED = false;
+            DITSettings.Country = "New Zealand";
+            DITSettings.ProjectWindClassNZ = "Medium";
+            DITSettings.UseFastMenu = true;
         }
 
         // Started as the host starts a desktop, the licence agreed and What's New closed.
-        static FullVersionRootPage StartDesktop(string data, string fileToOpen = null)
+        static void Desktop(string data, Action<FullVersionRootPage> work, string fileToOpen = null, Action before = null)
         {
-            NewProcess(data, false);
-            AppHost.Start(data, false, fileToOpen);
-            FullVersionRootPage root = (FullVersionRootPage)Showing;
-            Press(root.FindByName<Button>("btnAgree"));
-            Press(PlatformStandIn.OpenPopups.Single(), "Close");
-            return root;
+            StartMenuTests.Drive(false, w =>
+            {
+                FullVersionRootPage root = (FullVersionRootPage)Showing;
+                Press(root.FindByName<Button>("btnAgree"));
+                Press(PlatformStandIn.OpenPopups.OfType<WhatsNew>().Single(), "Close");
+                work(root);
+                return Task.CompletedTask;
+            }, () => { Settings(); before?.Invoke(); }, data, fileToOpen);
         }
 
-        // Started as a phone in New Zealand, agreed, and the project page opened from the menu.
-        static PhoneProjectNew StartPhone(string data)
+        // Started as a phone, agreed, and the project page opened from the main menu.
+        static void Phone(string data, Action<PhoneProjectNew> work)
         {
-            NewProcess(data, true);
-            DITSettings.Country = "New Zealand";
-            DITSettings.ProjectWindClassNZ = "Medium";
-            AppHost.Start(data, true);
-            Press(Showing.FindByName<Button>("btnAgree"));
-            // The menu's Open Project button is issue 8's (PhoneRootPage builds no buttons yet): its handler.
-            typeof(PhoneRootPage).GetMethod("OpenProjectClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Showing, new object[] { null, EventArgs.Empty });
-            Settle();
-            return (PhoneProjectNew)Showing;
+            StartMenuTests.Drive(true, w =>
+            {
+                Press(Showing.FindByName<Button>("btnAgree"));
+                StartMenuTests.Layout(Showing);
+                Press(Showing, "Open Project");
+                work((PhoneProjectNew)Showing);
+                return Task.CompletedTask;
+            }, Settings, data);
         }
 
         // A quick-menu screen of the project page: span typed, calculated, the first result added.
@@ -187,15 +185,14 @@ namespace designIT7.Tests.Jobs
         public void NewHousesProjectSavedClosedAndOpenedFromTheRecentListIsTheSame()
         {
             string data = NewDataFolder();
-            PlatformStandIn.Run(() =>
+            Desktop(data, root =>
             {
-                FullVersionRootPage root = StartDesktop(data);
                 NewDesktopProjectPage project = NewHousesProject(root, "FLOORJOISTNOLOAD", "DECKJOIST");
                 Assert.True(Globals.CurrentJobElement.Dirty());
                 string file = Path.Combine(PlatformStandIn.DocumentsFolder, "House.dit");
                 PlatformStandIn.Answer(file);
                 Menu(project, "Save");
-                Assert.False(Globals.CurrentJobElement.Dirty());
+                WaitFor(() => !Globals.CurrentJobElement.Dirty());
                 string saved = File.ReadAllText(file);
                 Assert.Equal(Json(Job), saved);
 
@@ -205,14 +202,13 @@ namespace designIT7.Tests.Jobs
                 Menu(root, "Open Houses Project");
                 SfListView recent = Showing.FindByName<SfListView>("lstView");
                 recent.Tap(recent.ItemsSource.Cast<RecentFile>().Single(f => f.FileName == file));
-                Settle();
+                WaitFor(() => Showing is NewDesktopProjectPage);
 
                 Assert.IsType<NewDesktopProjectPage>(Showing);
                 Assert.Equal(new[] { "FJ", "DJ" }, MemberList(Showing).ViewModel.Designs.Select(m => m.MemberCode));
                 Assert.True(((calsavikCS_Member)Job.Members[0]).Results.CapacityRatio > 0);
                 Assert.Equal(saved, Json(Job));
                 Assert.False(Globals.CurrentJobElement.Dirty());
-                return Task.CompletedTask;
             });
         }
 
@@ -220,9 +216,8 @@ namespace designIT7.Tests.Jobs
         public void NewCommercialProjectOpensOnlyAfterTheCommercialLicence()
         {
             string data = NewDataFolder();
-            PlatformStandIn.Run(() =>
+            Desktop(data, root =>
             {
-                FullVersionRootPage root = StartDesktop(data);
                 Menu(root, "New Commercial Project");
                 Press(PlatformStandIn.OpenPopups.Single().FindByName<Button>("btnNotAgree"));
                 Assert.Same(root, Showing);
@@ -235,9 +230,9 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(solsaFen.calsavikEnumSystem.COMMERCIAL, Job.WhichSystem);
                 Assert.Single(project.GetVisualTreeDescendants().OfType<FastMenuView_Commercial>());
                 Menu(project, "Save As...");
+                WaitFor(() => !Globals.CurrentJobElement.Dirty());
                 Assert.EndsWith(Constants.FILENAME_SUFFIX_COMMERCIAL, Globals.CurrentJobElement.FullFileName);
                 Assert.Equal(Globals.CurrentJobElement.FullFileName, Globals.GetRecentFiles(solsaFen.calsavikEnumSystem.COMMERCIAL).Single());
-                return Task.CompletedTask;
             });
         }
 
@@ -246,11 +241,9 @@ namespace designIT7.Tests.Jobs
         {
             string data = NewDataFolder();
             string file = Path.Combine(data, "Two joists.dit");
-            PlatformStandIn.Run(() =>
+            Desktop(data, root =>
             {
-                NewProcess(data, false);
-                WriteProject(file, "FJ1", "FJ2");
-                FullVersionRootPage root = StartDesktop(data, file);
+                WaitFor(() => Showing is NewDesktopProjectPage);
                 Assert.IsType<NewDesktopProjectPage>(Showing);
                 Assert.Equal(file, Globals.CurrentJobElement.FullFileName);
                 Assert.Equal(2, Job.Members.Count);
@@ -259,10 +252,10 @@ namespace designIT7.Tests.Jobs
                 Menu(root, "Open Houses Project");
                 PlatformStandIn.Answer(file);
                 Press(Showing.FindByName<Button>("btnBrowse"));
+                WaitFor(() => Showing is NewDesktopProjectPage);
                 Assert.IsType<NewDesktopProjectPage>(Showing);
                 Assert.Equal(File.ReadAllText(file), Json(Job));
-                return Task.CompletedTask;
-            });
+            }, file, () => WriteProject(file, "FJ1", "FJ2"));
         }
 
         [Fact]
@@ -270,16 +263,13 @@ namespace designIT7.Tests.Jobs
         {
             string data = NewDataFolder();
             string file = Path.Combine(data, "Floor" + Constants.FILENAME_SUFFIX_COMMERCIAL);
-            PlatformStandIn.Run(() =>
+            Desktop(data, root =>
             {
-                NewProcess(data, false);
-                WriteProject(file);
-                FullVersionRootPage root = StartDesktop(data, file);
+                WaitFor(() => PlatformStandIn.OpenPopups.Count > 0);
                 Press(PlatformStandIn.OpenPopups.OfType<LicencePopup>().Single().FindByName<Button>("btnNotAgree"));
                 Assert.Same(root, Showing);
                 Assert.Null(Job);
-                return Task.CompletedTask;
-            });
+            }, file, () => WriteProject(file));
         }
 
         [Theory]
@@ -289,9 +279,8 @@ namespace designIT7.Tests.Jobs
         public void ClosingAChangedProjectAsksWhetherToSave(string answer, bool closes, bool saved)
         {
             string data = NewDataFolder();
-            PlatformStandIn.Run(() =>
+            Desktop(data, root =>
             {
-                FullVersionRootPage root = StartDesktop(data);
                 Menu(root, "New Houses Project");
                 NewDesktopProjectPage project = (NewDesktopProjectPage)Showing;
                 Press(MemberList(project), "Options");
@@ -301,10 +290,10 @@ namespace designIT7.Tests.Jobs
 
                 Menu(project, "Close Project");
                 Press(PlatformStandIn.OpenPopups.OfType<CheckChangeJob>().Single(), answer);
+                WaitFor(() => Showing != project || !closes);
                 Assert.Equal(closes ? root : project, Showing);
                 Assert.Equal(closes, Job == null);
                 Assert.Equal(saved, File.Exists(Path.Combine(data, "AppData", "Shed.dit")));
-                return Task.CompletedTask;
             });
         }
 
@@ -312,9 +301,8 @@ namespace designIT7.Tests.Jobs
         public void DetailsSpecifierDefaultsAndSnowEnteredAreSavedWithTheProject()
         {
             string data = NewDataFolder();
-            PlatformStandIn.Run(() =>
+            Desktop(data, root =>
             {
-                FullVersionRootPage root = StartDesktop(data);
                 Menu(root, "New Houses Project");
                 NewDesktopProjectPage project = (NewDesktopProjectPage)Showing;
                 Press(MemberList(project), "Options");
@@ -336,12 +324,12 @@ namespace designIT7.Tests.Jobs
                 Settle();
                 PlatformStandIn.Answer(Path.Combine(data, "smith.dit"));
                 Menu(project, "Save");
+                WaitFor(() => !Globals.CurrentJobElement.Dirty());
 
                 calsavikCS_Job saved = Newtonsoft.Json.JsonConvert.DeserializeObject<calsavikCS_Job>(File.ReadAllText(Path.Combine(data, "smith.dit")));
                 Assert.Equal(("Smith house", "1 High Street", "A Designer"), (saved.ProjectName, saved.ProjectAddress1, saved.SpecifierName));
                 Assert.Equal(((solsaFen.calsavikCS_WindClass)wind.SelectedItem).Id, saved.ProjectWindClass.Id);
                 Assert.Equal(("N3", 500), (saved.ProjectSnowClass.SnowZone, saved.ProjectSnowClass.Altitude));
-                return Task.CompletedTask;
             });
         }
 
@@ -349,9 +337,8 @@ namespace designIT7.Tests.Jobs
         public void MemberListRenamesReordersCountsShowsAndRemovesMembers()
         {
             string data = NewDataFolder();
-            PlatformStandIn.Run(() =>
+            Desktop(data, root =>
             {
-                FullVersionRootPage root = StartDesktop(data);
                 NewDesktopProjectPage project = NewHousesProject(root, "FLOORJOISTNOLOAD", "DECKJOIST", "DECKJOIST");
                 MemberListView list = MemberList(project);
                 Microsoft.Maui.Controls.ListView rows = (Microsoft.Maui.Controls.ListView)list.FindByName<SfListView>("ItemsListView").Content;
@@ -388,10 +375,10 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(new[] { "DJ", "FJ7" }, list.ViewModel.Designs.Select(m => m.MemberCode));
                 PlatformStandIn.Answer(Path.Combine(data, "list.dit"));
                 Menu(project, "Save");
+                WaitFor(() => !Globals.CurrentJobElement.Dirty());
                 calsavikCS_Job saved = Newtonsoft.Json.JsonConvert.DeserializeObject<calsavikCS_Job>(File.ReadAllText(Path.Combine(data, "list.dit")), new solsaFen.calsavikCS_ResultsConverter());
                 Assert.Equal(new[] { "DJ", "FJ7" }, saved.Members.Select(m => m.MemberCode));
                 Assert.Contains(saved.Members[1].Quantities, q => q.NumberOff == 12);
-                return Task.CompletedTask;
             });
         }
 
@@ -399,9 +386,8 @@ namespace designIT7.Tests.Jobs
         public void PhoneSavesANewProjectByNameAndEmailsItsFile()
         {
             string data = NewDataFolder();
-            PlatformStandIn.Run(() =>
+            Phone(data, project =>
             {
-                PhoneProjectNew project = StartPhone(data);
                 Press(project, "New Project");
                 project.FindByName<ProjectDetailsView>("mProjectDetailsView").FindByName<Entry>("txtProjectName").Text = "Deck";
                 Press(project, "Email");
@@ -409,16 +395,17 @@ namespace designIT7.Tests.Jobs
 
                 Press(project.FindByName<Button>("mbtnSaveProject"));
                 Press(Assert.IsType<AndroidSaveProjectPage>(Showing).FindByName<Button>("btnSave"));
+                WaitFor(() => Showing == project);
                 Assert.Same(project, Showing);
                 string file = Path.Combine(Globals.GetProjectFolder().FullName, "Deck" + Constants.FILENAME_SUFFIX);
                 Assert.Equal(file, Globals.CurrentJobElement.FullFileName);
                 PlatformStandIn.Answer(Constants.The_Project_File);
                 Press(project, "Email");
+                WaitFor(() => Directory.Exists(Path.Combine(data, "Outbox")));
 
                 string sent = Directory.GetDirectories(Path.Combine(data, "Outbox")).Single();
                 Assert.Equal(File.ReadAllText(file), File.ReadAllText(Path.Combine(sent, "Deck.dit")));
                 Assert.Contains("Subject: Deck", File.ReadAllLines(Path.Combine(sent, "message.txt")));
-                return Task.CompletedTask;
             });
         }
 
@@ -427,12 +414,12 @@ namespace designIT7.Tests.Jobs
         {
             string data = NewDataFolder();
             string file = Path.Combine(data, "Joists.dit");
-            PlatformStandIn.Run(() =>
+            Phone(data, project =>
             {
-                PhoneProjectNew project = StartPhone(data);
                 WriteProject(file, "FJ1", "FJ2");
                 PlatformStandIn.Answer(file);
                 Press(project, "Open Project");
+                WaitFor(() => project.FindByName<View>("mDetails").IsVisible);
                 project.GetVisualTreeDescendants().OfType<Syncfusion.Maui.Buttons.SfSegmentedControl>().First().SelectedIndex = 2;
                 Settle();
                 Microsoft.Maui.Controls.ListView rows = project.GetVisualTreeDescendants().OfType<ProjectMembersView>().Single().FindByName<Microsoft.Maui.Controls.ListView>("ItemsListView");
@@ -446,13 +433,13 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal("FJ2", Job.Members.Single().MemberCode);
 
                 Press(project, "Save Project");
+                WaitFor(() => !Globals.CurrentJobElement.Dirty());
                 PlatformStandIn.Answer(Constants.The_Design_Certificate);
                 Press(project, "Email");
                 WaitFor(() => Directory.Exists(Path.Combine(data, "Outbox")));
                 string sent = Directory.GetDirectories(Path.Combine(data, "Outbox")).Single();
                 Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(sent, "Joists.pdf")));
                 Assert.Single(Newtonsoft.Json.JsonConvert.DeserializeObject<calsavikCS_Job>(File.ReadAllText(file), new solsaFen.calsavikCS_ResultsConverter()).Members);
-                return Task.CompletedTask;
             });
         }
 
@@ -466,9 +453,9 @@ namespace designIT7.Tests.Jobs
             string file = Path.Combine(data, "other.dit");
             Directory.CreateDirectory(data);
             File.WriteAllText(file, content);
-            PlatformStandIn.Run(() =>
+            Desktop(data, root =>
             {
-                FullVersionRootPage root = StartDesktop(data, file);
+                WaitFor(() => PlatformStandIn.Asked.Any(a => a.Contains(message)));
                 Assert.Contains(message, PlatformStandIn.Asked.Last());
                 Assert.Same(root, Showing);
 
@@ -481,11 +468,11 @@ namespace designIT7.Tests.Jobs
                 Settle();
                 PlatformStandIn.Answer(file);
                 Press(Showing.FindByName<Button>("btnBrowse"));
+                WaitFor(() => PlatformStandIn.Asked.Count(a => a.Contains(message)) == 2);
                 Assert.Contains(message, PlatformStandIn.Asked.Last());
                 Assert.IsType<OpenProjectFilePage>(Showing);
                 Assert.Null(Job);
-                return Task.CompletedTask;
-            });
+            }, file);
         }
     }
 }

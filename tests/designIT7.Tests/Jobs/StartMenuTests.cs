@@ -101,7 +101,7 @@ namespace designIT7.Tests.Jobs
         /// <summary>
         /// What the platform does when it shows a page: it gives the page the display's size.
         /// </summary>
-        static void Layout(Page page)
+        internal static void Layout(Page page)
         {
             DisplayInfo display = DeviceDisplay.Current.MainDisplayInfo;
             Rect bounds = new Rect(0, 0, display.Width / display.Density, display.Height / display.Density);
