@@ -1,126 +1,102 @@
-using System.Reflection;
 using designIT7.Helpers;
-using designIT7.Host;
 using designIT7.Views;
 using designIT7.Views.MenuPages;
 using designIT7.Views.MenuPagesPhone;
+using designIT7.Views.ProjectPages;
+using designIT7.Views.Settings;
+using designIT7.Views.Settings.Phone;
 using Microsoft.Maui.Controls;
 using Stubs;
 using Syncfusion.Maui.PdfViewer;
 using Xunit;
+using static designIT7.Tests.Jobs.StartMenuTests;
 
 namespace designIT7.Tests.Jobs
 {
     /// <summary>
-    /// Settings, user products, About, literature, installation details, documents and web pages,
-    /// driven from the start as a user would, with the local file server the host starts.
+    /// Issue 12: settings, user products, About, literature, installation details, documents and
+    /// web pages, from the host's start (which starts the local file server) as a user would.
     /// </summary>
     [Collection("App")]
     public class SettingsAndInformationTests
     {
         readonly string mData = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
-        Window mWindow;
 
-        Page Showing => AppHost.ShowingPage(mWindow);
-
-        // The desktop start: agree to the licence and close What's New.
-        async Task<FullVersionRootPage> StartDesktop(string country = null)
+        // The desktop after the agreement, on its menu page.
+        void Desktop(Func<Window, FullVersionRootPage, Task> work, string country = "New Zealand")
         {
-            PlatformStandIn.Install(mData);
-            DITSettings.Country = country ?? "";
-            mWindow = AppHost.Start(mData);
-            FullVersionRootPage root = (FullVersionRootPage)Showing;
-            root.FindByName<Button>("btnAgree").SendClicked();
-            await Until(() => PlatformStandIn.OpenPopups.Count > 0);
-            Press(PlatformStandIn.OpenPopups[0], "Close");
-            await Until(() => !root.FindByName<View>("absLicence").IsVisible);
-            return root;
-        }
-
-        // The phone start with a country stored: agree on the licence page, the phone menu follows.
-        async Task<PhoneRootPage> StartPhone(string country)
-        {
-            PlatformStandIn.Install(mData, true);
-            DITSettings.Country = country;
-            mWindow = AppHost.Start(mData, true);
-            Showing.FindByName<Button>("btnAgree").SendClicked();
-            await Until(() => Showing is PhoneRootPage);
-            return (PhoneRootPage)Showing;
-        }
-
-        static async Task Until(Func<bool> done)
-        {
-            for (int i = 0; i < 500 && !done(); i++)
+            Drive(false, async w =>
             {
-                await Task.Delay(10);
+                await AgreeOnDesktop(w);
+                await work(w, (FullVersionRootPage)Showing(w));
+            }, () =>
+            {
+                NotFirstUse();
+                DITSettings.Country = country;
+                DITSettings.ProjectRegion = country == "Australia" ? "VIC" : "";
+            }, mData);
+        }
+
+        // The phone after the agreement, on its main menu (laid out, so its buttons are built).
+        void Phone(Func<Window, PhoneRootPage, Task> work)
+        {
+            Drive(true, async w =>
+            {
+                Showing(w).FindByName<Button>("btnAgree").SendClicked();
+                await Until(() => Showing(w) is PhoneRootPage);
+                Layout(Showing(w));
+                await work(w, (PhoneRootPage)Showing(w));
+            }, NotFirstUse, mData);
+        }
+
+        // Waits on work with the file server (the code's own time-outs are seconds long).
+        static async Task Served(Func<bool> done)
+        {
+            for (int i = 0; i < 10 && !done(); i++)
+            {
+                await Until(done);
             }
-            Assert.True(done(), "timed out: " + string.Join(" | ", PlatformStandIn.Asked.Concat(PlatformStandIn.Browsed)));
         }
 
-        static T Find<T>(Element root, Func<T, bool> which = null) where T : Element
+        static void Press(IVisualTreeElement root, string text)
         {
-            return ((IVisualTreeElement)root).GetVisualTreeDescendants().OfType<T>().First(which ?? (_ => true));
+            Button(root, text).SendClicked();
         }
 
-        static void Press(Element root, string text)
+        static void PressIcon(Page page, string icon)
         {
-            Find<Button>(root, b => b.Text == text).SendClicked();
-        }
-
-        static void Tap(View view)
-        {
-            MethodInfo sendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic);
-            sendTapped.Invoke(view.GestureRecognizers.OfType<TapGestureRecognizer>().First(), new object[] { view, null });
+            page.ToolbarItems.First(t => ((FileImageSource)t.IconImageSource).File == icon).Command.Execute(null);
         }
 
         // The specifier's name, business and e-mail, which the settings require.
         static void EnterSpecifier(Page settings)
         {
-            string[] values = { "Ann Lee", "Lee Framing", "ann@lee.example" };
-            List<Entry> mandatory = ((IVisualTreeElement)settings).GetVisualTreeDescendants().OfType<Entry>().Where(e => e.Placeholder == "Mandatory Field").ToList();
-            for (int i = 0; i < values.Length; i++)
-            {
-                mandatory[i].Text = values[i];
-            }
-        }
-
-        // The calculator's entry of an input field.
-        static CustomControls.calsavikEntry InputOf(Page screen, string id)
-        {
-            return Find<CustomControls.calsavikEntry>(screen, e => e.calsavikInputFld?.ID == id);
-        }
-
-        // What the window does with the page showing: lays it out at the window's size.
-        static void LayOut(Page page, double width = 1920, double height = 1080)
-        {
-            page.Layout(new Rect(0, 0, width, height));
-        }
-
-        // A handler the menu wires to its button, as the button's Clicked runs it.
-        static void Click(object page, string handler)
-        {
-            page.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { page, EventArgs.Empty });
+            SpecifierView specifier = Find<SpecifierView>(settings);
+            specifier.FindByName<Entry>("txtSpecifier").Text = "Ann Lee";
+            specifier.FindByName<Entry>("txtSpecifierBusiness").Text = "Lee Framing";
+            specifier.FindByName<Entry>("txtSpecifierEmail").Text = "ann@lee.example";
         }
 
         [Fact]
         public void DesktopSettingsAreStoredAndTheNextProjectIsDesignedWithThem()
         {
-            PlatformStandIn.Run(async () =>
+            Desktop(async (w, root) =>
             {
-                FullVersionRootPage root = await StartDesktop();
                 Tap(root.FindByName<Label>("lblSettings"));
-                await Until(() => Showing is Views.Settings.FullScreenSettingsPage);
-                Page settings = Showing;
+                await Until(() => Showing(w) is FullScreenSettingsPage);
+                Page settings = Showing(w);
                 EnterSpecifier(settings);
                 Picker wind = Find<Picker>(settings, p => p.ItemsSource is IEnumerable<solsaFen.calsavikCS_WindClass>);
                 wind.SelectedIndex = wind.Items.Count - 1;
                 string chosen = ((solsaFen.calsavikCS_WindClass)wind.SelectedItem).Id;
                 Press(settings, "Save");
-                await Until(() => Showing == root);
+                await Until(() => Showing(w) == root);
 
+                Assert.Same(root, Showing(w));
                 Assert.Equal(chosen, DITSettings.ProjectWindClassNZ);
                 Assert.Contains("Ann Lee", File.ReadAllText(Path.Combine(mData, "preferences.json")));
                 Tap(root.FindByName<Label>("lblNewDITHouses"));
+                await Until(() => Showing(w) is NewDesktopProjectPage);
                 Assert.Equal(chosen, Globals.CurrentJobElement.CurrentJob.ProjectWindClass.Id);
                 Assert.Equal("Ann Lee", Globals.CurrentJobElement.CurrentJob.SpecifierName);
             });
@@ -129,89 +105,102 @@ namespace designIT7.Tests.Jobs
         [Fact]
         public void PhoneRoofPitchSettingIsTheNextRafterCalculationsPitch()
         {
-            PlatformStandIn.Run(async () =>
+            Phone(async (w, menu) =>
             {
-                PhoneRootPage menu = await StartPhone("New Zealand");
-                Click(menu, "SettingsClicked");
-                await Until(() => Showing is Views.Settings.Phone.PhoneSettingsPage);
-                Page settings = Showing;
+                Press(menu, "Settings");
+                await Until(() => Showing(w) is PhoneSettingsPage);
+                Page settings = Showing(w);
                 EnterSpecifier(settings);
                 Press(settings, "Next");
-                Find<Entry>(Find<Views.Settings.GeneralSettingsView>(settings)).Text = "35";
+                Find<Entry>(Find<GeneralSettingsView>(settings)).Text = "35";
                 Press(settings, "Save");
-                await Until(() => Showing == menu);
+                await Until(() => Showing(w) == menu);
 
                 Assert.Equal("35", DITSettings.RoofPitch);
-                Click(menu, "RafterClicked");
-                await Until(() => Showing is SimpleContentPage);
-                Assert.Equal("35", InputOf(Showing, "ROOF_PITCH").Text);
+                Press(menu, "Rafters");
+                await Until(() => Showing(w) is SimpleContentPage);
+                Assert.Equal("35", Find<CustomControls.calsavikEntry>(Showing(w), e => e.calsavikInputFld?.ID == "ROOF_PITCH").Text);
             });
         }
 
-        [Theory]
-        [InlineData(false, "MEYSPAN13")]
-        [InlineData(true, "hySPAN")]
-        public void UserProductSwitchedOffIsNoLongerOfferedToTheCalculators(bool phone, string product)
+        [Fact]
+        public void DesktopUserProductSwitchedOffIsNoLongerOfferedToTheCalculators()
         {
-            PlatformStandIn.Run(async () =>
+            Desktop(async (w, root) =>
             {
-                PlatformStandIn.Install(mData, phone);
-                DITSettings.ProjectRegion = "VIC";
-                Page settings;
-                if (phone)
-                {
-                    Click(await StartPhone("New Zealand"), "SettingsClicked");
-                    await Until(() => Showing is Views.Settings.Phone.PhoneSettingsPage);
-                    settings = Showing;
-                    EnterSpecifier(settings);
-                    Press(settings, "Next");
-                    Press(settings, "Products");
-                    await Until(() => Showing is UserProductPageSingle);
-                    Showing.FindByName<Picker>("cmbProduct").SelectedItem = product;
-                }
-                else
-                {
-                    Tap((await StartDesktop("Australia")).FindByName<Label>("lblSettings"));
-                    await Until(() => Showing is Views.Settings.FullScreenSettingsPage);
-                    settings = Showing;
-                    EnterSpecifier(settings);
-                    Press(settings, "Product selection");
-                    await Until(() => Showing is TabbedUserProductPage);
-                }
-                Page products = Showing;
-                Views.Settings.UserProductView choice = Find<Views.Settings.UserProductView>(products, v => v.ViewModel.ProductDescription == product);
-                Find<CheckBox>(Find<CustomControls.CustomCheckBox>(choice, c => c.DefaultText == "Use")).IsChecked = false;
-                await products.Navigation.PopAsync();
+                Tap(root.FindByName<Label>("lblSettings"));
+                await Until(() => Showing(w) is FullScreenSettingsPage);
+                Page settings = Showing(w);
+                EnterSpecifier(settings);
+                Press(settings, "Product selection");
+                await Until(() => Showing(w) is TabbedUserProductPage);
+                await SwitchOff(w, "MEYSPAN13");
                 Press(settings, "Save");
-                await Until(() => Showing is not Views.Settings.FullScreenSettingsPage and not Views.Settings.Phone.PhoneSettingsPage);
+                await Until(() => Showing(w) == root);
 
-                Assert.Contains(product.ToUpper() + "|False", phone ? DITSettings.AvailProdsNZ : DITSettings.AvailProdsAus);
-                solsaFen.calsavikColl_Products offered = Globals.CurrentJobElement.CurrentAnalysis.ProductCollection;
-                Assert.False(offered.ItemByIDorDescription(product, true, false).Visible);
-                Assert.Contains(offered.ProductsForPreferences(), p => p.ProductId == product.ToUpper() || p.ProductDescription == product);
+                Assert.Contains("MEYSPAN13|False", DITSettings.AvailProdsAus);
+                AssertNotOffered("MEYSPAN13");
+            }, "Australia");
+        }
+
+        [Fact]
+        public void PhoneUserProductSwitchedOffIsNoLongerOfferedToTheCalculators()
+        {
+            Phone(async (w, menu) =>
+            {
+                Press(menu, "Settings");
+                await Until(() => Showing(w) is PhoneSettingsPage);
+                Page settings = Showing(w);
+                EnterSpecifier(settings);
+                Press(settings, "Next");
+                Press(settings, "Products");
+                await Until(() => Showing(w) is UserProductPageSingle);
+                Showing(w).FindByName<Picker>("cmbProduct").SelectedItem = "hySPAN";
+                await SwitchOff(w, "hySPAN");
+                Press(settings, "Save");
+                await Until(() => Showing(w) == menu);
+
+                Assert.Contains("HYSPAN|False", DITSettings.AvailProdsNZ);
+                AssertNotOffered("hySPAN");
             });
+        }
+
+        // Unticks "Use" on the product's panel and goes back, which stores the product list.
+        static async Task SwitchOff(Window w, string product)
+        {
+            Page products = Showing(w);
+            UserProductView panel = Find<UserProductView>(products, v => v.ViewModel.ProductDescription == product);
+            Find<CheckBox>(Find<CustomControls.CustomCheckBox>(panel, c => c.DefaultText == "Use")).IsChecked = false;
+            await products.Navigation.PopAsync();
+        }
+
+        // The calculators' products: hidden, and still listed on the product pages to switch on again.
+        static void AssertNotOffered(string product)
+        {
+            solsaFen.calsavikColl_Products products = Globals.CurrentJobElement.CurrentAnalysis.ProductCollection;
+            Assert.False(products.ItemByIDorDescription(product, true, false).Visible);
+            Assert.Contains(products.ProductsForPreferences(), p => p.ProductDescription == product);
         }
 
         [Fact]
         public void AboutLinksOpenTheLocalServerPagesAndTheMailer()
         {
-            PlatformStandIn.Run(async () =>
+            Phone(async (w, menu) =>
             {
-                PhoneRootPage menu = await StartPhone("New Zealand");
-                menu.ToolbarItems.First(t => t.IconImageSource.ToString().Contains("about.png")).Command.Execute(null);
-                await Until(() => Showing is Views.Settings.AboutPage);
-                Page about = Showing;
+                PressIcon(menu, "about.png");
+                await Until(() => Showing(w) is AboutPage);
+                Page about = Showing(w);
                 PlatformStandIn.Browsed.Clear();
                 Tap(about.FindByName<Label>("lblWeb"));
-                await Until(() => PlatformStandIn.Browsed.Count == 1);
+                await Served(() => PlatformStandIn.Browsed.Count == 1);
                 await about.Navigation.PopAsync();
                 Press(about, "Register");
-                await Until(() => PlatformStandIn.Browsed.Count == 2);
+                await Served(() => PlatformStandIn.Browsed.Count == 2);
                 await about.Navigation.PopAsync();
                 Tap(about.FindByName<Label>("lblEmail"));
 
-                Assert.Equal(new[] { DITSettings.ServerAddress + " Success", DITSettings.ServerAddress + "register.html Success" }, PlatformStandIn.Browsed);
                 Assert.StartsWith("http://127.0.0.1:", DITSettings.ServerAddress);
+                Assert.Equal(new[] { DITSettings.ServerAddress + " Success", DITSettings.ServerAddress + "register.html Success" }, PlatformStandIn.Browsed);
                 string mail = Directory.GetFiles(Path.Combine(mData, "Outbox"), "message.txt", SearchOption.AllDirectories).Single();
                 Assert.Contains("To: support@home.example", File.ReadAllLines(mail));
             });
@@ -220,21 +209,18 @@ namespace designIT7.Tests.Jobs
         [Fact]
         public void ResetClearsTheSettingsAndAsksForTheAgreementAgain()
         {
-            PlatformStandIn.Run(async () =>
+            Desktop(async (w, root) =>
             {
-                FullVersionRootPage root = await StartDesktop();
-                DITSettings.SpecifierName = "Ann Lee";
-                MenuFlyoutItem webHoles = (MenuFlyoutItem)root.MenuBarItems.First(m => m.Text == "Tools").First(i => ((MenuFlyoutItem)i).Text == "Web Holes");
-                ((IMenuItemController)webHoles).Activate();
-                await Until(() => Showing is SimpleContentPage);
-                Showing.ToolbarItems.First(t => t.IconImageSource.ToString().Contains("about.png")).Command.Execute(null);
-                await Until(() => Showing is Views.Settings.AboutPage);
+                ((IMenuElement)root.MenuBarItems.SelectMany(m => m).OfType<MenuFlyoutItem>().First(i => i.Text == "Web Holes")).Clicked();
+                await Until(() => Showing(w) is SimpleContentPage);
+                PressIcon(Showing(w), "about.png");
+                await Until(() => Showing(w) is AboutPage);
                 PlatformStandIn.Answer("Yes");
-                Press(Showing, "Reset");
-                await Until(() => Showing != root && Showing is FullVersionRootPage);
+                Press(Showing(w), "Reset");
+                await Until(() => Showing(w) != root && Showing(w) is FullVersionRootPage);
 
                 Assert.Contains("Are you sure? This will re-start the app.", PlatformStandIn.Asked.Single());
-                Assert.True(Showing.FindByName<View>("absLicence").IsVisible);
+                Assert.True(Showing(w).FindByName<View>("absLicence").IsVisible);
                 Assert.Equal("", DITSettings.SpecifierName);
                 Assert.Equal(DateTime.MinValue, DITSettings.LastAgreeDate);
             });
@@ -243,16 +229,15 @@ namespace designIT7.Tests.Jobs
         [Fact]
         public void LiteratureIsDownloadedFromTheServerViewedAndRemoved()
         {
-            PlatformStandIn.Run(async () =>
+            Desktop(async (w, root) =>
             {
-                FullVersionRootPage root = await StartDesktop();
                 Tap(root.FindByName<Label>("lblLiterature"));
-                await Until(() => Showing is Views.Literature.NewLiteraturePage);
-                Page literature = Showing;
+                await Until(() => Showing(w) is Views.Literature.NewLiteraturePage);
+                Page literature = Showing(w);
                 Views.Literature.DownloadsView downloads = literature.FindByName<Views.Literature.DownloadsView>("mDownloads");
                 PlatformStandIn.Answer("Yes");
                 Press(downloads, "Download all");
-                await Until(() => downloads.FindByName<Button>("btnDownload").Text == "None to download");
+                await Served(() => downloads.FindByName<Button>("btnDownload").Text == "None to download");
 
                 string folder = Globals.GetDownloadsFolder().FullName;
                 Assert.Equal(3, Directory.GetFiles(folder, "*.pdf").Length);
@@ -263,7 +248,7 @@ namespace designIT7.Tests.Jobs
 
                 PlatformStandIn.Answer("Yes");
                 Press(downloads, "Remove all");
-                await Until(() => downloads.FindByName<Button>("btnDownload").Text == "Download all");
+                await Served(() => downloads.FindByName<Button>("btnDownload").Text == "Download all");
                 Assert.Empty(Directory.GetFiles(folder, "*.pdf"));
             });
         }
@@ -271,16 +256,14 @@ namespace designIT7.Tests.Jobs
         [Fact]
         public void DownloadWithTheServerDownTakesTheCodesMessage()
         {
-            PlatformStandIn.Run(async () =>
+            Desktop(async (w, root) =>
             {
-                FullVersionRootPage root = await StartDesktop();
                 FileServer.LocalFileServer.Stop();
                 Tap(root.FindByName<Label>("lblLiterature"));
-                await Until(() => Showing is Views.Literature.NewLiteraturePage);
-                Views.Literature.DownloadsView downloads = Showing.FindByName<Views.Literature.DownloadsView>("mDownloads");
+                await Until(() => Showing(w) is Views.Literature.NewLiteraturePage);
                 PlatformStandIn.Answer("Yes");
-                Press(downloads, "Download all");
-                await Until(() => PlatformStandIn.Asked.Count == 2);
+                Press(Showing(w).FindByName<Views.Literature.DownloadsView>("mDownloads"), "Download all");
+                await Served(() => PlatformStandIn.Asked.Count == 2);
 
                 Assert.Contains("The designIT server cannot be reached", PlatformStandIn.Asked[1]);
                 Assert.Empty(Directory.GetFiles(Globals.GetDownloadsFolder().FullName));
@@ -290,24 +273,22 @@ namespace designIT7.Tests.Jobs
         [Fact]
         public void InstallationDetailIsDrawnAndTheProductInformationShown()
         {
-            PlatformStandIn.Run(async () =>
+            Desktop(async (w, root) =>
             {
-                FullVersionRootPage root = await StartDesktop();
                 Tap(root.FindByName<Label>("lblInstallDetails"));
-                await Until(() => Showing is Views.InstallationNotes.DetailsPage);
-                Page details = Showing;
-                LayOut(details);
+                await Until(() => Showing(w) is Views.InstallationNotes.DetailsPage);
+                Page details = Showing(w);
+                Layout(details);
                 CollectionView list = Find<CollectionView>(details);
                 solsaFen.Results.calsavikCS_InstallationNote note = ((IEnumerable<solsaFen.Results.calsavikCS_InstallationNote>)list.ItemsSource).First();
                 list.SelectedItem = note;
                 CustomControls.InteractiveSvg drawing = Find<CustomControls.InteractiveSvg>(details);
-                SkiaSharp.SKImage picture = Find<SkiaSharp.Views.Maui.Controls.SKCanvasView>(drawing).Snapshot();
 
                 Assert.EndsWith(Path.GetFileNameWithoutExtension(note.ImageName) + ".svg", drawing.ResourceId);
-                Assert.NotNull(picture);
-                details.ToolbarItems.Single(t => t.IconImageSource.ToString().Contains("ijoistinfo.png")).Command.Execute(null);
-                await Until(() => Showing is Views.InstallationNotes.ProductInfoPage);
-                Assert.Contains("I-joists", ((IVisualTreeElement)Showing).GetVisualTreeDescendants().OfType<Label>().Select(l => l.Text));
+                Assert.NotNull(Find<SkiaSharp.Views.Maui.Controls.SKCanvasView>(drawing).Snapshot());
+                PressIcon(details, "ijoistinfo.png");
+                await Until(() => Showing(w) is Views.InstallationNotes.ProductInfoPage);
+                Assert.NotNull(Find<Label>(Showing(w), l => l.Text == "I-joists"));
             });
         }
 
@@ -316,61 +297,68 @@ namespace designIT7.Tests.Jobs
         [InlineData(true)]
         public void HealthAndSafetyDocumentOpensFromTheServer(bool phone)
         {
-            PlatformStandIn.Run(async () =>
+            async Task OpenDocument(Window w, Func<Page, bool> opened)
             {
-                if (phone)
+                await Until(() => opened(Showing(w)));
+                Tap(Find<Border>(Find<GradientButton>(Showing(w))));
+                await Until(() => Showing(w) is Views.PDFViews.SyncPDFNavPage);
+                SfPdfViewer viewer = Find<SfPdfViewer>(Showing(w));
+                await Served(() => viewer.PageCount > 0);
+                Assert.True(viewer.PageCount > 0);
+            }
+            if (phone)
+            {
+                Phone(async (w, menu) =>
                 {
-                    Click(await StartPhone("New Zealand"), "HealthAndSafetyClicked");
-                    await Until(() => Showing is OHSPage);
-                }
-                else
+                    Press(menu, "Health and Safety");
+                    await OpenDocument(w, p => p is OHSPage);
+                });
+            }
+            else
+            {
+                Desktop(async (w, root) =>
                 {
-                    Tap((await StartDesktop()).FindByName<Label>("lblInformation"));
-                    await Until(() => Showing is NewInformationView);
-                }
-                Tap(Find<Border>(Find<GradientButton>(Showing)));
-                await Until(() => Showing is Views.PDFViews.SyncPDFNavPage);
-                SfPdfViewer viewer = Find<SfPdfViewer>(Showing);
-                await Until(() => viewer.PageCount > 0);
-            });
+                    Tap(root.FindByName<Label>("lblInformation"));
+                    await OpenDocument(w, p => p is NewInformationView);
+                });
+            }
         }
 
         [Fact]
         public void DocumentMissingOnTheServerTakesTheCodesMessage()
         {
-            PlatformStandIn.Run(async () =>
+            Desktop(async (w, root) =>
             {
-                Tap((await StartDesktop()).FindByName<Label>("lblInformation"));
-                await Until(() => Showing is NewInformationView);
+                Tap(root.FindByName<Label>("lblInformation"));
+                await Until(() => Showing(w) is NewInformationView);
                 DITSettings.ServerAddress += "missing/";
-                Press(Showing, "Storage And Handling View");
-                await Until(() => PlatformStandIn.Asked.Count > 0);
+                Press(Showing(w), "Storage And Handling View");
+                await Served(() => PlatformStandIn.Asked.Count > 0);
 
                 Assert.StartsWith("Alert 'Error in PdfViewerViewModel': Response status code does not indicate success: 404", PlatformStandIn.Asked.Single());
-                Assert.Equal(0, Find<SfPdfViewer>(Showing).PageCount);
+                Assert.Equal(0, Find<SfPdfViewer>(Showing(w)).PageCount);
             });
         }
 
         [Fact]
         public void BrowserPaneGoesHomeBackAndToTheAddressTyped()
         {
-            PlatformStandIn.Run(async () =>
+            Desktop(async (w, root) =>
             {
-                FullVersionRootPage root = await StartDesktop();
                 string home = DITSettings.ServerAddress;
                 Entry address = root.FindByName<Entry>("txtAddressBar");
-                LayOut(root);
-                LayOut(root, 1600, 900);
-                await Until(() => address.Text == home);
+                root.Layout(new Rect(0, 0, 1920, 1080));
+                root.Layout(new Rect(0, 0, 1600, 900));
+                await Served(() => address.Text == home);
                 PlatformStandIn.Browsed.Clear();
                 address.Text = home + "register.html";
                 address.SendCompleted();
-                await Until(() => PlatformStandIn.Browsed.Contains(home + "register.html Success"));
+                await Served(() => PlatformStandIn.Browsed.Count == 1);
                 Press(root, "Back");
-                await Until(() => address.Text == home);
+                await Served(() => address.Text == home);
                 Press(root, "Refresh");
                 Press(root, "Home");
-                await Until(() => PlatformStandIn.Browsed.Count == 4);
+                await Served(() => PlatformStandIn.Browsed.Count == 4);
 
                 Assert.Equal(new[] { home + "register.html", home, home, home }.Select(u => u + " Success"), PlatformStandIn.Browsed);
             });
@@ -379,16 +367,15 @@ namespace designIT7.Tests.Jobs
         [Fact]
         public void AgreeingAgainAfterAnIdleNightFetchesTheNewAdvert()
         {
-            PlatformStandIn.Run(async () =>
+            Phone(async (w, menu) =>
             {
-                await StartPhone("New Zealand");
-                ((IWindow)mWindow).Stopped();
+                ((IWindow)w).Stopped();
                 DITSettings.LastAgreeDate = DateTime.Now.AddHours(-9);
-                ((IWindow)mWindow).Resumed();
-                await Until(() => Showing is DITLicencePage);
-                Press(Showing, "I Agree");
+                ((IWindow)w).Resumed();
+                await Until(() => Showing(w) is DITLicencePage);
+                Press(Showing(w), "I Agree");
                 string advert = Path.Combine(Globals.GetDownloadsFolder().FullName, "advertisement.svg");
-                await Until(() => File.Exists(advert) && Globals.ADVERT_READY_FOR_DISPLAY);
+                await Served(() => File.Exists(advert) && Globals.ADVERT_READY_FOR_DISPLAY);
 
                 Assert.Contains("for NZ", File.ReadAllText(advert));
                 Assert.Equal("2026-12-01", DITSettings.AdvertVersion);

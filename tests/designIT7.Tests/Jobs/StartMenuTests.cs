@@ -50,7 +50,7 @@ namespace designIT7.Tests.Jobs
         /// <summary>
         /// A country stored, so the desktop start is not the first use.
         /// </summary>
-        static void NotFirstUse()
+        internal static void NotFirstUse()
         {
             DITSettings.Country = "New Zealand";
             DITSettings.ProjectWindClassNZ = "Medium";
@@ -109,7 +109,7 @@ namespace designIT7.Tests.Jobs
             ((IView)page).Arrange(bounds);
         }
 
-        static async Task AgreeOnDesktop(Window window)
+        internal static async Task AgreeOnDesktop(Window window)
         {
             Page root = Showing(window);
             root.FindByName<Button>("btnAgree").SendClicked();
