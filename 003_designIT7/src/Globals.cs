@@ -35,7 +35,12 @@ namespace designIT7
         public static bool ADVERT_READY_FOR_DISPLAY = false;
         public static bool SHOW_COMMERCIAL_LICENCE = true;
         public static bool COMMERCIAL_LICENCE_ACCEPTED = false;
-        public static string HOME_WEB_PAGE = DITSettings.ServerAddress;
+        static string mHomeWebPage;
+        /// <summary>
+        /// The browser's home page: the root of the server the setting ServerAddress names, unless
+        /// the version check gave another.
+        /// </summary>
+        public static string HOME_WEB_PAGE { get => mHomeWebPage ?? DITSettings.ServerAddress; set => mHomeWebPage = value; }
         public static bool PICKER_IS_SHOWING = false;
         public static int DATA_ENTRY_WIDTH = 450;
 

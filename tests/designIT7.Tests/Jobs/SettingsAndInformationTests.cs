@@ -22,6 +22,18 @@ namespace designIT7.Tests.Jobs
     {
         readonly string mData = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
 
+        // A port of this test run's own, so another run on the machine does not answer for it.
+        static readonly string sServer = "http://127.0.0.1:" + FreePort() + "/";
+
+        static int FreePort()
+        {
+            System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
         // The desktop after the agreement, on its menu page.
         void Desktop(Func<Window, FullVersionRootPage, Task> work, string country = "New Zealand")
         {
@@ -32,6 +44,7 @@ namespace designIT7.Tests.Jobs
             }, () =>
             {
                 NotFirstUse();
+                DITSettings.ServerAddress = sServer;
                 DITSettings.Country = country;
                 DITSettings.ProjectRegion = country == "Australia" ? "VIC" : "";
             }, mData);
@@ -46,7 +59,11 @@ namespace designIT7.Tests.Jobs
                 await Until(() => Showing(w) is PhoneRootPage);
                 Layout(Showing(w));
                 await work(w, (PhoneRootPage)Showing(w));
-            }, NotFirstUse, mData);
+            }, () =>
+            {
+                NotFirstUse();
+                DITSettings.ServerAddress = sServer;
+            }, mData);
         }
 
         // Waits on work with the file server (the code's own time-outs are seconds long).
