@@ -71,7 +71,7 @@ namespace designIT7
         public static void SetupProductDefaults(calsavikCS_Analysis analysis)
         {
             AvailProdColl available = AvailProdColl.BuildList(analysis.Country);
-            foreach (AvailProd prod in available)
+            foreach (AvailProd prod in available ?? new AvailProdColl())
             {
                 calsavikCS_Product product = analysis.ProductCollection.ItemByIDorDescription(prod.Id, true, false);
                 if (product != null)

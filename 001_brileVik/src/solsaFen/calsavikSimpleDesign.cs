@@ -61,6 +61,12 @@ namespace solsaFen.Engineering_Simple
 
         public string ProductAndSectionPretty { get { return ProductAndSection == null ? "" : ProductAndSection.ToStringPretty(); } }
 
+        [Newtonsoft.Json.JsonIgnore]
+        public string RigidityRatioSpansAndOHDisplay { get { return RigidityRatioSpansAndOHPretty(); } }
+
+        [Newtonsoft.Json.JsonIgnore]
+        public string CapacityRatioVeryPretty { get { return CapacityRatioPretty(); } }
+
         public string CapacityRatioPretty()
         {
             return CapacityRatio.ToString("0.00", CultureInfo.InvariantCulture);

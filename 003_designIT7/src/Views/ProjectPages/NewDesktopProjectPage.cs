@@ -21,6 +21,7 @@ public class NewDesktopProjectPage : BaseProjectPage
 	public NewDesktopProjectPage(calsavikEnumSystem system) : base(system, designITNavigationPage.eBackButtonStyle.Back)
 	{
 		mSystem = system;
+		Globals.LoadPCLs(Globals.CurrentJobElement.CurrentCountry == calsavikEnumCountry.Australia ? "Australia" : "New Zealand", system);
 		TitleType = eTitleType.ShowProjectFileName;
 		Title = "Project: " + Globals.CurrentJobElement.CurrentJob?.ProjectName;
 
