@@ -1,3 +1,4 @@
+using CommunityToolkit.Maui.Views;
 using designIT7.ViewModels;
 using solsaFen;
 using solsaFen.Engineering_Simple;
@@ -34,8 +35,8 @@ public class ResultsSummaryDesktopView : ContentView
 
 		Grid hdr = ResultRow();
 		AddCell(hdr, new Label { Text = "Product and section" }, 0);
-		AddCell(hdr, new Label { Text = "Rigidity ratio" }, 1);
-		AddCell(hdr, new Label { Text = "Capacity ratio" }, 2);
+		AddCell(hdr, ExplainedLabel("Rigidity ratio", "RREXPLAINED"), 1);
+		AddCell(hdr, ExplainedLabel("Capacity ratio", "CREXPLAINED"), 2);
 
 		mResultsList = new CollectionView { SelectionMode = SelectionMode.Single };
 		mResultsList.SetBinding(ItemsView.ItemsSourceProperty, nameof(ResultsSummaryViewModel.ResultsItems));
@@ -90,6 +91,18 @@ public class ResultsSummaryDesktopView : ContentView
 	{
 		Globals.SetStyle(lbl, "Label");
 		row.Add(lbl, col, 0);
+	}
+
+	/// <summary>
+	/// A column heading whose tap explains the ratio (the engine's text under key).
+	/// </summary>
+	private static Label ExplainedLabel(string text, string key)
+	{
+		Label lbl = new Label { Text = text, TextDecorations = TextDecorations.Underline };
+		TapGestureRecognizer tap = new TapGestureRecognizer();
+		tap.Tapped += async (s, e) => await Application.Current.MainPage.ShowPopupAsync(new Popups.htmlPopup(CALSAVIKExternal.GetStringForAll(key), text + " Explained"));
+		lbl.GestureRecognizers.Add(tap);
+		return lbl;
 	}
 
 	private static Label BoundLabel(string path)

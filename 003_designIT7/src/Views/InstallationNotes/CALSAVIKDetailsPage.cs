@@ -1,6 +1,7 @@
 using solsaFen;
 using solsaFen.Members;
 using solsaFen.Results;
+using solsaFen.Matrix;
 using calsavikScreen_MAUI;
 using designIT7.CustomControls;
 using designIT7.Models;
@@ -449,8 +450,20 @@ namespace designIT7.Views.Calculators
 			mSpanBytes = spanBytes;
 			Title = "Results";
 			mSpanImg = new TwoDImageView(viewModel, 60) { HeightRequest = 150 };
-			mgrdResults = new Grid() { ColumnDefinitions = { new ColumnDefinition(GridLength.Star) } };
+			mgrdResults = new Grid() { ColumnDefinitions = { new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Star) } };
 			mgrdResults.Add(CreateGridLabel(member.ProductAndSection().ToStringPretty(), true), 0, 0);
+			mgrdResults.SetColumnSpan(mgrdResults.Children[0], 3);
+			AddRatioRow(1, CreateGridLabel(""), CreateUnderlineLabel("Rigidity Ratio", true), CreateUnderlineLabel("Capacity Ratio", true), HeaderRR_Tapped, HeaderCR_Tapped);
+			calsavikCS_MatrixCollatedScenarioResults res = member.ScenarioDesign.Results;
+			AddRatioRow(2, CreateGridLabel("Spans"), CreateRatioLabel((double)res.LowestRigidityRatio), CreateRatioLabel(res.LowestStrengthRatio), RatioRR_Tapped, RatioCR_Tapped);
+			if (viewModel.SpanSuppColl.CantileverALength > 0)
+			{
+				AddRatioRow(3, CreateGridLabel("Cantilever A"), CreateRatioLabel((double)res.LowestOH1RigRatio), CreateRatioLabel(res.LowestOH1StrengthRatio), RatioRR_Tapped, RatioCR_Tapped);
+			}
+			if (viewModel.SpanSuppColl.CantileverBLength > 0)
+			{
+				AddRatioRow(4, CreateGridLabel("Cantilever B"), CreateRatioLabel((double)res.LowestOH2RigRatio), CreateRatioLabel(res.LowestOH2StrengthRatio), RatioRR_Tapped, RatioCR_Tapped);
+			}
 			CustomControls.calsavikButton btnView = new CustomControls.calsavikButton() { Text = "View" };
 			btnView.Clicked += View_Clicked;
 			CustomControls.calsavikButton btnHoles = new CustomControls.calsavikButton() { Text = "Web holes" };
@@ -460,6 +473,23 @@ namespace designIT7.Views.Calculators
 			mStckButtons = new StackLayout() { Children = { btnView, btnHoles, btnAddMember } };
 			Content = new ScrollView() { Content = new VerticalStackLayout() { Children = { mSpanImg, mgrdResults, mStckButtons } } };
 			DoRedrawBeam();
+		}
+
+		/// <summary>
+		/// A row of the ratio grid: its caption, the rigidity and the capacity ratio; a tap on either
+		/// ratio explains it.
+		/// </summary>
+		private void AddRatioRow(int row, Label caption, Label rr, Label cr, EventHandler<TappedEventArgs> rrTapped, EventHandler<TappedEventArgs> crTapped)
+		{
+			TapGestureRecognizer tapRR = new TapGestureRecognizer();
+			tapRR.Tapped += rrTapped;
+			rr.GestureRecognizers.Add(tapRR);
+			TapGestureRecognizer tapCR = new TapGestureRecognizer();
+			tapCR.Tapped += crTapped;
+			cr.GestureRecognizers.Add(tapCR);
+			mgrdResults.Add(caption, 0, row);
+			mgrdResults.Add(rr, 1, row);
+			mgrdResults.Add(cr, 2, row);
 		}
 
 		private async void BtnHoles_Clicked(object? sender, EventArgs e)

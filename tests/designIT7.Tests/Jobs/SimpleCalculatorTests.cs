@@ -1,0 +1,221 @@
+using System.Reflection;
+using designIT7.CustomControls;
+using designIT7.Helpers;
+using designIT7.Host;
+using designIT7.Views;
+using designIT7.Views.MenuPages;
+using designIT7.Views.MenuPagesPhone;
+using designIT7.ViewModels;
+using Microsoft.Maui.Controls;
+using Stubs;
+using Xunit;
+
+namespace designIT7.Tests.Jobs
+{
+    /// <summary>
+    /// The user's side of the app for the calculator tests: started as the host starts it, the
+    /// licence agreed, then driven through its own controls.
+    /// </summary>
+    internal static class UserDrives
+    {
+        public static Window App;
+
+        public static Page Showing => AppHost.ShowingPage(App);
+
+        /// <summary>Runs the steps on the UI thread of a freshly started desktop or phone (New Zealand).</summary>
+        public static void Run(bool phone, Func<Task> steps)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
+            PlatformStandIn.Run(async () =>
+            {
+                PlatformStandIn.Install(data, phone);
+                DITSettings.Country = "New Zealand";
+                DITSettings.ProjectWindClassNZ = "Medium";
+                App = AppHost.Start(data, phone);
+                Press(Showing.FindByName<Button>("btnAgree"));
+                foreach (var popup in PlatformStandIn.OpenPopups.ToList())
+                {
+                    await popup.CloseAsync();
+                }
+                await steps();
+            });
+        }
+
+        /// <summary>Desktop: File, New Houses (or Commercial) Project, then the fast menu's screen.</summary>
+        public static Page OpenDesktopScreen(string screen, string project = "New Houses Project")
+        {
+            Menu(project);
+            Tap(All<calsavikExtendedButton>(Showing).First(b => b.Tag == screen));
+            return Shown();
+        }
+
+        /// <summary>Phone: a main-menu button (its handler), then the sub-menu's entry for the screen.</summary>
+        public static Page OpenPhoneScreen(string menuHandler, string screen)
+        {
+            PhoneMenu(menuHandler);
+            Tap(All<calsavikLabel>(Shown()).First(l => l.Tag == screen));
+            return Shown();
+        }
+
+        public static void PhoneMenu(string handler)
+        {
+            typeof(PhoneRootPage).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Showing, new object[] { null, EventArgs.Empty });
+            PlatformStandIn.DoEvents();
+        }
+
+        public static void Menu(string item)
+        {
+            ((IMenuItemController)Showing.MenuBarItems.SelectMany(m => m).OfType<MenuFlyoutItem>().First(m => m.Text == item)).Activate();
+            PlatformStandIn.DoEvents();
+        }
+
+        /// <summary>The page on top, laid out on the display as the platform does when it shows it.</summary>
+        public static Page Shown()
+        {
+            PlatformStandIn.DoEvents();
+            Page page = Showing;
+            bool phone = Globals.DeviceDisplayType == eDeviceType.SmallDisplay;
+#pragma warning disable CS0618
+            page.Layout(phone ? new Rect(0, 0, 392, 800) : new Rect(0, 0, 1920, 1000));
+#pragma warning restore CS0618
+            PlatformStandIn.DoEvents();
+            return page;
+        }
+
+        public static IEnumerable<T> All<T>(Element root)
+        {
+            return ((IVisualTreeElement)root).GetVisualTreeDescendants().OfType<T>();
+        }
+
+        public static void Tap(View view)
+        {
+            MethodInfo send = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (TapGestureRecognizer tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+            {
+                send.Invoke(tap, new object[] { view, null });
+            }
+            PlatformStandIn.DoEvents();
+        }
+
+        public static void Press(Button button)
+        {
+            button.SendClicked();
+            PlatformStandIn.DoEvents();
+        }
+
+        public static void Press(Element root, string text)
+        {
+            Press(All<Button>(root).Last(b => b.Text == text && b.IsVisible));
+        }
+
+        /// <summary>Focus, type, leave: what a user does in an entry.</summary>
+        public static void Type(Entry entry, string text)
+        {
+            ((IView)entry).IsFocused = true;
+            entry.Text = text;
+            ((IView)entry).IsFocused = false;
+            PlatformStandIn.DoEvents();
+        }
+
+        public static void Type(Page page, string field, string text)
+        {
+            Type(All<calsavikEntry>(page).First(e => e.calsavikInputFld?.ID == field), text);
+        }
+
+        public static void Choose(Page page, string field, string caption)
+        {
+            All<calsavikPicker>(page).First(p => p.calsavikInputFld?.ID == field).SelectedItem = caption;
+            PlatformStandIn.DoEvents();
+        }
+
+        public static Button CalculateButton(Page page)
+        {
+            return All<Button>(page).First(b => b.Text == "Calculate");
+        }
+    }
+
+    /// <summary>
+    /// Issue 9 item 1: every simple screen from its menu to its results, desktop and phone.
+    /// </summary>
+    [Collection("App")]
+    public class SimpleCalculatorTests
+    {
+        private static int SmallestDepth(ResultsSummaryViewModel results)
+        {
+            return results.ResultsItems.Min(r => (int)Math.Round(r.ProductAndSection.Section.DepthDisplay));
+        }
+
+        [Theory]
+        [InlineData("FLOORJOISTNOLOAD")]
+        [InlineData("FLOORJOISTPARALLELLB")]
+        [InlineData("DECKJOIST")]
+        [InlineData("DECK_EDGE_JOISTS")]
+        [InlineData("BEARERNOLOAD")]
+        [InlineData("BEARERSINGLEUPPER")]
+        [InlineData("LINTEL")]
+        [InlineData("LINTELLOADBEARING")]
+        [InlineData("RAFTER")]
+        public void DesktopScreenSizesDeeperMembersForALongerSpan(string screen)
+        {
+            UserDrives.Run(false, () =>
+            {
+                Page page = UserDrives.OpenDesktopScreen(screen);
+                foreach (calsavikEntry entry in UserDrives.All<calsavikEntry>(page).Where(e => e.calsavikInputFld != null && string.IsNullOrEmpty(e.Text)).ToList())
+                {
+                    UserDrives.Type(entry, entry.calsavikInputFld.ID == "ROOF_PITCH" ? "20" : "2");
+                }
+                UserDrives.Type(page, "SPAN_M", "2");
+                UserDrives.Press(UserDrives.CalculateButton(page));
+                ResultsSummaryViewModel results = UserDrives.All<ResultsSummaryDesktopView>(page).Single().viewModel;
+                int shortSpan = SmallestDepth(results);
+                UserDrives.Type(page, "SPAN_M", "4.5");
+                UserDrives.Press(UserDrives.CalculateButton(page));
+
+                Assert.True(SmallestDepth(results) > shortSpan);
+                Assert.All(results.ResultsItems, r => Assert.True(r.Passed));
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void PhoneResultsFilterByDepth()
+        {
+            UserDrives.Run(true, () =>
+            {
+                Page page = UserDrives.OpenPhoneScreen("BearerClicked", "BEARERNOLOAD");
+                UserDrives.Type(page, "SPAN_M", "2.4");
+                UserDrives.Type(page, "FLW", "3");
+                UserDrives.Press(UserDrives.CalculateButton(page));
+                Page results = UserDrives.Shown();
+                Picker depth = UserDrives.All<Picker>(results).Single();
+                ResultsSummaryViewModel model = (ResultsSummaryViewModel)depth.BindingContext;
+                int all = model.ResultsItems.Count;
+                depth.SelectedItem = "240";
+                PlatformStandIn.DoEvents();
+
+                Assert.IsType<ResultsPhonePage>(results);
+                Assert.Equal("Optimised", depth.Items[0]);
+                Assert.InRange(model.ResultsItems.Count, 1, all - 1);
+                Assert.All(model.ResultsItems, r => Assert.Equal(240, (int)r.ProductAndSection.Section.DepthDisplay));
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void EmptyOrOutOfRangeSpanTakesTheScreensMessageAndBlocksCalculate()
+        {
+            UserDrives.Run(false, () =>
+            {
+                Page page = UserDrives.OpenDesktopScreen("FLOORJOISTNOLOAD");
+                Button calculate = UserDrives.CalculateButton(page);
+                bool emptyBlocks = !calculate.IsEnabled;
+                UserDrives.Type(page, "SPAN_M", "40");
+
+                Assert.True(emptyBlocks);
+                Assert.False(calculate.IsEnabled);
+                Assert.Contains(UserDrives.All<Label>(page), l => l.IsVisible && (l.Text ?? "").StartsWith("Input must be >= "));
+                return Task.CompletedTask;
+            });
+        }
+    }
+}
