@@ -1,11 +1,13 @@
 using designIT7.CustomControls;
+using designIT7.Models;
 using galriTia;
 
 namespace designIT7.Views
 {
     /// <summary>
     /// The controls of the numeric, check box, combo and group fields, built as the other field
-    /// kinds are: a row (or group) per field, its control, its caption and its error label.
+    /// kinds are: a row (or group) per field, its control, its caption (a tap shows the field's
+    /// help) and its error label.
     /// </summary>
     public partial class DataEntryContentView
     {
@@ -135,6 +137,12 @@ namespace designIT7.Views
         {
             calsavikLabel lbl = new calsavikLabel(inp) { Text = Caption, VerticalTextAlignment = TextAlignment.Center, LineBreakMode = LineBreakMode.WordWrap };
             Globals.SetStyle(lbl, LabelLevel < 3 ? "LabelHeading" + LabelLevel : "Label");
+            if (!string.IsNullOrEmpty(inp?.FocusAction))
+            {
+                TapGestureRecognizer tap = new TapGestureRecognizer();
+                tap.Tapped += (s, e) => this.OnLabelClicked(lbl, new ImageClickedEventArgs(inp, null, Caption));
+                lbl.GestureRecognizers.Add(tap);
+            }
             rl.AddCaption(lbl);
             if (xref != null)
             {

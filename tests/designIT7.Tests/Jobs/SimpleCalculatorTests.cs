@@ -44,7 +44,10 @@ namespace designIT7.Tests.Jobs
         /// <summary>Desktop: File, New Houses (or Commercial) Project, then the fast menu's screen.</summary>
         public static Page OpenDesktopScreen(string screen, string project = "New Houses Project")
         {
-            Menu(project);
+            if (project != null)
+            {
+                Menu(project);
+            }
             Tap(All<calsavikExtendedButton>(Showing).First(b => b.Tag == screen));
             return Shown();
         }
@@ -214,6 +217,67 @@ namespace designIT7.Tests.Jobs
                 Assert.True(emptyBlocks);
                 Assert.False(calculate.IsEnabled);
                 Assert.Contains(UserDrives.All<Label>(page), l => l.IsVisible && (l.Text ?? "").StartsWith("Input must be >= "));
+                return Task.CompletedTask;
+            });
+        }
+
+        private static void CommercialLoads(Page page, string udl, string point)
+        {
+            UserDrives.Press(UserDrives.All<Button>(UserDrives.All<calsavikLabelButton>(page).First(b => b.calsavikInputFld?.ID == "COMM_DEAD_LOAD")).First());
+            ((IButtonController)PlatformStandIn.OpenPopups.Last().FindByName<ImageButton>("fdlfifty")).SendClicked();
+            PlatformStandIn.DoEvents();
+            UserDrives.Press(UserDrives.All<Button>(UserDrives.All<calsavikLabelButton>(page).First(b => b.calsavikInputFld?.ID == "COMM_LIVE_LOAD")).First());
+            List<Picker> pickers = UserDrives.All<Picker>(PlatformStandIn.OpenPopups.Last()).ToList();
+            pickers[0].SelectedItem = udl;
+            pickers[1].SelectedItem = point;
+            UserDrives.Press(PlatformStandIn.OpenPopups.Last(), "Accept");
+        }
+
+        [Theory]
+        [InlineData("FLOORJOISTNOLOAD_COMM")]
+        [InlineData("BEARERNOLOAD_COMM")]
+        public void CommercialScreenSizesDeeperMembersForAHeavierLiveLoad(string screen)
+        {
+            UserDrives.Run(false, () =>
+            {
+                UserDrives.Menu("New Commercial Project");
+                foreach (var licence in PlatformStandIn.OpenPopups.ToList())
+                {
+                    UserDrives.Press(licence.FindByName<Button>("btnAgree"));
+                }
+                Page page = UserDrives.OpenDesktopScreen(screen, null);
+                UserDrives.Type(page, "SPAN_M", "3.6");
+                if (screen.StartsWith("BEARER"))
+                {
+                    UserDrives.Type(page, "FLW", "2");
+                }
+                CommercialLoads(page, "2.5", "2.7");
+                UserDrives.Press(UserDrives.CalculateButton(page));
+                ResultsSummaryViewModel results = UserDrives.All<ResultsSummaryDesktopView>(page).Single().viewModel;
+                int light = SmallestDepth(results);
+                CommercialLoads(page, "7.5", "9.0");
+                UserDrives.Press(UserDrives.CalculateButton(page));
+
+                Assert.True(SmallestDepth(results) > light);
+                return Task.CompletedTask;
+            });
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TappingAFieldCaptionShowsItsHelpDrawing(bool phone)
+        {
+            UserDrives.Run(phone, () =>
+            {
+                Page page = phone ? UserDrives.OpenPhoneScreen("FloorJoistClicked", "FLOORJOISTNOLOAD") : UserDrives.OpenDesktopScreen("FLOORJOISTNOLOAD");
+                UserDrives.Tap(UserDrives.All<calsavikLabel>(page).First(l => l.Text == "Spacing (mm)"));
+                Element help = phone ? UserDrives.Shown() : UserDrives.All<ImageContentView>(page).Single();
+                SkiaSharp.Views.Maui.Controls.SKCanvasView drawing = UserDrives.All<SkiaSharp.Views.Maui.Controls.SKCanvasView>(help).Single();
+
+                Assert.Equal(phone, help is ImagesPage);
+                Assert.Equal("Spacing", ((ImageContentView)(phone ? UserDrives.All<ImageContentView>(help).Single() : help)).lblComment.Text);
+                Assert.NotNull(drawing.Snapshot());
                 return Task.CompletedTask;
             });
         }
