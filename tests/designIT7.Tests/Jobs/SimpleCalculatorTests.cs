@@ -133,7 +133,7 @@ namespace designIT7.Tests.Jobs
 
         public static Button CalculateButton(Page page)
         {
-            return All<Button>(page).First(b => b.Text == "Calculate");
+            return All<DataEntryContentView>(page).First().FindByName<Button>("btnCalc");
         }
     }
 
@@ -278,6 +278,42 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(phone, help is ImagesPage);
                 Assert.Equal("Spacing", ((ImageContentView)(phone ? UserDrives.All<ImageContentView>(help).Single() : help)).lblComment.Text);
                 Assert.NotNull(drawing.Snapshot());
+                return Task.CompletedTask;
+            });
+        }
+
+        private static int HoleDistance(Page page, string diameter)
+        {
+            UserDrives.Type(page, "HOLE_HEIGHT", diameter);
+            UserDrives.Press(UserDrives.CalculateButton(page));
+            Page report = UserDrives.Shown();
+            string html = ((HtmlWebViewSource)UserDrives.All<WebView>(report).Single().Source).Html;
+            Assert.Equal("Hole distance", report.Title);
+            UserDrives.Press(report, "Close");
+            return int.Parse(System.Text.RegularExpressions.Regex.Match(html, @"edge of the hole:</b> (\d+) mm").Groups[1].Value);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SimpleHoleCalculatorPlacesABiggerHoleFurtherFromTheSupports(bool phone)
+        {
+            UserDrives.Run(phone, () =>
+            {
+                Page page;
+                if (phone)
+                {
+                    page = UserDrives.OpenPhoneScreen("WebHoleCalculator", "FLOORJOIST_SIMPLEHOLES");
+                }
+                else
+                {
+                    UserDrives.Menu("Simple Holes");
+                    page = UserDrives.Shown();
+                }
+                UserDrives.Type(page, "SPAN_M", "4.2");
+                UserDrives.Choose(page, "SECTION_CMB", "hyJOIST HJ300 45");
+
+                Assert.True(HoleDistance(page, "150") > HoleDistance(page, "40"));
                 return Task.CompletedTask;
             });
         }

@@ -579,7 +579,7 @@ public partial class FullVersionRootPage : BaseContentPage
         {
             DITMenuItem dmmi = new DITMenuItem();
             dmmi.Screen = "FLOORJOIST_SIMPLEHOLES";
-            await Navigation.PushAsync(new SimpleContentPage(solsaFen.calsavikEnumSystem.HOUSES, Globals.CurrentJobElement.CurrentJob.SupplierPreference, dmmi, CustomControls.designITNavigationPage.eBackButtonStyle.Back, "", null, -1, ""));
+            await Navigation.PushAsync(new SimpleContentPage(solsaFen.calsavikEnumSystem.HOUSES, Globals.CurrentJobElement.CurrentJob?.SupplierPreference ?? "", dmmi, CustomControls.designITNavigationPage.eBackButtonStyle.Back, "", null, -1, ""));
         }
         catch (Exception ex)
         {
