@@ -72,7 +72,7 @@ namespace designIT7.Tests.Jobs
             PlatformStandIn.DoEvents();
         }
 
-        /// <summary>The page on top, laid out on the display as the platform does when it shows it.</summary>
+        /// <summary>The page on top, laid out on the display and its drawings painted, as the platform does when it shows it.</summary>
         public static Page Shown()
         {
             PlatformStandIn.DoEvents();
@@ -81,6 +81,10 @@ namespace designIT7.Tests.Jobs
 #pragma warning disable CS0618
             page.Layout(phone ? new Rect(0, 0, 392, 800) : new Rect(0, 0, 1920, 1000));
 #pragma warning restore CS0618
+            foreach (SkiaSharp.Views.Maui.Controls.SKCanvasView canvas in All<SkiaSharp.Views.Maui.Controls.SKCanvasView>(page).ToList())
+            {
+                canvas.InvalidateSurface();
+            }
             PlatformStandIn.DoEvents();
             return page;
         }
@@ -314,6 +318,41 @@ namespace designIT7.Tests.Jobs
                 UserDrives.Choose(page, "SECTION_CMB", "hyJOIST HJ300 45");
 
                 Assert.True(HoleDistance(page, "150") > HoleDistance(page, "40"));
+                return Task.CompletedTask;
+            });
+        }
+
+        /// <summary>The joist-and-hole calculator's result for an HJ200 joist over one span (mm).</summary>
+        private static Page JoistAndHoleResults(string span)
+        {
+            Page page = UserDrives.OpenPhoneScreen("FloorJoistClicked", "FLOORJOIST_HOLES");
+            UserDrives.Choose(page, "PRODUCT_CMB", "hyJOIST");
+            UserDrives.Choose(page, "SECTION_CMB", "HJ200 45");
+            UserDrives.Press(UserDrives.All<Button>(UserDrives.All<calsavikLabelButton>(page).First(b => b.calsavikInputFld?.ID == "SPANS_AND_SUPPORTS_CMD")).Single());
+            List<Entry> spans = UserDrives.All<Entry>(UserDrives.Shown()).ToList();
+            UserDrives.Type(spans[1], "90");
+            UserDrives.Type(spans[2], span);
+            UserDrives.Press(UserDrives.Showing, "Accept");
+            UserDrives.Press(UserDrives.CalculateButton(page));
+            return UserDrives.Shown();
+        }
+
+        [Theory]
+        [InlineData("3000", false)]
+        [InlineData("6000", true)]
+        public void PhoneJoistAndHoleCalculatorShowsItsRatiosAndDrawsTheJoist(string span, bool fails)
+        {
+            UserDrives.Run(true, () =>
+            {
+                Page results = JoistAndHoleResults(span);
+                Label rigidity = UserDrives.All<Label>(results).SkipWhile(l => l.Text != "Spans").ElementAt(1);
+                SkiaSharp.SKImage drawing = UserDrives.All<SkiaSharp.Views.Maui.Controls.SKCanvasView>(results).Single().Snapshot();
+                using SkiaSharp.SKBitmap pixels = SkiaSharp.SKBitmap.FromImage(drawing);
+
+                Assert.IsType<Views.Calculators.CalcResultsPage>(results);
+                Assert.Equal(fails, double.Parse(rigidity.Text) < 1);
+                Assert.Equal(fails, rigidity.TextColor == Colors.Red);
+                Assert.Contains(Enumerable.Range(0, pixels.Width), x => pixels.GetPixel(x, pixels.Height / 2) != SkiaSharp.SKColors.White);
                 return Task.CompletedTask;
             });
         }
