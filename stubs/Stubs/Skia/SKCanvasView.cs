@@ -1,4 +1,4 @@
-// Stands in for SkiaSharp.Views.Maui(.Controls): SKCanvasView draws on a real SkiaSharp surface of its size (or its container's); UseSkiaSharp.
+// Stands in for SkiaSharp.Views.Maui(.Controls): SKCanvasView draws on a real SkiaSharp surface of its size; UseSkiaSharp.
 namespace SkiaSharp.Views.Maui
 {
     public class SKPaintSurfaceEventArgs : EventArgs
@@ -41,8 +41,8 @@ namespace SkiaSharp.Views.Maui.Controls
 
         public void InvalidateSurface()
         {
-            int w = (int)Measured(v => v.Width > 0 ? v.Width : v.WidthRequest);
-            int h = (int)Measured(v => v.Height > 0 ? v.Height : v.HeightRequest);
+            int w = (int)(Width > 0 ? Width : WidthRequest);
+            int h = (int)(Height > 0 ? Height : HeightRequest);
             if (w <= 0 || h <= 0)
             {
                 return;
@@ -54,20 +54,6 @@ namespace SkiaSharp.Views.Maui.Controls
                 mSnapshot?.Dispose();
                 mSnapshot = surface.Snapshot();
             }
-        }
-
-        // Its size from the platform, else the size asked for, else (views are not laid out here) that of
-        // the nearest container that has one, as a filling layout gives it.
-        double Measured(Func<VisualElement, double> size)
-        {
-            for (Element e = this; e != null; e = e.Parent)
-            {
-                if (e is VisualElement v && size(v) > 0)
-                {
-                    return size(v);
-                }
-            }
-            return 0;
         }
 
         // The picture of the last paint, as the screen would show it (null before the first paint).

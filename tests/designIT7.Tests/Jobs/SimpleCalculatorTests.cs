@@ -72,19 +72,27 @@ namespace designIT7.Tests.Jobs
             PlatformStandIn.DoEvents();
         }
 
-        /// <summary>The page on top, laid out on the display and its drawings painted, as the platform does when it shows it.</summary>
+        /// <summary>
+        /// The page on top, laid out on the display as the platform does when it shows it, in its
+        /// plainest form: every view as wide as the page and as high as asked (else the page).
+        /// </summary>
         public static Page Shown()
         {
             PlatformStandIn.DoEvents();
             Page page = Showing;
-            bool phone = Globals.DeviceDisplayType == eDeviceType.SmallDisplay;
+            Rect display = Globals.DeviceDisplayType == eDeviceType.SmallDisplay ? new Rect(0, 0, 392, 800) : new Rect(0, 0, 1920, 1000);
 #pragma warning disable CS0618
-            page.Layout(phone ? new Rect(0, 0, 392, 800) : new Rect(0, 0, 1920, 1000));
-#pragma warning restore CS0618
-            foreach (SkiaSharp.Views.Maui.Controls.SKCanvasView canvas in All<SkiaSharp.Views.Maui.Controls.SKCanvasView>(page).ToList())
+            page.Layout(display);
+            foreach (VisualElement view in All<VisualElement>(page).Where(v => v != page).ToList())
             {
-                canvas.InvalidateSurface();
+                VisualElement sized = view;
+                while (sized.HeightRequest <= 0 && sized.Parent is VisualElement parent && parent != page)
+                {
+                    sized = parent;
+                }
+                view.Layout(new Rect(0, 0, display.Width, sized.HeightRequest > 0 ? sized.HeightRequest : display.Height));
             }
+#pragma warning restore CS0618
             PlatformStandIn.DoEvents();
             return page;
         }

@@ -51,7 +51,7 @@ namespace designIT7.Views.ResultDetails
             wv = new WebView();
             // Only the report elements are produced here. The WebView stays empty until
             // OnSizeAllocated renders them at the allocated width.
-            ReportElements = Memb.ResultsBase().GenerateServiceabilityTableWithStyle(true, Globals.CurrentJobElement.CurrentJob.UnitWall);
+            ReportElements = Memb.ResultsBase().GenerateServiceabilityTableWithStyle(true, Globals.CurrentJobElement.CurrentJob?.UnitWall ?? 0);
 
             _scroller.Content = wv;
             Content = sl;
