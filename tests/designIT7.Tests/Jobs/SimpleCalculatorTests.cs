@@ -102,6 +102,19 @@ namespace designIT7.Tests.Jobs
             return ((IVisualTreeElement)root).GetVisualTreeDescendants().OfType<T>();
         }
 
+        /// <summary>Visible with every container it sits in.</summary>
+        public static bool IsShown(Element element)
+        {
+            for (; element != null; element = element.Parent)
+            {
+                if (element is VisualElement view && !view.IsVisible)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
         public static void Tap(View view)
         {
             MethodInfo send = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -361,6 +374,58 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(fails, double.Parse(rigidity.Text) < 1);
                 Assert.Equal(fails, rigidity.TextColor == Colors.Red);
                 Assert.Contains(Enumerable.Range(0, pixels.Width), x => pixels.GetPixel(x, pixels.Height / 2) != SkiaSharp.SKColors.White);
+                return Task.CompletedTask;
+            });
+        }
+
+        /// <summary>Presses View on a result row, as the platform shows the row from the list's template.</summary>
+        private static void ViewResult(ItemsView<Cell> phoneList, ItemsView desktopList, int index, object result)
+        {
+            View row = phoneList != null ? ((ViewCell)phoneList.TemplatedItems[index]).View : (View)desktopList.ItemTemplate.CreateContent();
+            row.BindingContext = result;
+            ((IButtonController)UserDrives.All<ImageButton>(row).Single()).SendClicked();
+            PlatformStandIn.DoEvents();
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ResultDetailsShowTheMemberServiceabilityReactionsAndInstallation(bool phone)
+        {
+            UserDrives.Run(phone, () =>
+            {
+                Page page = phone ? UserDrives.OpenPhoneScreen("BearerClicked", "BEARERNOLOAD") : UserDrives.OpenDesktopScreen("BEARERNOLOAD");
+                UserDrives.Type(page, "SPAN_M", "3.6");
+                UserDrives.Type(page, "FLW", "3");
+                UserDrives.Press(UserDrives.CalculateButton(page));
+                Element results = phone ? UserDrives.Shown() : UserDrives.All<ResultsSummaryDesktopView>(page).Single();
+                Picker depth = UserDrives.All<Picker>(results).First();
+                depth.SelectedItem = "All";
+                PlatformStandIn.DoEvents();
+                ResultsSummaryViewModel model = (ResultsSummaryViewModel)depth.BindingContext;
+                int index = model.ResultsItems.ToList().FindIndex(r => r.ProductAndSection.NumSections == 2);
+                ViewResult(UserDrives.All<ListView>(results).SingleOrDefault(), UserDrives.All<CollectionView>(results).SingleOrDefault(), index, model.ResultsItems[index]);
+                Element details = phone ? UserDrives.Shown() : UserDrives.All<ResultDetailsDesktopView>(PlatformStandIn.OpenPopups.Single()).Single();
+                Syncfusion.Maui.Buttons.SfSegmentedControl tabs = UserDrives.All<Syncfusion.Maui.Buttons.SfSegmentedControl>(details).Single();
+                List<string> shown = new List<string>();
+                for (int tab = 0; tab < 3; tab++)
+                {
+                    tabs.SelectedIndex = tab;
+                    if (phone)
+                    {
+                        UserDrives.Shown();
+                    }
+                    shown.Add(string.Concat(UserDrives.All<WebView>(details).Where(w => w.IsVisible).Select(w => ((HtmlWebViewSource)w.Source).Html)));
+                }
+                tabs.SelectedIndex = 3;
+                PlatformStandIn.DoEvents();
+
+                Assert.Contains(model.ResultsItems[index].ProductAndSectionPretty, shown[0]);
+                Assert.Contains("Deflection (mm)", shown[1]);
+                Assert.Contains("Bearing (mm)", shown[2]);
+                Syncfusion.Maui.Inputs.SfComboBox installation = UserDrives.All<Syncfusion.Maui.Inputs.SfComboBox>(details).Single();
+                Assert.True(UserDrives.IsShown(installation));
+                Assert.Contains((IEnumerable<string>)installation.ItemsSource, n => n.StartsWith("Detail H1"));
                 return Task.CompletedTask;
             });
         }
