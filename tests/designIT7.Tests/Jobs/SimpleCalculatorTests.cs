@@ -429,5 +429,24 @@ namespace designIT7.Tests.Jobs
                 return Task.CompletedTask;
             });
         }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TappingARatioHeadingExplainsTheRatio(bool phone)
+        {
+            UserDrives.Run(phone, () =>
+            {
+                Page page = phone ? UserDrives.OpenPhoneScreen("LintelClicked", "LINTEL") : UserDrives.OpenDesktopScreen("LINTEL");
+                UserDrives.Type(page, "SPAN_M", "1.8");
+                UserDrives.Type(page, "RLW", "3");
+                UserDrives.Press(UserDrives.CalculateButton(page));
+                UserDrives.Tap(UserDrives.All<Label>(UserDrives.Shown()).First(l => "Capacity ratio".Equals(l.Text, StringComparison.OrdinalIgnoreCase)));
+                Element explanation = phone ? UserDrives.Shown() : PlatformStandIn.OpenPopups.Single();
+
+                Assert.Contains("capacity ratio is the member strength divided by", ((HtmlWebViewSource)UserDrives.All<WebView>(explanation).Single().Source).Html);
+                return Task.CompletedTask;
+            });
+        }
     }
 }
