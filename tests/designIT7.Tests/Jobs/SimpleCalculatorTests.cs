@@ -448,5 +448,52 @@ namespace designIT7.Tests.Jobs
                 return Task.CompletedTask;
             });
         }
+
+        [Theory]
+        [InlineData(false, "the current project")]
+        [InlineData(true, "a new project")]
+        public void ASelectedResultIsAddedToTheProject(bool phone, string where)
+        {
+            UserDrives.Run(phone, () =>
+            {
+                Page page = phone ? UserDrives.OpenPhoneScreen("DeckJoistClicked", "DECKJOIST") : UserDrives.OpenDesktopScreen("DECKJOIST");
+                UserDrives.Type(page, "SPAN_M", "3");
+                UserDrives.Press(UserDrives.CalculateButton(page));
+                Element results = phone ? UserDrives.Shown() : UserDrives.All<ResultsSummaryDesktopView>(page).Single();
+                ResultsSummaryViewModel model = (ResultsSummaryViewModel)UserDrives.All<Picker>(results).First().BindingContext;
+                var chosen = model.ResultsItems[1];
+                if (phone)
+                {
+                    UserDrives.All<Syncfusion.Maui.ListView.SfListView>(results).Single().Tap(chosen);
+                }
+                else
+                {
+                    UserDrives.All<CollectionView>(results).Single().SelectedItem = chosen;
+                }
+                PlatformStandIn.Answer("Stay in results");
+                UserDrives.Press(results, "Add to project");
+
+                var member = Assert.Single(Globals.CurrentJobElement.CurrentJob.Members);
+                Assert.Equal(chosen.ProductAndSectionPretty, member.ProductAndSection().ToStringPretty());
+                Assert.Contains(PlatformStandIn.Asked, q => q.Contains("has been added to " + where));
+                return Task.CompletedTask;
+            });
+        }
+
+        [Fact]
+        public void PhoneJoistAndHoleMemberGoesIntoANewProject()
+        {
+            UserDrives.Run(true, () =>
+            {
+                Page results = JoistAndHoleResults("3600");
+                PlatformStandIn.Answer("Back");
+                UserDrives.Press(results, "Add to new project");
+
+                var member = Assert.Single(Globals.CurrentJobElement.CurrentJob.Members);
+                Assert.Equal("HJ200 45 hyJOIST", member.ProductAndSection().ToStringPretty());
+                Assert.IsType<PhoneRootPage>(UserDrives.Showing);
+                return Task.CompletedTask;
+            });
+        }
     }
 }
