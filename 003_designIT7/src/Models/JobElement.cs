@@ -30,11 +30,12 @@ namespace designIT7.Models
         public int CurrentCountryNumber => CurrentCountry == calsavikEnumCountry.Australia ? 0 : 1;
 
         /// <summary>
-        /// The temporary settings job of a phone calculation wins over the project's.
+        /// The temporary settings job of a phone calculation wins over the project's; with
+        /// neither, the stored project defaults apply.
         /// </summary>
-        public calsavikCS_SnowLoad CurrentSnowClass => (PhoneTempJob ?? CurrentJob)?.ProjectSnowClass;
+        public calsavikCS_SnowLoad CurrentSnowClass => (PhoneTempJob ?? CurrentJob)?.ProjectSnowClass ?? new calsavikCS_SnowLoad(CurrentCountry, DITSettings.ProjectSnowDetailsForCountry(CurrentCountry));
 
-        public calsavikCS_WindClass CurrentWindClass => (PhoneTempJob ?? CurrentJob)?.ProjectWindClass;
+        public calsavikCS_WindClass CurrentWindClass => (PhoneTempJob ?? CurrentJob)?.ProjectWindClass ?? calsavikColl_Lists.GetWindClasses(CurrentCountry, CurrentRegion)?.GetItem(DITSettings.ProjectWindClassForCountry(CurrentCountry));
 
         public bool Dirty()
         {

@@ -495,5 +495,39 @@ namespace designIT7.Tests.Jobs
                 return Task.CompletedTask;
             });
         }
+
+        private static Dictionary<string, double> CapacityRatios(Page screen)
+        {
+            UserDrives.Press(UserDrives.CalculateButton(screen));
+            Page results = UserDrives.Shown();
+            Dictionary<string, double> ratios = ((ResultsSummaryViewModel)UserDrives.All<Picker>(results).First().BindingContext).ResultsItems.ToDictionary(r => r.ProductAndSectionPretty, r => r.CapacityRatio);
+            results.Navigation.PopAsync();
+            PlatformStandIn.DoEvents();
+            return ratios;
+        }
+
+        [Fact]
+        public void PhoneTemporaryWindClassIsUsedForTheNextCalculation()
+        {
+            UserDrives.Run(true, () =>
+            {
+                UserDrives.PhoneMenu("RafterClicked");
+                Page screen = UserDrives.Shown();
+                UserDrives.Type(screen, "SPAN_M", "6");
+                UserDrives.Type(screen, "ROOF_PITCH", "20");
+                Dictionary<string, double> medium = CapacityRatios(screen);
+                UserDrives.Press(screen, "Settings");
+                Picker wind = UserDrives.All<Picker>(UserDrives.Shown()).Single(p => p.Items.Contains("Extra High"));
+                wind.SelectedIndex = wind.Items.IndexOf("Extra High");
+                UserDrives.Press(UserDrives.Showing, "Accept");
+                screen = UserDrives.Shown();
+                Dictionary<string, double> extraHigh = CapacityRatios(screen);
+
+                Assert.Equal("6", UserDrives.All<calsavikEntry>(screen).Single(e => e.calsavikInputFld?.ID == "SPAN_M").Text);
+                Assert.Contains(extraHigh, r => r.Value < medium[r.Key]);
+                Assert.DoesNotContain(extraHigh, r => r.Value > medium[r.Key]);
+                return Task.CompletedTask;
+            });
+        }
     }
 }
