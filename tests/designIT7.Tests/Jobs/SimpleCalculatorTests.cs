@@ -529,5 +529,52 @@ namespace designIT7.Tests.Jobs
                 return Task.CompletedTask;
             });
         }
+
+        [Fact]
+        public void SlopeCalculatorGivesTheHorizontalLengthOfASlopingOne()
+        {
+            UserDrives.Run(false, () =>
+            {
+                UserDrives.Menu("Slope Calculator");
+                var popup = (SlopePopup)PlatformStandIn.OpenPopups.Single();
+                UserDrives.Type(popup.FindByName<Entry>("txtBoxTheta"), "30");
+                UserDrives.Type(popup.FindByName<Entry>("txtBoxL1"), "5000");
+
+                Assert.Equal("4330.1", popup.FindByName<Entry>("txtBoxL2").Text);
+                return Task.CompletedTask;
+            });
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CarbonCalculatorGivesTheVolumeAndGlobalWarmingPotential(bool phone)
+        {
+            UserDrives.Run(phone, () =>
+            {
+                if (phone)
+                {
+                    UserDrives.PhoneMenu("EnvironmentStmt");
+                }
+                else
+                {
+                    UserDrives.Tap(UserDrives.Showing.FindByName<Label>("lblCarbon"));
+                }
+                CarbonView carbon = UserDrives.All<CarbonView>(phone ? UserDrives.Shown() : PlatformStandIn.OpenPopups.Single()).Single();
+                List<Picker> pickers = UserDrives.All<Picker>(carbon).ToList();
+                pickers[0].SelectedItem = pickers[0].ItemsSource.Cast<solsaFen.calsavikCS_Product>().Single(p => p.ProductDescription == "hySPAN");
+                pickers[1].SelectedIndex = pickers[1].Items.IndexOf(pickers[1].Items.First(s => s.StartsWith("240 x 45")));
+                pickers[2].SelectedIndex = 0;
+                UserDrives.Type(UserDrives.All<Entry>(carbon).Single(), "5");
+                var model = (CarbonViewModel)carbon.BindingContext;
+                double gwp5 = double.Parse(model.GWPt);
+                UserDrives.Type(UserDrives.All<Entry>(carbon).Single(), "10");
+
+                Assert.Equal("0.108", model.Volume);
+                Assert.Equal(2 * gwp5, double.Parse(model.GWPt), 1);
+                Assert.NotEqual(model.GWPt, model.GWPf);
+                return Task.CompletedTask;
+            });
+        }
     }
 }
