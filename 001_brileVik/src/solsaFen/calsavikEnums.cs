@@ -160,7 +160,7 @@ namespace solsaFen
         JD1, JD2, JD3, JD4, JD5, JD6
     }
 
-    /// <summary>Calculator screens the app and engine refer to by id.</summary>
+    /// <summary>Calculator screens the app and engine refer to by id; a simple screen's member keeps its screen so it can be opened again.</summary>
     public enum calsavikEnumScreenNames
     {
         Undefined = 0,
@@ -179,7 +179,18 @@ namespace solsaFen
         ConcreteBeamsBureau_BEAMS = 6,
         JOIST_ULTIMATE_CONCENTRATED = 7,
         FlooringCommercial = 8,
-        cmnBracketEntryScreen = 9
+        cmnBracketEntryScreen = 9,
+        FLOORJOISTNOLOAD = 10,
+        FLOORJOISTPARALLELLB = 11,
+        DECKJOIST = 12,
+        DECK_EDGE_JOISTS = 13,
+        BEARERNOLOAD = 14,
+        BEARERSINGLEUPPER = 15,
+        LINTEL = 16,
+        LINTELLOADBEARING = 17,
+        RAFTER = 18,
+        FLOORJOISTNOLOAD_COMM = 19,
+        BEARERNOLOAD_COMM = 20
     }
 
     public enum calsavikEnumSupportType

@@ -576,5 +576,40 @@ namespace designIT7.Tests.Jobs
                 return Task.CompletedTask;
             });
         }
+
+        private static void AddOrUpdate(Page page, string button, int result)
+        {
+            UserDrives.Press(UserDrives.CalculateButton(page));
+            ResultsSummaryDesktopView results = UserDrives.All<ResultsSummaryDesktopView>(page).Single();
+            UserDrives.All<CollectionView>(results).Single().SelectedItem = results.viewModel.ResultsItems[result];
+            PlatformStandIn.Answer("Back");
+            UserDrives.Press(results, button);
+        }
+
+        [Fact]
+        public void AMemberOpenedFromTheProjectIsUpdatedFromItsNewResults()
+        {
+            UserDrives.Run(false, () =>
+            {
+                Page page = UserDrives.OpenDesktopScreen("BEARERNOLOAD");
+                UserDrives.Type(page, "SPAN_M", "2.4");
+                UserDrives.Type(page, "FLW", "3");
+                AddOrUpdate(page, "Add to project", 0);
+                Page project = UserDrives.Shown();
+                var list = UserDrives.All<MemberListView>(project).Single();
+                View row = ((ViewCell)UserDrives.All<ListView>(list).Single().TemplatedItems[0]).View;
+                ((IButtonController)UserDrives.All<ImageButton>(row).Single(b => ((FileImageSource)b.Source).File == "ditfile.png")).SendClicked();
+                page = UserDrives.Shown();
+                string reopenedSpan = UserDrives.All<calsavikEntry>(page).Single(e => e.calsavikInputFld?.ID == "SPAN_M").Text;
+                UserDrives.Type(page, "SPAN_M", "4.8");
+                AddOrUpdate(page, "Update member", 0);
+
+                var member = Assert.Single(Globals.CurrentJobElement.CurrentJob.Members);
+                Assert.Equal("2.4", reopenedSpan);
+                Assert.Contains(member.DesignInputs, i => i.FieldName == "SPAN_M" && i.FieldValue == "4.8");
+                Assert.Same(project, UserDrives.Showing);
+                return Task.CompletedTask;
+            });
+        }
     }
 }

@@ -139,8 +139,19 @@ public class NewDesktopProjectPage : BaseProjectPage
 		await Navigation.PushAsync(page);
 	}
 
+	/// <summary>
+	/// A simple screen's member opens on its screen with its inputs, to be updated from the new
+	/// results; any other member is shown.
+	/// </summary>
 	private async void MemberList_OpenMember(object sender, calsavikCS_MemberBase member)
 	{
+		if (member is calsavikCS_Member && member.ScreenId >= calsavikEnumScreenNames.FLOORJOISTNOLOAD)
+		{
+			SimpleContentPage page = new SimpleContentPage(mSystem, Globals.CurrentJobElement.CurrentJob.SupplierPreference, new DITMenuItem { Screen = member.ScreenId.ToString() }, designITNavigationPage.eBackButtonStyle.Back, "", member);
+			await Navigation.PushAsync(page);
+			page.LoadScreenFields(member);
+			return;
+		}
 		await Navigation.PushAsync(new MemberPage(member));
 	}
 
