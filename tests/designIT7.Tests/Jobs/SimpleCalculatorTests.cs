@@ -611,5 +611,21 @@ namespace designIT7.Tests.Jobs
                 return Task.CompletedTask;
             });
         }
+
+        [Fact]
+        public void PhoneJoistAndHoleDetailsCarryTheDrawnJoist()
+        {
+            UserDrives.Run(true, () =>
+            {
+                UserDrives.Press(JoistAndHoleResults("3600"), "View");
+                string html = ((HtmlWebViewSource)UserDrives.All<WebView>(UserDrives.Shown()).First(w => w.IsVisible).Source).Html;
+                string png = System.Text.RegularExpressions.Regex.Match(html, "data:image/png;base64,([^\"]+)").Groups[1].Value;
+                using SkiaSharp.SKBitmap drawing = SkiaSharp.SKBitmap.Decode(Convert.FromBase64String(png));
+
+                Assert.IsType<Views.ResultDetails.ResultDetailsPhonePage>(UserDrives.Showing);
+                Assert.Contains(Enumerable.Range(0, drawing.Width), x => drawing.GetPixel(x, drawing.Height / 2) != SkiaSharp.SKColors.White);
+                return Task.CompletedTask;
+            });
+        }
     }
 }

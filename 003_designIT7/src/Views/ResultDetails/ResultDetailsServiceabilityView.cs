@@ -86,7 +86,7 @@ namespace designIT7.Views.ResultDetails
             sl.Children.Add(_scroller);
 
             wv = new WebView();
-            ReportElements = memb.ResultsBase().GenerateServiceabilityTableWithStyle(true, Globals.CurrentJobElement.CurrentJob.UnitWall);
+            ReportElements = memb.ResultsBase().GenerateServiceabilityTableWithStyle(true, Globals.CurrentJobElement.CurrentJob?.UnitWall ?? 0);
 
             _scroller.Content = wv;
             Content = sl;
