@@ -52,7 +52,7 @@ namespace designIT7.Tests.Jobs
             return Shown();
         }
 
-        /// <summary>Phone: a main-menu button (its handler), then the sub-menu's entry for the screen.</summary>
+        /// <summary>Phone: a main-menu button (the handler it runs), then the sub-menu's entry for the screen.</summary>
         public static Page OpenPhoneScreen(string menuHandler, string screen)
         {
             PhoneMenu(menuHandler);
@@ -163,7 +163,9 @@ namespace designIT7.Tests.Jobs
     }
 
     /// <summary>
-    /// Issue 9 item 1: every simple screen from its menu to its results, desktop and phone.
+    /// Issue 9 items 1, 4, 5 and 6: the simple screens and hole calculators from their menus to
+    /// their results, the results and their details, adding and updating members, temporary
+    /// settings, the slope and carbon calculators; desktop and phone.
     /// </summary>
     [Collection("App")]
     public class SimpleCalculatorTests
