@@ -31,6 +31,7 @@ namespace Stubs
             Directory.CreateDirectory(DataFolder);
             sAnswers.Clear();
             Asked.Clear();
+            PopupExtensions.sOpen.Clear();
             Browsed.Clear();
             SetEssential(typeof(Preferences), "SetDefault", new FilePreferences(Path.Combine(DataFolder, "preferences.json")));
             SetEssential(typeof(DeviceInfo), "SetCurrent", new StandInDeviceInfo(phone));

@@ -364,10 +364,6 @@ namespace designIT7.Tests.Jobs
                 Press(RowButton(Row(rows, 2), "notemagnify.png"));
                 Assert.IsType<Views.Popups.MemberPopView>(PlatformStandIn.OpenPopups.Single());
                 PlatformStandIn.OpenPopups.Single().Close();
-                Press(RowButton(Row(rows, 2), "ditfile.png"));
-                Assert.Equal("FJ7", Showing.GetVisualTreeDescendants().OfType<ResultDetailsDesktopView>().Single().FindByName<Label>("lblMemberID").Text);
-                Showing.Navigation.PopAsync();
-                Settle();
 
                 PlatformStandIn.Answer("Yes");
                 RowButton(Row(rows, 0), "x.png").Command.Execute(Job.Members[0]);

@@ -25,19 +25,19 @@ namespace designIT7.Tests.Jobs
         /// <summary>Runs the steps on the UI thread of a freshly started desktop or phone (New Zealand).</summary>
         public static void Run(bool phone, Func<Task> steps)
         {
-            string data = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
-            PlatformStandIn.Run(async () =>
+            StartMenuTests.Drive(phone, async window =>
             {
-                PlatformStandIn.Install(data, phone);
-                DITSettings.Country = "New Zealand";
-                DITSettings.ProjectWindClassNZ = "Medium";
-                App = AppHost.Start(data, phone);
+                App = window;
                 Press(Showing.FindByName<Button>("btnAgree"));
                 foreach (var popup in PlatformStandIn.OpenPopups.ToList())
                 {
                     await popup.CloseAsync();
                 }
                 await steps();
+            }, () =>
+            {
+                StartMenuTests.NotFirstUse();
+                DITSettings.UseFastMenu = true;
             });
         }
 
