@@ -33,7 +33,9 @@ namespace designIT7
             }
         }
 
-        public static calsavikSCRColl_Menu Menus { get; private set; }
+        static calsavikSCRColl_Menu mMenus;
+
+        public static calsavikSCRColl_Menu Menus { get => AllHousesScreens == null ? null : mMenus; private set => mMenus = value; }
 
         public static void LoadPCLs(string country, calsavikEnumSystem system)
         {
@@ -71,7 +73,7 @@ namespace designIT7
         public static void SetupProductDefaults(calsavikCS_Analysis analysis)
         {
             AvailProdColl available = AvailProdColl.BuildList(analysis.Country);
-            foreach (AvailProd prod in available)
+            foreach (AvailProd prod in available ?? new AvailProdColl())
             {
                 calsavikCS_Product product = analysis.ProductCollection.ItemByIDorDescription(prod.Id, true, false);
                 if (product != null)

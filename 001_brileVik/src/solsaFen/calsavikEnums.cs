@@ -210,8 +210,8 @@ namespace solsaFen
         BEARER = BearerCalculator,
         LinteldesignIT = 2,
         LINTEL_LOWER = LinteldesignIT,
-        LintelTable = 3,
-        JbVal138_FLoad = 4,
+        LintelTable = LinteldesignIT,
+        JbVal138_FLoad = BearerCalculator,
         resSingleAndDouble = 5
     }
 

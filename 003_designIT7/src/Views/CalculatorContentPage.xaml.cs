@@ -969,6 +969,7 @@ public partial class CalculatorContentPage : BaseProjectPage
 				stckData.Children.Clear();
 			}
 			mViewModel.EditSpansClicked();
+			mViewModel.EnableLoadEntry(mViewModel.EditSpanText == "Edit");
 		}
 		catch (Exception ex)
 		{

@@ -22,7 +22,7 @@ public class FLWView : LoadEntryView
 		mStack.Insert(1, lblPrompt);
 		AddEntry("Start (mm)", nameof(FLWViewModel.StartLoad), "LOAD_LOCATE_AT");
 		AddEntry("End (mm)", nameof(FLWViewModel.EndLoad), "LOAD_LOCATE_AT");
-		mtxtFLW = AddEntry("FLW (mm)", nameof(FLWViewModel.FLW), "FLW");
+		mtxtFLW = AddEntry("FLW (m)", nameof(FLWViewModel.FLW), "FLW");
 		AddItemList(nameof(FLWViewModel.FLWItems), null, "StartPosition", "RightPosition", "Value");
 	}
 

@@ -15,6 +15,7 @@ public class LoadEntryView : ContentView
 	protected Grid mEntryGrid;
 	protected Button mbtnAdd;
 	protected List<Entry> mEntries = new List<Entry>();
+	private List<Entry> mPositions = new List<Entry>();
 	private Image mImgExpand;
 	private bool mExpanded;
 
@@ -42,11 +43,12 @@ public class LoadEntryView : ContentView
 	}
 
 	/// <summary>
-	/// True while any input holds text that has not been added yet.
+	/// True while a load value holds text that has not been added yet (the positions are filled in
+	/// for the next load).
 	/// </summary>
 	public bool EntryStarted()
 	{
-		return mEntries.Any(e => !string.IsNullOrEmpty(e.Text));
+		return mEntries.Any(e => !string.IsNullOrEmpty(e.Text) && !mPositions.Contains(e));
 	}
 
 	public void OnAppearing()
@@ -76,6 +78,10 @@ public class LoadEntryView : ContentView
 		Globals.SetStyle(ent, "GridEntry");
 		ent.SetBinding(Entry.TextProperty, path);
 		ent.Focused += (s, e) => DisplayContextImage?.Invoke(this, new ContextImageEventArgs(actionId));
+		if (actionId == "LOAD_LOCATE_AT")
+		{
+			mPositions.Add(ent);
+		}
 		if (required)
 		{
 			mEntries.Add(ent);

@@ -18,7 +18,7 @@ public class RoofLoadUDLView : LoadEntryView
 		AddEntry("Start (mm)", nameof(RoofLoadUDLViewModel.StartPosition), "LOAD_LOCATE_AT");
 		AddEntry("End (mm)", nameof(RoofLoadUDLViewModel.EndPosition), "LOAD_LOCATE_AT");
 		AddPicker("Roof mass (kg/m²)", nameof(RoofLoadUDLViewModel.RMList), nameof(RoofLoadUDLViewModel.SelectedRM), "ROOF_MASS");
-		AddEntry("RLW (mm)", nameof(RoofLoadUDLViewModel.RLW), "RLW_MENU");
+		AddEntry("RLW (m)", nameof(RoofLoadUDLViewModel.RLW), "RLW_MENU");
 		AddPicker("Wall load", nameof(RoofLoadUDLViewModel.YesNoList), nameof(RoofLoadUDLViewModel.SelectedYesNo), "SUPPORTING_ROOF_LOADS");
 		Button btnWall = new Button();
 		Globals.SetStyle(btnWall, "calsavikButton");
