@@ -160,6 +160,7 @@ namespace solsaFen.Members
             this.ScenarioDesign = ScenarioDesign;
             this.Created = Created;
             this.Settings = Settings;
+            PostProcessVisible = true;
         }
 
         public calsavikCS_ScenarioDesign ScenarioDesign { get; set; }

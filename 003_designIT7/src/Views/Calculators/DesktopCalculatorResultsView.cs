@@ -1,3 +1,4 @@
+using CommunityToolkit.Maui.Views;
 using designIT7.CustomControls;
 using designIT7.ViewModels;
 using solsaFen;
@@ -40,15 +41,17 @@ public class DesktopCalculatorResultsView : ContentView
 			FlexLayout row = new FlexLayout { Wrap = Microsoft.Maui.Layouts.FlexWrap.Wrap, Padding = 2 };
 			Label lbl = new Label { WidthRequest = 300 };
 			Globals.SetStyle(lbl, "Label");
-			lbl.SetBinding(Label.TextProperty, "MemberDescription");
+			lbl.SetBinding(Label.TextProperty, nameof(calsavikCS_MemberCalculator.ProductAndSectionPretty));
+			Label lblRatios = new Label { WidthRequest = 300 };
+			Globals.SetStyle(lblRatios, "Label");
+			lblRatios.BindingContextChanged += (s, e) => ShowRatios(lblRatios);
 			row.Add(lbl);
+			row.Add(lblRatios);
 			row.Add(RowButton("View", "", true));
-			row.Add(RowButton("Web holes", "WebHoles", isJoist));
-			row.Add(RowButton("Concentrated loads", "Concentrated", isJoist));
-			row.Add(RowButton("Openings", "", !isJoist));
-			calsavikButton btnSpecial = RowButton("Special loads", "Special", true);
-			btnSpecial.SetBinding(VisualElement.IsVisibleProperty, "PostProcessVisible");
-			row.Add(btnSpecial);
+			row.Add(PostButton("Web holes", "WebHoles", isJoist));
+			row.Add(PostButton("Concentrated loads", "Concentrated", isJoist));
+			row.Add(PostButton("Special loads", "Special", isJoist && !vm.IsPostProcess));
+			row.Add(PostButton("Openings and brackets", "PostProcess", vm.PostProcessLabelVisible));
 			return row;
 		});
 
@@ -91,7 +94,45 @@ public class DesktopCalculatorResultsView : ContentView
 		return btn;
 	}
 
-	private void RowButton_Clicked(object sender, EventArgs e)
+	/// <summary>
+	/// A follow-up check, shown while the member offers them (not in the sub-member list).
+	/// </summary>
+	private calsavikButton PostButton(string text, string tag, bool offered)
+	{
+		calsavikButton btn = RowButton(text, tag, offered);
+		if (offered)
+		{
+			btn.SetBinding(VisualElement.IsVisibleProperty, nameof(calsavikCS_MemberCalculator.PostProcessVisible));
+		}
+		return btn;
+	}
+
+	/// <summary>
+	/// The lowest strength and rigidity ratios of the member; a ratio under 1 fails.
+	/// </summary>
+	private static void ShowRatios(Label lbl)
+	{
+		if (lbl.BindingContext is calsavikCS_MemberCalculator member && member.ResultsBase() is calsavikCS_Results res)
+		{
+			double strength = res.LowestStrengthRatio;
+			double rigidity = (double)res.LowestRigidityRatio;
+			if (member.ScenarioDesign.CantileverALength() > 0)
+			{
+				strength = Math.Min(strength, res.LowestOH1StrengthRatio);
+				rigidity = Math.Min(rigidity, (double)res.LowestOH1RigRatio);
+			}
+			if (member.ScenarioDesign.CantileverBLength() > 0)
+			{
+				strength = Math.Min(strength, res.LowestOH2StrengthRatio);
+				rigidity = Math.Min(rigidity, (double)res.LowestOH2RigRatio);
+			}
+			bool fails = strength < 1 || rigidity < 1;
+			lbl.Text = $"Strength ratio {strength:0.00}, rigidity ratio {rigidity:0.00}" + (fails ? " - fails" : " - passes");
+			lbl.TextColor = fails ? Colors.Red : Colors.Black;
+		}
+	}
+
+	private async void RowButton_Clicked(object sender, EventArgs e)
 	{
 		calsavikButton btn = (calsavikButton)sender;
 		calsavikCS_MemberCalculator member = (calsavikCS_MemberCalculator)btn.BindingContext;
@@ -99,6 +140,12 @@ public class DesktopCalculatorResultsView : ContentView
 		if (btn.Text == "View")
 		{
 			PopMember?.Invoke(this, member);
+		}
+		else if (btn.Tag == "PostProcess")
+		{
+			Popups.CalcPostProcessPopup popup = new Popups.CalcPostProcessPopup(member, mViewModel, 300, 0, btn);
+			popup.UpdatePop += (s, m) => UpdatePop?.Invoke(s, m);
+			await Application.Current.MainPage.ShowPopupAsync(popup);
 		}
 		else
 		{

@@ -1,0 +1,154 @@
+using designIT7.CustomControls;
+using designIT7.Host;
+using designIT7.ViewModels;
+using designIT7.Views;
+using designIT7.Views.MenuPages;
+using galriTia;
+using Microsoft.Maui.Controls;
+using Stubs;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace designIT7.Tests.Jobs
+{
+    [Collection("App")]
+    public class EngineeredTests
+    {
+        readonly ITestOutputHelper mOut;
+        public EngineeredTests(ITestOutputHelper o) { mOut = o; }
+
+        static Window sWindow;
+
+        static IEnumerable<T> All<T>(IVisualTreeElement root) => root.GetVisualTreeDescendants().OfType<T>();
+
+        static void Type(InputView e, string text) { ((Microsoft.Maui.IView)e).IsFocused = true; e.Text = text; ((Microsoft.Maui.IView)e).IsFocused = false; PlatformStandIn.DoEvents(); }
+
+        static async Task Settle() { for (int i = 0; i < 5; i++) { await Task.Delay(5); PlatformStandIn.DoEvents(); } }
+
+        static async Task Press(IVisualTreeElement root, string text) { All<Button>(root).Last(b => b.Text == text && b.IsVisible).SendClicked(); await Settle(); }
+
+        static Page Showing => AppHost.ShowingPage(sWindow);
+
+        // Starts as the host does, agrees, opens a new project and the calculator from the project's menu.
+        static async Task<CalculatorContentPage> OpenCalculator(bool commercial, string search, string screenId)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
+            sWindow = AppHost.Start(data, false);
+            FullVersionRootPage root = (FullVersionRootPage)Showing;
+            root.FindByName<Button>("btnAgree").SendClicked();
+            foreach (var p in PlatformStandIn.OpenPopups.ToList()) await p.CloseAsync();
+            var item = root.MenuBarItems.SelectMany(m => m).OfType<MenuFlyoutItem>().First(m => m.Text == (commercial ? "New Commercial Project" : "New Houses Project"));
+            ((IMenuItemController)item).Activate();
+            await Settle();
+            foreach (var p in PlatformStandIn.OpenPopups.ToList()) { p.FindByName<Button>("btnAgree").SendClicked(); await Settle(); }
+            All<SearchBar>(Showing).First().Text = search;
+            CollectionView found = All<CollectionView>(Showing).First(c => c.ItemsSource is IEnumerable<calsavikSCR_MenuItem> e && e.Any());
+            found.SelectedItem = ((IEnumerable<calsavikSCR_MenuItem>)found.ItemsSource).First(m => m.ScreenID == screenId);
+            await Settle();
+            return (CalculatorContentPage)Showing;
+        }
+
+        static void Dump(ITestOutputHelper o, calsavikSCR_InputField f, string ind) { o.WriteLine(ind + f.GetType().Name + " " + ((calsavikSCR_Input)f).ID + " vis=" + f.Visible + " en=" + f.Enabled + " act=" + f.Active + " null=" + f.AllowNull + " val=" + ((calsavikSCR_Input)f).Value); if (f.HasChildInputs) foreach (var c in f.ChildInputFields) Dump(o, c, ind + "  "); }
+
+        void Buttons(IVisualTreeElement pg) { foreach (var b in All<Button>(pg)) mOut.WriteLine(" button " + b.Text + " " + b.IsVisible + " " + b.IsEnabled); }
+
+        // The span entries of the calculator, in order: left overhang, support, span, support..., right overhang.
+        static async Task Spans(CalculatorContentPage pg, params string[] supportsAndSpans)
+        {
+            List<Entry> entries = All<Entry>(pg.FindByName<ScrollView>("scrollSpanSupportContainer")).Where(e => e.IsVisible).ToList();
+            for (int i = 0; i < supportsAndSpans.Length; i++)
+            {
+                Type(entries[i + 1], supportsAndSpans[i]);
+            }
+            await Press(pg, "Accept");
+        }
+
+        static async Task Choose(IVisualTreeElement view, params string[] items)
+        {
+            List<calsavikPicker> pickers = All<calsavikPicker>(view).ToList();
+            for (int i = 0; i < items.Length; i++)
+            {
+                pickers[i].SelectedItem = items[i];
+                await Settle();
+            }
+        }
+
+        // The rows of the results list as the list shows them.
+        static List<View> Rows(CalculatorContentPage pg)
+        {
+            CollectionView list = All<CollectionView>(pg.CalculateView.ResultsView).First();
+            return ((IEnumerable<object>)list.ItemsSource).Select(m => { View v = (View)list.ItemTemplate.CreateContent(); v.BindingContext = m; return v; }).ToList();
+        }
+
+        static string Ratios(CalculatorContentPage pg) => All<Label>(Rows(pg).Last()).Select(l => l.Text).Last(t => t != null && t.Contains("ratio"));
+
+        static void Run(Func<Task> work) => PlatformStandIn.Run(work, TimeSpan.FromSeconds(60));
+
+        [Fact]
+        public void JoistCalculatorShowsALongerSpanFailing()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
+                await Spans(pg, "90", "3000", "90");
+                await Press(pg, "Calculate");
+                await Choose(pg.CalculateView, "hyJOIST", "HJ200 45");
+                await Press(pg.CalculateView, "Calculate");
+                Assert.EndsWith("passes", Ratios(pg));
+
+                await Press(pg.CalculateView, "Back");
+                await Press(pg, "Edit");
+                await Spans(pg, "90", "6000", "90");
+                await Press(pg, "Calculate");
+                await Press(pg.CalculateView, "Calculate");
+                Assert.EndsWith("fails", Ratios(pg));
+            });
+        }
+
+        [Fact]
+        public void Explore()
+        {
+            try
+            {
+                PlatformStandIn.Run(async () =>
+                {
+                    CalculatorContentPage pg = await OpenCalculator(true, "joist", "ENG_JOIST");
+                    mOut.WriteLine(pg.Title);
+                    var ents = All<Entry>(pg).Where(e => e.IsVisible).ToList();
+                    Type(ents[1], "90"); Type(ents[2], "3000"); Type(ents[3], "90");
+                    await Press(pg, "Accept");
+                    Buttons(pg);
+                    Buttons(pg);
+                    await Press(pg, "Calculate");
+                    var calc = pg.CalculateView;
+                    foreach (var f in ((calsavikSCR_InputFieldCollection)((CalculatorViewModel)pg.BindingContext).ScreenObj).InputFields) Dump(mOut, f, " ");
+                    var pks = All<calsavikPicker>(calc).ToList();
+                    pks[0].SelectedItem = "hySPAN"; PlatformStandIn.DoEvents();
+                    pks[1].SelectedIndex = 2; PlatformStandIn.DoEvents();
+                    mOut.WriteLine("calc enabled " + All<Button>(calc).Last(b => b.Text == "Calculate").IsEnabled);
+                    All<calsavikLabelButton>(calc).First().GetVisualTreeDescendants().OfType<Button>().First().SendClicked();
+                    await Settle();
+                    var fp = PlatformStandIn.OpenPopups.Last();
+                    mOut.WriteLine("popup " + fp.GetType().Name);
+                    var fvm = (CommercialFlooringViewModel)fp.BindingContext;
+                    foreach (var f in fvm.FlooringItems) mOut.WriteLine(" floor " + f.ProductSection + " " + f.RigidityRatioPretty + " " + f.CapacityRatioPretty);
+                    var flist = All<CollectionView>(fp).First();
+                    flist.SelectedItem = fvm.FlooringItems.Last();
+                    await Press(fp, "Accept");
+                    mOut.WriteLine("calc enabled " + All<Button>(calc).Last(b => b.Text == "Calculate").IsEnabled);
+                    await Press(calc, "Calculate");
+                    var vm = (CalculatorViewModel)pg.BindingContext;
+                    foreach (var m in vm.CalculatorMembers) mOut.WriteLine(" member " + m.MemberDescription + " | " + m.ProductAndSection().ToStringPretty() + " " + m.ScenarioDesign.Results.LowestStrengthRatio + " " + m.ScenarioDesign.Results.LowestRigidityRatio);
+                    foreach (var v in All<calsavikPicker>(calc)) mOut.WriteLine(" picker " + v.IsVisible + " " + v.SelectedItem + " " + v.SelectedIndex + " " + string.Join(";", v.ItemsSource?.Cast<object>() ?? new object[0]));
+                    mOut.WriteLine("popups " + string.Join(",", PlatformStandIn.OpenPopups.Select(p => p.GetType().Name)));
+                });
+            }
+            finally
+            {
+                foreach (var a in PlatformStandIn.Asked) mOut.WriteLine("asked " + a);
+                string log = Path.Combine(PlatformStandIn.DataFolder, "AppData", "designIT7.log");
+                if (File.Exists(log)) mOut.WriteLine(File.ReadAllText(log));
+            }
+        }
+    }
+}
