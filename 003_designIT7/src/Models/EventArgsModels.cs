@@ -60,7 +60,10 @@ namespace designIT7.Models
             FlooringEIX = eix;
             Field = field;
             Extra = extra;
+            mText = field?.ButtonText;
         }
+
+        private readonly string mText;
 
         public string Product { get; }
         public int Thickness { get; }
@@ -75,6 +78,14 @@ namespace designIT7.Models
         public string GetInputFields()
         {
             return string.Join("|", Product, Thickness, StressGrade, FlooringEIX.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// The flooring as the list showed it when it was accepted.
+        /// </summary>
+        public override string ToString()
+        {
+            return mText ?? Thickness + " mm " + Product;
         }
     }
 

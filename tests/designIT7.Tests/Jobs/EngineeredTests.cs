@@ -105,6 +105,84 @@ namespace designIT7.Tests.Jobs
             });
         }
 
+        static async Task FloorLoadWidth(CalculatorContentPage pg, string flw)
+        {
+            Type(All<Entry>(pg.FindByName<VerticalStackLayout>("stckData")).Last(), flw);
+            await Press(pg, "Add");
+        }
+
+        [Fact]
+        public void BearerCalculatorAsksForTheFloorLoadWidthAndAWiderOneFails()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await OpenCalculator(false, "bearer calculator", "ENG_BEARER");
+                await Spans(pg, "90", "3000", "90");
+                VerticalStackLayout data = pg.FindByName<VerticalStackLayout>("stckData");
+                Assert.Contains(All<Label>(data), l => l.IsVisible && l.Text == "To continue, at least one Floor Load Width (FLW) entry must be greater than zero.");
+                Assert.False(All<Button>(pg).First(b => b.Text == "Calculate").IsEnabled);
+
+                await FloorLoadWidth(pg, "1");
+                await Press(pg, "Calculate");
+                await Choose(pg.CalculateView, "hySPAN", "240 x 45");
+                await Press(pg.CalculateView, "Calculate");
+                Assert.EndsWith("passes", Ratios(pg));
+
+                await Press(pg.CalculateView, "Back");
+                await Press(pg, "Floor load width");
+                await FloorLoadWidth(pg, "3");
+                await Press(pg, "Calculate");
+                await Press(pg.CalculateView, "Calculate");
+                Assert.EndsWith("fails", Ratios(pg));
+            });
+        }
+
+        [Fact]
+        public void LintelCalculatorPassesWithMoreSections()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await OpenCalculator(false, "lintel", "ENG_LINTEL");
+                Assert.Equal("Lintels in lower storey calculator", pg.Title);
+                await Spans(pg, "90", "2400", "90");
+                await FloorLoadWidth(pg, "3");
+                await Press(pg, "Calculate");
+                await Choose(pg.CalculateView, "hySPAN", "200 x 45", "1");
+                await Press(pg.CalculateView, "Calculate");
+                Assert.EndsWith("fails", Ratios(pg));
+
+                await Choose(pg.CalculateView, "hySPAN", "200 x 45", "3");
+                await Press(pg.CalculateView, "Calculate");
+                Assert.EndsWith("passes", Ratios(pg));
+            });
+        }
+
+        [Fact]
+        public void CommercialJoistCalculatorNeedsTheFlooring()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await OpenCalculator(true, "joist", "ENG_JOIST");
+                await Spans(pg, "90", "3000", "90");
+                await Press(pg, "Calculate");
+                await Choose(pg.CalculateView, "hySPAN", "240 x 45");
+                Button calculate = All<Button>(pg.CalculateView).Last(b => b.Text == "Calculate");
+                Assert.False(calculate.IsEnabled);
+
+                All<Button>(All<calsavikLabelButton>(pg.CalculateView).First()).First().SendClicked();
+                await Settle();
+                Views.Popups.flooringPopup flooring = (Views.Popups.flooringPopup)PlatformStandIn.OpenPopups.Last();
+                CommercialFlooringViewModel choices = (CommercialFlooringViewModel)flooring.BindingContext;
+                All<CollectionView>(flooring).First().SelectedItem = choices.FlooringItems.First(f => f.Thickness == 17);
+                await Press(flooring, "Accept");
+                Assert.True(calculate.IsEnabled);
+
+                await Press(pg.CalculateView, "Calculate");
+                Assert.EndsWith("passes", Ratios(pg));
+                Assert.StartsWith("17 mm", ((solsaFen.Members.calsavikCS_MemberCalculator)Rows(pg).Last().BindingContext).FlooringSpecification);
+            });
+        }
+
         [Fact]
         public void Explore()
         {
