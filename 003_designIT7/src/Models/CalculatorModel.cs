@@ -2173,7 +2173,7 @@ namespace designIT7.Models
                         CalcBigLay = CalcBigLay - 100;
                         MoCFL = Do_Unsheathed_floor_joist(member, ActualMoment, KOne, CalcBigLay);
                     }
-                    while (!(MoCFL >= ActualMoment));
+                    while (!(MoCFL >= ActualMoment) && CalcBigLay > 0);
                     if (CalcBigLay < largestSafeLay)
                     {
                         largestSafeLay = CalcBigLay;
@@ -2197,7 +2197,7 @@ namespace designIT7.Models
             double kTorsion = 0;
             // These compare KOne with 0.57, 0.94, 0.8 and 1 (scaled decimals) to choose kTorsion.
             // Any other value leaves kTorsion at 0.
-            if (KOne == new decimal(57, 0, 0, false, 2))
+            if (KOne == new decimal(57, 0, 0, false, 2) || KOne == new decimal(6, 0, 0, false, 1))
             {
                 kTorsion = 1.08d;
             }

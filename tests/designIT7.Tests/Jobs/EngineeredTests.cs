@@ -21,11 +21,12 @@ namespace designIT7.Tests.Jobs
 
         static IEnumerable<T> All<T>(IVisualTreeElement root) => root.GetVisualTreeDescendants().OfType<T>();
 
-        static void Type(InputView e, string text) { ((Microsoft.Maui.IView)e).IsFocused = true; e.Text = text; ((Microsoft.Maui.IView)e).IsFocused = false; PlatformStandIn.DoEvents(); }
+        static void Log(string s) => File.AppendAllText("/tmp/prog.txt", s + "\n");
+        static void Type(InputView e, string text) { Log("type " + text); ((Microsoft.Maui.IView)e).IsFocused = true; e.Text = text; ((Microsoft.Maui.IView)e).IsFocused = false; PlatformStandIn.DoEvents(); }
 
         static async Task Settle() { for (int i = 0; i < 5; i++) { await Task.Delay(5); PlatformStandIn.DoEvents(); } }
 
-        static async Task Press(IVisualTreeElement root, string text) { All<Button>(root).Last(b => b.Text == text && b.IsVisible).SendClicked(); await Settle(); }
+        static async Task Press(IVisualTreeElement root, string text) { Log("press " + text); All<Button>(root).Last(b => b.Text == text && b.IsVisible).SendClicked(); await Settle(); }
 
         static Page Showing => AppHost.ShowingPage(sWindow);
 
@@ -180,6 +181,54 @@ namespace designIT7.Tests.Jobs
                 await Press(pg.CalculateView, "Calculate");
                 Assert.EndsWith("passes", Ratios(pg));
                 Assert.StartsWith("17 mm", ((solsaFen.Members.calsavikCS_MemberCalculator)Rows(pg).Last().BindingContext).FlooringSpecification);
+            });
+        }
+
+        // Calculates with the product chosen before and returns to the loads with the member found.
+        static async Task<solsaFen.Members.calsavikCS_MemberCalculator> Calculate(CalculatorContentPage pg)
+        {
+            await Press(pg, "Calculate");
+            await Press(pg.CalculateView, "Calculate");
+            var member = (solsaFen.Members.calsavikCS_MemberCalculator)Rows(pg).Last().BindingContext;
+            await Press(pg.CalculateView, "Back");
+            return member;
+        }
+
+        static double Strength(solsaFen.Members.calsavikCS_MemberCalculator m) => ((solsaFen.calsavikCS_Results)m.ResultsBase()).LowestStrengthRatio;
+
+        static VerticalStackLayout Editor(CalculatorContentPage pg) => pg.FindByName<VerticalStackLayout>("stckData");
+
+        static Element EditorView(CalculatorContentPage pg) => (Element)Editor(pg).Children[0];
+
+        [Fact]
+        public void JoistLoadEditorsEachAddTheirLoad()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
+                CalculatorViewModel vm = (CalculatorViewModel)pg.BindingContext;
+                await Spans(pg, "90", "4000", "90");
+                await Press(pg, "Calculate");
+                await Choose(pg.CalculateView, "hyJOIST", "HJ240 45");
+                await Press(pg.CalculateView, "Back");
+                double before = Strength(await Calculate(pg));
+
+                await Press(pg, "Dead loads");
+                List<Entry> dl = All<Entry>(Editor(pg)).ToList();
+                Type(dl[0], "0");
+                Type(dl[1], "4180");
+                All<Picker>(Editor(pg)).First().SelectedItem = "100";
+                await Press(pg, "Add");
+                Assert.Equal(100, vm.AllLoads.DeadLoadUDLColl.Single().Value);
+                double dead = Strength(await Calculate(pg));
+                Assert.True(dead < before);
+
+                await Press(pg, "Joists support perpendicular load bearing walls");
+                Type(EditorView(pg).FindByName<Entry>("txtPosition"), "2000");
+                Type(EditorView(pg).FindByName<Entry>("txtRLW"), "3");
+                await Press(pg, "Add");
+                Assert.Single(vm.AllLoads.PointLoadWallColl);
+                Assert.True(Strength(await Calculate(pg)) < dead);
             });
         }
 
