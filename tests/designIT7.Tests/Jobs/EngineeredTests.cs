@@ -223,12 +223,79 @@ namespace designIT7.Tests.Jobs
                 double dead = Strength(await Calculate(pg));
                 Assert.True(dead < before);
 
+                await Press(pg, "Live loads");
+                List<Entry> ll = All<Entry>(Editor(pg)).ToList();
+                Type(ll[0], "0");
+                Type(ll[1], "4180");
+                Picker liveLoads = All<Picker>(Editor(pg)).First();
+                liveLoads.SelectedItem = ((IEnumerable<solsaFen.Parameters.calsavikCS_LiveLoad>)liveLoads.ItemsSource).Last();
+                await Press(pg, "Add");
+                Assert.Equal(3.0, vm.AllLoads.LiveLoadUDLColl.Single().Value.UDL);
+                double live = Strength(await Calculate(pg));
+                Assert.True(live < dead);
+
                 await Press(pg, "Joists support perpendicular load bearing walls");
                 Type(EditorView(pg).FindByName<Entry>("txtPosition"), "2000");
                 Type(EditorView(pg).FindByName<Entry>("txtRLW"), "3");
                 await Press(pg, "Add");
                 Assert.Single(vm.AllLoads.PointLoadWallColl);
-                Assert.True(Strength(await Calculate(pg)) < dead);
+                Assert.True(Strength(await Calculate(pg)) < live);
+            });
+        }
+
+        [Fact]
+        public void BearerRoofAndFloorLoadEditorsEachAddTheirLoad()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await OpenCalculator(false, "bearer calculator", "ENG_BEARER");
+                CalculatorViewModel vm = (CalculatorViewModel)pg.BindingContext;
+                await Spans(pg, "90", "3000", "90");
+                await FloorLoadWidth(pg, "1");
+                await Press(pg, "Calculate");
+                await Choose(pg.CalculateView, "hySPAN", "300 x 63", "2");
+                await Press(pg.CalculateView, "Back");
+                double before = Strength(await Calculate(pg));
+
+                await Press(pg, "Roof uniform loads");
+                Type(All<Entry>(Editor(pg)).Last(), "2");
+                All<Picker>(Editor(pg)).Last().SelectedItem = "No";
+                await Press(pg, "Add");
+                Assert.Equal(2, vm.AllLoads.RLWLoadUDLColl.Single().Value);
+                double roof = Strength(await Calculate(pg));
+                Assert.True(roof < before);
+
+                await Press(pg, "Roof concentrated loads");
+                Type(EditorView(pg).FindByName<Entry>("txtPosition"), "1500");
+                await Press(Editor(pg), "...");
+                DataEntryPopup area = (DataEntryPopup)PlatformStandIn.OpenPopups.Last();
+                List<Entry> truss = All<Entry>(area).Where(e => e.IsVisible).ToList();
+                Type(truss[0], "8");
+                Type(truss[1], "1.2");
+                Type(truss[2], "1.2");
+                await Press(area, "Use this area");
+                Assert.DoesNotContain(area, PlatformStandIn.OpenPopups);
+                Assert.Equal("4.8", EditorView(pg).FindByName<Entry>("txtRoofArea").Text);
+                await Press(pg, "Add");
+                Assert.Single(vm.AllLoads.PointLoadRoofConcentratedColl);
+                double point = Strength(await Calculate(pg));
+                Assert.True(point < roof);
+
+                await Press(pg, "Floor concentrated loads");
+                Type(EditorView(pg).FindByName<Entry>("txtPosition"), "1000");
+                Type(EditorView(pg).FindByName<Entry>("txtFloorArea"), "4");
+                await Press(pg, "Add");
+                Assert.Single(vm.AllLoads.PointLoadFloorConcentratedColl);
+                double floor = Strength(await Calculate(pg));
+                Assert.True(floor < point);
+
+                await Press(pg, "Bearer supports perpendicular load bearing walls");
+                Type(EditorView(pg).FindByName<Entry>("txtPosition"), "2000");
+                Type(EditorView(pg).FindByName<Entry>("txtRLW"), "3");
+                Type(EditorView(pg).FindByName<Entry>("txtLoadWidth"), "1");
+                await Press(pg, "Add");
+                Assert.Single(vm.AllLoads.PointLoadWallColl);
+                Assert.True(Strength(await Calculate(pg)) < floor);
             });
         }
 

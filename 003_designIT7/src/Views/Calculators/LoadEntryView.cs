@@ -43,12 +43,12 @@ public class LoadEntryView : ContentView
 	}
 
 	/// <summary>
-	/// True while a load value holds text that has not been added yet (the positions are filled in
+	/// True while a load value other than its starting 0 has not been added yet (the positions are filled in
 	/// for the next load).
 	/// </summary>
 	public bool EntryStarted()
 	{
-		return mEntries.Any(e => !string.IsNullOrEmpty(e.Text) && !mPositions.Contains(e));
+		return mEntries.Any(e => !string.IsNullOrEmpty(e.Text) && e.Text != "0" && !mPositions.Contains(e));
 	}
 
 	public void OnAppearing()
