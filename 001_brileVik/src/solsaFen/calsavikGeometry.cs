@@ -46,7 +46,7 @@ namespace solsaFen
         public enum ePositioning
         {
             Adjacent = 0,
-            Aside,
+            Aside = Adjacent,
             Inside
         }
 

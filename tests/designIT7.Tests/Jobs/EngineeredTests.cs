@@ -237,8 +237,12 @@ namespace designIT7.Tests.Jobs
                 await Press(pg, "Joists support perpendicular load bearing walls");
                 Type(EditorView(pg).FindByName<Entry>("txtPosition"), "2000");
                 Type(EditorView(pg).FindByName<Entry>("txtRLW"), "3");
+                EditorView(pg).FindByName<Button>("txtWallLoad").SendClicked();
+                WallLoadView wallLoad = (WallLoadView)PlatformStandIn.OpenPopups.Last();
+                Type(wallLoad.FindByName<Entry>("lblWMass"), "60");
+                await Press(wallLoad, "Accept");
                 await Press(pg, "Add");
-                Assert.Single(vm.AllLoads.PointLoadWallColl);
+                Assert.Equal(60, vm.AllLoads.PointLoadWallColl.Single().TheWall.WallMass);
                 Assert.True(Strength(await Calculate(pg)) < live);
             });
         }
@@ -296,6 +300,35 @@ namespace designIT7.Tests.Jobs
                 await Press(pg, "Add");
                 Assert.Single(vm.AllLoads.PointLoadWallColl);
                 Assert.True(Strength(await Calculate(pg)) < floor);
+            });
+        }
+
+        [Fact]
+        public void CantileverChoiceGivesTheJoistAnOutrigger()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
+                List<Entry> entries = All<Entry>(pg.FindByName<ScrollView>("scrollSpanSupportContainer")).Where(e => e.IsVisible).ToList();
+                Type(entries[0], "900");
+                await Spans(pg, "90", "3600", "90");
+                await Press(pg, "Calculate");
+                await Choose(pg.CalculateView, "hyJOIST", "HJ240 45");
+                await Press(pg.CalculateView, "Calculate");
+
+                CantileverChoicePopup choice = (CantileverChoicePopup)PlatformStandIn.OpenPopups.Last();
+                choice.FindByName<RadioButton>("radOR").IsChecked = true;
+                choice.FindByName<RadioButton>("radAdjacentOR").IsChecked = true;
+                var product = choice.FindByName<Syncfusion.Maui.Inputs.SfComboBox>("cmbAdjacentProduct");
+                product.SelectedItem = ((System.Collections.IEnumerable)product.ItemsSource).Cast<object>().First();
+                var size = choice.FindByName<Syncfusion.Maui.Inputs.SfComboBox>("cmbAdjacentSize");
+                size.SelectedItem = ((System.Collections.IEnumerable)size.ItemsSource).Cast<object>().Last();
+                await Settle();
+                await Press(choice, "Apply");
+
+                var member = (solsaFen.Members.calsavikCS_MemberCalculator)Rows(pg).Last().BindingContext;
+                Assert.NotNull(member.ScenarioDesign.CantileverAOutrigger());
+                Assert.Contains(member.ResultsBase().Notes, n => n.NoteID == "DETAILF11");
             });
         }
 
