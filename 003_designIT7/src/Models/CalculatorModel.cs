@@ -1568,6 +1568,7 @@ namespace designIT7.Models
                    Globals.CurrentJobElement.CurrentCountry, Globals.CurrentJobElement.CurrentRegion,
                    dit6, DateTime.Now, dit6.Settings);
             member.InputFields = sInputFields;
+            member.MemberCode = sCode;
             member.MemberDescription = sTitle;
             string OhandSpan;
             if (SpanSuppColl.CantileverALength > 0)

@@ -333,6 +333,47 @@ namespace designIT7.Tests.Jobs
         }
 
         [Fact]
+        public void JoistAddedToTheProjectShowsItsDetailsAndIsUpdatedFromTheMemberList()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
+                await Spans(pg, "90", "3000", "90");
+                await Press(pg, "Calculate");
+                await Choose(pg.CalculateView, "hyJOIST", "HJ200 45");
+                await Press(pg.CalculateView, "Calculate");
+                View row = Rows(pg).Last();
+                await Press(row, "View");
+                Views.Popups.MemberPopView details = (Views.Popups.MemberPopView)PlatformStandIn.OpenPopups.Last();
+                string member = ((HtmlWebViewSource)All<WebView>(details).First().Source).Html;
+                Assert.Contains("HJ200", member);
+                await Press(details, "Close");
+
+                All<CollectionView>(pg.CalculateView.ResultsView).First().SelectedItem = row.BindingContext;
+                PlatformStandIn.Answer("Back");
+                await Press(pg.CalculateView, "Add to current project");
+                var job = Globals.CurrentJobElement.CurrentJob;
+                Assert.Same(row.BindingContext, job.Members.Single());
+                Views.ProjectPages.NewDesktopProjectPage project = Assert.IsType<Views.ProjectPages.NewDesktopProjectPage>(Showing);
+
+                MemberListView list = All<MemberListView>(project).First();
+                var memberList = list.FindByName<Syncfusion.Maui.ListView.SfListView>("ItemsListView");
+                View memberRow = ((ViewCell)memberList.ItemTemplate.CreateContent()).View;
+                memberRow.BindingContext = job.Members[0];
+                All<ImageButton>(memberRow).First(b => ((FileImageSource)b.Source).File == "ditfile.png").SendClicked();
+                await Settle();
+                CalculatorContentPage update = Assert.IsType<CalculatorContentPage>(Showing);
+                await Press(update, "Calculate");
+                await Choose(update.CalculateView, "hyJOIST", "HJ300 45");
+                await Press(update.CalculateView, "Calculate");
+                All<CollectionView>(update.CalculateView.ResultsView).First().SelectedItem = Rows(update).Last().BindingContext;
+                PlatformStandIn.Answer("Back");
+                await Press(update.CalculateView, "Update Member");
+                Assert.Equal("HJ300 45", job.Members.Single().ProductAndSection().Section.Id);
+            });
+        }
+
+        [Fact]
         public void Explore()
         {
             try

@@ -138,8 +138,22 @@ public class NewDesktopProjectPage : BaseProjectPage
 		await Navigation.PushAsync(page);
 	}
 
+	/// <summary>
+	/// A calculator member opens again in its calculator, where it can be recalculated and updated.
+	/// </summary>
 	private async void MemberList_OpenMember(object sender, calsavikCS_MemberBase member)
 	{
+		if (member is calsavikCS_MemberCalculator calc)
+		{
+			eCalculatorType calcType = calc.ScreenId == calsavikEnumScreenNames.BearerCalc ? eCalculatorType.BEARER
+				: calc.ScreenId == calsavikEnumScreenNames.LintelLowerCalc ? eCalculatorType.LINTEL_LOWER : eCalculatorType.FLOOR_JOIST;
+			DITMenuItem mi = new DITMenuItem { Screen = calcType == eCalculatorType.BEARER ? "ENG_BEARER" : calcType == eCalculatorType.LINTEL_LOWER ? "ENG_LINTEL" : "ENG_JOIST" };
+			CalculatorContentPage page = new CalculatorContentPage(mSystem, calcType, Globals.CurrentJobElement.CurrentJob?.SupplierPreference ?? "", mi, designITNavigationPage.eBackButtonStyle.Back, false, calc);
+			page.LoadScreenFields(calc);
+			page.FinaliseSpansAndSupports();
+			await Navigation.PushAsync(page);
+			return;
+		}
 		await Navigation.PushAsync(new MemberPage(member));
 	}
 
