@@ -28,6 +28,14 @@ namespace designIT7.Tests.Jobs
 
         static async Task Press(IVisualTreeElement root, string text) { Log("press " + text); All<Button>(root).Last(b => b.Text == text && b.IsVisible).SendClicked(); await Settle(); }
 
+        // What a tap on the view does: its tap recogniser raises Tapped.
+        static void Tap(View view)
+        {
+            TapGestureRecognizer tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().First();
+            System.Reflection.MethodInfo send = typeof(TapGestureRecognizer).GetMethod("SendTapped", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+            send.Invoke(tap, new object[send.GetParameters().Length].Select((o, i) => i == 0 ? view : null).ToArray());
+        }
+
         static Page Showing => AppHost.ShowingPage(sWindow);
 
         // Starts as the host does, agrees, opens a new project and the calculator from the project's menu.
@@ -370,6 +378,85 @@ namespace designIT7.Tests.Jobs
                 PlatformStandIn.Answer("Back");
                 await Press(update.CalculateView, "Update Member");
                 Assert.Equal("HJ300 45", job.Members.Single().ProductAndSection().Section.Id);
+            });
+        }
+
+        // A joist under a load bearing wall, calculated, with its row in the results.
+        static async Task<CalculatorContentPage> JoistUnderAWall(string section)
+        {
+            CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
+            await Spans(pg, "90", "4000", "90");
+            await Press(pg, "Joists support perpendicular load bearing walls");
+            Type(EditorView(pg).FindByName<Entry>("txtPosition"), "2000");
+            Type(EditorView(pg).FindByName<Entry>("txtRLW"), "3");
+            await Press(pg, "Add");
+            await Press(pg, "Calculate");
+            await Choose(pg.CalculateView, "hyJOIST", section);
+            await Press(pg.CalculateView, "Calculate");
+            return pg;
+        }
+
+        [Fact]
+        public void ConcentratedLoadsAddTheMembersUnderTheStuds()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await JoistUnderAWall("HJ360 63");
+                View row = Rows(pg).Last();
+                await Press(row, "Concentrated loads");
+                ConcentratedLoadsPopup concentrated = (ConcentratedLoadsPopup)PlatformStandIn.OpenPopups.Last();
+                List<Entry> entries = All<Entry>(concentrated).Where(e => e.IsVisible).ToList();
+                Type(entries[0], "8");
+                Type(entries[1], "1500");
+                await Press(concentrated, "Calculate");
+                Assert.Contains("For wall", concentrated.FindByName<Label>("lblOutput").Text);
+                await Press(concentrated, "Accept");
+
+                var member = (solsaFen.Members.calsavikCS_MemberCalculator)row.BindingContext;
+                Assert.NotEmpty(member.TransitorySubMembers);
+                await Press(Rows(pg).Last(), "View");
+                Views.Calculators.ViewSubMembersPage subMembers = (Views.Calculators.ViewSubMembersPage)PlatformStandIn.OpenPopups.Last();
+                Assert.Equal(1 + member.TransitorySubMembers.Count, ((CalculatorViewModel)subMembers.BindingContext).CalculatorMembers.Count);
+            });
+        }
+
+        [Fact]
+        public void OpeningsInTheWallAreCheckedOnTheJoist()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await JoistUnderAWall("HJ360 63");
+                View row = Rows(pg).Last();
+                await Press(row, "Openings and brackets");
+                await Press(PlatformStandIn.OpenPopups.Last(), "Openings");
+                Views.Calculators.LBLWallOpeningsNew openings = (Views.Calculators.LBLWallOpeningsNew)PlatformStandIn.OpenPopups.Last();
+                Type(All<Entry>(All<calsavikLabelNumericEntry>(openings).Single()).Single(), "1800");
+                await Press(openings, "Calculate");
+                Assert.Contains("1800", openings.FindByName<Label>("lblOutput").Text);
+                await Press(openings, "Accept");
+
+                var member = (solsaFen.Members.calsavikCS_MemberCalculator)row.BindingContext;
+                Assert.True(member.PerpendicularWalls);
+                Assert.Equal(1800, member.ScenarioDesign.AllLoads.PointLoadWallColl.Single().Opening);
+            });
+        }
+
+        [Fact]
+        public void BracketForASupportIsDesigned()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await JoistUnderAWall("HJ240 45");
+                await Press(Rows(pg).Last(), "Openings and brackets");
+                await Press(PlatformStandIn.OpenPopups.Last(), "Bracket for Support A");
+                Views.Calculators.BracketSelectionPage brackets = (Views.Calculators.BracketSelectionPage)PlatformStandIn.OpenPopups.Last();
+                calsavikLabel bracket = All<calsavikLabel>(brackets.FindByName<Grid>("grdJstBrackets")).First(l => l.GestureRecognizers.Count > 0 && l.Text != "");
+                Tap(bracket);
+                RadioButton nails = brackets.FindByName<RadioButton>("radNails");
+                (nails.IsEnabled ? nails : brackets.FindByName<RadioButton>("radScrews")).IsChecked = true;
+                await Press(brackets, "Design");
+                Assert.DoesNotContain(brackets, PlatformStandIn.OpenPopups);
+                Assert.Contains(PlatformStandIn.Asked, a => a.StartsWith("Alert 'Bracket design': ") && a.Contains(bracket.Text));
             });
         }
 
