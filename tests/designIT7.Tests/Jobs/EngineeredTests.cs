@@ -461,6 +461,33 @@ namespace designIT7.Tests.Jobs
         }
 
         [Fact]
+        public void WebHoleIsCheckedAndKeptOnTheJoist()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
+                await Spans(pg, "90", "4000", "90");
+                await Press(pg, "Calculate");
+                await Choose(pg.CalculateView, "hyJOIST", "HJ300 45");
+                await Press(pg.CalculateView, "Calculate");
+                var member = (solsaFen.Members.calsavikCS_MemberCalculator)Rows(pg).Last().BindingContext;
+                await Press(Rows(pg).Last(), "Web holes");
+                WebHoleFullPopUp popup = (WebHoleFullPopUp)PlatformStandIn.OpenPopups.Last();
+                WebHoleFull holes = All<WebHoleFull>(popup).Single();
+                Type(holes.FindByName<Entry>("txtPosition"), "1500");
+                Type(holes.FindByName<Entry>("txtHgt"), "400");
+                Assert.NotEqual("", holes.FindByName<Label>("lblError").Text);
+                Assert.False(holes.FindByName<Button>("btnAdd").IsEnabled);
+
+                Type(holes.FindByName<Entry>("txtHgt"), "100");
+                await Press(holes, "Add hole");
+                await Press(holes, "Update member");
+                Assert.DoesNotContain(popup, PlatformStandIn.OpenPopups);
+                Assert.Equal(100, member.WebPenetrationCases.Single().Holes.Single().HeightDiameter);
+            });
+        }
+
+        [Fact]
         public void Explore()
         {
             try
