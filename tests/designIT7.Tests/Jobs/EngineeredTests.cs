@@ -488,6 +488,34 @@ namespace designIT7.Tests.Jobs
         }
 
         [Fact]
+        public void SpecialJoistIsDesignedBesideTheCommonJoist()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
+                await Spans(pg, "90", "4000", "90");
+                await Press(pg, "Calculate");
+                await Choose(pg.CalculateView, "hyJOIST", "HJ300 45");
+                await Press(pg.CalculateView, "Calculate");
+                var common = (solsaFen.Members.calsavikCS_MemberCalculator)Rows(pg).Last().BindingContext;
+                await Press(Rows(pg).Last(), "Special loads");
+
+                CalculatorContentPage special = Assert.IsType<CalculatorContentPage>(Showing);
+                Assert.NotSame(pg, special);
+                await Press(special, "Floor concentrated loads");
+                Type(EditorView(special).FindByName<Entry>("txtPosition"), "2000");
+                Type(EditorView(special).FindByName<Entry>("txtFloorArea"), "6");
+                await Press(special, "Add");
+                await Press(special, "Calculate");
+                await Press(special.CalculateView, "Calculate");
+                All<CollectionView>(special.CalculateView.ResultsView).First().SelectedItem = Rows(special).Last().BindingContext;
+                await Press(special.CalculateView, "Add to common joist");
+                Assert.Single(common.TransitorySubMembers);
+                Assert.Single(common.TransitorySubMembers[0].ScenarioDesign.AllLoads.PointLoadFloorConcentratedColl);
+            });
+        }
+
+        [Fact]
         public void Explore()
         {
             try
