@@ -515,6 +515,89 @@ namespace designIT7.Tests.Jobs
             });
         }
 
+        // Starts as a phone with the country chosen, agrees, and opens the screen from the Floor
+        // Joists sub-menu (the handler the phone menu's Floor Joists entry runs).
+        static async Task<SimpleContentPage> OpenPhoneScreen(string screenId)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
+            PlatformStandIn.Install(data, true);
+            Helpers.DITSettings.Country = "New Zealand";
+            Helpers.DITSettings.ProjectWindClassNZ = "Medium";
+            sWindow = AppHost.Start(data, true);
+            Showing.FindByName<Button>("btnAgree").SendClicked();
+            await Settle();
+            Page root = Showing;
+            root.GetType().GetMethod("FloorJoistClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(root, new object[] { null, EventArgs.Empty });
+            await Settle();
+            Showing.Layout(new Rect(0, 0, 392, 873));
+            Tap(All<calsavikLabel>(Showing).First(l => l.Tag == screenId));
+            await Settle();
+            return (SimpleContentPage)Showing;
+        }
+
+        // Presses the "..." of the screen's n-th command field (spans, dead loads, live loads).
+        static async Task<Page> Command(Page screen, int n)
+        {
+            All<Button>(All<calsavikLabelButton>(screen).ElementAt(n)).First().SendClicked();
+            await Settle();
+            return Showing;
+        }
+
+        [Theory]
+        [InlineData("hyJOIST", "HJ240 45", typeof(Views.Calculators.PhoneWebHolesPage))]
+        [InlineData("hySPAN", "240 x 45", typeof(Views.Calculators.SolidHolePage))]
+        public void PhoneJoistTakesSpansLoadsAndWebHoles(string product, string section, Type holesPage)
+        {
+            Run(async () =>
+            {
+                SimpleContentPage screen = await OpenPhoneScreen("FLOORJOIST_HOLES");
+                ScreenViewModel vm = (ScreenViewModel)screen.BindingContext;
+                await Choose(screen, product, section);
+
+                Page spans = await Command(screen, 0);
+                List<Entry> entries = All<Entry>(spans).Where(e => e.IsVisible).ToList();
+                Type(entries[1], "90");
+                Type(entries[3], "90");
+                Assert.False(All<Button>(spans).Single(b => b.Text == "Accept").IsEnabled);
+                Type(entries[2], "4000");
+                await Press(spans, "Accept");
+                Assert.Equal(4180, vm.SpanSuppColl.TotalLengthSpansAndSupports);
+
+                Page dead = await Command(screen, 1);
+                List<Entry> dl = All<Entry>(dead).ToList();
+                Type(dl[0], "0");
+                Type(dl[1], "4180");
+                All<Picker>(dead).First().SelectedItem = "100";
+                await Press(dead, "Add");
+                await Press(dead, "Accept");
+                Assert.Equal(100, vm.AllLoads.DeadLoadUDLColl.Single().Value);
+
+                Page live = await Command(screen, 2);
+                List<Entry> ll = All<Entry>(live).ToList();
+                Type(ll[0], "0");
+                Type(ll[1], "4180");
+                Picker liveLoads = All<Picker>(live).First();
+                liveLoads.SelectedItem = ((IEnumerable<solsaFen.Parameters.calsavikCS_LiveLoad>)liveLoads.ItemsSource).Last();
+                await Press(live, "Add");
+                await Press(live, "Accept");
+                Assert.Equal(3.0, vm.AllLoads.LiveLoadUDLColl.Single().Value.UDL);
+
+                await Press(screen, "Calculate");
+                Page results = Showing;
+                await Press(results, "Web holes");
+                Page holes = Showing;
+                Assert.IsType(holesPage, holes);
+                Type(All<Entry>(holes).First(), "1500");
+                Type(All<Entry>(holes).ElementAt(1), "50");
+                await Press(holes, "Add hole");
+                Assert.Single(vm.HoleItems);
+                PlatformStandIn.Answer("Add hole to existing member");
+                All<Button>(holes).Single(b => b.StyleId == "btnAddToProject").SendClicked();
+                await Settle();
+                Assert.Equal(50, vm.CalculatorMembers.Last().WebPenetrationCases.Single().Holes.Single().HeightDiameter);
+            });
+        }
+
         [Fact]
         public void Explore()
         {
@@ -522,35 +605,43 @@ namespace designIT7.Tests.Jobs
             {
                 PlatformStandIn.Run(async () =>
                 {
-                    CalculatorContentPage pg = await OpenCalculator(true, "joist", "ENG_JOIST");
-                    mOut.WriteLine(pg.Title);
-                    var ents = All<Entry>(pg).Where(e => e.IsVisible).ToList();
-                    Type(ents[1], "90"); Type(ents[2], "3000"); Type(ents[3], "90");
-                    await Press(pg, "Accept");
-                    Buttons(pg);
-                    Buttons(pg);
-                    await Press(pg, "Calculate");
-                    var calc = pg.CalculateView;
-                    foreach (var f in ((calsavikSCR_InputFieldCollection)((CalculatorViewModel)pg.BindingContext).ScreenObj).InputFields) Dump(mOut, f, " ");
-                    var pks = All<calsavikPicker>(calc).ToList();
-                    pks[0].SelectedItem = "hySPAN"; PlatformStandIn.DoEvents();
-                    pks[1].SelectedIndex = 2; PlatformStandIn.DoEvents();
-                    mOut.WriteLine("calc enabled " + All<Button>(calc).Last(b => b.Text == "Calculate").IsEnabled);
-                    All<calsavikLabelButton>(calc).First().GetVisualTreeDescendants().OfType<Button>().First().SendClicked();
+                    string data = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
+                    PlatformStandIn.Install(data, true);
+                    Helpers.DITSettings.Country = "New Zealand";
+                    Helpers.DITSettings.ProjectWindClassNZ = "Medium";
+                    sWindow = AppHost.Start(data, true);
+                    Showing.FindByName<Button>("btnAgree").SendClicked();
                     await Settle();
-                    var fp = PlatformStandIn.OpenPopups.Last();
-                    mOut.WriteLine("popup " + fp.GetType().Name);
-                    var fvm = (CommercialFlooringViewModel)fp.BindingContext;
-                    foreach (var f in fvm.FlooringItems) mOut.WriteLine(" floor " + f.ProductSection + " " + f.RigidityRatioPretty + " " + f.CapacityRatioPretty);
-                    var flist = All<CollectionView>(fp).First();
-                    flist.SelectedItem = fvm.FlooringItems.Last();
-                    await Press(fp, "Accept");
-                    mOut.WriteLine("calc enabled " + All<Button>(calc).Last(b => b.Text == "Calculate").IsEnabled);
-                    await Press(calc, "Calculate");
-                    var vm = (CalculatorViewModel)pg.BindingContext;
-                    foreach (var m in vm.CalculatorMembers) mOut.WriteLine(" member " + m.MemberDescription + " | " + m.ProductAndSection().ToStringPretty() + " " + m.ScenarioDesign.Results.LowestStrengthRatio + " " + m.ScenarioDesign.Results.LowestRigidityRatio);
-                    foreach (var v in All<calsavikPicker>(calc)) mOut.WriteLine(" picker " + v.IsVisible + " " + v.SelectedItem + " " + v.SelectedIndex + " " + string.Join(";", v.ItemsSource?.Cast<object>() ?? new object[0]));
-                    mOut.WriteLine("popups " + string.Join(",", PlatformStandIn.OpenPopups.Select(p => p.GetType().Name)));
+                    mOut.WriteLine("showing " + Showing.GetType().Name);
+                    var root = Showing;
+                    root.GetType().GetMethod("FloorJoistClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(root, new object[] { null, EventArgs.Empty });
+                    await Settle();
+                    mOut.WriteLine("showing " + Showing.GetType().Name);
+                    Showing.Layout(new Rect(0, 0, 392, 873));
+                    Tap(All<calsavikLabel>(Showing).First(l => l.Tag == "FLOORJOIST_HOLES"));
+                    await Settle();
+                    mOut.WriteLine("showing " + Showing.GetType().Name + " " + Showing.Title);
+                    var screen = Showing;
+                    await Choose(screen, "hyJOIST", "HJ240 45");
+                    All<Button>(All<calsavikLabelButton>(screen).First()).First().SendClicked();
+                    await Settle();
+                    mOut.WriteLine("showing " + Showing.GetType().Name + " " + Showing.Title);
+                    var ents = All<Entry>(Showing).Where(e => e.IsVisible).ToList();
+                    Type(ents[1], "90"); Type(ents[2], "4000"); Type(ents[3], "90");
+                    await Press(Showing, "Accept");
+                    mOut.WriteLine("showing " + Showing.GetType().Name + " " + Showing.Title);
+                    All<Button>(All<calsavikLabelButton>(screen).ElementAt(1)).First().SendClicked();
+                    await Settle();
+                    mOut.WriteLine("showing " + Showing.GetType().Name + " " + Showing.Title);
+                    var dl = All<Entry>(Showing).ToList();
+                    Type(dl[0], "0"); Type(dl[1], "4180");
+                    All<Picker>(Showing).First().SelectedItem = "100";
+                    await Press(Showing, "Add");
+                    await Press(Showing, "Accept");
+                    mOut.WriteLine("showing " + Showing.GetType().Name + " " + Showing.Title + " DL " + ((ScreenViewModel)screen.BindingContext).AllLoads.DeadLoadUDLColl.Single().Value);
+                    foreach (var v in All<Label>(screen)) mOut.WriteLine(" v " + v.GetType().Name + " " + v.IsVisible + " " + v.Text);
+                    await Press(screen, "Calculate");
+                    mOut.WriteLine("showing " + Showing.GetType().Name + " " + Showing.Title);
                 });
             }
             finally

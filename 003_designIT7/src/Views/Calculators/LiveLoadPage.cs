@@ -30,6 +30,8 @@ public class LiveLoadPage : BaseContentPage
         Title = "Live loads";
         BeamImage = new TwoDImageView(viewModel, 60) { HeightRequest = 150 };
         mLiveLoadsView = new LiveLoadView(viewModel.WhichSystem, "");
+        viewModel.ResetLoads();
+        mLiveLoadsView.ViewModel.SetLiveLoads(viewModel);
         mLiveLoadsView.UpdateMainPage += RedrawBeam;
         btnAccept = new Button() { Text = "Accept" };
         btnAccept.Clicked += BtnAccept_Clicked;

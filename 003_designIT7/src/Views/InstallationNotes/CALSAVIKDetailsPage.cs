@@ -670,6 +670,8 @@ namespace designIT7.Views.Calculators
 			Title = "Dead loads";
 			BeamImage = new TwoDImageView(viewModel, 60) { HeightRequest = 150 };
 			mDeadLoadsView = new DeadLoadView(viewModel.WhichSystem);
+			viewModel.ResetLoads();
+			mDeadLoadsView.ViewModel.SetDeadLoads(viewModel);
 			mDeadLoadsView.UpdateMainPage += RedrawBeam;
 			btnAccept = new Button() { Text = "Accept" };
 			btnAccept.Clicked += BtnAccept_Clicked;
