@@ -173,6 +173,17 @@ namespace designIT7.Tests.Jobs
             {
                 CalculatorContentPage pg = await OpenCalculator(true, "joist", "ENG_JOIST");
                 await Spans(pg, "90", "3000", "90");
+                await Press(pg, "Live loads");
+                List<Entry> ll = All<Entry>(Editor(pg)).ToList();
+                Type(ll[0], "0");
+                Type(ll[1], "3180");
+                await Press(Editor(pg), All<Button>(Editor(pg)).First(b => b.IsVisible && b.Text != "Add").Text);
+                Views.Popups.FLLpopup liveLoad = (Views.Popups.FLLpopup)PlatformStandIn.OpenPopups.Last();
+                All<Picker>(liveLoad).First().SelectedItem = "5.0";
+                All<Picker>(liveLoad).Last().SelectedItem = "4.5";
+                await Press(liveLoad, "Accept");
+                await Press(pg, "Add");
+                Assert.Equal(4.5, ((CalculatorViewModel)pg.BindingContext).AllLoads.LiveLoadUDLColl.Single().Value.PointLoad);
                 await Press(pg, "Calculate");
                 await Choose(pg.CalculateView, "hySPAN", "240 x 45");
                 Button calculate = All<Button>(pg.CalculateView).Last(b => b.Text == "Calculate");
@@ -182,6 +193,7 @@ namespace designIT7.Tests.Jobs
                 await Settle();
                 Views.Popups.flooringPopup flooring = (Views.Popups.flooringPopup)PlatformStandIn.OpenPopups.Last();
                 CommercialFlooringViewModel choices = (CommercialFlooringViewModel)flooring.BindingContext;
+                Assert.Contains("5", choices.LiveLoad);
                 All<CollectionView>(flooring).First().SelectedItem = choices.FlooringItems.First(f => f.Thickness == 17);
                 await Press(flooring, "Accept");
                 Assert.True(calculate.IsEnabled);
