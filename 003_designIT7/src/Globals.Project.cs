@@ -54,6 +54,7 @@ namespace designIT7
 
         public static void ResetAnalysis(calsavikCS_Job job)
         {
+            LoadPCLs(job.ProjectCountry == calsavikEnumCountry.Australia ? "Australia" : "New Zealand", job.WhichSystem);
             CurrentJobElement.CurrentAnalysis = new calsavikCS_Analysis(job, job.WhichSystem, calsavikEnumDevice.Unknown);
             SetupProductDefaults(CurrentJobElement.CurrentAnalysis);
         }

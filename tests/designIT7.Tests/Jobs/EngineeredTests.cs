@@ -7,26 +7,21 @@ using galriTia;
 using Microsoft.Maui.Controls;
 using Stubs;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace designIT7.Tests.Jobs
 {
     [Collection("App")]
     public class EngineeredTests
     {
-        readonly ITestOutputHelper mOut;
-        public EngineeredTests(ITestOutputHelper o) { mOut = o; }
-
         static Window sWindow;
 
         static IEnumerable<T> All<T>(IVisualTreeElement root) => root.GetVisualTreeDescendants().OfType<T>();
 
-        static void Log(string s) => File.AppendAllText("/tmp/prog.txt", s + "\n");
-        static void Type(InputView e, string text) { Log("type " + text); ((Microsoft.Maui.IView)e).IsFocused = true; e.Text = text; ((Microsoft.Maui.IView)e).IsFocused = false; PlatformStandIn.DoEvents(); }
+        static void Type(InputView e, string text) { ((Microsoft.Maui.IView)e).IsFocused = true; e.Text = text; ((Microsoft.Maui.IView)e).IsFocused = false; PlatformStandIn.DoEvents(); }
 
         static async Task Settle() { for (int i = 0; i < 5; i++) { await Task.Delay(5); PlatformStandIn.DoEvents(); } }
 
-        static async Task Press(IVisualTreeElement root, string text) { Log("press " + text); All<Button>(root).Last(b => b.Text == text && b.IsVisible).SendClicked(); await Settle(); }
+        static async Task Press(IVisualTreeElement root, string text) { All<Button>(root).Last(b => b.Text == text && b.IsVisible).SendClicked(); await Settle(); }
 
         // What a tap on the view does: its tap recogniser raises Tapped.
         static void Tap(View view)
@@ -41,6 +36,11 @@ namespace designIT7.Tests.Jobs
         // Starts as the host does, agrees, opens a new project and the calculator from the project's menu.
         static async Task<CalculatorContentPage> OpenCalculator(bool commercial, string search, string screenId)
         {
+            return (CalculatorContentPage)await OpenScreen(commercial, search, screenId);
+        }
+
+        static async Task<Page> OpenScreen(bool commercial, string search, string screenId)
+        {
             string data = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
             sWindow = AppHost.Start(data, false);
             FullVersionRootPage root = (FullVersionRootPage)Showing;
@@ -54,12 +54,8 @@ namespace designIT7.Tests.Jobs
             CollectionView found = All<CollectionView>(Showing).First(c => c.ItemsSource is IEnumerable<calsavikSCR_MenuItem> e && e.Any());
             found.SelectedItem = ((IEnumerable<calsavikSCR_MenuItem>)found.ItemsSource).First(m => m.ScreenID == screenId);
             await Settle();
-            return (CalculatorContentPage)Showing;
+            return Showing;
         }
-
-        static void Dump(ITestOutputHelper o, calsavikSCR_InputField f, string ind) { o.WriteLine(ind + f.GetType().Name + " " + ((calsavikSCR_Input)f).ID + " vis=" + f.Visible + " en=" + f.Enabled + " act=" + f.Active + " null=" + f.AllowNull + " val=" + ((calsavikSCR_Input)f).Value); if (f.HasChildInputs) foreach (var c in f.ChildInputFields) Dump(o, c, ind + "  "); }
-
-        void Buttons(IVisualTreeElement pg) { foreach (var b in All<Button>(pg)) mOut.WriteLine(" button " + b.Text + " " + b.IsVisible + " " + b.IsEnabled); }
 
         // The span entries of the calculator, in order: left overhang, support, span, support..., right overhang.
         static async Task Spans(CalculatorContentPage pg, params string[] supportsAndSpans)
@@ -611,57 +607,34 @@ namespace designIT7.Tests.Jobs
         }
 
         [Fact]
-        public void Explore()
+        public void CommercialFlooringTakesTheFloorLoadsAndTheMinimumFlooring()
         {
-            try
+            Run(async () =>
             {
-                PlatformStandIn.Run(async () =>
-                {
-                    string data = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
-                    PlatformStandIn.Install(data, true);
-                    Helpers.DITSettings.Country = "New Zealand";
-                    Helpers.DITSettings.ProjectWindClassNZ = "Medium";
-                    sWindow = AppHost.Start(data, true);
-                    Showing.FindByName<Button>("btnAgree").SendClicked();
-                    await Settle();
-                    mOut.WriteLine("showing " + Showing.GetType().Name);
-                    var root = Showing;
-                    root.GetType().GetMethod("FloorJoistClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(root, new object[] { null, EventArgs.Empty });
-                    await Settle();
-                    mOut.WriteLine("showing " + Showing.GetType().Name);
-                    Showing.Layout(new Rect(0, 0, 392, 873));
-                    Tap(All<calsavikLabel>(Showing).First(l => l.Tag == "FLOORJOIST_HOLES"));
-                    await Settle();
-                    mOut.WriteLine("showing " + Showing.GetType().Name + " " + Showing.Title);
-                    var screen = Showing;
-                    await Choose(screen, "hyJOIST", "HJ240 45");
-                    All<Button>(All<calsavikLabelButton>(screen).First()).First().SendClicked();
-                    await Settle();
-                    mOut.WriteLine("showing " + Showing.GetType().Name + " " + Showing.Title);
-                    var ents = All<Entry>(Showing).Where(e => e.IsVisible).ToList();
-                    Type(ents[1], "90"); Type(ents[2], "4000"); Type(ents[3], "90");
-                    await Press(Showing, "Accept");
-                    mOut.WriteLine("showing " + Showing.GetType().Name + " " + Showing.Title);
-                    All<Button>(All<calsavikLabelButton>(screen).ElementAt(1)).First().SendClicked();
-                    await Settle();
-                    mOut.WriteLine("showing " + Showing.GetType().Name + " " + Showing.Title);
-                    var dl = All<Entry>(Showing).ToList();
-                    Type(dl[0], "0"); Type(dl[1], "4180");
-                    All<Picker>(Showing).First().SelectedItem = "100";
-                    await Press(Showing, "Add");
-                    await Press(Showing, "Accept");
-                    mOut.WriteLine("showing " + Showing.GetType().Name + " " + Showing.Title + " DL " + ((ScreenViewModel)screen.BindingContext).AllLoads.DeadLoadUDLColl.Single().Value);
-                    foreach (var v in All<Label>(screen)) mOut.WriteLine(" v " + v.GetType().Name + " " + v.IsVisible + " " + v.Text);
-                    await Press(screen, "Calculate");
-                    mOut.WriteLine("showing " + Showing.GetType().Name + " " + Showing.Title);
-                });
-            }
-            finally
-            {
-                foreach (var a in PlatformStandIn.Asked) mOut.WriteLine("asked " + a);
-                string log = Path.Combine(PlatformStandIn.DataFolder, "AppData", "designIT7.log");
-                if (File.Exists(log)) mOut.WriteLine(File.ReadAllText(log));
-            }
+                Page screen = await OpenScreen(true, "flooring", "FLOORINGCOMMERCIAL");
+                Button calculate = All<Button>(screen).Last(b => b.Text == "Calculate");
+                Assert.False(calculate.IsEnabled);
+
+                await Command(screen, 0);
+                Views.Popups.FLWpopup deadLoad = (Views.Popups.FLWpopup)PlatformStandIn.OpenPopups.Last();
+                deadLoad.FindByName<ImageButton>("fdlhundred").SendClicked();
+                await Settle();
+                await Command(screen, 1);
+                Views.Popups.FLLpopup liveLoad = (Views.Popups.FLLpopup)PlatformStandIn.OpenPopups.Last();
+                All<Picker>(liveLoad).First().SelectedItem = "3.0";
+                All<Picker>(liveLoad).Last().SelectedItem = "2.7";
+                await Press(liveLoad, "Accept");
+                await Command(screen, 2);
+                Views.Popups.flooringPopup flooring = (Views.Popups.flooringPopup)PlatformStandIn.OpenPopups.Last();
+                CommercialFlooringViewModel choices = (CommercialFlooringViewModel)flooring.BindingContext;
+                Assert.Equal("Dead load: 100 kg/m²", choices.DeadLoad);
+                var thinnest = choices.FlooringItems.First();
+                All<CollectionView>(flooring).First().SelectedItem = thinnest;
+                await Press(flooring, "Accept");
+
+                Assert.Equal(new[] { "100", "3.0 kPa/2.7 kN", thinnest.ProductSection }, All<calsavikLabelButton>(screen).Select(b => b.TheLabel.Text));
+                Assert.True(calculate.IsEnabled);
+            });
         }
     }
 }
