@@ -116,6 +116,23 @@ namespace designIT7.Tests.Jobs
             await Press(pg, "Add");
         }
 
+        [Theory]
+        [InlineData("90", "4000", "9x", "Enter a valid number")]
+        [InlineData("20", "4000", "90", "End support lengths must be >= 30 mm")]
+        [InlineData("90", "50", "90", "Span lengths must be >= 70 mm")]
+        [InlineData("90", "12000", "90", "Span lengths must be <= 10000 mm")]
+        public void SpansOutOfRangeTakeTheCalculatorsMessage(string support1, string span, string support2, string message)
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
+                await Spans(pg, support1, span, support2);
+                ScrollView spans = pg.FindByName<ScrollView>("scrollSpanSupportContainer");
+                Assert.Contains(All<Label>(spans), l => l.IsVisible && l.Text == message);
+                Assert.False(All<Button>(pg).First(b => b.Text == "Accept").IsEnabled);
+            });
+        }
+
         [Fact]
         public void BearerCalculatorAsksForTheFloorLoadWidthAndAWiderOneFails()
         {
@@ -361,8 +378,10 @@ namespace designIT7.Tests.Jobs
                 View row = Rows(pg).Last();
                 await Press(row, "View");
                 Views.Popups.MemberPopView details = (Views.Popups.MemberPopView)PlatformStandIn.OpenPopups.Last();
-                string member = ((HtmlWebViewSource)All<WebView>(details).First().Source).Html;
-                Assert.Contains("HJ200", member);
+                WebView report = All<WebView>(details).First();
+                Assert.Contains("HJ200", ((HtmlWebViewSource)report.Source).Html);
+                await Press(details, "Reactions");
+                Assert.Contains("Bearing (mm)", ((HtmlWebViewSource)report.Source).Html);
                 await Press(details, "Close");
 
                 All<CollectionView>(pg.CalculateView.ResultsView).First().SelectedItem = row.BindingContext;
