@@ -30,21 +30,26 @@ namespace designIT7.Tests.Jobs
         }
 
         /// <summary>
-        /// A fresh launch (the state a new process has), settings stored beforehand, then the app
-        /// started as the host starts it.
+        /// Runs the work on the UI thread of a fresh launch (see Launch).
         /// </summary>
         internal static void Drive(bool phone, Func<Window, Task> work, Action before = null, string data = null, string fileToOpen = null)
         {
+            PlatformStandIn.Run(async () => await work(Launch(phone, before, data, fileToOpen)));
+        }
+
+        /// <summary>
+        /// A fresh launch (the state a new process has), settings stored beforehand, then the app
+        /// started as the host starts it.
+        /// </summary>
+        internal static Window Launch(bool phone, Action before = null, string data = null, string fileToOpen = null)
+        {
             data ??= NewDataFolder();
-            PlatformStandIn.Run(async () =>
-            {
-                PlatformStandIn.Install(data, phone);
-                Globals.CurrentJobElement = new JobElement();
-                Globals.SHOW_COMMERCIAL_LICENCE = true;
-                Globals.COMMERCIAL_LICENCE_ACCEPTED = false;
-                before?.Invoke();
-                await work(AppHost.Start(data, phone, fileToOpen));
-            });
+            PlatformStandIn.Install(data, phone);
+            Globals.CurrentJobElement = new JobElement();
+            Globals.SHOW_COMMERCIAL_LICENCE = true;
+            Globals.COMMERCIAL_LICENCE_ACCEPTED = false;
+            before?.Invoke();
+            return AppHost.Start(data, phone, fileToOpen);
         }
 
         /// <summary>

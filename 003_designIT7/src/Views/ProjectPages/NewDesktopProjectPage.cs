@@ -24,7 +24,6 @@ public class NewDesktopProjectPage : BaseProjectPage
 	public NewDesktopProjectPage(calsavikEnumSystem system) : base(system, designITNavigationPage.eBackButtonStyle.Back)
 	{
 		mSystem = system;
-		Globals.LoadPCLs(Globals.CurrentJobElement.CurrentCountry == calsavikEnumCountry.Australia ? "Australia" : "New Zealand", system);
 		TitleType = eTitleType.ShowProjectFileName;
 		Title = "Project: " + Globals.CurrentJobElement.CurrentJob?.ProjectName;
 
@@ -161,11 +160,22 @@ public class NewDesktopProjectPage : BaseProjectPage
 	}
 
 	/// <summary>
-	/// A simple screen's member opens on its screen with its inputs, to be updated from the new
-	/// results; any other member is shown.
+	/// A calculator member opens again in its calculator, and a simple screen's member on its screen
+	/// with its inputs, where it can be recalculated and updated; any other member is shown.
 	/// </summary>
 	private async void MemberList_OpenMember(object sender, calsavikCS_MemberBase member)
 	{
+		if (member is calsavikCS_MemberCalculator calc)
+		{
+			eCalculatorType calcType = calc.ScreenId == calsavikEnumScreenNames.BearerCalc ? eCalculatorType.BEARER
+				: calc.ScreenId == calsavikEnumScreenNames.LintelLowerCalc ? eCalculatorType.LINTEL_LOWER : eCalculatorType.FLOOR_JOIST;
+			DITMenuItem mi = new DITMenuItem { Screen = calcType == eCalculatorType.BEARER ? "ENG_BEARER" : calcType == eCalculatorType.LINTEL_LOWER ? "ENG_LINTEL" : "ENG_JOIST" };
+			CalculatorContentPage page = new CalculatorContentPage(mSystem, calcType, Globals.CurrentJobElement.CurrentJob?.SupplierPreference ?? "", mi, designITNavigationPage.eBackButtonStyle.Back, false, calc);
+			page.LoadScreenFields(calc);
+			page.FinaliseSpansAndSupports();
+			await Navigation.PushAsync(page);
+			return;
+		}
 		if (member is calsavikCS_Member && member.ScreenId >= calsavikEnumScreenNames.FLOORJOISTNOLOAD)
 		{
 			SimpleContentPage page = new SimpleContentPage(mSystem, Globals.CurrentJobElement.CurrentJob.SupplierPreference, new DITMenuItem { Screen = member.ScreenId.ToString() }, designITNavigationPage.eBackButtonStyle.Back, "", member);
