@@ -16,6 +16,7 @@ namespace designIT7.Host
         public static Window Start(string dataFolder, bool phone = false, string fileToOpen = null)
         {
             PlatformStandIn.Install(dataFolder, phone);
+            DependencyService.RegisterSingleton<Services.IPrintService>(new Printer());
             Globals.FileToOpen = fileToOpen;
             MauiApp mauiApp = MauiProgram.CreateMauiApp();
             return PlatformStandIn.OpenWindow(mauiApp);
@@ -32,6 +33,17 @@ namespace designIT7.Host
                 page = page.Navigation.ModalStack[page.Navigation.ModalStack.Count - 1];
             }
             return page is NavigationPage navigation ? navigation.CurrentPage : page;
+        }
+    }
+
+    /// <summary>
+    /// The head's printing service: what the app prints goes to the platform's printer.
+    /// </summary>
+    class Printer : Services.IPrintService
+    {
+        public void PrintToPrinter(string html)
+        {
+            PlatformStandIn.Print(html);
         }
     }
 }

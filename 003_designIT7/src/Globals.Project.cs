@@ -33,14 +33,13 @@ namespace designIT7
             }
         }
 
-        public static calsavikSCRColl_Menu Menus { get; private set; }
+        public static calsavikSCRColl_Menu Menus => AllHousesScreens.GetMenus();
 
         public static void LoadPCLs(string country, calsavikEnumSystem system)
         {
             calsavikEnumSystems screens = IsCommercial(system) ? calsavikEnumSystems.DESIGNIT_COMMERCIAL : calsavikEnumSystems.designIT7;
             eTargetDevice device = DeviceDisplayType == eDeviceType.SmallDisplay ? eTargetDevice.phone : DeviceDisplayType == eDeviceType.MediumDisplay ? eTargetDevice.tablet : eTargetDevice.desktop;
             mAllHousesScreens = new chhScrColl_Screens(country, screens, new Dictionary<string, string>(), device);
-            Menus = mAllHousesScreens.GetMenus();
         }
 
         public static void LoadPCLs(calsavikEnumCountry country)
@@ -70,7 +69,7 @@ namespace designIT7
         /// </summary>
         public static void SetupProductDefaults(calsavikCS_Analysis analysis)
         {
-            AvailProdColl available = AvailProdColl.BuildList(analysis.Country);
+            AvailProdColl available = AvailProdColl.BuildList(analysis.Country) ?? new AvailProdColl();
             foreach (AvailProd prod in available)
             {
                 calsavikCS_Product product = analysis.ProductCollection.ItemByIDorDescription(prod.Id, true, false);
@@ -293,14 +292,27 @@ namespace designIT7
         public static async Task<string> CreateDesignCertificate(calsavikCS_Job job)
         {
             string pdf = GetTempPDFName();
+            if (CurrentJobElement.CurrentAnalysis == null)
+            {
+                ResetAnalysis(job);
+            }
             await new Services.PrintReport(job.DesignCertificate(false, true), pdf).WritePDF();
             return pdf;
         }
 
+        /// <summary>
+        /// The project's certificate, then its environmental impact statement when the project
+        /// asks for it to be printed.
+        /// </summary>
         public static async void ShowDesignCertificate(double width, double height)
         {
             string pdf = await CreateDesignCertificate(CurrentJobElement.CurrentJob);
             await ShowCertificate(pdf, true, width, height);
+            string eis = GetTempPDFName();
+            if (CurrentJobElement.CurrentJob.PrintEnvironStatement && await new Environmental_PDF(eis).WriteWordFile())
+            {
+                await ShowCertificate(eis, true, width, height);
+            }
         }
 
         static async Task ShowCertificate(string pdf, bool isDesignCertificate, double width, double height)
@@ -336,7 +348,7 @@ namespace designIT7
                 };
                 foreach (calsavikCS_MemberBase member in job.Members)
                 {
-                    elements.Add(new calsavikCS_DCElementTitleValuePair(member.MemberCode, member.MemberDescription));
+                    elements.Add(new calsavikCS_DCElementTitleValuePair(member.MemberCode, member.MemberDescription + ": " + member.ProductAndSection()?.ToStringPretty()));
                 }
                 elements.Add(new calsavikCS_DCElementParagraph(calsavikCS_GlobalProcedures.GetDCertString("PS1_3")));
                 elements.Add(new calsavikCS_DCElementTitleValuePair(calsavikCS_GlobalProcedures.GetDCertString("PS1_SIGNED"), job.SpecifierName + ", " + job.SpecifierBusiness));

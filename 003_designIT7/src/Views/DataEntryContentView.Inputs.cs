@@ -26,7 +26,7 @@ namespace designIT7.Views
             double inpwid = GetInputWidth(inp);
             InpFldXrefItem xref = new InpFldXrefItem(name, NewLayout, control, inp, null);
             NewLayout.AddEntryItem(control, inpwid + mPadding);
-            this.AddLabelToContainer(((calsavikSCR_Input)inp).Caption, inpwid, NewLayout, inp, ref xref, 3);
+            this.AddLabelToContainer(((calsavikSCR_Input)inp).Caption, inpwid, NewLayout, inp, ref xref, 3, !(inp is calsavikSCR_InputFieldCombo combo) || combo.Editable);
             UIItems.Add(xref);
         }
 

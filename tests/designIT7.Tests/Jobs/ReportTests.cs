@@ -1,0 +1,130 @@
+using System.Reflection;
+using designIT7.Host;
+using designIT7.Views;
+using designIT7.Views.ProjectPages;
+using Microsoft.Maui.Controls;
+using Stubs;
+using UglyToad.PdfPig;
+using Xunit;
+
+namespace designIT7.Tests.Jobs
+{
+    /// <summary>
+    /// The reports of issue 11, from the host start: a project built through the pages, its
+    /// reports read back as PDF text.
+    /// </summary>
+    [Collection("App")]
+    public class ReportTests
+    {
+        Window mWindow;
+
+        Page Showing => AppHost.ShowingPage(mWindow);
+
+        static void Tap(View view)
+        {
+            MethodInfo send = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            foreach (TapGestureRecognizer tap in view.GestureRecognizers.OfType<TapGestureRecognizer>())
+            {
+                send.Invoke(tap, send.GetParameters().Select(p => p.ParameterType == typeof(View) ? view : null).ToArray());
+            }
+        }
+
+        static T Find<T>(Element root, Func<T, bool> match = null) where T : Element
+        {
+            return ((IVisualTreeElement)root).GetVisualTreeDescendants().OfType<T>().First(e => match == null || match(e));
+        }
+
+        static Button Button(Element root, string text) => Find<Button>(root, b => b.Text == text);
+
+        void Menu(string text)
+        {
+            ((IMenuItemController)Showing.MenuBarItems.SelectMany(m => m).OfType<MenuFlyoutItem>().First(m => m.Text == text)).Activate();
+            PlatformStandIn.DoEvents();
+        }
+
+        static string PdfText(string path)
+        {
+            using PdfDocument pdf = PdfDocument.Open(path);
+            return string.Join(" ", pdf.GetPages().Select(p => p.Text));
+        }
+
+        static CertificatePage OpenCertificate() => PlatformStandIn.OpenPopups.OfType<CertificatePage>().Last();
+
+        /// <summary>
+        /// Starts the desktop as the host does, agrees and closes What's New; then runs the steps.
+        /// </summary>
+        void Run(Func<Task> steps)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
+            PlatformStandIn.Run(async () =>
+            {
+                mWindow = AppHost.Start(data);
+                Showing.FindByName<Button>("btnAgree").SendClicked();
+                PlatformStandIn.DoEvents();
+                foreach (CommunityToolkit.Maui.Views.Popup popup in PlatformStandIn.OpenPopups.ToList())
+                {
+                    await popup.CloseAsync();
+                }
+                await steps();
+            });
+        }
+
+        /// <summary>
+        /// New houses project named in its Options page, with a floor joist of the span given
+        /// added from the quick menu.
+        /// </summary>
+        async Task NewProjectWithFloorJoist(string name, string span, bool printEnvironment = false)
+        {
+            Tap(Showing.FindByName<View>("lblNewDITHouses"));
+            PlatformStandIn.DoEvents();
+            Button(Showing, "Options").SendClicked();
+            PlatformStandIn.DoEvents();
+            Find<ProjectDetailsView>(Showing).FindByName<Entry>("txtProjectName").Text = name;
+            if (printEnvironment)
+            {
+                Find<CheckBox>(Find<ProjectDefaultsView>(Showing), c => c.IsVisible && c.Parent is Grid g && Grid.GetRow(c) == 8).IsChecked = true;
+            }
+            await Showing.Navigation.PopAsync();
+            Tap(Find<CustomControls.calsavikExtendedButton>(Showing, b => b.Tag == "FLOORJOISTNOLOAD"));
+            PlatformStandIn.DoEvents();
+            Entry spanEntry = ((IVisualTreeElement)Showing).GetVisualTreeDescendants().OfType<Entry>().ElementAt(1);
+            spanEntry.Text = span;
+            spanEntry.Unfocus();
+            Button(Showing, "Calculate").SendClicked();
+            PlatformStandIn.DoEvents();
+            CollectionView results = Find<CollectionView>(Showing);
+            results.SelectedItem = results.ItemsSource.Cast<object>().First();
+            PlatformStandIn.Answer("Back");
+            Button(Showing, "Add to project").SendClicked();
+            PlatformStandIn.DoEvents();
+        }
+
+        [Fact]
+        public void DesignCertificateOfTheProjectIsShownSavedAndSent()
+        {
+            Run(async () =>
+            {
+                await NewProjectWithFloorJoist("Kauri Street", "3.6");
+                solsaFen.Members.calsavikCS_MemberBase joist = Globals.CurrentJobElement.CurrentJob.Members.Single();
+                double ratio = ((solsaFen.Engineering_Simple.calsavikCS_SimpleCalcResults)joist.ResultsBase()).CapacityRatio;
+
+                Menu("Design Certificate");
+                CertificatePage certificate = OpenCertificate();
+                string text = PdfText(certificate.PDFPath);
+                Assert.Contains("Project:Kauri Street", text);
+                Assert.Contains("Member 1: FJ", text);
+                Assert.Contains("Member:" + joist.ProductAndSection().ToStringPretty(), text);
+                Assert.Contains("SPAN_M:3.6", text);
+                Assert.Contains("Capacity ratio:" + ratio.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), text);
+
+                Button(certificate, "Save").SendClicked();
+                Button(certificate, "Send").SendClicked();
+                await Task.Delay(100);
+                Assert.Equal(File.ReadAllBytes(certificate.PDFPath), File.ReadAllBytes(Path.Combine(Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory, "Kauri Street.pdf")));
+                string outbox = Directory.GetDirectories(Path.Combine(PlatformStandIn.DataFolder, "Outbox")).Single();
+                Assert.Contains("Design certificate: Kauri Street", File.ReadAllText(Path.Combine(outbox, "message.txt")));
+                Assert.Single(Directory.GetFiles(outbox, "*.pdf"));
+            });
+        }
+    }
+}
