@@ -89,7 +89,7 @@ namespace solsaFen.Engineering_Simple
             if (MinimumDistance < 0)
                 mReport.Add(new calsavikCS_DCElementParagraph("No position in this span suits the hole; choose a smaller hole or a deeper joist."));
             else
-                mReport.Add(new calsavikCS_DCElementTitleValuePair("Minimum distance from the face of each support to the edge of the hole:", MinimumDistance.ToString("0", CultureInfo.InvariantCulture) + " mm"));
+                mReport.Add(new calsavikCS_DCElementTitleValuePair("Minimum distance:", MinimumDistance.ToString("0", CultureInfo.InvariantCulture) + " mm from the face of each support to the edge of the hole"));
             string notes = calsavikCS_GlobalProcedures.GetDCertString("HOLENOTES");
             if (!string.IsNullOrEmpty(notes)) mReport.Add(new calsavikCS_DCElementParagraph(notes));
         }

@@ -45,7 +45,7 @@ namespace designIT7.Tests.Jobs
         static string PdfText(string path)
         {
             using PdfDocument pdf = PdfDocument.Open(path);
-            return string.Join(" ", pdf.GetPages().Select(p => p.Text));
+            return string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
         }
 
         static CertificatePage OpenCertificate() => PlatformStandIn.OpenPopups.OfType<CertificatePage>().Last();
@@ -111,11 +111,11 @@ namespace designIT7.Tests.Jobs
                 Menu("Design Certificate");
                 CertificatePage certificate = OpenCertificate();
                 string text = PdfText(certificate.PDFPath);
-                Assert.Contains("Project:Kauri Street", text);
+                Assert.Contains("Project: Kauri Street", text);
                 Assert.Contains("Member 1: FJ", text);
-                Assert.Contains("Member:" + joist.ProductAndSection().ToStringPretty(), text);
-                Assert.Contains("SPAN_M:3.6", text);
-                Assert.Contains("Capacity ratio:" + ratio.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), text);
+                Assert.Contains("Member: " + joist.ProductAndSection().ToStringPretty(), text);
+                Assert.Contains("SPAN_M: 3.6", text);
+                Assert.Contains("Capacity ratio: " + ratio.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), text);
 
                 Button(certificate, "Save").SendClicked();
                 Button(certificate, "Send").SendClicked();
@@ -124,6 +124,61 @@ namespace designIT7.Tests.Jobs
                 string outbox = Directory.GetDirectories(Path.Combine(PlatformStandIn.DataFolder, "Outbox")).Single();
                 Assert.Contains("Design certificate: Kauri Street", File.ReadAllText(Path.Combine(outbox, "message.txt")));
                 Assert.Single(Directory.GetFiles(outbox, "*.pdf"));
+            });
+        }
+    
+        [Fact]
+        public void ProducerStatementListsTheProjectAndItsMembers()
+        {
+            Run(async () =>
+            {
+                await NewProjectWithFloorJoist("Rimu Lane", "4.2");
+                Menu("Producer Statement");
+                string text = PdfText(OpenCertificate().PDFPath);
+                Assert.Contains("Producer statement - design (PS1).", text);
+                Assert.Contains("Project Rimu Lane", text);
+                Assert.Contains("FJ Floor joist supporting floor loads only: " + Globals.CurrentJobElement.CurrentJob.Members.Single().ProductAndSection().ToStringPretty(), text);
+            });
+        }
+
+        [Fact]
+        public void EnvironmentalStatementFollowsTheCertificateWhenTheProjectAsksForIt()
+        {
+            Run(async () =>
+            {
+                await NewProjectWithFloorJoist("Totara Road", "3.0", true);
+                Menu("Design Certificate");
+                await OpenCertificate().CloseAsync();
+                PlatformStandIn.DoEvents();
+                string text = PdfText(OpenCertificate().PDFPath);
+                Assert.Contains("Environmental Impact Statement", text);
+                Assert.Contains("Totara Road", text);
+                Assert.Contains(Globals.CurrentJobElement.CurrentJob.Members.Single().ProductAndSection().Section.Id, text);
+            });
+        }
+
+        [Fact]
+        public void HoleDistanceReportHoldsTheSpanHoleAndDistance()
+        {
+            Run(async () =>
+            {
+                Tap(Showing.FindByName<View>("lblNewDITHouses"));
+                PlatformStandIn.DoEvents();
+                Menu("Web Hole Calculator");
+                List<Entry> entries = ((IVisualTreeElement)Showing).GetVisualTreeDescendants().OfType<Entry>().ToList();
+                entries[0].Text = "4.2";
+                Find<CustomControls.calsavikPicker>(Showing).SelectedIndex = 3;
+                entries[2].Text = "100";
+                Button(Showing, "Find hole positions").SendClicked();
+                PlatformStandIn.DoEvents();
+                Button(Showing, "PDF").SendClicked();
+                PlatformStandIn.DoEvents();
+                string text = PdfText(OpenCertificate().PDFPath);
+                Assert.Contains("Product: hyJOIST HJ300 45", text);
+                Assert.Contains("Span: 4.20 m single span", text);
+                Assert.Contains("Hole: 100 mm diameter round hole", text);
+                Assert.Matches("Minimum distance: [1-9][0-9]* mm from the face of each support", text);
+                await Task.CompletedTask;
             });
         }
     }
