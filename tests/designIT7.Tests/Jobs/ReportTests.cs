@@ -48,14 +48,28 @@ namespace designIT7.Tests.Jobs
             return string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
         }
 
+        /// <summary>
+        /// The design certificate button of a row of the recent-files list, as the list builds the row.
+        /// </summary>
+        static ImageButton SfListViewRow(Syncfusion.Maui.ListView.SfListView list, int index)
+        {
+            ViewCell row = (ViewCell)list.ItemTemplate.CreateContent();
+            row.View.BindingContext = list.ItemsSource.Cast<object>().ElementAt(index);
+            return Find<ImageButton>(row.View);
+        }
+
         static CertificatePage OpenCertificate() => PlatformStandIn.OpenPopups.OfType<CertificatePage>().Last();
 
         /// <summary>
         /// Starts the desktop as the host does, agrees and closes What's New; then runs the steps.
         /// </summary>
-        void Run(Func<Task> steps)
+        void Run(Func<Task> steps, string data = null, bool newProcess = false)
         {
-            string data = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
+            data ??= Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
+            if (newProcess)
+            {
+                Globals.CurrentJobElement = new Models.JobElement();
+            }
             PlatformStandIn.Run(async () =>
             {
                 mWindow = AppHost.Start(data);
@@ -180,6 +194,29 @@ namespace designIT7.Tests.Jobs
                 Assert.Matches("Minimum distance: [1-9][0-9]* mm from the face of each support", text);
                 await Task.CompletedTask;
             });
+        }
+    
+        [Fact]
+        public void DesignCertificateFromTheRecentFilesListAfterARestart()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
+            Run(async () =>
+            {
+                await NewProjectWithFloorJoist("Matai Place", "3.3");
+                Menu("Save");
+                Menu("Close Project");
+            }, data);
+            Run(async () =>
+            {
+                Tap(Showing.FindByName<View>("lblOpenDITHouses"));
+                PlatformStandIn.DoEvents();
+                SfListViewRow(Showing.FindByName<Syncfusion.Maui.ListView.SfListView>("lstView"), 0).SendClicked();
+                PlatformStandIn.DoEvents();
+                string text = PdfText(OpenCertificate().PDFPath);
+                Assert.Contains("Project: Matai Place", text);
+                Assert.Contains("SPAN_M: 3.3", text);
+                await Task.CompletedTask;
+            }, data, true);
         }
     }
 }
