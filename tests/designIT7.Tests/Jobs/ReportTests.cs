@@ -49,13 +49,13 @@ namespace designIT7.Tests.Jobs
         }
 
         /// <summary>
-        /// The design certificate button of a row of the recent-files list, as the list builds the row.
+        /// A row of a list, as the list builds it.
         /// </summary>
-        static ImageButton SfListViewRow(Syncfusion.Maui.ListView.SfListView list, int index)
+        static View Row(Syncfusion.Maui.ListView.SfListView list, int index)
         {
             ViewCell row = (ViewCell)list.ItemTemplate.CreateContent();
             row.View.BindingContext = list.ItemsSource.Cast<object>().ElementAt(index);
-            return Find<ImageButton>(row.View);
+            return row.View;
         }
 
         static CertificatePage OpenCertificate() => PlatformStandIn.OpenPopups.OfType<CertificatePage>().Last();
@@ -210,13 +210,29 @@ namespace designIT7.Tests.Jobs
             {
                 Tap(Showing.FindByName<View>("lblOpenDITHouses"));
                 PlatformStandIn.DoEvents();
-                SfListViewRow(Showing.FindByName<Syncfusion.Maui.ListView.SfListView>("lstView"), 0).SendClicked();
+                Find<ImageButton>(Row(Showing.FindByName<Syncfusion.Maui.ListView.SfListView>("lstView"), 0)).SendClicked();
                 PlatformStandIn.DoEvents();
                 string text = PdfText(OpenCertificate().PDFPath);
                 Assert.Contains("Project: Matai Place", text);
                 Assert.Contains("SPAN_M: 3.3", text);
                 await Task.CompletedTask;
             }, data, true);
+        }
+    
+        [Fact]
+        public void MemberCertificateShowsTheMembersOwnRatios()
+        {
+            Run(async () =>
+            {
+                await NewProjectWithFloorJoist("Kowhai Drive", "2.4");
+                solsaFen.Members.calsavikCS_MemberBase joist = Globals.CurrentJobElement.CurrentJob.Members.Single();
+                Syncfusion.Maui.ListView.SfListView members = Find<Syncfusion.Maui.ListView.SfListView>(Showing);
+                Find<ImageButton>(Row(members, 0), b => b.Source.ToString().Contains("notemagnify")).SendClicked();
+                PlatformStandIn.DoEvents();
+                string html = ((HtmlWebViewSource)Find<WebView>(PlatformStandIn.OpenPopups.OfType<Views.Popups.MemberPopView>().Single()).Source).Html;
+                Assert.Contains("Member 1: FJ", html);
+                Assert.Contains(((solsaFen.Engineering_Simple.calsavikCS_SimpleCalcResults)joist.ResultsBase()).CapacityRatio.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), html);
+            });
         }
     }
 }
