@@ -16,9 +16,9 @@ namespace designIT7.Host
         public static Window Start(string dataFolder, bool phone = false, string fileToOpen = null)
         {
             PlatformStandIn.Install(dataFolder, phone);
-            DependencyService.RegisterSingleton<Services.IPrintService>(new Printer());
             Globals.FileToOpen = fileToOpen;
             MauiApp mauiApp = MauiProgram.CreateMauiApp();
+            DependencyService.RegisterSingleton<Services.IPrintService>(new Printer());
             return PlatformStandIn.OpenWindow(mauiApp);
         }
 

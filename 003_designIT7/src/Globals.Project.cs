@@ -33,13 +33,16 @@ namespace designIT7
             }
         }
 
-        public static calsavikSCRColl_Menu Menus => AllHousesScreens.GetMenus();
+        static calsavikSCRColl_Menu mMenus;
+
+        public static calsavikSCRColl_Menu Menus { get => AllHousesScreens == null ? null : mMenus; private set => mMenus = value; }
 
         public static void LoadPCLs(string country, calsavikEnumSystem system)
         {
             calsavikEnumSystems screens = IsCommercial(system) ? calsavikEnumSystems.DESIGNIT_COMMERCIAL : calsavikEnumSystems.designIT7;
             eTargetDevice device = DeviceDisplayType == eDeviceType.SmallDisplay ? eTargetDevice.phone : DeviceDisplayType == eDeviceType.MediumDisplay ? eTargetDevice.tablet : eTargetDevice.desktop;
             mAllHousesScreens = new chhScrColl_Screens(country, screens, new Dictionary<string, string>(), device);
+            Menus = mAllHousesScreens.GetMenus();
         }
 
         public static void LoadPCLs(calsavikEnumCountry country)
@@ -69,8 +72,8 @@ namespace designIT7
         /// </summary>
         public static void SetupProductDefaults(calsavikCS_Analysis analysis)
         {
-            AvailProdColl available = AvailProdColl.BuildList(analysis.Country) ?? new AvailProdColl();
-            foreach (AvailProd prod in available)
+            AvailProdColl available = AvailProdColl.BuildList(analysis.Country);
+            foreach (AvailProd prod in available ?? new AvailProdColl())
             {
                 calsavikCS_Product product = analysis.ProductCollection.ItemByIDorDescription(prod.Id, true, false);
                 if (product != null)

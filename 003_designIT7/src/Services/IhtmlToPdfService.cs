@@ -15,7 +15,6 @@ namespace designIT7.Services
         {
             try
             {
-                await Task.Yield();
                 string body = Regex.Replace(html ?? "", "<(style|script)[^>]*>.*?</\\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
                 body = Regex.Replace(body, "<(br|/p|/h[1-6]|/tr|hr)[^>]*>", "\n", RegexOptions.IgnoreCase);
                 body = Regex.Replace(body, "</t[dh]>", "  ", RegexOptions.IgnoreCase);

@@ -9,7 +9,6 @@ namespace Syncfusion.Pdf.Graphics
     sealed class PdfFonts : IFontResolver
     {
         static readonly Dictionary<string, byte[]> sPrivate = new Dictionary<string, byte[]>();
-        static readonly Dictionary<string, byte[]> sByFace = new Dictionary<string, byte[]>();
         static readonly string[][] sFaces =
         {
             new[] { "LiberationSans-Regular.ttf", "LiberationSans-Bold.ttf", "LiberationSans-Italic.ttf", "LiberationSans-BoldItalic.ttf" },
@@ -111,26 +110,10 @@ namespace Syncfusion.Pdf.Graphics
             {
                 if (sPrivate.TryGetValue(faceName, out byte[] font))
                 {
-                    return FirstOfFace(font);
+                    return font;
                 }
             }
-            return FirstOfFace(File.ReadAllBytes(faceName));
-        }
-
-        // PdfSharpCore holds one font a face name: another font of the same face (e.g. a copy of a system font
-        // given as a stream) is handed over as the first one of that face.
-        static byte[] FirstOfFace(byte[] font)
-        {
-            using SkiaSharp.SKTypeface face = SkiaSharp.SKTypeface.FromData(SkiaSharp.SKData.CreateCopy(font));
-            string key = face == null ? Convert.ToHexString(SHA256.HashData(font)) : face.FamilyName + "/" + face.FontWeight + "/" + face.FontSlant;
-            lock (sByFace)
-            {
-                if (!sByFace.TryGetValue(key, out byte[] first))
-                {
-                    sByFace[key] = first = font;
-                }
-                return first;
-            }
+            return File.ReadAllBytes(faceName);
         }
 
         static string Find(string file)
