@@ -1,4 +1,4 @@
-// Stands in for the platform's part of the host (Windows head or phone): Essentials, UI loop, window handlers, animations, dialogs, e-mail, launcher, printing.
+// Stands in for the platform's part of the host (Windows head or phone): Essentials, UI loop, window handlers, web views, animations, dialogs, e-mail, launcher, printing.
 using System.Reflection;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Animations;
@@ -22,12 +22,16 @@ namespace Stubs
 
         public static IReadOnlyList<Popup> OpenPopups => PopupExtensions.sOpen;
 
+        // Every page the web views loaded, with the outcome ("address Success").
+        public static List<string> Browsed { get; } = new List<string>();
+
         public static void Install(string dataFolder, bool phone = false)
         {
             DataFolder = Path.GetFullPath(dataFolder);
             Directory.CreateDirectory(DataFolder);
             sAnswers.Clear();
             Asked.Clear();
+            Browsed.Clear();
             SetEssential(typeof(Preferences), "SetDefault", new FilePreferences(Path.Combine(DataFolder, "preferences.json")));
             SetEssential(typeof(DeviceInfo), "SetCurrent", new StandInDeviceInfo(phone));
             SetEssential(typeof(DeviceDisplay), "SetCurrent", new StandInDeviceDisplay(phone));
@@ -77,10 +81,10 @@ namespace Stubs
             Type alertManager = typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManager");
             object proxy = DispatchProxy.Create(alertManager, typeof(AlertAnswerer));
             typeof(Window).GetProperty("AlertManager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window, proxy);
-            window.DescendantAdded += (s, e) => Enable(e.Element);
+            window.DescendantAdded += (s, e) => Enable(e.Element, context);
             foreach (IVisualTreeElement element in ((IVisualTreeElement)window).GetVisualTreeDescendants())
             {
-                Enable(element as Element);
+                Enable(element as Element, context);
             }
         }
 
@@ -176,11 +180,17 @@ namespace Stubs
             return handler;
         }
 
-        static void Enable(Element element)
+        static void Enable(Element element, IMauiContext context)
         {
             if (element is Page page)
             {
                 page.IsPlatformEnabled = true;
+            }
+            else if (element is WebView webView && webView.Handler == null)
+            {
+                StandInWebViewHandler handler = new StandInWebViewHandler();
+                handler.SetMauiContext(context);
+                webView.Handler = handler;
             }
         }
 
