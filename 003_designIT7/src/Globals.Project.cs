@@ -295,10 +295,6 @@ namespace designIT7
         public static async Task<string> CreateDesignCertificate(calsavikCS_Job job)
         {
             string pdf = GetTempPDFName();
-            if (CurrentJobElement.CurrentAnalysis == null)
-            {
-                ResetAnalysis(job);
-            }
             await new Services.PrintReport(job.DesignCertificate(false, true), pdf).WritePDF();
             return pdf;
         }
