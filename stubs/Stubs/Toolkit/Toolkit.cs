@@ -84,6 +84,11 @@ namespace CommunityToolkit.Maui.Storage
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 using (FileStream fs = File.Create(path))
                 {
+                    // The whole stream is saved, also one its caller has just written to.
+                    if (stream.CanSeek)
+                    {
+                        stream.Position = 0;
+                    }
                     await stream.CopyToAsync(fs, cancellationToken);
                 }
                 return new FileSaverResult(path, null);

@@ -234,5 +234,35 @@ namespace designIT7.Tests.Jobs
                 Assert.Contains(((solsaFen.Engineering_Simple.calsavikCS_SimpleCalcResults)joist.ResultsBase()).CapacityRatio.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), html);
             });
         }
+    
+        [Fact]
+        public void InstallationDetailIsExportedAsPdfAndAsImages()
+        {
+            Run(async () =>
+            {
+                Tap(Showing.FindByName<View>("lblInstallDetails"));
+                PlatformStandIn.DoEvents();
+                Views.InstallationNotes.DetailsMasterView master = Find<Views.InstallationNotes.DetailsMasterView>(Showing);
+                CollectionView details = master.FindByName<CollectionView>("ItemsListView");
+                View row = (View)details.ItemTemplate.CreateContent();
+                solsaFen.Results.calsavikCS_InstallationNote note = details.ItemsSource.Cast<solsaFen.Results.calsavikCS_InstallationNote>().First();
+                row.BindingContext = note;
+                Find<CheckBox>(row).IsChecked = true;
+
+                Button(master, "PDF").SendClicked();
+                PlatformStandIn.DoEvents();
+                using (PdfDocument pdf = PdfDocument.Open(OpenCertificate().PDFPath))
+                {
+                    Assert.Equal(3, pdf.GetPages().Sum(p => p.GetImages().Count()));
+                }
+
+                Button(master, "Save PNG").SendClicked();
+                Button(master, "Save SVG").SendClicked();
+                await Task.Delay(100);
+                string saved = Path.Combine(Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory, Path.GetFileNameWithoutExtension(note.ImageName));
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(saved + ".png").Take(4));
+                Assert.Contains("<svg", File.ReadAllText(saved + ".svg"));
+            });
+        }
     }
 }
