@@ -41,7 +41,7 @@ namespace designIT7.Tests.Engine
             calc.DesignInputs.Add(new calsavikCS_DesignInput("Spacing", "450", new calsavikCS_DesignCertFieldData("Spacing", "[0] mm c/c", "Spacing", false, "")));
             calsavikCS_Product lvl = a.ProductCollection.Item("HYSPAN", true);
             var extra = new calsavikCS_Member(a.Country, new calsavikCS_ProductAndSection(a.Country, a.Region, 2, lvl, lvl.GetSection("240 x 45"))) { MemberCode = "L1" };
-            extra.Quantities.Add(new calsavikCS_MemberQuantity { NumberOff = 2, Length = 3600, Treatment = "H2" });
+            extra.Quantities.Add(new calsavikCS_MemberQuantity { NumberOff = 2, Length = 3.6, Treatment = "H2" });
             job.Members.Add(calc);
             job.Members.Add(extra);
 

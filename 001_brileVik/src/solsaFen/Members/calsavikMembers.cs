@@ -46,14 +46,14 @@ namespace solsaFen.Members
         }
     }
 
-    /// <summary>A supply line of a member: NumberOff pieces of Length mm in a treatment.</summary>
+    /// <summary>A supply line of a member: NumberOff pieces of Length m in a treatment.</summary>
     public class calsavikCS_MemberQuantity
     {
         public int NumberOff { get; set; }
         public double Length { get; set; }
         public string Treatment { get; set; }
         [JsonIgnore]
-        public double LinealMeters { get { return NumberOff * Length / 1000.0; } }
+        public double LinealMeters { get { return NumberOff * Length; } }
     }
 
     /// <summary>A member kept in a job: its code, description, design inputs and supply quantities.</summary>
