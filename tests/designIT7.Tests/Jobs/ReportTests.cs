@@ -96,7 +96,7 @@ namespace designIT7.Tests.Jobs
             Find<ProjectDetailsView>(Showing).FindByName<Entry>("txtProjectName").Text = name;
             if (printEnvironment)
             {
-                Find<CheckBox>(Find<ProjectDefaultsView>(Showing), c => c.IsVisible && c.Parent is Grid g && Grid.GetRow(c) == 8).IsChecked = true;
+                Find<CheckBox>(Find<ProjectDefaultsView>(Showing), c => Grid.GetRow(c) == 8).IsChecked = true;
             }
             await Showing.Navigation.PopAsync();
             Tap(Find<CustomControls.calsavikExtendedButton>(Showing, b => b.Tag == "FLOORJOISTNOLOAD"));
@@ -138,6 +138,9 @@ namespace designIT7.Tests.Jobs
                 string outbox = Directory.GetDirectories(Path.Combine(PlatformStandIn.DataFolder, "Outbox")).Single();
                 Assert.Contains("Design certificate: Kauri Street", File.ReadAllText(Path.Combine(outbox, "message.txt")));
                 Assert.Single(Directory.GetFiles(outbox, "*.pdf"));
+                await certificate.CloseAsync();
+                PlatformStandIn.DoEvents();
+                Assert.Empty(PlatformStandIn.OpenPopups);
             });
         }
     
@@ -167,7 +170,9 @@ namespace designIT7.Tests.Jobs
                 string text = PdfText(OpenCertificate().PDFPath);
                 Assert.Contains("Environmental Impact Statement", text);
                 Assert.Contains("Totara Road", text);
-                Assert.Contains(Globals.CurrentJobElement.CurrentJob.Members.Single().ProductAndSection().Section.Id, text);
+                solsaFen.Members.calsavikCS_MemberBase joist = Globals.CurrentJobElement.CurrentJob.Members.Single();
+                Assert.Contains(joist.ProductAndSection().Section.Id + " " + joist.ProductAndSection().Product.ProductDescription, text);
+                Assert.Contains("Untreated " + joist.Quantities.Single().LinealMeters.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture), text);
             });
         }
 
