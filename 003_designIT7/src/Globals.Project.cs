@@ -19,7 +19,8 @@ namespace designIT7
         static chhScrColl_Screens mAllHousesScreens;
 
         /// <summary>
-        /// The screens of the stored country, loaded on first use or by LoadPCLs.
+        /// The screens of the stored country, loaded on first use or by LoadPCLs; loaded again for
+        /// another country or system (houses or commercial) of the open project.
         /// </summary>
         public static chhScrColl_Screens AllHousesScreens
         {
@@ -29,19 +30,30 @@ namespace designIT7
                 {
                     LoadPCLs(DITSettings.CountryEnum);
                 }
+                if (mScreensCountry != CurrentJobElement.CurrentCountry || IsCommercial(mScreensSystem) != IsCommercial(CurrentJobElement.CurrentSystem))
+                {
+                    LoadPCLs(CurrentJobElement.CurrentCountry.ToString(), CurrentJobElement.CurrentSystem);
+                }
                 return mAllHousesScreens;
             }
         }
 
+        static calsavikEnumSystem mScreensSystem;
+        static calsavikEnumCountry mScreensCountry;
         static calsavikSCRColl_Menu mMenus;
 
-        public static calsavikSCRColl_Menu Menus { get => AllHousesScreens == null ? null : mMenus; private set => mMenus = value; }
+        /// <summary>
+        /// The menus of the screens in use: those of the open project's system (houses or commercial).
+        /// </summary>
+        public static calsavikSCRColl_Menu Menus { get { _ = AllHousesScreens; return mMenus; } private set { mMenus = value; } }
 
         public static void LoadPCLs(string country, calsavikEnumSystem system)
         {
             calsavikEnumSystems screens = IsCommercial(system) ? calsavikEnumSystems.DESIGNIT_COMMERCIAL : calsavikEnumSystems.designIT7;
             eTargetDevice device = DeviceDisplayType == eDeviceType.SmallDisplay ? eTargetDevice.phone : DeviceDisplayType == eDeviceType.MediumDisplay ? eTargetDevice.tablet : eTargetDevice.desktop;
             mAllHousesScreens = new chhScrColl_Screens(country, screens, new Dictionary<string, string>(), device);
+            mScreensSystem = system;
+            mScreensCountry = country.ToUpper().StartsWith("AUS") ? calsavikEnumCountry.Australia : calsavikEnumCountry.NewZealand;
             Menus = mAllHousesScreens.GetMenus();
         }
 

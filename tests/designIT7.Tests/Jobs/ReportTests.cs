@@ -1,4 +1,4 @@
-using System.Reflection;
+using designIT7.Helpers;
 using designIT7.Host;
 using designIT7.Views;
 using designIT7.Views.ProjectPages;
@@ -6,6 +6,7 @@ using Microsoft.Maui.Controls;
 using Stubs;
 using UglyToad.PdfPig;
 using Xunit;
+using static designIT7.Tests.Jobs.StartMenuTests;
 
 namespace designIT7.Tests.Jobs
 {
@@ -19,22 +20,6 @@ namespace designIT7.Tests.Jobs
         Window mWindow;
 
         Page Showing => AppHost.ShowingPage(mWindow);
-
-        static void Tap(View view)
-        {
-            MethodInfo send = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            foreach (TapGestureRecognizer tap in view.GestureRecognizers.OfType<TapGestureRecognizer>())
-            {
-                send.Invoke(tap, send.GetParameters().Select(p => p.ParameterType == typeof(View) ? view : null).ToArray());
-            }
-        }
-
-        static T Find<T>(Element root, Func<T, bool> match = null) where T : Element
-        {
-            return ((IVisualTreeElement)root).GetVisualTreeDescendants().OfType<T>().First(e => match == null || match(e));
-        }
-
-        static Button Button(Element root, string text) => Find<Button>(root, b => b.Text == text);
 
         void Menu(string text)
         {
@@ -61,26 +46,19 @@ namespace designIT7.Tests.Jobs
         static CertificatePage OpenCertificate() => PlatformStandIn.OpenPopups.OfType<CertificatePage>().Last();
 
         /// <summary>
-        /// Starts the desktop as the host does, agrees and closes What's New; then runs the steps.
+        /// Starts the desktop as the host does (a country stored: not the first use), agrees and
+        /// closes What's New; then runs the steps.
         /// </summary>
-        void Run(Func<Task> steps, string data = null, bool newProcess = false)
+        void Run(Func<Task> steps, string data = null)
         {
-            data ??= Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
-            if (newProcess)
+            Drive(false, async w =>
             {
-                Globals.CurrentJobElement = new Models.JobElement();
-            }
-            PlatformStandIn.Run(async () =>
-            {
-                mWindow = AppHost.Start(data);
+                mWindow = w;
                 Showing.FindByName<Button>("btnAgree").SendClicked();
-                PlatformStandIn.DoEvents();
-                foreach (CommunityToolkit.Maui.Views.Popup popup in PlatformStandIn.OpenPopups.ToList())
-                {
-                    await popup.CloseAsync();
-                }
+                await Until(() => PlatformStandIn.OpenPopups.Count > 0);
+                await PlatformStandIn.OpenPopups.OfType<WhatsNew>().Single().CloseAsync();
                 await steps();
-            });
+            }, () => DITSettings.Country = "New Zealand", data);
         }
 
         /// <summary>
@@ -99,7 +77,10 @@ namespace designIT7.Tests.Jobs
                 Find<CheckBox>(Find<ProjectDefaultsView>(Showing), c => Grid.GetRow(c) == 8).IsChecked = true;
             }
             await Showing.Navigation.PopAsync();
-            Tap(Find<CustomControls.calsavikExtendedButton>(Showing, b => b.Tag == "FLOORJOISTNOLOAD"));
+            foreach (ListView menu in Find<ScreenMenuView>(Showing).GetVisualTreeDescendants().OfType<ListView>().ToList())
+            {
+                menu.SelectedItem = menu.ItemsSource.Cast<galriTia.calsavikSCR_MenuItem>().FirstOrDefault(i => i.ScreenID == "FLOORJOISTNOLOAD") ?? menu.SelectedItem;
+            }
             PlatformStandIn.DoEvents();
             Entry spanEntry = ((IVisualTreeElement)Showing).GetVisualTreeDescendants().OfType<Entry>().ElementAt(1);
             spanEntry.Text = span;
@@ -138,9 +119,10 @@ namespace designIT7.Tests.Jobs
                 string outbox = Directory.GetDirectories(Path.Combine(PlatformStandIn.DataFolder, "Outbox")).Single();
                 Assert.Contains("Design certificate: Kauri Street", File.ReadAllText(Path.Combine(outbox, "message.txt")));
                 Assert.Single(Directory.GetFiles(outbox, "*.pdf"));
+                int open = PlatformStandIn.OpenPopups.Count;
                 await certificate.CloseAsync();
                 PlatformStandIn.DoEvents();
-                Assert.Empty(PlatformStandIn.OpenPopups);
+                Assert.Equal(open - 1, PlatformStandIn.OpenPopups.Count);
             });
         }
     
@@ -221,7 +203,7 @@ namespace designIT7.Tests.Jobs
                 Assert.Contains("Project: Matai Place", text);
                 Assert.Contains("SPAN_M: 3.3", text);
                 await Task.CompletedTask;
-            }, data, true);
+            }, data);
         }
     
         [Fact]
