@@ -90,6 +90,12 @@ namespace designIT7.Tests.Jobs
             return Find<CustomControls.calsavikEntry>(screen, e => e.calsavikInputFld?.ID == id);
         }
 
+        // What the window does with the page showing: lays it out at the window's size.
+        static void LayOut(Page page, double width = 1920, double height = 1080)
+        {
+            page.Layout(new Rect(0, 0, width, height));
+        }
+
         // A handler the menu wires to its button, as the button's Clicked runs it.
         static void Click(object page, string handler)
         {
@@ -115,7 +121,6 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(chosen, DITSettings.ProjectWindClassNZ);
                 Assert.Contains("Ann Lee", File.ReadAllText(Path.Combine(mData, "preferences.json")));
                 Tap(root.FindByName<Label>("lblNewDITHouses"));
-                await Until(() => Globals.CurrentJobElement.CurrentJob != null);
                 Assert.Equal(chosen, Globals.CurrentJobElement.CurrentJob.ProjectWindClass.Id);
                 Assert.Equal("Ann Lee", Globals.CurrentJobElement.CurrentJob.SpecifierName);
             });
@@ -142,36 +147,51 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal("35", InputOf(Showing, "ROOF_PITCH").Text);
             });
         }
-    
-        [Fact]
-        public void UserProductSwitchedOffIsNoLongerOfferedToTheCalculators()
+
+        [Theory]
+        [InlineData(false, "MEYSPAN13")]
+        [InlineData(true, "hySPAN")]
+        public void UserProductSwitchedOffIsNoLongerOfferedToTheCalculators(bool phone, string product)
         {
             PlatformStandIn.Run(async () =>
             {
-                PhoneRootPage menu = await StartPhone("New Zealand");
-                Click(menu, "SettingsClicked");
-                await Until(() => Showing is Views.Settings.Phone.PhoneSettingsPage);
-                Page settings = Showing;
-                EnterSpecifier(settings);
-                Press(settings, "Next");
-                Press(settings, "Products");
-                await Until(() => Showing is UserProductPageSingle);
+                PlatformStandIn.Install(mData, phone);
+                DITSettings.ProjectRegion = "VIC";
+                Page settings;
+                if (phone)
+                {
+                    Click(await StartPhone("New Zealand"), "SettingsClicked");
+                    await Until(() => Showing is Views.Settings.Phone.PhoneSettingsPage);
+                    settings = Showing;
+                    EnterSpecifier(settings);
+                    Press(settings, "Next");
+                    Press(settings, "Products");
+                    await Until(() => Showing is UserProductPageSingle);
+                    Showing.FindByName<Picker>("cmbProduct").SelectedItem = product;
+                }
+                else
+                {
+                    Tap((await StartDesktop("Australia")).FindByName<Label>("lblSettings"));
+                    await Until(() => Showing is Views.Settings.FullScreenSettingsPage);
+                    settings = Showing;
+                    EnterSpecifier(settings);
+                    Press(settings, "Product selection");
+                    await Until(() => Showing is TabbedUserProductPage);
+                }
                 Page products = Showing;
-                products.FindByName<Picker>("cmbProduct").SelectedItem = "hySPAN";
-                Find<CheckBox>(Find<CustomControls.CustomCheckBox>(products, c => c.DefaultText == "Use")).IsChecked = false;
+                Views.Settings.UserProductView choice = Find<Views.Settings.UserProductView>(products, v => v.ViewModel.ProductDescription == product);
+                Find<CheckBox>(Find<CustomControls.CustomCheckBox>(choice, c => c.DefaultText == "Use")).IsChecked = false;
                 await products.Navigation.PopAsync();
                 Press(settings, "Save");
-                await Until(() => Showing == menu);
+                await Until(() => Showing is not Views.Settings.FullScreenSettingsPage and not Views.Settings.Phone.PhoneSettingsPage);
 
-                Assert.Contains("HYSPAN|False", DITSettings.AvailProdsNZ);
-                Click(menu, "RafterClicked");
-                await Until(() => Showing is SimpleContentPage);
-                solsaFen.calsavikColl_Products offered = ((SimpleContentPage)Showing).ViewModel.ScreenObj.Analysis.ProductCollection;
-                Assert.False(offered.ItemByIDorDescription("hySPAN", true, false).Visible);
-                Assert.True(offered.ItemByIDorDescription("hyJOIST", true, false).Visible);
+                Assert.Contains(product.ToUpper() + "|False", phone ? DITSettings.AvailProdsNZ : DITSettings.AvailProdsAus);
+                solsaFen.calsavikColl_Products offered = Globals.CurrentJobElement.CurrentAnalysis.ProductCollection;
+                Assert.False(offered.ItemByIDorDescription(product, true, false).Visible);
+                Assert.Contains(offered.ProductsForPreferences(), p => p.ProductId == product.ToUpper() || p.ProductDescription == product);
             });
         }
-    
+
         [Fact]
         public void AboutLinksOpenTheLocalServerPagesAndTheMailer()
         {
@@ -219,7 +239,7 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(DateTime.MinValue, DITSettings.LastAgreeDate);
             });
         }
-    
+
         [Fact]
         public void LiteratureIsDownloadedFromTheServerViewedAndRemoved()
         {
@@ -264,6 +284,114 @@ namespace designIT7.Tests.Jobs
 
                 Assert.Contains("The designIT server cannot be reached", PlatformStandIn.Asked[1]);
                 Assert.Empty(Directory.GetFiles(Globals.GetDownloadsFolder().FullName));
+            });
+        }
+
+        [Fact]
+        public void InstallationDetailIsDrawnAndTheProductInformationShown()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                FullVersionRootPage root = await StartDesktop();
+                Tap(root.FindByName<Label>("lblInstallDetails"));
+                await Until(() => Showing is Views.InstallationNotes.DetailsPage);
+                Page details = Showing;
+                LayOut(details);
+                CollectionView list = Find<CollectionView>(details);
+                solsaFen.Results.calsavikCS_InstallationNote note = ((IEnumerable<solsaFen.Results.calsavikCS_InstallationNote>)list.ItemsSource).First();
+                list.SelectedItem = note;
+                CustomControls.InteractiveSvg drawing = Find<CustomControls.InteractiveSvg>(details);
+                SkiaSharp.SKImage picture = Find<SkiaSharp.Views.Maui.Controls.SKCanvasView>(drawing).Snapshot();
+
+                Assert.EndsWith(Path.GetFileNameWithoutExtension(note.ImageName) + ".svg", drawing.ResourceId);
+                Assert.NotNull(picture);
+                details.ToolbarItems.Single(t => t.IconImageSource.ToString().Contains("ijoistinfo.png")).Command.Execute(null);
+                await Until(() => Showing is Views.InstallationNotes.ProductInfoPage);
+                Assert.Contains("I-joists", ((IVisualTreeElement)Showing).GetVisualTreeDescendants().OfType<Label>().Select(l => l.Text));
+            });
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void HealthAndSafetyDocumentOpensFromTheServer(bool phone)
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                if (phone)
+                {
+                    Click(await StartPhone("New Zealand"), "HealthAndSafetyClicked");
+                    await Until(() => Showing is OHSPage);
+                }
+                else
+                {
+                    Tap((await StartDesktop()).FindByName<Label>("lblInformation"));
+                    await Until(() => Showing is NewInformationView);
+                }
+                Tap(Find<Border>(Find<GradientButton>(Showing)));
+                await Until(() => Showing is Views.PDFViews.SyncPDFNavPage);
+                SfPdfViewer viewer = Find<SfPdfViewer>(Showing);
+                await Until(() => viewer.PageCount > 0);
+            });
+        }
+
+        [Fact]
+        public void DocumentMissingOnTheServerTakesTheCodesMessage()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                Tap((await StartDesktop()).FindByName<Label>("lblInformation"));
+                await Until(() => Showing is NewInformationView);
+                DITSettings.ServerAddress += "missing/";
+                Press(Showing, "Storage And Handling View");
+                await Until(() => PlatformStandIn.Asked.Count > 0);
+
+                Assert.StartsWith("Alert 'Error in PdfViewerViewModel': Response status code does not indicate success: 404", PlatformStandIn.Asked.Single());
+                Assert.Equal(0, Find<SfPdfViewer>(Showing).PageCount);
+            });
+        }
+
+        [Fact]
+        public void BrowserPaneGoesHomeBackAndToTheAddressTyped()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                FullVersionRootPage root = await StartDesktop();
+                string home = DITSettings.ServerAddress;
+                Entry address = root.FindByName<Entry>("txtAddressBar");
+                LayOut(root);
+                LayOut(root, 1600, 900);
+                await Until(() => address.Text == home);
+                PlatformStandIn.Browsed.Clear();
+                address.Text = home + "register.html";
+                address.SendCompleted();
+                await Until(() => PlatformStandIn.Browsed.Contains(home + "register.html Success"));
+                Press(root, "Back");
+                await Until(() => address.Text == home);
+                Press(root, "Refresh");
+                Press(root, "Home");
+                await Until(() => PlatformStandIn.Browsed.Count == 4);
+
+                Assert.Equal(new[] { home + "register.html", home, home, home }.Select(u => u + " Success"), PlatformStandIn.Browsed);
+            });
+        }
+
+        [Fact]
+        public void AgreeingAgainAfterAnIdleNightFetchesTheNewAdvert()
+        {
+            PlatformStandIn.Run(async () =>
+            {
+                await StartPhone("New Zealand");
+                ((IWindow)mWindow).Stopped();
+                DITSettings.LastAgreeDate = DateTime.Now.AddHours(-9);
+                ((IWindow)mWindow).Resumed();
+                await Until(() => Showing is DITLicencePage);
+                Press(Showing, "I Agree");
+                string advert = Path.Combine(Globals.GetDownloadsFolder().FullName, "advertisement.svg");
+                await Until(() => File.Exists(advert) && Globals.ADVERT_READY_FOR_DISPLAY);
+
+                Assert.Contains("for NZ", File.ReadAllText(advert));
+                Assert.Equal("2026-12-01", DITSettings.AdvertVersion);
             });
         }
     }
