@@ -47,7 +47,7 @@ namespace designIT7.Tests.Jobs
 
         /// <summary>
         /// Starts the desktop as the host does (a country stored: not the first use), agrees and
-        /// closes What's New; then runs the steps.
+        /// closes What's New; then runs the steps and closes the reports left open.
         /// </summary>
         void Run(Func<Task> steps, string data = null)
         {
@@ -58,6 +58,10 @@ namespace designIT7.Tests.Jobs
                 await Until(() => PlatformStandIn.OpenPopups.Count > 0);
                 await PlatformStandIn.OpenPopups.OfType<WhatsNew>().Single().CloseAsync();
                 await steps();
+                foreach (CommunityToolkit.Maui.Views.Popup popup in PlatformStandIn.OpenPopups.ToList())
+                {
+                    await popup.CloseAsync();
+                }
             }, () => DITSettings.Country = "New Zealand", data);
         }
 
