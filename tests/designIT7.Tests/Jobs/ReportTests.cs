@@ -98,6 +98,30 @@ namespace designIT7.Tests.Jobs
             PlatformStandIn.DoEvents();
         }
 
+        /// <summary>
+        /// The size the phone's display gives a page it shows (the phone menus are built on it).
+        /// </summary>
+        static void PhoneLayout(Page page)
+        {
+            DisplayInfo display = DeviceDisplay.Current.MainDisplayInfo;
+            ((IView)page).Measure(display.Width / display.Density, display.Height / display.Density);
+            ((IView)page).Arrange(new Rect(0, 0, display.Width / display.Density, display.Height / display.Density));
+        }
+
+        /// <summary>
+        /// A 100 mm round hole in an HJ300 45 of 4.2 m span, on the simple web-hole screen.
+        /// </summary>
+        async Task FindHolePositions()
+        {
+            List<Entry> entries = ((IVisualTreeElement)Showing).GetVisualTreeDescendants().OfType<Entry>().ToList();
+            entries[0].Text = "4.2";
+            Find<CustomControls.calsavikPicker>(Showing).SelectedIndex = 3;
+            entries[2].Text = "100";
+            Page screen = Showing;
+            Button(screen, "Find hole positions").SendClicked();
+            await Until(() => Showing != screen);
+        }
+
         [Fact]
         public void DesignCertificateOfTheProjectIsShownSavedAndSent()
         {
@@ -170,12 +194,7 @@ namespace designIT7.Tests.Jobs
                 Tap(Showing.FindByName<View>("lblNewDITHouses"));
                 PlatformStandIn.DoEvents();
                 Menu("Web Hole Calculator");
-                List<Entry> entries = ((IVisualTreeElement)Showing).GetVisualTreeDescendants().OfType<Entry>().ToList();
-                entries[0].Text = "4.2";
-                Find<CustomControls.calsavikPicker>(Showing).SelectedIndex = 3;
-                entries[2].Text = "100";
-                Button(Showing, "Find hole positions").SendClicked();
-                PlatformStandIn.DoEvents();
+                await FindHolePositions();
                 Button(Showing, "PDF").SendClicked();
                 PlatformStandIn.DoEvents();
                 string text = PdfText(OpenCertificate().PDFPath);
@@ -254,6 +273,36 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(saved + ".png").Take(4));
                 Assert.Contains("<svg", File.ReadAllText(saved + ".svg"));
             });
+        }
+    
+        [Fact]
+        public void PhoneHoleReportOpensInThePdfViewerPage()
+        {
+            Drive(true, async w =>
+            {
+                mWindow = w;
+                Showing.FindByName<Button>("btnAgree").SendClicked();
+                await Until(() => Showing is Views.MenuPagesPhone.PhoneRootPage);
+                Page menu = Showing;
+                PhoneLayout(menu);
+                Button(menu, "Joist holes").SendClicked();
+                await Until(() => Showing is Views.MenuPagesPhone.SubMenuPage);
+                PhoneLayout(Showing);
+                Tap(Find<CustomControls.calsavikLabel>(Showing));
+                await Until(() => Showing is SimpleContentPage);
+                await FindHolePositions();
+                Button(Showing, "PDF").SendClicked();
+                await Until(() => Showing is Views.PDFViews.AndroidCertificatePage);
+                Page viewer = Showing;
+                Assert.Contains("Span: 4.20 m single span", PdfText((string)viewer.GetType().GetField("mPDFStream", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(viewer)));
+
+                Button(viewer, "Save").SendClicked();
+                Button(viewer, "Send").SendClicked();
+                await Until(() => Directory.Exists(Path.Combine(PlatformStandIn.DataFolder, "Outbox")));
+                await Task.Delay(100);
+                Assert.True(File.Exists(Path.Combine(Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory, "Hole distance.pdf")));
+                Assert.Single(Directory.GetFiles(Directory.GetDirectories(Path.Combine(PlatformStandIn.DataFolder, "Outbox")).Single(), "*.pdf"));
+            }, () => DITSettings.Country = "New Zealand");
         }
     }
 }

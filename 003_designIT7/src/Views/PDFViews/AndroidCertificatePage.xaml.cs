@@ -45,7 +45,7 @@ public partial class AndroidCertificatePage : ContentPage
     private async void SavePDF()
     {
         // The project name plus ".pdf" is never empty, so the fallback name below is never used.
-        string thefilename = Globals.CurrentJobElement.CurrentJob.ProjectName + ".pdf";
+        string thefilename = (Globals.CurrentJobElement.CurrentJob?.ProjectName ?? Title) + ".pdf";
 
         if (string.IsNullOrEmpty(thefilename))
         {
