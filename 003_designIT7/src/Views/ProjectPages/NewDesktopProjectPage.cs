@@ -24,6 +24,7 @@ public class NewDesktopProjectPage : BaseProjectPage
 	public NewDesktopProjectPage(calsavikEnumSystem system) : base(system, designITNavigationPage.eBackButtonStyle.Back)
 	{
 		mSystem = system;
+		Globals.LoadPCLs(Globals.CurrentJobElement.CurrentCountry == calsavikEnumCountry.Australia ? "Australia" : "New Zealand", system);
 		TitleType = eTitleType.ShowProjectFileName;
 		Title = "Project: " + Globals.CurrentJobElement.CurrentJob?.ProjectName;
 
@@ -159,8 +160,19 @@ public class NewDesktopProjectPage : BaseProjectPage
 		await Navigation.PushAsync(page);
 	}
 
+	/// <summary>
+	/// A simple screen's member opens on its screen with its inputs, to be updated from the new
+	/// results; any other member is shown.
+	/// </summary>
 	private async void MemberList_OpenMember(object sender, calsavikCS_MemberBase member)
 	{
+		if (member is calsavikCS_Member && member.ScreenId >= calsavikEnumScreenNames.FLOORJOISTNOLOAD)
+		{
+			SimpleContentPage page = new SimpleContentPage(mSystem, Globals.CurrentJobElement.CurrentJob.SupplierPreference, new DITMenuItem { Screen = member.ScreenId.ToString() }, designITNavigationPage.eBackButtonStyle.Back, "", member);
+			await Navigation.PushAsync(page);
+			page.LoadScreenFields(member);
+			return;
+		}
 		await Navigation.PushAsync(new MemberPage(member));
 	}
 
