@@ -317,7 +317,7 @@ namespace designIT7.Tests.Jobs
             string html = ((HtmlWebViewSource)UserDrives.All<WebView>(report).Single().Source).Html;
             Assert.Equal("Hole distance", report.Title);
             UserDrives.Press(report, "Close");
-            return int.Parse(System.Text.RegularExpressions.Regex.Match(html, @"edge of the hole:</b> (\d+) mm").Groups[1].Value);
+            return int.Parse(System.Text.RegularExpressions.Regex.Match(html, @"Minimum distance:</b> (\d+) mm").Groups[1].Value);
         }
 
         [Theory]
