@@ -67,7 +67,7 @@ namespace designIT7.Tests.Jobs
 
         /// <summary>
         /// New houses project named in its Options page, with a floor joist of the span given
-        /// added from the quick menu.
+        /// added from the project's menu.
         /// </summary>
         async Task NewProjectWithFloorJoist(string name, string span, bool printEnvironment = false)
         {
@@ -153,7 +153,7 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(open - 1, PlatformStandIn.OpenPopups.Count);
             });
         }
-    
+
         [Fact]
         public void ProducerStatementListsTheProjectAndItsMembers()
         {
@@ -202,10 +202,9 @@ namespace designIT7.Tests.Jobs
                 Assert.Contains("Span: 4.20 m single span", text);
                 Assert.Contains("Hole: 100 mm diameter round hole", text);
                 Assert.Matches("Minimum distance: [1-9][0-9]* mm from the face of each support", text);
-                await Task.CompletedTask;
             });
         }
-    
+
         [Fact]
         public void DesignCertificateFromTheRecentFilesListAfterARestart()
         {
@@ -228,7 +227,7 @@ namespace designIT7.Tests.Jobs
                 await Task.CompletedTask;
             }, data);
         }
-    
+
         [Fact]
         public void MemberCertificateShowsTheMembersOwnRatios()
         {
@@ -244,7 +243,7 @@ namespace designIT7.Tests.Jobs
                 Assert.Contains(((solsaFen.Engineering_Simple.calsavikCS_SimpleCalcResults)joist.ResultsBase()).CapacityRatio.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), html);
             });
         }
-    
+
         [Fact]
         public void InstallationDetailIsExportedAsPdfAndAsImages()
         {
@@ -274,7 +273,7 @@ namespace designIT7.Tests.Jobs
                 Assert.Contains("<svg", File.ReadAllText(saved + ".svg"));
             });
         }
-    
+
         [Fact]
         public void PhoneHoleReportOpensInThePdfViewerPage()
         {
