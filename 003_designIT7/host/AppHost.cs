@@ -22,6 +22,7 @@ namespace designIT7.Host
             LocalFileServer.Start(DITSettings.ServerAddress);
             Globals.FileToOpen = fileToOpen;
             MauiApp mauiApp = MauiProgram.CreateMauiApp();
+            DependencyService.RegisterSingleton<Services.IPrintService>(new Printer());
             return PlatformStandIn.OpenWindow(mauiApp);
         }
 
@@ -36,6 +37,17 @@ namespace designIT7.Host
                 page = page.Navigation.ModalStack[page.Navigation.ModalStack.Count - 1];
             }
             return page is NavigationPage navigation ? navigation.CurrentPage : page;
+        }
+    }
+
+    /// <summary>
+    /// The head's printing service: what the app prints goes to the platform's printer.
+    /// </summary>
+    class Printer : Services.IPrintService
+    {
+        public void PrintToPrinter(string html)
+        {
+            PlatformStandIn.Print(html);
         }
     }
 }

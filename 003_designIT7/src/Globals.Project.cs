@@ -311,10 +311,19 @@ namespace designIT7
             return pdf;
         }
 
+        /// <summary>
+        /// The project's certificate, then its environmental impact statement when the project
+        /// asks for it to be printed.
+        /// </summary>
         public static async void ShowDesignCertificate(double width, double height)
         {
             string pdf = await CreateDesignCertificate(CurrentJobElement.CurrentJob);
             await ShowCertificate(pdf, true, width, height);
+            string eis = GetTempPDFName();
+            if (CurrentJobElement.CurrentJob.PrintEnvironStatement && await new Environmental_PDF(eis).WriteWordFile())
+            {
+                await ShowCertificate(eis, true, width, height);
+            }
         }
 
         static async Task ShowCertificate(string pdf, bool isDesignCertificate, double width, double height)
@@ -350,7 +359,7 @@ namespace designIT7
                 };
                 foreach (calsavikCS_MemberBase member in job.Members)
                 {
-                    elements.Add(new calsavikCS_DCElementTitleValuePair(member.MemberCode, member.MemberDescription));
+                    elements.Add(new calsavikCS_DCElementTitleValuePair(member.MemberCode, member.MemberDescription + ": " + member.ProductAndSection()?.ToStringPretty()));
                 }
                 elements.Add(new calsavikCS_DCElementParagraph(calsavikCS_GlobalProcedures.GetDCertString("PS1_3")));
                 elements.Add(new calsavikCS_DCElementTitleValuePair(calsavikCS_GlobalProcedures.GetDCertString("PS1_SIGNED"), job.SpecifierName + ", " + job.SpecifierBusiness));
