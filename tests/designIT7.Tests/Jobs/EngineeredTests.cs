@@ -56,6 +56,17 @@ namespace designIT7.Tests.Jobs
             return Showing;
         }
 
+        // A new houses project's joist calculator: one span on 90 mm supports, the hyJOIST section chosen, calculated.
+        static async Task<CalculatorContentPage> DesignedJoist(string span, string section)
+        {
+            CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
+            await Spans(pg, "90", span, "90");
+            await Press(pg, "Calculate");
+            await Choose(pg.CalculateView, "hyJOIST", section);
+            await Press(pg.CalculateView, "Calculate");
+            return pg;
+        }
+
         // The span entries of the calculator, in order: left overhang, support, span, support..., right overhang.
         static async Task Spans(CalculatorContentPage pg, params string[] supportsAndSpans)
         {
@@ -93,11 +104,7 @@ namespace designIT7.Tests.Jobs
         {
             Run(async () =>
             {
-                CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
-                await Spans(pg, "90", "3000", "90");
-                await Press(pg, "Calculate");
-                await Choose(pg.CalculateView, "hyJOIST", "HJ200 45");
-                await Press(pg.CalculateView, "Calculate");
+                CalculatorContentPage pg = await DesignedJoist("3000", "HJ200 45");
                 Assert.EndsWith("passes", Ratios(pg));
 
                 await Press(pg.CalculateView, "Spans and Loads");
@@ -369,11 +376,7 @@ namespace designIT7.Tests.Jobs
         {
             Run(async () =>
             {
-                CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
-                await Spans(pg, "90", "3000", "90");
-                await Press(pg, "Calculate");
-                await Choose(pg.CalculateView, "hyJOIST", "HJ200 45");
-                await Press(pg.CalculateView, "Calculate");
+                CalculatorContentPage pg = await DesignedJoist("3000", "HJ200 45");
                 View row = Rows(pg).Last();
                 await Press(row, "View");
                 Views.Popups.MemberPopView details = (Views.Popups.MemberPopView)PlatformStandIn.OpenPopups.Last();
@@ -491,11 +494,7 @@ namespace designIT7.Tests.Jobs
         {
             Run(async () =>
             {
-                CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
-                await Spans(pg, "90", "4000", "90");
-                await Press(pg, "Calculate");
-                await Choose(pg.CalculateView, "hyJOIST", "HJ300 45");
-                await Press(pg.CalculateView, "Calculate");
+                CalculatorContentPage pg = await DesignedJoist("4000", "HJ300 45");
                 var member = (solsaFen.Members.calsavikCS_MemberCalculator)Rows(pg).Last().BindingContext;
                 await Press(Rows(pg).Last(), "Web holes");
                 WebHoleFullPopUp popup = (WebHoleFullPopUp)PlatformStandIn.OpenPopups.Last();
@@ -518,11 +517,7 @@ namespace designIT7.Tests.Jobs
         {
             Run(async () =>
             {
-                CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
-                await Spans(pg, "90", "4000", "90");
-                await Press(pg, "Calculate");
-                await Choose(pg.CalculateView, "hyJOIST", "HJ300 45");
-                await Press(pg.CalculateView, "Calculate");
+                CalculatorContentPage pg = await DesignedJoist("4000", "HJ300 45");
                 var common = (solsaFen.Members.calsavikCS_MemberCalculator)Rows(pg).Last().BindingContext;
                 await Press(Rows(pg).Last(), "Special loads");
 
