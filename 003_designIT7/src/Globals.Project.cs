@@ -205,6 +205,11 @@ namespace designIT7
                     await MessageBox("The file '" + fileName + "' is not a designIT project.", "Open Project");
                     return false;
                 }
+                // A commercial project needs the commercial licence however it is opened.
+                if (IsCommercial(job.WhichSystem) && !await AgreeCommercialLicence())
+                {
+                    return false;
+                }
                 CurrentJobElement = new JobElement() { CurrentJob = job, FullFileName = fileName };
                 ResetAnalysis(job);
                 RefreshSavedJson();
@@ -220,6 +225,19 @@ namespace designIT7
                 await MessageBox("The file '" + fileName + "' could not be opened: " + ex.Message, "Open Project");
                 return false;
             }
+        }
+
+        /// <summary>
+        /// The commercial-floors licence, asked until it is agreed in this run; true once agreed.
+        /// </summary>
+        public static async Task<bool> AgreeCommercialLicence()
+        {
+            if (!COMMERCIAL_LICENCE_ACCEPTED && SHOW_COMMERCIAL_LICENCE && (bool)await Application.Current.MainPage.ShowPopupAsync(new Views.MenuPages.LicencePopup(true, true)))
+            {
+                SHOW_COMMERCIAL_LICENCE = false;
+                COMMERCIAL_LICENCE_ACCEPTED = true;
+            }
+            return COMMERCIAL_LICENCE_ACCEPTED;
         }
 
         public static async Task<bool> BrowseForProject(calsavikEnumSystem system, List<string> recentFiles)

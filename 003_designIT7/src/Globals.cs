@@ -151,7 +151,9 @@ namespace designIT7
                     Title = "Licence agreement",
                     Content = new WebView() { Source = new HtmlWebViewSource() { Html = galriTia.calsavikStaticProcedures.designITLicenceAgreement(false) } }
                 };
-                _ = CurrentPage.Navigation.PushAsync(page);
+                // Over a modal page (the agreement asked again) the text goes on top of it.
+                INavigation navigation = CurrentPage.Navigation;
+                _ = navigation.ModalStack.Count > 0 ? navigation.PushModalAsync(new NavigationPage(page)) : navigation.PushAsync(page);
             }
         }
 
@@ -171,12 +173,17 @@ namespace designIT7
             }
         }
 
+        /// <summary>An address written "~/..." is on the server the ServerAddress setting names.</summary>
+        public static string ServerUrl(string value)
+        {
+            return value != null && value.StartsWith("~/") ? DITSettings.ServerAddress + value.Substring(2) : value;
+        }
+
         public static string GetResourceString(string key)
         {
             try
             {
-                string value = mAppResources.GetString(key) ?? "";
-                return value.StartsWith("~/") ? DITSettings.ServerAddress + value.Substring(2) : value;
+                return ServerUrl(mAppResources.GetString(key) ?? "");
             }
             catch (MissingManifestResourceException)
             {

@@ -60,7 +60,8 @@ namespace solsaFen
                     if (ratios[i] < 1 || placement.Any(p => p.hole == i)) failed.Add(i + 1);
                 }
                 FailedHoleNos = failed.ToArray();
-                Message = failed.Count > 1 ? string.Join("\n", placement.Select(p => p.msg).Distinct()) : "";
+                Message = failed.Count > 1 ? string.Join("\n", placement.Select(p => p.msg).Distinct()
+                    .Concat(ratios.Select((r, i) => (r, i)).Where(h => h.r < 1).Select(h => "Hole " + (h.i + 1) + ": strength ratio " + h.r.ToString("0.00")))) : "";
                 return true;
             }
             catch (Exception ex)
@@ -147,6 +148,8 @@ namespace solsaFen
                 {
                     var w = AllLoads.PointLoadWallColl[i];
                     var orig = keep.PointLoadWallColl[i];
+                    w.G42Adjacent = 0;
+                    w.G45Adjacent = 0;
                     if (!w.TestThisOpening || w.Opening <= 0) continue;
                     double share = Spacing > 0 ? (Spacing + w.Opening) / (2.0 * Spacing) : 1.0;
                     orig.Opening_Equiv_RLW = w.RLW * share;
@@ -158,7 +161,7 @@ namespace solsaFen
                 var run = calsavikMemberCheck.Run(BuildModel(UseForRun()));
                 FillResults(run, true);
                 MaxDD = PermanentDeflections(run);
-                return Passes(run.StrengthRatio) && Passes(run.RigidityRatio);
+                return run.StrengthRatio >= 1 && Passes(run.RigidityRatio);
             }
             finally
             {
@@ -171,7 +174,7 @@ namespace solsaFen
             return mLastUse ?? (Spacing > 0 ? calsavikMemberUse.FloorJoist : calsavikMemberUse.Bearer);
         }
 
-        /// <summary>Australian results are compared with 1 after rounding to one decimal, as the calculators do.</summary>
+        /// <summary>Australian rigidity ratios are compared with 1 after rounding to one decimal, as the calculators do.</summary>
         private bool Passes(double ratio)
         {
             return (Country == calsavikEnumCountry.Australia ? Math.Round(ratio, 1) : ratio) >= 1.0;
@@ -401,8 +404,8 @@ namespace solsaFen
         {
             int n = Math.Max(1, ps.NumSections);
             var full = calsavikDesignModel.Section(ps, settings, 0, 0, 1, 0, 0);
-            double phi = ps.Product.Phi > 0 ? ps.Product.Phi : calsavikTimberCode.Phi(calsavikDesignModel.IsNZ(ps.Country));
-            double k6 = settings != null && settings.K6HighTempFactor > 0 ? settings.K6HighTempFactor : 1.0;
+            double phi = calsavikDesignModel.Phi(ps.Product, calsavikDesignModel.IsNZ(ps.Country));
+            double k6 = calsavikDesignModel.K6(settings);
             if (ps.Section is calsavikCS_IbeamSection ib)
             {
                 double flange = phi * k6 * ps.Product.Fb * ib.BreadthDisplay * ib.FlangeDepth * ib.FlangeDepth / 6;

@@ -254,7 +254,7 @@ namespace solsaFen.Engineering_Simple
                     SupportWidth = new[] { 0.0, 0.0, 0.0 },
                     Creep = calsavikTimberCode.Creep(1)
                 };
-                double phi = prod.Phi > 0 ? prod.Phi : calsavikTimberCode.Phi(m.NZ);
+                double phi = calsavikDesignModel.Phi(prod, m.NZ);
                 m.Sections.Add(new calsavikSegmentSection
                 {
                     X0 = 0, X1 = m.Length, EI = prod.E.X * sheet.IX, MCap = phi * prod.Fb * sheet.Zxx, VCap = phi * prod.Fs * 2.0 / 3.0 * sheet.Area,

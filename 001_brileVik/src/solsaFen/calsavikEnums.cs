@@ -42,7 +42,7 @@ namespace solsaFen
         Light_Timber_Framing = 3,
         ltf = Light_Timber_Framing,
         ESystemTimberFrame = Light_Timber_Framing,
-        CALSAVIKFireLime = 4,
+        CALSAVIKFireLime = COMMERCIAL,
         ESystemSteel = 5,
         DCF = 6
     }

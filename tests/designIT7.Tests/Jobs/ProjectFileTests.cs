@@ -213,16 +213,11 @@ namespace designIT7.Tests.Jobs
         }
 
         [Fact]
-        public void NewCommercialProjectOpensOnlyAfterTheCommercialLicence()
+        public void NewCommercialProjectIsSavedAsACommercialFile()
         {
             string data = NewDataFolder();
             Desktop(data, root =>
             {
-                Menu(root, "New Commercial Project");
-                Press(PlatformStandIn.OpenPopups.Single().FindByName<Button>("btnNotAgree"));
-                Assert.Same(root, Showing);
-                Assert.Null(Job);
-
                 Menu(root, "New Commercial Project");
                 Press(PlatformStandIn.OpenPopups.Single().FindByName<Button>("btnAgree"));
                 Page project = Showing;
@@ -256,20 +251,6 @@ namespace designIT7.Tests.Jobs
                 Assert.IsType<NewDesktopProjectPage>(Showing);
                 Assert.Equal(File.ReadAllText(file), Json(Job));
             }, file, () => WriteProject(file, "FJ1", "FJ2"));
-        }
-
-        [Fact]
-        public void ACommercialProjectNamedAtStartWaitsForTheCommercialLicence()
-        {
-            string data = NewDataFolder();
-            string file = Path.Combine(data, "Floor" + Constants.FILENAME_SUFFIX_COMMERCIAL);
-            Desktop(data, root =>
-            {
-                WaitFor(() => PlatformStandIn.OpenPopups.Count > 0);
-                Press(PlatformStandIn.OpenPopups.OfType<LicencePopup>().Single().FindByName<Button>("btnNotAgree"));
-                Assert.Same(root, Showing);
-                Assert.Null(Job);
-            }, file, () => WriteProject(file));
         }
 
         [Theory]

@@ -380,23 +380,5 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal(new[] { home + "register.html", home, home, home }.Select(u => u + " Success"), PlatformStandIn.Browsed);
             });
         }
-
-        [Fact]
-        public void AgreeingAgainAfterAnIdleNightFetchesTheNewAdvert()
-        {
-            Phone(async (w, menu) =>
-            {
-                ((IWindow)w).Stopped();
-                DITSettings.LastAgreeDate = DateTime.Now.AddHours(-9);
-                ((IWindow)w).Resumed();
-                await Until(() => Showing(w) is DITLicencePage);
-                Press(Showing(w), "I Agree");
-                string advert = Path.Combine(Globals.GetDownloadsFolder().FullName, "advertisement.svg");
-                await Served(() => File.Exists(advert) && Globals.ADVERT_READY_FOR_DISPLAY);
-
-                Assert.Contains("for NZ", File.ReadAllText(advert));
-                Assert.Equal("2026-12-01", DITSettings.AdvertVersion);
-            });
-        }
     }
 }

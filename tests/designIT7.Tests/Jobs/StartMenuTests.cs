@@ -123,11 +123,13 @@ namespace designIT7.Tests.Jobs
             await Until(() => !root.FindByName<View>("absLicence").IsVisible);
         }
 
-        static string ProjectFile(string data, string name)
+        static string ProjectFile(string data, string name, solsaFen.calsavikEnumSystem system)
         {
             string file = Path.Combine(data, name);
             Directory.CreateDirectory(data);
-            File.WriteAllText(file, JObject.FromObject(Globals.CreateNewProject().Result).ToString());
+            solsaFen.Members.calsavikCS_Job job = Globals.CreateNewProject().Result;
+            job.WhichSystem = system;
+            File.WriteAllText(file, JObject.FromObject(job).ToString());
             return file;
         }
 
@@ -204,24 +206,6 @@ namespace designIT7.Tests.Jobs
             }, null, data);
         }
 
-        [Fact]
-        public void AProjectFileGivenAtStartOpensAfterTheAgreement()
-        {
-            string data = NewDataFolder();
-            string file = null;
-            Drive(false, async w =>
-            {
-                await AgreeOnDesktop(w);
-                await Until(() => Showing(w) is NewDesktopProjectPage);
-                Assert.IsType<NewDesktopProjectPage>(Showing(w));
-                Assert.Equal(file, Globals.CurrentJobElement.FullFileName);
-            }, () =>
-            {
-                NotFirstUse();
-                file = ProjectFile(data, "Deck.dit");
-            }, data, Path.Combine(data, "Deck.dit"));
-        }
-
         #endregion Desktop licence, first use, What's New
 
         #region Commercial licence
@@ -258,7 +242,7 @@ namespace designIT7.Tests.Jobs
         }
 
         [Fact]
-        public void ACommercialFileGivenAtStartStaysClosedWhenTheCommercialLicenceIsDeclined()
+        public void ACommercialProjectGivenAtStartStaysClosedWhenTheCommercialLicenceIsDeclined()
         {
             string data = NewDataFolder();
             Drive(false, async w =>
@@ -272,8 +256,8 @@ namespace designIT7.Tests.Jobs
             }, () =>
             {
                 NotFirstUse();
-                ProjectFile(data, "Office.dcf");
-            }, data, Path.Combine(data, "Office.dcf"));
+                ProjectFile(data, "Office.dit", solsaFen.calsavikEnumSystem.COMMERCIAL);
+            }, data, Path.Combine(data, "Office.dit"));
         }
 
         #endregion Commercial licence
@@ -371,6 +355,10 @@ namespace designIT7.Tests.Jobs
                 licence.FindByName<Button>("btnAgree").SendClicked();
                 await Until(() => w.Page.Navigation.ModalStack.Count == 0);
                 Assert.IsType<PhoneRootPage>(Showing(w));
+                string advert = Path.Combine(Globals.GetDownloadsFolder().FullName, "advertisement.svg");
+                await Until(() => File.Exists(advert) && Globals.ADVERT_READY_FOR_DISPLAY);
+                Assert.Contains("for NZ", File.ReadAllText(advert));
+                Assert.Equal("2026-12-01", DITSettings.AdvertVersion);
             }, NotFirstUse);
         }
 

@@ -18,6 +18,12 @@ namespace solsaFen.Calc
 
         public static bool IsNZ(calsavikEnumCountry c) => c == calsavikEnumCountry.NewZealand;
 
+        /// <summary>The product's capacity factor, else the code's.</summary>
+        public static double Phi(calsavikCS_Product p, bool nz) => p.Phi > 0 ? p.Phi : calsavikTimberCode.Phi(nz);
+
+        /// <summary>The settings' high-temperature factor k6, else 1.</summary>
+        public static double K6(calsavikCS_Settings settings) => settings != null && settings.K6HighTempFactor > 0 ? settings.K6HighTempFactor : 1.0;
+
         /// <summary>Section of n plies of a product from x0 to x1 (k1 and stability applied later).</summary>
         public static calsavikSegmentSection Section(calsavikCS_ProductAndSection ps, calsavikCS_Settings settings, double x0, double x1, int nMem, double spacing, double span)
         {
@@ -25,8 +31,8 @@ namespace solsaFen.Calc
             var s = ps.Section;
             int n = Math.Max(1, ps.NumSections);
             bool nz = IsNZ(ps.Country);
-            double phi = p.Phi > 0 ? p.Phi : calsavikTimberCode.Phi(nz);
-            double k6 = settings != null && settings.K6HighTempFactor > 0 ? settings.K6HighTempFactor : 1.0;
+            double phi = Phi(p, nz);
+            double k6 = K6(settings);
             var seg = new calsavikSegmentSection { X0 = x0, X1 = x1, Depth = s.DepthDisplay, Breadth = s.BreadthDisplay * n, E = p.E.X, Fb = p.Fb };
             if (s is calsavikCS_IbeamSection ib)
             {
@@ -61,8 +67,8 @@ namespace solsaFen.Calc
         public static void Bearing(calsavikMemberModel m, calsavikCS_ProductAndSection ps, calsavikCS_Settings settings)
         {
             int n = Math.Max(1, ps.NumSections);
-            double k6 = settings != null && settings.K6HighTempFactor > 0 ? settings.K6HighTempFactor : 1.0;
-            double phi = ps.Product.Phi > 0 ? ps.Product.Phi : calsavikTimberCode.Phi(m.NZ);
+            double k6 = K6(settings);
+            double phi = Phi(ps.Product, m.NZ);
             m.BearingStrength = n * phi * k6 * ps.Product.Fp * ps.Section.BreadthEffective;
             if (ps.Section is calsavikCS_IbeamSection ib && ib.Capacities != null && ib.Capacities.CapacitiesSet())
             {
@@ -127,7 +133,10 @@ namespace solsaFen.Calc
             foreach (var w in loads.PointLoadWallColl)
             {
                 double x = Clamp(m, (double)w.PositionFromLeft);
-                double t = beam || w.IsBearer || spacing <= 0 ? w.FLW : spacing / 1000;
+                // A joist takes a wall over its spacing; a beam over the wall's load width, or, for a
+                // wall carrying floor loads only (whose FLW is the floor it carries), over its own FLW.
+                double ownFlw = Sum(loads.FLWLoadUDLColl, x, u => u.Value);
+                double t = !(beam || w.IsBearer || spacing <= 0) ? spacing / 1000 : w.FloorMass > 0 && ownFlw > 0 ? ownFlw : w.FLW;
                 double roofDead = w.RLW * w.RoofMass * Gravity * 1e-3;
                 double floorDead = w.FloorMass > 0 ? w.FLW * w.FloorMass * Gravity * 1e-3 : 0;
                 double floorLive = w.FloorMass > 0 && !string.IsNullOrEmpty(w.PerpLiveLoad) ? w.FLW * new calsavikCS_LiveLoad(w.PerpLiveLoad).UDL : 0;
@@ -137,6 +146,8 @@ namespace solsaFen.Calc
                 Point(qr, x, w.RLW * calsavikTimberCode.RoofLive(w.RLW * t) * t * 1000);
                 Point(su, x, w.RLW * sg * t * 1000);
                 Point(wu, x, -w.RLW * pu * t * 1000);
+                Point(g, x, w.G42Adjacent * 1000);
+                Point(qr, x, w.G45Adjacent * 1000);
                 m.PointsOfInterest.Add(x);
             }
             foreach (var r in loads.PointLoadRoofConcentratedColl)
@@ -216,7 +227,7 @@ namespace solsaFen.Calc
                 bool nz = IsNZ(country);
                 double t = ply.Thickness * PlyParallelShare * oh.ReinforcementCounter;
                 double d = main.Depth;
-                double phi = prod.Phi > 0 ? prod.Phi : calsavikTimberCode.Phi(nz);
+                double phi = Phi(prod, nz);
                 var r = new calsavikSegmentSection { EI = prod.E.X * t * d * d * d / 12, MCap = phi * prod.Fb * t * d * d / 6, VCap = phi * prod.Fs * 2.0 / 3.0 * t * d, Depth = d };
                 m.Sections.Add(Combine(main, r, Math.Min(tip0, z0), Math.Max(tip1, z1)));
             }

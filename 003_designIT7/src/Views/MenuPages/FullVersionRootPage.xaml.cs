@@ -744,15 +744,7 @@ public partial class FullVersionRootPage : BaseContentPage
                 }
                 var recentfiles = Globals.GetRecentFiles(whichSystem);
 
-                // A commercial project opened at start needs the commercial licence, as from the menu.
-                bool cont = whichSystem == solsaFen.calsavikEnumSystem.HOUSES || Globals.COMMERCIAL_LICENCE_ACCEPTED;
-                if (!cont && Globals.SHOW_COMMERCIAL_LICENCE && (bool)await Application.Current.MainPage.ShowPopupAsync(new LicencePopup(true, true)))
-                {
-                    cont = true;
-                    Globals.SHOW_COMMERCIAL_LICENCE = false;
-                    Globals.COMMERCIAL_LICENCE_ACCEPTED = true;
-                }
-                bool opened = cont && await Globals.OpenProject(Globals.FileToOpen, whichSystem, recentfiles);
+                bool opened = await Globals.OpenProject(Globals.FileToOpen, whichSystem, recentfiles);
                 if (Globals.DevicePlatform == DevicePlatform.Android)
                 {
                     await Navigation.PopModalAsync();

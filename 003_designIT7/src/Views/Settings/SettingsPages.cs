@@ -404,7 +404,7 @@ public class ChangeTempSettingsPage : BaseContentPage
         {
             BaseContentPage thispage = new BaseContentPage(designIT7.CustomControls.designITNavigationPage.eBackButtonStyle.Back);
 
-            WebView webView = new() { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand, Source = new UrlWebViewSource() { Url = solsaFen.CALSAVIKExternal.GetStringForContext(DITSettings.SupplierPreferenceEnum, "PRIVACYURL") } };
+            WebView webView = new() { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand, Source = new UrlWebViewSource() { Url = Globals.ServerUrl(solsaFen.CALSAVIKExternal.GetStringForContext(DITSettings.SupplierPreferenceEnum, "PRIVACYURL")) } };
             thispage.Content = webView;
             App.Current.MainPage.Navigation.PushAsync(thispage);
         }
