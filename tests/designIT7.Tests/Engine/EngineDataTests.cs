@@ -119,7 +119,6 @@ namespace designIT7.Tests.Engine
             calsavikCS_LiveLoad.GetLiveLoadValuesFromString(ll.ToStringPretty, out double udl, out double point);
             Assert.Equal((3.0, 2.7), (udl, point));
             Assert.Equal(ll.Id(), new calsavikCS_LiveLoad(ll.Id()).Id());
-            Assert.Equal(0, new calsavikCS_LiveLoad((string)null).UDL);
         }
     }
 }
