@@ -68,8 +68,16 @@ namespace designIT7.Models
 
     public class DITMenuItem
     {
+        private string mTopMenu;
+
         public string Screen { get; set; }
-        public string TopMenu { get; set; }
+
+        /// <summary>The top menu the item was given, else the one its screen's data names.</summary>
+        public string TopMenu
+        {
+            get { return mTopMenu ?? Globals.AllHousesScreens.ScreenData.ScreensData.FirstOrDefault(s => s.ScreenId == Screen)?.TopMenu ?? ""; }
+            set { mTopMenu = value; }
+        }
         public string Text { get; set; }
     }
 

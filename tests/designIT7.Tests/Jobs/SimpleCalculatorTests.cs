@@ -483,7 +483,7 @@ namespace designIT7.Tests.Jobs
         }
 
         [Fact]
-        public void PhoneJoistAndHoleMemberGoesIntoANewProject()
+        public void PhoneJoistAndHoleMemberStartsAProjectThatABearerJoins()
         {
             UserDrives.Run(true, () =>
             {
@@ -494,6 +494,22 @@ namespace designIT7.Tests.Jobs
                 var member = Assert.Single(Globals.CurrentJobElement.CurrentJob.Members);
                 Assert.Equal("HJ200 45 hyJOIST", member.ProductAndSection().ToStringPretty());
                 Assert.IsType<PhoneRootPage>(UserDrives.Showing);
+
+                // A second member from a sub-menu screen, opened with the project open.
+                Page bearer = UserDrives.OpenPhoneScreen("BearerClicked", "BEARERNOLOAD");
+                UserDrives.Type(bearer, "SPAN_M", "2.4");
+                UserDrives.Type(bearer, "FLW", "3");
+                UserDrives.Press(UserDrives.CalculateButton(bearer));
+                Page results2 = UserDrives.Shown();
+                UserDrives.All<Syncfusion.Maui.ListView.SfListView>(results2).Single().Tap(((ResultsSummaryViewModel)UserDrives.All<Picker>(results2).First().BindingContext).ResultsItems[0]);
+                PlatformStandIn.Answer("Back");
+                UserDrives.Press(results2, "Add to project");
+                UserDrives.Showing.ToolbarItems.First(t => ((FileImageSource)t.IconImageSource).File == "projects.png").Command.Execute(null);
+                UserDrives.All<Syncfusion.Maui.Buttons.SfSegmentedControl>(UserDrives.Shown()).First().SelectedIndex = 2;
+                ListView rows = UserDrives.All<Views.ProjectPages.ProjectMembersView>(UserDrives.Shown()).Single().FindByName<ListView>("ItemsListView");
+
+                Assert.Equal(new[] { member.MemberCode, "B" }, rows.ItemsSource.Cast<object>().Select(m => ((solsaFen.Members.calsavikCS_MemberBase)m).MemberCode));
+                Assert.All(PlatformStandIn.Asked, q => Assert.Contains("has been added to", q));
                 return Task.CompletedTask;
             });
         }
