@@ -27,12 +27,13 @@ namespace designIT7.Host
                     file = Path.GetFullPath(args[i]);
                 }
             }
-            PlatformStandIn.Run(() =>
+            PlatformStandIn.Run(async () =>
             {
                 Window window = AppHost.Start(data, phone, file);
+                // The UI loop runs on a moment, for what the start sends off (the desktop's certification check).
+                await Task.Delay(TimeSpan.FromSeconds(2));
                 Page page = AppHost.ShowingPage(window);
                 Console.WriteLine("Showing: " + page?.GetType().FullName);
-                return Task.CompletedTask;
             });
             return 0;
         }

@@ -71,6 +71,12 @@ namespace Stubs
             Attach(window, context);
             ((IWindow)window).Created();
             ((IWindow)window).Activated();
+            // The window shows at the display's size: the page it opens with is laid out.
+            IView shown = window.Page is NavigationPage navigation ? navigation.CurrentPage : window.Page;
+            DisplayInfo display = DeviceDisplay.Current.MainDisplayInfo;
+            Size size = new Size(display.Width / display.Density, display.Height / display.Density);
+            shown?.Measure(size.Width, size.Height);
+            shown?.Arrange(new Rect(Point.Zero, size));
             return window;
         }
 

@@ -224,7 +224,7 @@ namespace designIT7.Tests.Jobs
                 Assert.IsType<NewDesktopProjectPage>(project);
                 Assert.Equal(solsaFen.calsavikEnumSystem.COMMERCIAL, Job.WhichSystem);
                 Assert.Single(project.GetVisualTreeDescendants().OfType<FastMenuView_Commercial>());
-                Menu(project, "Save As...");
+                Menu(project, "Save");
                 WaitFor(() => !Globals.CurrentJobElement.Dirty());
                 Assert.EndsWith(Constants.FILENAME_SUFFIX_COMMERCIAL, Globals.CurrentJobElement.FullFileName);
                 Assert.Equal(Globals.CurrentJobElement.FullFileName, Globals.GetRecentFiles(solsaFen.calsavikEnumSystem.COMMERCIAL).Single());

@@ -236,7 +236,7 @@ namespace designIT7.Tests.Jobs
                 Press(Showing(w), "Reset");
                 await Until(() => Showing(w) != root && Showing(w) is FullVersionRootPage);
 
-                Assert.Contains("Are you sure? This will re-start the app.", PlatformStandIn.Asked.Single());
+                Assert.Contains("Are you sure? This will re-start the app.", Assert.Single(PlatformStandIn.Asked.Skip(1)));
                 Assert.True(Showing(w).FindByName<View>("absLicence").IsVisible);
                 Assert.Equal("", DITSettings.SpecifierName);
                 Assert.Equal(DateTime.MinValue, DITSettings.LastAgreeDate);
@@ -280,9 +280,9 @@ namespace designIT7.Tests.Jobs
                 await Until(() => Showing(w) is Views.Literature.NewLiteraturePage);
                 PlatformStandIn.Answer("Yes");
                 Press(Showing(w).FindByName<Views.Literature.DownloadsView>("mDownloads"), "Download all");
-                await Served(() => PlatformStandIn.Asked.Count == 2);
+                await Served(() => PlatformStandIn.Asked.Count == 3);
 
-                Assert.Contains("The designIT server cannot be reached", PlatformStandIn.Asked[1]);
+                Assert.Contains("The designIT server cannot be reached", PlatformStandIn.Asked[2]);
                 Assert.Empty(Directory.GetFiles(Globals.GetDownloadsFolder().FullName));
             });
         }
@@ -350,9 +350,9 @@ namespace designIT7.Tests.Jobs
                 await Until(() => Showing(w) is NewInformationView);
                 DITSettings.ServerAddress += "missing/";
                 Press(Showing(w), "Storage And Handling View");
-                await Served(() => PlatformStandIn.Asked.Count > 0);
+                await Served(() => PlatformStandIn.Asked.Count > 1);
 
-                Assert.StartsWith("Alert 'Error in PdfViewerViewModel': Response status code does not indicate success: 404", PlatformStandIn.Asked.Single());
+                Assert.StartsWith("Alert 'Error in PdfViewerViewModel': Response status code does not indicate success: 404", PlatformStandIn.Asked[1]);
                 Assert.Equal(0, Find<SfPdfViewer>(Showing(w)).PageCount);
             });
         }
@@ -364,8 +364,6 @@ namespace designIT7.Tests.Jobs
             {
                 string home = DITSettings.ServerAddress;
                 Entry address = root.FindByName<Entry>("txtAddressBar");
-                root.Layout(new Rect(0, 0, 1920, 1080));
-                root.Layout(new Rect(0, 0, 1600, 900));
                 await Served(() => address.Text == home);
                 PlatformStandIn.Browsed.Clear();
                 address.Text = home + "register.html";

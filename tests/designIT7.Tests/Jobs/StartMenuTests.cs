@@ -48,9 +48,22 @@ namespace designIT7.Tests.Jobs
             Globals.CurrentJobElement = new JobElement();
             Globals.SHOW_COMMERCIAL_LICENCE = true;
             Globals.COMMERCIAL_LICENCE_ACCEPTED = false;
+            Globals.CHECK_FOR_EXPIRY = true;
+            Globals.DESIGNIT_EXPIRED = false;
+            Globals.HOME_WEB_PAGE = null;
             before?.Invoke();
-            return AppHost.Start(data, phone, fileToOpen);
+            Window window = AppHost.Start(data, phone, fileToOpen);
+            // The desktop's tests begin behind its certification check, once it has told its outcome.
+            for (int i = 0; i < 400 && !phone && !PlatformStandIn.Asked.Any(a => a.Contains(RestrictedMode)); i++)
+            {
+                Thread.Sleep(5);
+                PlatformStandIn.DoEvents();
+            }
+            return window;
         }
+
+        /// <summary>What the check says with no certification date verified (the local server has none).</summary>
+        internal const string RestrictedMode = "will run in restricted mode until certification can be verified";
 
         /// <summary>
         /// A country stored, so the desktop start is not the first use.
@@ -136,6 +149,23 @@ namespace designIT7.Tests.Jobs
         #endregion Helpers
 
         #region Desktop licence, first use, What's New
+
+        [Fact]
+        public void DesktopStartWithNoCertificationVerifiedRunsInRestrictedMode()
+        {
+            Drive(false, async w =>
+            {
+                FullVersionRootPage root = Assert.IsType<FullVersionRootPage>(Showing(w));
+                Assert.Contains(RestrictedMode, Assert.Single(PlatformStandIn.Asked));
+                Assert.True(root.FindByName<View>("lblSubjectTo").IsVisible);
+                Assert.Equal(DITSettings.ServerAddress, ((UrlWebViewSource)root.FindByName<WebView>("wvMain").Source).Url);
+
+                await AgreeOnDesktop(w);
+                Click(MenuItem(root, "New Houses Project"));
+                await Until(() => Showing(w) is NewDesktopProjectPage);
+                Assert.False(MenuItem(Showing(w), "Save As...").IsEnabled);
+            }, NotFirstUse);
+        }
 
         [Fact]
         public void DesktopAgreementShowsTheLicenceStoresTheAgreementAndRunsTheFirstUse()
@@ -399,7 +429,7 @@ namespace designIT7.Tests.Jobs
                 Tap(root.FindByName<Label>("lblNewDITHouses"));
                 await Until(() => Showing(w) is NewDesktopProjectPage);
                 Assert.Equal(solsaFen.calsavikEnumSystem.HOUSES, Globals.CurrentJobElement.CurrentJob.WhichSystem);
-                Assert.Empty(PlatformStandIn.Asked);
+                Assert.Single(PlatformStandIn.Asked); // the certification check's, at the start
             }, NotFirstUse);
         }
 
@@ -509,7 +539,7 @@ namespace designIT7.Tests.Jobs
                 List<galriTia.calsavikSCR_MenuItem> found = ((IEnumerable<galriTia.calsavikSCR_MenuItem>)results.ItemsSource).ToList();
                 Assert.Equal(items.Where(i => i.SearchText.ToLower().Contains("bearer")), found);
                 Assert.Contains(await Opened(() => results.SelectedItem = found[0]), opened);
-                Assert.Empty(PlatformStandIn.Asked);
+                Assert.Single(PlatformStandIn.Asked); // the certification check's, at the start
             }, NotFirstUse);
         }
 

@@ -61,7 +61,7 @@ public partial class FullVersionRootPage : BaseContentPage
         {
             Globals.CHECK_FOR_EXPIRY = false;
 
-#if WINDOWS
+#if WINDOWS || WINDOWS_HEAD_STANDIN
 
 
             CheckCurrencyWithHttp();
@@ -87,7 +87,7 @@ public partial class FullVersionRootPage : BaseContentPage
     private async void CheckCurrencyWithHttp()
     {
 
-        Uri webURI = new Uri($"https://downloads.example/designIT/designIT7/dit7info.txt?time={DateTime.Now}");
+        Uri webURI = new Uri(Globals.ServerUrl($"~/designIT/designIT7/dit7info.txt?time={DateTime.Now}"));
 
         try
         {
@@ -154,7 +154,7 @@ public partial class FullVersionRootPage : BaseContentPage
             int day;
             int mon;
             int year;
-#if WINDOWS
+#if WINDOWS || WINDOWS_HEAD_STANDIN
             if (items.Length > 9 && DITSettings.SpecifierName == "Alex Morgan Smith")
             {
                 //special version that can expire within a set time without
@@ -257,8 +257,8 @@ public partial class FullVersionRootPage : BaseContentPage
     /// </summary>
     private async void ErrorWithWebAccess()
     {
-        wvMain.Source = "https://home.example/";
-        mWebHome = "https://home.example/";
+        wvMain.Source = DITSettings.ServerAddress;
+        mWebHome = DITSettings.ServerAddress;
         Globals.HOME_WEB_PAGE = mWebHome;
 
         Globals.CERTIFICATION_DATE = DITSettings.LastCertificationDate;
@@ -267,6 +267,7 @@ public partial class FullVersionRootPage : BaseContentPage
         {
             Globals.DESIGNIT_EXPIRED = true;
             Globals.DESIGNIT_EXPIRY_REASON = eExpiryReason.CertificationDate;
+            lblSubjectTo.IsVisible = true;
             if (Globals.DeviceDisplayDetail == eDeviceDetail.Mac)
             {
                 await Globals.MessageBox("designIT has expired. Please download and install the latest version in order to continue", "designIT will now close!");
