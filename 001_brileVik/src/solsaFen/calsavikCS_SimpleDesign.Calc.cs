@@ -82,7 +82,7 @@ namespace solsaFen.Engineering_Simple
                 m.DesignInputs.Add(new calsavikCS_DesignInput(kv.Key, kv.Value));
             var ps = Results.ProductAndSection;
             if (Results.MemberLength > 0 && ps != null)
-                m.Quantities.Add(new calsavikCS_MemberQuantity { NumberOff = Math.Max(1, ps.NumSections), Length = Math.Ceiling(Results.MemberLength) / 1000, Treatment = ps.Product.Durabilities.FirstOrDefault() ?? "" });
+                m.Quantities.Add(new calsavikCS_MemberQuantity { NumberOff = 1, Length = Math.Ceiling(Results.MemberLength) / 1000, Treatment = ps.Product.Durabilities.FirstOrDefault() ?? "" });
             return m;
         }
 

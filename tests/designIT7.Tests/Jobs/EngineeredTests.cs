@@ -53,7 +53,8 @@ namespace designIT7.Tests.Jobs
             CollectionView found = All<CollectionView>(Showing).First(c => c.ItemsSource is IEnumerable<calsavikSCR_MenuItem> e && e.Any());
             found.SelectedItem = ((IEnumerable<calsavikSCR_MenuItem>)found.ItemsSource).First(m => m.ScreenID == screenId);
             await Settle();
-            return Showing;
+            UserDrives.App = sWindow;
+            return UserDrives.Shown();
         }
 
         // A new houses project's joist calculator: one span on 90 mm supports, the hyJOIST section chosen, calculated.
@@ -283,6 +284,7 @@ namespace designIT7.Tests.Jobs
                 await Press(pg, "Add");
                 Assert.Equal(60, vm.AllLoads.PointLoadWallColl.Single().TheWall.WallMass);
                 Assert.True(Strength(await Calculate(pg)) < live);
+                Assert.DoesNotContain(PlatformStandIn.Asked, a => a.StartsWith("Alert 'Error"));
             });
         }
 
@@ -339,6 +341,7 @@ namespace designIT7.Tests.Jobs
                 await Press(pg, "Add");
                 Assert.Single(vm.AllLoads.PointLoadWallColl);
                 Assert.True(Strength(await Calculate(pg)) < floor);
+                Assert.DoesNotContain(PlatformStandIn.Asked, a => a.StartsWith("Alert 'Error"));
             });
         }
 

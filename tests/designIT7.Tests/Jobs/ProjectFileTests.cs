@@ -228,6 +228,10 @@ namespace designIT7.Tests.Jobs
                 WaitFor(() => !Globals.CurrentJobElement.Dirty());
                 Assert.EndsWith(Constants.FILENAME_SUFFIX_COMMERCIAL, Globals.CurrentJobElement.FullFileName);
                 Assert.Equal(Globals.CurrentJobElement.FullFileName, Globals.GetRecentFiles(solsaFen.calsavikEnumSystem.COMMERCIAL).Single());
+
+                Menu(project, "Web Hole Calculator");
+                Assert.Equal("FLOORJOIST_SIMPLEHOLES", Assert.IsType<SimpleContentPage>(Showing).ViewModel.ScreenObj.ID);
+                Assert.DoesNotContain(PlatformStandIn.Asked, a => a.StartsWith("Alert 'Error"));
             });
         }
 

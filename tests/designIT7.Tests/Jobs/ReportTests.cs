@@ -67,9 +67,9 @@ namespace designIT7.Tests.Jobs
 
         /// <summary>
         /// New houses project named in its Options page, with a floor joist of the span given
-        /// added from the project's menu.
+        /// added from the project's menu (or a member of another screen, its first result of the plies given).
         /// </summary>
-        async Task NewProjectWithFloorJoist(string name, string span, bool printEnvironment = false)
+        async Task NewProjectWithFloorJoist(string name, string span, bool printEnvironment = false, string screen = "FLOORJOISTNOLOAD", int plies = 1)
         {
             Tap(Showing.FindByName<View>("lblNewDITHouses"));
             PlatformStandIn.DoEvents();
@@ -83,16 +83,20 @@ namespace designIT7.Tests.Jobs
             await Showing.Navigation.PopAsync();
             foreach (ListView menu in Find<ScreenMenuView>(Showing).GetVisualTreeDescendants().OfType<ListView>().ToList())
             {
-                menu.SelectedItem = menu.ItemsSource.Cast<galriTia.calsavikSCR_MenuItem>().FirstOrDefault(i => i.ScreenID == "FLOORJOISTNOLOAD") ?? menu.SelectedItem;
+                menu.SelectedItem = menu.ItemsSource.Cast<galriTia.calsavikSCR_MenuItem>().FirstOrDefault(i => i.ScreenID == screen) ?? menu.SelectedItem;
             }
             PlatformStandIn.DoEvents();
             Entry spanEntry = ((IVisualTreeElement)Showing).GetVisualTreeDescendants().OfType<Entry>().ElementAt(1);
             spanEntry.Text = span;
             spanEntry.Unfocus();
+            if (screen == "BEARERNOLOAD")
+            {
+                UserDrives.Type(Showing, "FLW", "1.8");
+            }
             Button(Showing, "Calculate").SendClicked();
             PlatformStandIn.DoEvents();
             CollectionView results = Find<CollectionView>(Showing);
-            results.SelectedItem = results.ItemsSource.Cast<object>().First();
+            results.SelectedItem = results.ItemsSource.Cast<solsaFen.Engineering_Simple.calsavikCS_SimpleCalcResults>().First(r => r.ProductAndSection.NumSections == plies);
             PlatformStandIn.Answer("Back");
             Button(Showing, "Add to project").SendClicked();
             PlatformStandIn.DoEvents();
@@ -173,16 +177,17 @@ namespace designIT7.Tests.Jobs
         {
             Run(async () =>
             {
-                await NewProjectWithFloorJoist("Totara Road", "3.0", true);
+                await NewProjectWithFloorJoist("Totara Road", "2.4", true, "BEARERNOLOAD", 2);
                 Menu("Design Certificate");
                 await OpenCertificate().CloseAsync();
                 PlatformStandIn.DoEvents();
                 string text = PdfText(OpenCertificate().PDFPath);
                 Assert.Contains("Environmental Impact Statement", text);
                 Assert.Contains("Totara Road", text);
-                solsaFen.Members.calsavikCS_MemberBase joist = Globals.CurrentJobElement.CurrentJob.Members.Single();
-                Assert.Contains(joist.ProductAndSection().Section.Id + " " + joist.ProductAndSection().Product.ProductDescription, text);
-                Assert.Contains("Untreated " + joist.Quantities.Single().LinealMeters.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture), text);
+                solsaFen.Members.calsavikCS_MemberBase bearer = Globals.CurrentJobElement.CurrentJob.Members.Single();
+                Assert.Contains(bearer.ProductAndSection().Section.Id + " " + bearer.ProductAndSection().Product.ProductDescription, text);
+                // Two plies of the bearer's length.
+                Assert.Contains("Untreated " + (2 * bearer.Quantities.Single().Length).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture), text);
             });
         }
 

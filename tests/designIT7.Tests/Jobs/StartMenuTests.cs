@@ -539,6 +539,10 @@ namespace designIT7.Tests.Jobs
                 List<galriTia.calsavikSCR_MenuItem> found = ((IEnumerable<galriTia.calsavikSCR_MenuItem>)results.ItemsSource).ToList();
                 Assert.Equal(items.Where(i => i.SearchText.ToLower().Contains("bearer")), found);
                 Assert.Contains(await Opened(() => results.SelectedItem = found[0]), opened);
+                Label noResults = Find<Label>(project, l => l.Text == "No calculators found");
+                Assert.False(noResults.IsVisible);
+                search.Text = "zzz";
+                Assert.True(noResults.IsVisible);
                 Assert.Single(PlatformStandIn.Asked); // the certification check's, at the start
             }, NotFirstUse);
         }

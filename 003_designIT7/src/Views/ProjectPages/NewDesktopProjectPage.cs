@@ -90,6 +90,10 @@ public class NewDesktopProjectPage : BaseProjectPage
 		Grid.SetRowSpan(mMemberList, 3);
 		grd.Add(search, 1, 0);
 		grd.Add(results, 1, 1);
+		Label noResults = new Label { Text = "No calculators found", BindingContext = mSearchModel };
+		Globals.SetStyle(noResults, "Label");
+		noResults.SetBinding(IsVisibleProperty, nameof(DesktopProjectViewModel.NoResults));
+		grd.Add(noResults, 1, 1);
 		grd.Add(mMenuHost, 1, 2);
 		ShowMenu(mMemberList.ViewModel.UseFastMenu);
 		Content = grd;

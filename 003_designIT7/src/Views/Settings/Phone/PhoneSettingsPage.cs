@@ -67,6 +67,7 @@ namespace designIT7.Views.Settings.Phone
 			mStackSpecifier = new StackLayout() { Children = { mSpecifierView } };
 			mProjectDefaultsView = new ProjectDefaultsView();
 			mProjectDefaultsView.ProjectDefaultsViewInit(SettingsProject, this, true);
+			mProjectDefaultsView.viewmodel.CountryChanged += ProjectDefaultsChanged;
 			ProjectsSL = new StackLayout() { IsVisible = false, Children = { mProjectDefaultsView } };
 			if (!isFTUE)
 			{
