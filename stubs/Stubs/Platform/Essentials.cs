@@ -1,4 +1,4 @@
-// Stands in for the platform implementations of MAUI Essentials: file preferences, device, display, folders, app info, e-mail, launcher/browser, file picker.
+// Stands in for the platform implementations of MAUI Essentials: file preferences, device, display, folders, app info, e-mail, file picker.
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;
@@ -213,41 +213,6 @@ namespace Stubs
                 File.Copy(attachment.FullPath, Path.Combine(folder, Path.GetFileName(attachment.FullPath)), true);
             }
             return Task.CompletedTask;
-        }
-    }
-
-    // The launcher and the browser: each URL or file they are handed is written to Launched.txt.
-    sealed class StandInLauncher : ILauncher, IBrowser
-    {
-        public Task<bool> CanOpenAsync(Uri uri)
-        {
-            return Task.FromResult(true);
-        }
-
-        public Task<bool> OpenAsync(Uri uri)
-        {
-            return Write(uri.ToString());
-        }
-
-        public Task<bool> OpenAsync(OpenFileRequest request)
-        {
-            return Write(request.File.FullPath);
-        }
-
-        public Task<bool> TryOpenAsync(Uri uri)
-        {
-            return Write(uri.ToString());
-        }
-
-        public Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options)
-        {
-            return Write(uri.ToString());
-        }
-
-        static Task<bool> Write(string what)
-        {
-            File.AppendAllLines(Path.Combine(PlatformStandIn.DataFolder, "Launched.txt"), new[] { what });
-            return Task.FromResult(true);
         }
     }
 

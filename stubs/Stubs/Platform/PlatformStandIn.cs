@@ -1,4 +1,4 @@
-// Stands in for the platform's part of the host (Windows head or phone): Essentials, UI loop, window handlers, web views, animations, dialogs, e-mail, launcher, printing.
+// Stands in for the platform's part of the host (Windows head or phone): Essentials, UI loop, window handlers, web views, animations, dialogs, e-mail, printing.
 using System.Reflection;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Animations;
@@ -39,8 +39,6 @@ namespace Stubs
             SetEssential(typeof(FileSystem), "SetCurrent", new StandInFileSystem());
             SetEssential(typeof(AppInfo), "SetCurrent", new StandInAppInfo());
             SetEssential(typeof(Email), "SetDefault", new StandInEmail());
-            SetEssential(typeof(Launcher), "SetDefault", new StandInLauncher());
-            SetEssential(typeof(Browser), "SetDefault", new StandInLauncher());
             SetEssential(typeof(FilePicker), "SetDefault", new StandInFilePicker());
             DispatcherProvider.SetCurrent(sDispatcher);
             DependencyService.RegisterSingleton<IFontNamedSizeService>(new StandInNamedSizes());
@@ -165,7 +163,7 @@ namespace Stubs
             return path;
         }
 
-        // A dialog's answer: the next scripted one, else what the user pressing the first/cancel button gives.
+        // A dialog's answer: the next scripted one, else the cancel button's (null where there is none).
         internal static string Ask(string question, string unanswered, bool scripted = true)
         {
             string answer = scripted && sAnswers.Count > 0 ? sAnswers.Dequeue() : unanswered;
@@ -283,8 +281,7 @@ namespace Stubs
             }
             else if (args?.Length == 2 && args[1] is ActionSheetArguments sheet)
             {
-                string first = sheet.Buttons?.FirstOrDefault(b => b != null) ?? sheet.Cancel ?? sheet.Destruction;
-                sheet.SetResult(PlatformStandIn.Ask("Action sheet '" + sheet.Title + "': [" + string.Join("/", (sheet.Buttons ?? Enumerable.Empty<string>()).Append(sheet.Destruction).Append(sheet.Cancel).Where(b => b != null)) + "]", first));
+                sheet.SetResult(PlatformStandIn.Ask("Action sheet '" + sheet.Title + "': [" + string.Join("/", (sheet.Buttons ?? Enumerable.Empty<string>()).Append(sheet.Destruction).Append(sheet.Cancel).Where(b => b != null)) + "]", sheet.Cancel));
             }
             else if (args?.Length == 2 && args[1] is PromptArguments prompt)
             {

@@ -19,7 +19,6 @@ namespace Stubs
             [nameof(IWebView.GoBack)] = (handler, view, arg) => handler.Move(-1, WebNavigationEvent.Back),
             [nameof(IWebView.GoForward)] = (handler, view, arg) => handler.Move(1, WebNavigationEvent.Forward),
             [nameof(IWebView.Reload)] = (handler, view, arg) => handler.Move(0, WebNavigationEvent.Refresh),
-            [nameof(IWebView.EvaluateJavaScriptAsync)] = (handler, view, arg) => (arg as EvaluateJavaScriptAsyncRequest)?.SetResult(null),
         };
 
         readonly List<string> mHistory = new List<string>();

@@ -1,4 +1,4 @@
-// Stands in for SkiaSharp.Views.Maui(.Controls): SKCanvasView draws on a real SkiaSharp surface of its size; UseSkiaSharp.
+// Stands in for SkiaSharp.Views.Maui(.Controls): SKCanvasView draws on a real SkiaSharp surface of its size.
 namespace SkiaSharp.Views.Maui
 {
     public class SKPaintSurfaceEventArgs : EventArgs
@@ -12,17 +12,6 @@ namespace SkiaSharp.Views.Maui
         public SKSurface Surface { get; }
 
         public SKImageInfo Info { get; }
-    }
-}
-
-namespace SkiaSharp.Views.Maui.Controls.Hosting
-{
-    public static class AppHostBuilderExtensions
-    {
-        public static MauiAppBuilder UseSkiaSharp(this MauiAppBuilder builder)
-        {
-            return builder;
-        }
     }
 }
 

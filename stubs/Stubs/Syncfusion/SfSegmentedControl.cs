@@ -1,4 +1,4 @@
-// Stands in for Syncfusion.Maui.Buttons' SfSegmentedControl (MAUI buttons in a row), the licence provider (accepts the key, nothing more), ConfigureSyncfusionCore and unused namespaces.
+// Stands in for Syncfusion.Maui.Buttons' SfSegmentedControl (MAUI buttons in a row), the licence provider (accepts the key, nothing more) and unused namespaces.
 using System.Collections;
 
 namespace Syncfusion.Maui.Buttons
@@ -8,11 +8,6 @@ namespace Syncfusion.Maui.Buttons
         public string Text { get; set; }
 
         public double Width { get; set; }
-    }
-
-    public class SelectionIndicatorSettings
-    {
-        public Color Background { get; set; } = Colors.SteelBlue;
     }
 
     public class SelectionChangedEventArgs : EventArgs
@@ -36,10 +31,6 @@ namespace Syncfusion.Maui.Buttons
 
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
-        public double SegmentWidth { get; set; }
-
-        public SelectionIndicatorSettings SelectionIndicatorSettings { get; set; } = new SelectionIndicatorSettings();
-
         public IEnumerable ItemsSource
         {
             get => mItemsSource;
@@ -52,10 +43,9 @@ namespace Syncfusion.Maui.Buttons
                 {
                     SfSegmentItem item = o as SfSegmentItem ?? new SfSegmentItem { Text = o?.ToString() };
                     Button b = new Button { Text = item.Text };
-                    double width = item.Width > 0 ? item.Width : SegmentWidth;
-                    if (width > 0)
+                    if (item.Width > 0)
                     {
-                        b.WidthRequest = width;
+                        b.WidthRequest = item.Width;
                     }
                     int index = mItems.Count;
                     b.Clicked += (s, e) => SelectedIndex = index;
@@ -88,7 +78,7 @@ namespace Syncfusion.Maui.Buttons
             {
                 Button b = (Button)mRow.Children[i];
                 bool selected = i == mSelectedIndex;
-                b.BackgroundColor = selected ? SelectionIndicatorSettings?.Background ?? Colors.SteelBlue : Colors.White;
+                b.BackgroundColor = selected ? Colors.SteelBlue : Colors.White;
                 b.TextColor = selected ? Colors.White : Colors.Black;
             }
         }
@@ -105,18 +95,8 @@ namespace Syncfusion.Licensing
     }
 }
 
-namespace Syncfusion.Maui.Core.Hosting
-{
-    public static class AppHostBuilderExtensions
-    {
-        public static MauiAppBuilder ConfigureSyncfusionCore(this MauiAppBuilder builder)
-        {
-            return builder;
-        }
-    }
-}
-
 namespace Syncfusion.Compression { internal static class Placeholder { } }
+namespace Syncfusion.Maui.Core { internal static class Placeholder { } }
 namespace Syncfusion.Maui.Data { internal static class Placeholder { } }
 namespace Syncfusion.Pdf.Interactive { internal static class Placeholder { } }
 namespace Syncfusion.Pdf.Parsing { internal static class Placeholder { } }
