@@ -102,8 +102,8 @@ public partial class App : Application
 
                     var popupResult = await Application.Current.MainPage.ShowPopupAsync(new Views.MenuPages.LicencePopup(canRun, true));
 
-                    // The cast assumes the popup returns a bool. A null result throws, and the
-                    // catch below logs it without exiting.
+                    // The popup cannot be dismissed by a tap outside, so it closes with the bool of
+                    // the button pressed.
                     if (!(bool)popupResult)
                     { 
                         Environment.Exit(0);

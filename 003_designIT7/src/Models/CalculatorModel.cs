@@ -2196,7 +2196,7 @@ namespace designIT7.Models
         public decimal Do_Unsheathed_floor_joist(solsaFen.Members.calsavikCS_MemberCalculator member, decimal ActualMoment, decimal KOne, decimal Lay)
         {
             double kTorsion = 0;
-            // These compare KOne with 0.57, 0.94, 0.8 and 1 (scaled decimals) to choose kTorsion.
+            // These compare KOne with 0.57 or 0.6, 0.94, 0.8 and 1 (scaled decimals) to choose kTorsion.
             // Any other value leaves kTorsion at 0.
             if (KOne == new decimal(57, 0, 0, false, 2) || KOne == new decimal(6, 0, 0, false, 1))
             {
