@@ -32,7 +32,9 @@ namespace solsaFen
             lock (mInstallNotes)
             {
                 if (!mInstallNotes.ContainsKey(Country))
+                {
                     mInstallNotes[Country] = new calsavikColl_InstallNotes(false, Country);
+                }
             }
         }
 
@@ -48,7 +50,10 @@ namespace solsaFen
         public static void AddToLog(string Procedure, string Step, string Detail)
         {
             StreamWriter w = designITLists.LOGWRITER;
-            if (w == null) return;
+            if (w == null)
+            {
+                return;
+            }
             try
             {
                 lock (w)
@@ -71,7 +76,9 @@ namespace solsaFen
             Assembly asm = (Owner as Type ?? Owner.GetType()).GetTypeInfo().Assembly;
             string name = asm.GetManifestResourceNames().FirstOrDefault(n => n.Equals(FileName, StringComparison.OrdinalIgnoreCase) || n.EndsWith("." + FileName, StringComparison.OrdinalIgnoreCase));
             if (name == null)
+            {
                 throw new calsavikCS_Exception("Resource " + FileName + " not found", "GetResourceStream");
+            }
             return asm.GetManifestResourceStream(name);
         }
 
@@ -80,7 +87,9 @@ namespace solsaFen
         {
             DirectoryInfo dir = designITLists.CLIENTRESOURCEFOLDER;
             if (dir == null)
+            {
                 throw new calsavikCS_Exception("No client resource folder", "GetClientResourceStream");
+            }
             return File.OpenRead(Path.Combine(dir.FullName, FileName));
         }
 
@@ -125,9 +134,15 @@ namespace solsaFen
         {
             foreach (ResourceManager rm in Tables)
             {
-                if (rm == null) continue;
+                if (rm == null)
+                {
+                    continue;
+                }
                 string s = rm.GetString(Key);
-                if (s != null) return s;
+                if (s != null)
+                {
+                    return s;
+                }
             }
             return null;
         }

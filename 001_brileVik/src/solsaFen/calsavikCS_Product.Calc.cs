@@ -14,10 +14,15 @@ namespace solsaFen
         {
             TotalGWP = 0;
             FossilGWP = 0;
-            if (Product == null || Product.CarbonFactors == null || Product.CarbonFactors.Count == 0) return;
+            if (Product == null || Product.CarbonFactors == null || Product.CarbonFactors.Count == 0)
+            {
+                return;
+            }
             double[] f;
             if (!Product.CarbonFactors.TryGetValue(Treatment ?? "", out f) && !Product.CarbonFactors.TryGetValue("Untreated", out f))
+            {
                 f = Product.CarbonFactors.Values.First();
+            }
             FossilGWP = f[0];
             TotalGWP = f[0] + (f.Length > 1 ? f[1] : 0);
         }

@@ -20,7 +20,10 @@ namespace solsaFen
         {
             var list = new List<calsavikCS_DCElement>();
             bool nz = Country() == calsavikEnumCountry.NewZealand;
-            if (WithStyle) list.Add(new calsavikCS_DCElementHeader2("Serviceability"));
+            if (WithStyle)
+            {
+                list.Add(new calsavikCS_DCElementHeader2("Serviceability"));
+            }
             var t = new calsavikCS_DCElementTable(5, 100, new[] { "w25", "w25", "w25", "w25", "w25" },
                 new[] { calsavikEnumAlignment.left, calsavikEnumAlignment.left, calsavikEnumAlignment.right, calsavikEnumAlignment.right, calsavikEnumAlignment.right }, CALSAVIKEnumDCBorders.Visible);
             t.Rows.Add(new calsavikCS_DCElementTableRow(true, "Location", "Case", "Deflection (mm)", "Limit (mm)", "Ratio"));
@@ -35,7 +38,10 @@ namespace solsaFen
                 foreach (string key in new[] { "SERVICEABILITY1", "SERVICEABILITY3" })
                 {
                     string text = calsavikCS_GlobalProcedures.GetDCertString(key + (nz ? "NZ" : ""));
-                    if (!string.IsNullOrEmpty(text)) list.Add(new calsavikCS_DCElementParagraph(text));
+                    if (!string.IsNullOrEmpty(text))
+                    {
+                        list.Add(new calsavikCS_DCElementParagraph(text));
+                    }
                 }
             }
             return list;
@@ -46,7 +52,10 @@ namespace solsaFen
         {
             var list = new List<calsavikCS_DCElement>();
             bool nz = Country() == calsavikEnumCountry.NewZealand;
-            if (WithStyle) list.Add(new calsavikCS_DCElementHeader2("Reactions"));
+            if (WithStyle)
+            {
+                list.Add(new calsavikCS_DCElementHeader2("Reactions"));
+            }
             var actions = ActionReactions.Select(r => r.Action).Distinct().ToList();
             int cols = actions.Count + 2;
             var t = new calsavikCS_DCElementTable(cols, 100, Enumerable.Repeat("w25", cols).ToArray(),
@@ -57,8 +66,12 @@ namespace solsaFen
             {
                 var cells = new List<string> { ((char)('A' + s - 1)).ToString() };
                 cells.AddRange(actions.Select(a => Num(ActionReactions.Where(r => r.Support == s && r.Action == a).Sum(r => r.Reaction), "0.00")));
-                int ba = 0, bb = 0;
-                if (reactions != null) reactions.GetBearing(s, ref ba, ref bb);
+                int ba = 0;
+                int bb = 0;
+                if (reactions != null)
+                {
+                    reactions.GetBearing(s, ref ba, ref bb);
+                }
                 cells.Add(ba >= 9999 ? "not adequate" : bb > 0 ? ba + " (" + bb + " with stiffeners)" : ba.ToString());
                 t.Rows.Add(new calsavikCS_DCElementTableRow(false, cells.ToArray()));
             }
@@ -66,7 +79,10 @@ namespace solsaFen
             if (WithStyle)
             {
                 string text = calsavikCS_GlobalProcedures.GetDCertString(nz ? "REACTIONNZ" : "REACTION");
-                if (!string.IsNullOrEmpty(text)) list.Add(new calsavikCS_DCElementParagraph(text));
+                if (!string.IsNullOrEmpty(text))
+                {
+                    list.Add(new calsavikCS_DCElementParagraph(text));
+                }
             }
             return list;
         }
@@ -99,7 +115,10 @@ namespace solsaFen
             {
                 foreach (var r in reactions.GetLoadCaseSupportReactions(s))
                 {
-                    if (r.Reaction <= 0) continue;
+                    if (r.Reaction <= 0)
+                    {
+                        continue;
+                    }
                     double ratio = r.Reaction <= 0 ? 99 : cap * K1(r) / r.Reaction;
                     if (ratio < worst)
                     {

@@ -57,7 +57,10 @@ namespace solsaFen
                 var ratios = calsavikHoleRules.Strength(run, holes, h => HoleCapacity(h));
                 for (int i = 0; i < holes.Count; i++)
                 {
-                    if (ratios[i] < 1 || placement.Any(p => p.hole == i)) failed.Add(i + 1);
+                    if (ratios[i] < 1 || placement.Any(p => p.hole == i))
+                    {
+                        failed.Add(i + 1);
+                    }
                 }
                 FailedHoleNos = failed.ToArray();
                 Message = failed.Count > 1 ? string.Join("\n", placement.Select(p => p.msg).Distinct()
@@ -101,7 +104,10 @@ namespace solsaFen
             try
             {
                 AllLoads = keep.Clone();
-                foreach (var w in AllLoads.PointLoadWallColl.Where(w => w.TestThisOpening)) w.RLW = 0;
+                foreach (var w in AllLoads.PointLoadWallColl.Where(w => w.TestThisOpening))
+                {
+                    w.RLW = 0;
+                }
                 MaxDD = PermanentDeflections(calsavikMemberCheck.Run(BuildModel(UseForRun())));
             }
             finally
@@ -122,9 +128,18 @@ namespace solsaFen
             {
                 double x = 0.5 * (r.X0 + r.X1);
                 double ei = model.Sections.Where(s => x >= s.X0 && x <= s.X1).Last().EI / 1e9;
-                if (r.Span == -1) EIEQOH1 = ei;
-                else if (r.Span == -2) EIEQOH2 = ei;
-                else if (r.Span < EIEQ.Length) EIEQ[r.Span] = ei;
+                if (r.Span == -1)
+                {
+                    EIEQOH1 = ei;
+                }
+                else if (r.Span == -2)
+                {
+                    EIEQOH2 = ei;
+                }
+                else if (r.Span < EIEQ.Length)
+                {
+                    EIEQ[r.Span] = ei;
+                }
             }
             this.EIEQ = (double[])EIEQ.Clone();
             this.EIEQOH1 = EIEQOH1;
@@ -150,7 +165,10 @@ namespace solsaFen
                     var orig = keep.PointLoadWallColl[i];
                     w.G42Adjacent = 0;
                     w.G45Adjacent = 0;
-                    if (!w.TestThisOpening || w.Opening <= 0) continue;
+                    if (!w.TestThisOpening || w.Opening <= 0)
+                    {
+                        continue;
+                    }
                     double share = Spacing > 0 ? (Spacing + w.Opening) / (2.0 * Spacing) : 1.0;
                     orig.Opening_Equiv_RLW = w.RLW * share;
                     double t = Spacing > 0 ? Spacing / 1000.0 : w.FLW;
@@ -200,11 +218,17 @@ namespace solsaFen
         {
             var sl = SpanSupportList;
             if (ProductAndSection == null || ProductAndSection.Product == null || ProductAndSection.Section == null)
+            {
                 throw new calsavikCS_Exception("Product and Section cannot be empty", "BuildModel");
+            }
             if (sl.SupportCount < 2)
+            {
                 throw new calsavikCS_Exception("The member needs at least two supports", "BuildModel");
+            }
             if (sl.Spans.Skip(1).Any(s => s.Length <= 0) || sl.SupportsZeroBased.Any(s => s.Length <= 0))
+            {
                 throw new calsavikCS_Exception("A span or support of zero length was entered", "BuildModel");
+            }
             bool beam = use != calsavikMemberUse.FloorJoist;
             var supports = sl.SupportsZeroBased;
             var m = new calsavikMemberModel
@@ -221,7 +245,10 @@ namespace solsaFen
             };
             double maxSpan = (double)sl.Spans.Skip(1).Max(s => s.Length);
             var main = calsavikDesignModel.Section(ProductAndSection, Settings, 0, m.Length, beam ? 1 : 10, Spacing, maxSpan);
-            if (CommercialFloorEIX > 0 && Spacing > 0) main.EI += CommercialFloorEIX * Spacing / 1000.0;
+            if (CommercialFloorEIX > 0 && Spacing > 0)
+            {
+                main.EI += CommercialFloorEIX * Spacing / 1000.0;
+            }
             m.Sections.Add(main);
             calsavikDesignModel.Cantilever(m, main, sl.OHA, true, m.SupportX[0], Settings, Products, Country, Region);
             calsavikDesignModel.Cantilever(m, main, sl.OHB, false, m.SupportX[m.SupportX.Length - 1], Settings, Products, Country, Region);
@@ -235,9 +262,18 @@ namespace solsaFen
         {
             var r = Results ?? (Results = new calsavikCS_MatrixCollatedScenarioResults());
             int ns = SpanSupportList.SupportCount;
-            if (!append || r.Reactions == null || r.Reactions.Count != ns) r.Reactions = new calsavikCS_LoadCaseReactions(ns);
-            if (!append || r.LoadCaseCollection == null) r.LoadCaseCollection = new calsavikColl_LoadCases();
-            if (!append || r.PointLoadResults == null) r.PointLoadResults = new List<calsavikCS_PointLoadResults>();
+            if (!append || r.Reactions == null || r.Reactions.Count != ns)
+            {
+                r.Reactions = new calsavikCS_LoadCaseReactions(ns);
+            }
+            if (!append || r.LoadCaseCollection == null)
+            {
+                r.LoadCaseCollection = new calsavikColl_LoadCases();
+            }
+            if (!append || r.PointLoadResults == null)
+            {
+                r.PointLoadResults = new List<calsavikCS_PointLoadResults>();
+            }
             r.ProductAndSection = ProductAndSection;
             r.LowestStrengthRatio = run.StrengthMain;
             r.LowestOH1StrengthRatio = run.StrengthOH1;
@@ -285,7 +321,10 @@ namespace solsaFen
                     MaxShear = Math.Round(c.Effects.V.Max(Math.Abs) / 1e3, 3),
                     MaxDeflection = Math.Round(c.DeflectionFactor * c.Effects.D.Max(Math.Abs), 2)
                 });
-                if (!c.Strength) continue;
+                if (!c.Strength)
+                {
+                    continue;
+                }
                 for (int s = 0; s < ns; s++)
                 {
                     int node = solver.NodeAt(solver.SupportX[s]);
@@ -342,9 +381,18 @@ namespace solsaFen
             foreach (var r in run.Regions)
             {
                 double d = factor * calsavikMemberCheck.MaxDeflection(solver, e, r);
-                if (r.Span == -1) mr.MaxDDPerSpan.OH1DD = d;
-                else if (r.Span == -2) mr.MaxDDPerSpan.OH2DD = d;
-                else mr.MaxDDPerSpan.set_SpanDD(r.Span, d);
+                if (r.Span == -1)
+                {
+                    mr.MaxDDPerSpan.OH1DD = d;
+                }
+                else if (r.Span == -2)
+                {
+                    mr.MaxDDPerSpan.OH2DD = d;
+                }
+                else
+                {
+                    mr.MaxDDPerSpan.set_SpanDD(r.Span, d);
+                }
             }
             return lc;
         }
@@ -354,9 +402,18 @@ namespace solsaFen
             var dd = new calsavikCS_MaxDDPerSpan();
             foreach (var kv in run.PermanentDeflection)
             {
-                if (kv.Key == -1) dd.OH1DD = kv.Value;
-                else if (kv.Key == -2) dd.OH2DD = kv.Value;
-                else dd.set_SpanDD(kv.Key, kv.Value);
+                if (kv.Key == -1)
+                {
+                    dd.OH1DD = kv.Value;
+                }
+                else if (kv.Key == -2)
+                {
+                    dd.OH2DD = kv.Value;
+                }
+                else
+                {
+                    dd.set_SpanDD(kv.Key, kv.Value);
+                }
             }
             return dd;
         }
@@ -378,7 +435,10 @@ namespace solsaFen
         /// <summary>Clearance of an opening from supports and point loads: the depth of a solid section, twice the web opening of an I-joist.</summary>
         internal static Func<calsavikHole, double> HoleClearance(calsavikCS_Section s)
         {
-            if (s is calsavikCS_IbeamSection) return calsavikHoleRules.WebClearance;
+            if (s is calsavikCS_IbeamSection)
+            {
+                return calsavikHoleRules.WebClearance;
+            }
             double d = s.DepthDisplay;
             return h => d;
         }

@@ -13,9 +13,11 @@ namespace solsaFen.Engineering_Simple
     public partial class calsavikCS_SimpleDesign
     {
         /// <summary>Roof masses (kg/m², roofing with its battens and framing) of the roof types the screens offer.</summary>
-        private const double SheetRoofMass = 40, TileRoofMass = 90;
+        private const double SheetRoofMass = 40;
+        private const double TileRoofMass = 90;
         /// <summary>Support lengths of the simple screens: the product's minimum bearings, or these when it has none.</summary>
-        private const double DefaultEndBearing = 45, DefaultIntBearing = 90;
+        private const double DefaultEndBearing = 45;
+        private const double DefaultIntBearing = 90;
 
         private Dictionary<string, string> mInputs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
@@ -34,7 +36,10 @@ namespace solsaFen.Engineering_Simple
             string screen = Text("SCREEN").ToUpperInvariant();
             if (screen == "PLYFLOOR" || screen == "FLOORINGCOMMERCIAL")
             {
-                foreach (var r in Flooring()) AllResults.Add(r);
+                foreach (var r in Flooring())
+                {
+                    AllResults.Add(r);
+                }
             }
             else
             {
@@ -66,7 +71,10 @@ namespace solsaFen.Engineering_Simple
                 RefinedResults.Add(grp.OrderBy(r => r.ProductAndSection.Section.Area * r.ProductAndSection.NumSections).ThenByDescending(r => Math.Min(r.CapacityRatio, r.RigidityRatioRaw)).First());
             }
             RefinedResults = RefinedResults.OrderBy(r => r.ProductAndSection.Section.DepthDisplay).ThenBy(r => r.ProductAndSection.ToStringPretty()).ToList();
-            if (AllResults.Count > 0 && AllPassedResults.Count == 0) SendAnalysisMessage("No product and size meets the design criteria for these inputs");
+            if (AllResults.Count > 0 && AllPassedResults.Count == 0)
+            {
+                SendAnalysisMessage("No product and size meets the design criteria for these inputs");
+            }
         }
 
         /// <summary>A member of the project from a result, with the calculator inputs as its design inputs.</summary>
@@ -79,22 +87,32 @@ namespace solsaFen.Engineering_Simple
             m.MemberDescription = Describe(Text("SCREEN").ToUpperInvariant());
             m.DesignInputs.Add(new calsavikCS_DesignInput("SUFFIX", m.MemberCode));
             foreach (var kv in mInputs.Where(kv => kv.Key != "SCREEN" && kv.Key != "MEMBER" && kv.Value != ""))
+            {
                 m.DesignInputs.Add(new calsavikCS_DesignInput(kv.Key, kv.Value));
+            }
             var ps = Results.ProductAndSection;
             if (Results.MemberLength > 0 && ps != null)
+            {
                 m.Quantities.Add(new calsavikCS_MemberQuantity { NumberOff = 1, Length = Math.Ceiling(Results.MemberLength) / 1000, Treatment = ps.Product.Durabilities.FirstOrDefault() ?? "" });
+            }
             return m;
         }
 
         internal static Dictionary<string, string> Parse(string inputs)
         {
             var d = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            if (string.IsNullOrEmpty(inputs)) return d;
+            if (string.IsNullOrEmpty(inputs))
+            {
+                return d;
+            }
             bool saved = inputs.IndexOf('þ') >= 0 || inputs.IndexOf('ü') >= 0;
             foreach (string e in inputs.Split(saved ? 'þ' : '|'))
             {
                 int i = e.IndexOf(saved ? 'ü' : '=');
-                if (i > 0) d[e.Substring(0, i).Trim()] = e.Substring(i + 1).Trim();
+                if (i > 0)
+                {
+                    d[e.Substring(0, i).Trim()] = e.Substring(i + 1).Trim();
+                }
             }
             return d;
         }
@@ -114,9 +132,18 @@ namespace solsaFen.Engineering_Simple
 
         private static calsavikMemberUse Use(string screen)
         {
-            if (screen.StartsWith("LINTEL")) return calsavikMemberUse.Lintel;
-            if (screen.StartsWith("RAFTER")) return calsavikMemberUse.Rafter;
-            if (screen.StartsWith("BEARER") || screen == "DECK_EDGE_JOISTS") return calsavikMemberUse.Bearer;
+            if (screen.StartsWith("LINTEL"))
+            {
+                return calsavikMemberUse.Lintel;
+            }
+            if (screen.StartsWith("RAFTER"))
+            {
+                return calsavikMemberUse.Rafter;
+            }
+            if (screen.StartsWith("BEARER") || screen == "DECK_EDGE_JOISTS")
+            {
+                return calsavikMemberUse.Bearer;
+            }
             return calsavikMemberUse.FloorJoist;
         }
 
@@ -146,8 +173,12 @@ namespace solsaFen.Engineering_Simple
             {
                 int plies = beam && p.CrossSection == calsavikEnumCrossSection.Solid ? 3 : 1;
                 foreach (var s in p.SizeList())
+                {
                     for (int n = 1; n <= plies; n++)
+                    {
                         yield return new calsavikCS_ProductAndSection(Country, Region, n, p, s);
+                    }
+                }
             }
         }
 
@@ -159,7 +190,10 @@ namespace solsaFen.Engineering_Simple
                 return new calsavikCS_LiveLoad(Country, c.UDL, c.PointLoad, 0.4, 0.7, 1, 0.6);
             }
             double udl = Num("LIVELOAD");
-            if (udl <= 0) return null;
+            if (udl <= 0)
+            {
+                return null;
+            }
             return designITLists.VARIOUSLISTS.GetLiveLoadList(Country).FirstOrDefault(l => Math.Abs(l.UDL - udl) < 1e-6) ?? new calsavikCS_LiveLoad(Country, udl, 0, 0.4, 0.7, 0, 0.4);
         }
 
@@ -206,7 +240,10 @@ namespace solsaFen.Engineering_Simple
             {
                 calsavikDesignModel.Add(calsavikDesignModel.Get(m, calsavikActionKind.FloorLive), 0, m.Length, live.UDL * 1e-3 * width);
                 m.PsiS = live.PsiS; m.PsiL = live.PsiL; m.PsiC = live.PsiC;
-                if (!beam) m.FloorPointLoad = live.PointLoad * 1000;
+                if (!beam)
+                {
+                    m.FloorPointLoad = live.PointLoad * 1000;
+                }
             }
 
             double roofMass = Text("ROOF_TYPE").StartsWith("TILE", StringComparison.OrdinalIgnoreCase) ? TileRoofMass : SheetRoofMass;
@@ -221,7 +258,9 @@ namespace solsaFen.Engineering_Simple
                 calsavikDesignModel.Add(calsavikDesignModel.Get(m, calsavikActionKind.Snow), 0, m.Length, rlw * sg);
                 calsavikDesignModel.Add(calsavikDesignModel.Get(m, calsavikActionKind.WindUplift), 0, m.Length, -rlw * pu);
                 if (use == calsavikMemberUse.FloorJoist || use == calsavikMemberUse.Bearer)
+                {
                     calsavikDesignModel.Add(g, 0, m.Length, new calsavikCS_WallParameters(Country).WallLoad);
+                }
             }
             return Result(ps, calsavikMemberCheck.Run(m), use);
         }
@@ -243,7 +282,10 @@ namespace solsaFen.Engineering_Simple
                          .Where(p => (ply == "" || p.PlyName == ply) && (thick <= 0 || Math.Abs(p.Thickness - thick) < 0.01)))
             {
                 var prod = Products.Item(sheet.ProductId, true);
-                if (prod == null) continue;
+                if (prod == null)
+                {
+                    continue;
+                }
                 var ps = new calsavikCS_ProductAndSection(Country, Region, 1, prod, sheet);
                 var m = new calsavikMemberModel
                 {
@@ -302,25 +344,44 @@ namespace solsaFen.Engineering_Simple
             Action<string, string> add = (id, value) =>
             {
                 var n = all?.GetNote(id);
-                if (n == null) return;
+                if (n == null)
+                {
+                    return;
+                }
                 var c = new calsavikCS_InstallationNote(n.NoteID) { Caption = n.Caption, ShortText = (n.ShortText ?? "").Replace("%1%", value ?? ""), ImageName = n.ImageName, Group = n.Group, Product = n.Product, SubNotes = n.SubNotes };
                 list.Add(c);
             };
-            if (use == calsavikMemberUse.FloorSheet || mInputs.ContainsKey("COMM_DEAD_LOAD")) add("INSTALLATION_COMMERCIAL", null);
+            if (use == calsavikMemberUse.FloorSheet || mInputs.ContainsKey("COMM_DEAD_LOAD"))
+            {
+                add("INSTALLATION_COMMERCIAL", null);
+            }
             if (ps.Product.CrossSection == calsavikEnumCrossSection.IBeam && ps.Product.IsCALSAVIKProduct)
+            {
                 add(Country == calsavikEnumCountry.NewZealand ? "HYJOIST_INSTALLATIONNZ" : "HYJOIST_INSTALLATION", null);
+            }
             int ns = run.Solver.SupportX.Length;
             for (int s = 0; s < ns && use != calsavikMemberUse.FloorSheet; s++)
             {
                 bool end = s == 0 || s == ns - 1;
                 double need = run.BearingNoStiffener[s];
                 double have = end ? ps.Product.MinimumEndBearing : ps.Product.MinimumIntBearing;
-                if (need > have) add(end ? "DETAILF6_END" : "DETAILF6_INT", Math.Ceiling(need).ToString(CultureInfo.InvariantCulture));
+                if (need > have)
+                {
+                    add(end ? "DETAILF6_END" : "DETAILF6_INT", Math.Ceiling(need).ToString(CultureInfo.InvariantCulture));
+                }
             }
-            if (ps.NumSections == 2) add("DETAILH1", null);
-            else if (ps.NumSections >= 3) add("DETAILH2", null);
+            if (ps.NumSections == 2)
+            {
+                add("DETAILH1", null);
+            }
+            else if (ps.NumSections >= 3)
+            {
+                add("DETAILH2", null);
+            }
             if (ps.Product.CrossSection == calsavikEnumCrossSection.Solid && use != calsavikMemberUse.FloorSheet && ps.Section.DepthDisplay / (ps.Section.BreadthDisplay * ps.NumSections) > 4)
+            {
                 list.Add(new calsavikCS_InstallationNote { ShortText = "Provide intermittent blocking along lines of support" });
+            }
             return list;
         }
     }

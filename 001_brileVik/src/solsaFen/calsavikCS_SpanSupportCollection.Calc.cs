@@ -18,17 +18,30 @@ namespace solsaFen
         public List<calsavikCS_Position> GetConsolidatedInvalidRegions(List<calsavikPointLoad_Wall> Walls)
         {
             var raw = new List<(double a, double b)>();
-            foreach (var s in mSupports) raw.Add(((double)s.Pos.StartPos - HoleClearance, (double)s.Pos.RightPosition + HoleClearance));
-            foreach (var w in Walls ?? new List<calsavikPointLoad_Wall>()) raw.Add(((double)w.PositionFromLeft - HoleClearance, (double)w.PositionFromLeft + HoleClearance));
-            foreach (var p in GetInvalidBackSpanRegions(Walls)) raw.Add(((double)p.StartPos, (double)p.RightPosition));
+            foreach (var s in mSupports)
+            {
+                raw.Add(((double)s.Pos.StartPos - HoleClearance, (double)s.Pos.RightPosition + HoleClearance));
+            }
+            foreach (var w in Walls ?? new List<calsavikPointLoad_Wall>())
+            {
+                raw.Add(((double)w.PositionFromLeft - HoleClearance, (double)w.PositionFromLeft + HoleClearance));
+            }
+            foreach (var p in GetInvalidBackSpanRegions(Walls))
+            {
+                raw.Add(((double)p.StartPos, (double)p.RightPosition));
+            }
             var merged = new List<calsavikCS_Position>();
             foreach (var r in raw.Select(r => (a: Math.Max(0, r.a), b: Math.Min((double)mTotalLength, r.b))).Where(r => r.b > r.a).OrderBy(r => r.a))
             {
                 var last = merged.LastOrDefault();
                 if (last != null && (double)last.RightPosition >= r.a)
+                {
                     last.Length = Math.Max(last.Length, (decimal)r.b - last.StartPos);
+                }
                 else
+                {
                     merged.Add(new calsavikCS_Position((decimal)r.a, (decimal)(r.b - r.a)));
+                }
             }
             return merged;
         }
@@ -37,9 +50,14 @@ namespace solsaFen
         public IEnumerable<calsavikCS_Position> GetInvalidBackSpanRegions(List<calsavikPointLoad_Wall> Walls)
         {
             var list = new List<calsavikCS_Position>();
-            if (mSupports.Count == 0 || Walls == null) return list;
+            if (mSupports.Count == 0 || Walls == null)
+            {
+                return list;
+            }
             if (OHA.Length > 0 && Walls.Any(w => w.PositionFromLeft < OHA.Pos.RightPosition))
+            {
                 list.Add(new calsavikCS_Position(OHA.Pos.RightPosition, Math.Min(mTotalLength - OHA.Pos.RightPosition, mSupports[0].Length + 2 * OHA.Length)));
+            }
             if (OHB.Length > 0 && Walls.Any(w => w.PositionFromLeft > OHB.Pos.StartPos))
             {
                 decimal start = Math.Max(0, OHB.Pos.StartPos - mSupports[mSupports.Count - 1].Length - 2 * OHB.Length);
@@ -64,12 +82,18 @@ namespace solsaFen
         private static void Validate(calsavikCS_SpanSupportCollection sl, List<calsavikMemberHole> holes, calsavikMemberHole newHole, Func<calsavikHole, double> clearance, double maxHeight, IEnumerable<double> loads)
         {
             var all = new List<calsavikMemberHole>(holes ?? new List<calsavikMemberHole>());
-            if (newHole != null && !all.Contains(newHole)) all.Add(newHole);
+            if (newHole != null && !all.Contains(newHole))
+            {
+                all.Add(newHole);
+            }
             var errs = calsavikHoleRules.Placement(all.Select(calsavikCS_ScenarioDesign.ToHole).ToList(), clearance, maxHeight, calsavikCS_ScenarioDesign.SupportFaces(sl), loads.ToList(), (double)sl.TotalLengthSpansAndSupports);
             for (int i = 0; i < all.Count; i++)
             {
                 var msgs = errs.Where(e => e.hole == i).Select(e => e.msg).ToList();
-                if (msgs.Count > 0) all[i].HoleErrorMessage = string.Join("; ", msgs);
+                if (msgs.Count > 0)
+                {
+                    all[i].HoleErrorMessage = string.Join("; ", msgs);
+                }
             }
         }
     }

@@ -15,7 +15,8 @@ namespace solsaFen.Engineering_Simple
     /// </summary>
     public partial class calsavikCS_hyJOISTHoles
     {
-        private const double Spacing = 600, FloorMass = 40;
+        private const double Spacing = 600;
+        private const double FloorMass = 40;
         private readonly List<calsavikCS_DCElement> mReport = new List<calsavikCS_DCElement>();
 
         public void Distance_RoundHole(double SpanM, calsavikCS_Product Product, string ProductName, calsavikEnum_HoleShape Shape, int HoleDiameter)
@@ -44,13 +45,27 @@ namespace solsaFen.Engineering_Simple
         /// <summary>ProductName names the section (display name or id) of the product, as the hole screen sends it.</summary>
         private void Distance(double spanM, calsavikCS_Product product, string productName, calsavikEnum_HoleShape shape, int height, int width, bool round)
         {
-            if (product == null) throw new calsavikCS_Exception("Select an I-joist product", "hyJOISTHoles");
+            if (product == null)
+            {
+                throw new calsavikCS_Exception("Select an I-joist product", "hyJOISTHoles");
+            }
             var section = product.GetSection(productName) as calsavikCS_IbeamSection ?? product.SizeList().OfType<calsavikCS_IbeamSection>().FirstOrDefault(s => s.Id == productName);
-            if (section == null) throw new calsavikCS_Exception("Select an I-joist section", "hyJOISTHoles");
-            if (spanM <= 0) throw new calsavikCS_Exception("Please enter a span greater than zero", "hyJOISTHoles");
-            if (height <= 0 || width <= 0) throw new calsavikCS_Exception("Please enter the hole size", "hyJOISTHoles");
+            if (section == null)
+            {
+                throw new calsavikCS_Exception("Select an I-joist section", "hyJOISTHoles");
+            }
+            if (spanM <= 0)
+            {
+                throw new calsavikCS_Exception("Please enter a span greater than zero", "hyJOISTHoles");
+            }
+            if (height <= 0 || width <= 0)
+            {
+                throw new calsavikCS_Exception("Please enter the hole size", "hyJOISTHoles");
+            }
             if (height > section.MaximumHoleHeight)
+            {
                 throw new calsavikCS_Exception("The hole is higher than the maximum of " + section.MaximumHoleHeight.ToString("0", CultureInfo.InvariantCulture) + " mm for " + section.DisplayName, "hyJOISTHoles");
+            }
 
             double span = spanM * 1000;
             double b = product.MinimumEndBearing > 0 ? product.MinimumEndBearing : 45;
@@ -87,11 +102,18 @@ namespace solsaFen.Engineering_Simple
             mReport.Add(new calsavikCS_DCElementTitleValuePair("Loads:", FloorMass + " kg/m² floor" + (live == null ? "" : ", " + live.ToStringPretty) + " at " + Spacing + " mm centres"));
             mReport.Add(new calsavikCS_DCElementLine());
             if (MinimumDistance < 0)
+            {
                 mReport.Add(new calsavikCS_DCElementParagraph("No position in this span suits the hole; choose a smaller hole or a deeper joist."));
+            }
             else
+            {
                 mReport.Add(new calsavikCS_DCElementTitleValuePair("Minimum distance:", MinimumDistance.ToString("0", CultureInfo.InvariantCulture) + " mm from the face of each support to the edge of the hole"));
+            }
             string notes = calsavikCS_GlobalProcedures.GetDCertString("HOLENOTES");
-            if (!string.IsNullOrEmpty(notes)) mReport.Add(new calsavikCS_DCElementParagraph(notes));
+            if (!string.IsNullOrEmpty(notes))
+            {
+                mReport.Add(new calsavikCS_DCElementParagraph(notes));
+            }
         }
     }
 }

@@ -279,37 +279,72 @@ namespace solsaFen
         {
             get
             {
-                if (mSupports.Count < 2 || mTotalLength <= 0) return false;
-                if (mSupports.Any(s => s.Length <= 0)) return false;
-                if (Spans.Skip(1).Any(s => s.Length <= 0)) return false;
+                if (mSupports.Count < 2 || mTotalLength <= 0)
+                {
+                    return false;
+                }
+                if (mSupports.Any(s => s.Length <= 0))
+                {
+                    return false;
+                }
+                if (Spans.Skip(1).Any(s => s.Length <= 0))
+                {
+                    return false;
+                }
                 return mSupports[mSupports.Count - 1].Pos.RightPosition <= mTotalLength;
             }
         }
 
         public bool IsIntermediateSupport(short SupportNo)
         {
-            if (SupportNo > 1 && SupportNo < SupportCount) return true;
-            if (SupportNo == 1) return OHA.Length > 0;
-            if (SupportNo == SupportCount) return OHB.Length > 0;
+            if (SupportNo > 1 && SupportNo < SupportCount)
+            {
+                return true;
+            }
+            if (SupportNo == 1)
+            {
+                return OHA.Length > 0;
+            }
+            if (SupportNo == SupportCount)
+            {
+                return OHB.Length > 0;
+            }
             return false;
         }
 
         /// <summary>The span (1..SpanCount) at the position; -1 on cantilever A, -2 on cantilever B (as the app reads SpanNo); on a support, the span it starts.</summary>
         public int GetSpanAtPos(decimal Position)
         {
-            if (mSupports.Count == 0) return 0;
-            if (Position < mSupports[0].Pos.StartPos) return -1;
-            if (Position > mSupports[mSupports.Count - 1].Pos.RightPosition) return -2;
+            if (mSupports.Count == 0)
+            {
+                return 0;
+            }
+            if (Position < mSupports[0].Pos.StartPos)
+            {
+                return -1;
+            }
+            if (Position > mSupports[mSupports.Count - 1].Pos.RightPosition)
+            {
+                return -2;
+            }
             var spans = Spans;
             for (int i = 1; i < spans.Count; i++)
-                if (Position <= spans[i].Pos.RightPosition) return i;
+            {
+                if (Position <= spans[i].Pos.RightPosition)
+                {
+                    return i;
+                }
+            }
             return spans.Count - 1;
         }
 
         /// <summary>The centre of the support nearest the position; IsLeft tells whether that support lies left of it.</summary>
         public decimal GetClosestSupport(decimal Position, ref bool IsLeft)
         {
-            if (mSupports.Count == 0) return 0;
+            if (mSupports.Count == 0)
+            {
+                return 0;
+            }
             calsavikSpanItem best = mSupports.OrderBy(s => Math.Abs(s.Pos.MidPoint - Position)).First();
             IsLeft = best.Pos.MidPoint <= Position;
             return best.Pos.MidPoint;

@@ -22,13 +22,20 @@ namespace solsaFen
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            if (reader.TokenType == JsonToken.Null) return null;
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
             JObject o = JObject.Load(reader);
             Type t;
             if (objectType == typeof(calsavikCS_MemberBase))
+            {
                 t = o["ScenarioDesign"] != null ? typeof(calsavikCS_MemberCalculator) : typeof(calsavikCS_Member);
+            }
             else
+            {
                 t = o["CapacityRatio"] != null ? typeof(calsavikCS_SimpleCalcResults) : typeof(calsavikCS_Results);
+            }
             object target = Activator.CreateInstance(t);
             serializer.Populate(o.CreateReader(), target);
             return target;
@@ -54,7 +61,10 @@ namespace solsaFen
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            if (reader.TokenType == JsonToken.Null) return null;
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
             JObject o = JObject.Load(reader);
             calsavikCS_Section target = o["FlangeDepth"] != null ? new calsavikCS_IbeamSection()
                 : o["PlyName"] != null ? new calsavikCS_PlywoodSection() : (calsavikCS_Section)new calsavikCS_SolidSection();

@@ -370,19 +370,33 @@ namespace solsaFen.calsavikLoads
         {
             BubbleSortWallPointLoads();
             int i = 1;
-            foreach (var w in PointLoadWallColl) w.Text = "W" + i++;
+            foreach (var w in PointLoadWallColl)
+            {
+                w.Text = "W" + i++;
+            }
             i = 1;
-            foreach (var r in PointLoadRoofConcentratedColl.OrderBy(r => r.PositionFromLeft)) r.Text = "R" + i++;
+            foreach (var r in PointLoadRoofConcentratedColl.OrderBy(r => r.PositionFromLeft))
+            {
+                r.Text = "R" + i++;
+            }
             i = 1;
-            foreach (var f in PointLoadFloorConcentratedColl.OrderBy(f => f.PositionFromLeft)) f.Text = "F" + i++;
+            foreach (var f in PointLoadFloorConcentratedColl.OrderBy(f => f.PositionFromLeft))
+            {
+                f.Text = "F" + i++;
+            }
         }
 
         /// <summary>Places each point load on the span it falls in.</summary>
         public void FinishPointLoad(calsavikCS_SpanSupportCollection SpanSupports)
         {
-            if (SpanSupports == null) return;
+            if (SpanSupports == null)
+            {
+                return;
+            }
             foreach (calsavikPointLoad p in PointLoadColl)
+            {
                 p.SpanNo = SpanSupports.GetSpanAtPos(p.PositionFromLeft);
+            }
         }
 
         /// <summary>
@@ -410,14 +424,19 @@ namespace solsaFen.calsavikLoads
         {
             foreach (T u in List.ToList())
             {
-                if (u.Position == null) continue;
+                if (u.Position == null)
+                {
+                    continue;
+                }
                 if (u.StartPosition >= Length)
                 {
                     List.Remove(u);
                     Removed.Add(Name + " " + u.Position.ToString());
                 }
                 else if (u.RightPosition > Length)
+                {
                     u.Position = new calsavikCS_Position(u.StartPosition, Length - u.StartPosition);
+                }
             }
         }
 
@@ -442,7 +461,10 @@ namespace solsaFen.calsavikLoads
             var cuts = new SortedSet<decimal>();
             foreach (calsavikLoadUDLBase u in AllUDLs().Concat(ImageLoads == null ? Enumerable.Empty<calsavikLoadUDLBase>() : ImageLoads.AllUDLs()))
             {
-                if (u.Position == null) continue;
+                if (u.Position == null)
+                {
+                    continue;
+                }
                 cuts.Add(u.StartPosition);
                 cuts.Add(u.RightPosition);
             }
@@ -460,7 +482,9 @@ namespace solsaFen.calsavikLoads
                 var ll = LiveLoadUDLColl.Where(u => Covers(u, mid) && u.Value != null).OrderByDescending(u => u.Value.UDL).FirstOrDefault();
                 seg.LiveLoadId = ll == null ? "" : ll.Value.Id();
                 if (seg.DeadLoad > 0 || seg.RLW > 0 || seg.FLW > 0 || seg.WallLoad > 0 || ll != null)
+                {
                     result.Add(seg);
+                }
             }
             return result;
         }

@@ -64,7 +64,10 @@ namespace solsaFen
         internal static bool ForRegion(XElement e, calsavikCS_Region Region)
         {
             string regions = (string)e.Attribute("REGIONS");
-            if (string.IsNullOrWhiteSpace(regions) || Region == null || Region.Id == null || Region.Id.Equals("All", StringComparison.OrdinalIgnoreCase)) return true;
+            if (string.IsNullOrWhiteSpace(regions) || Region == null || Region.Id == null || Region.Id.Equals("All", StringComparison.OrdinalIgnoreCase))
+            {
+                return true;
+            }
             return regions.Split(' ').Any(r => r.Equals(Region.Id, StringComparison.OrdinalIgnoreCase));
         }
     }
@@ -102,7 +105,9 @@ namespace solsaFen
         {
             XElement c = calsavikCS_Data.Country("LocationData.xml", Country);
             foreach (XElement r in c.Elements("REGION"))
+            {
                 this.Add(new calsavikCS_Region(calsavikCS_Data.Str(r, "ID"), calsavikCS_Data.Str(r, "AREA")));
+            }
         }
 
         public calsavikCS_Region GetItem(string Id, bool IgnoreCase)
@@ -132,7 +137,9 @@ namespace solsaFen
             this.Region = Region;
             // Australian timber in the tropical north loses strength at high temperature (k6).
             if (Country == calsavikEnumCountry.Australia && Region != null && Region.Id != null && (Region.Id.ToUpper().Contains("QLD") || Region.Id.ToUpper().Contains("NT") || Region.Id.ToUpper().Contains("WA")))
+            {
                 K6HighTempFactor = 0.9;
+            }
         }
 
         public calsavikEnumCountry Country { get; set; }
@@ -181,7 +188,9 @@ namespace solsaFen
         {
             XElement c = calsavikCS_Data.Country("LocationData.xml", Country);
             foreach (XElement w in c.Elements("WIND").Where(w => calsavikCS_Data.ForRegion(w, Region)))
+            {
                 this.Add(new calsavikCS_WindClass(calsavikCS_Data.Str(w, "ID"), calsavikCS_Data.Dbl(w, "VU"), calsavikCS_Data.Dbl(w, "VS")));
+            }
         }
 
         /// <summary>The class with the id, or null.</summary>
@@ -215,7 +224,10 @@ namespace solsaFen
             string[] parts = (SnowDetails ?? "").Split('|');
             SnowZone = parts[0].Trim();
             int alt = 0;
-            if (parts.Length > 1) int.TryParse(parts[1], out alt);
+            if (parts.Length > 1)
+            {
+                int.TryParse(parts[1], out alt);
+            }
             Altitude = alt;
         }
 
@@ -242,13 +254,22 @@ namespace solsaFen
         {
             get
             {
-                if (!HasSnow) return 0;
+                if (!HasSnow)
+                {
+                    return 0;
+                }
                 XElement c = calsavikCS_Data.Country("LocationData.xml", Country);
                 XElement z = c?.Elements("SNOW").FirstOrDefault(s => calsavikCS_Data.Str(s, "ZONE") == SnowZone);
-                if (z == null) return 0;
+                if (z == null)
+                {
+                    return 0;
+                }
                 double h0 = calsavikCS_Data.Dbl(z, "H0");
                 double sg = calsavikCS_Data.Dbl(z, "BASE");
-                if (Altitude > h0) sg += calsavikCS_Data.Dbl(z, "RATE") * (Altitude - h0) / 100.0;
+                if (Altitude > h0)
+                {
+                    sg += calsavikCS_Data.Dbl(z, "RATE") * (Altitude - h0) / 100.0;
+                }
                 return Math.Round(Math.Max(0, sg), 2);
             }
         }
@@ -258,7 +279,10 @@ namespace solsaFen
 
         public string ToStringPretty()
         {
-            if (!HasSnow) return "No snow";
+            if (!HasSnow)
+            {
+                return "No snow";
+            }
             return SnowZone + " at " + Altitude.ToString(CultureInfo.InvariantCulture) + " m (" + Ground_SnowLoad_Strength.ToString("0.##", CultureInfo.InvariantCulture) + " kPa)";
         }
 
@@ -280,7 +304,9 @@ namespace solsaFen
             this.Add(new calsavikCS_SnowLoad(Country, "-", 0));
             XElement c = calsavikCS_Data.Country("LocationData.xml", Country);
             foreach (XElement z in c.Elements("SNOW").Where(z => calsavikCS_Data.ForRegion(z, Region)))
+            {
                 this.Add(new calsavikCS_SnowLoad(Country, calsavikCS_Data.Str(z, "ZONE"), 0));
+            }
         }
     }
 
@@ -294,8 +320,10 @@ namespace solsaFen
         {
             XElement c = calsavikCS_Data.Country("LocationData.xml", Country);
             foreach (XElement l in c.Elements("LIVELOAD"))
+            {
                 this.Add(new calsavikCS_LiveLoad(Country, calsavikCS_Data.Dbl(l, "UDL"), calsavikCS_Data.Dbl(l, "POINT"),
                     calsavikCS_Data.Dbl(l, "PSIL", 0.4), calsavikCS_Data.Dbl(l, "PSIS", 0.7), 0, calsavikCS_Data.Dbl(l, "PSIC", 0.4)));
+            }
         }
 
         /// <summary>The display texts of the live loads.</summary>
@@ -352,7 +380,10 @@ namespace solsaFen
                     Mass = calsavikCS_Data.Dbl(s, "MASS"),
                     MaxSpacing = calsavikCS_Data.Int(s, "MAXSPACING")
                 };
-                if (sheet.Usage == Usage) this.Add(sheet);
+                if (sheet.Usage == Usage)
+                {
+                    this.Add(sheet);
+                }
             }
         }
     }

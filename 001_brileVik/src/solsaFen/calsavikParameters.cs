@@ -21,7 +21,8 @@ namespace solsaFen.Parameters
         /// <summary>Reads an Id or pretty text; null or text without numbers gives no load.</summary>
         public calsavikCS_LiveLoad(string Id) : this()
         {
-            double udl, point;
+            double udl;
+            double point;
             GetLiveLoadValuesFromString(Id, out udl, out point);
             UDL = udl;
             PointLoad = point;
@@ -83,15 +84,25 @@ namespace solsaFen.Parameters
         {
             UDL = 0;
             PointLoad = 0;
-            if (string.IsNullOrEmpty(Text)) return;
+            if (string.IsNullOrEmpty(Text))
+            {
+                return;
+            }
             MatchCollection m = Regex.Matches(Text, @"\d+(\.\d+)?");
-            if (m.Count > 0) UDL = double.Parse(m[0].Value, CultureInfo.InvariantCulture);
-            if (m.Count > 1) PointLoad = double.Parse(m[1].Value, CultureInfo.InvariantCulture);
+            if (m.Count > 0)
+            {
+                UDL = double.Parse(m[0].Value, CultureInfo.InvariantCulture);
+            }
+            if (m.Count > 1)
+            {
+                PointLoad = double.Parse(m[1].Value, CultureInfo.InvariantCulture);
+            }
         }
 
         public static void GetLiveLoadValuesFromString(string Text, out string UDL, out string PointLoad)
         {
-            double u, p;
+            double u;
+            double p;
             GetLiveLoadValuesFromString(Text, out u, out p);
             UDL = u.ToString("0.0##", CultureInfo.InvariantCulture);
             PointLoad = p.ToString("0.0##", CultureInfo.InvariantCulture);
@@ -143,7 +154,10 @@ namespace solsaFen.Parameters
 
         private double Number(int Index)
         {
-            if (string.IsNullOrEmpty(RawInputs)) return 0;
+            if (string.IsNullOrEmpty(RawInputs))
+            {
+                return 0;
+            }
             MatchCollection m = Regex.Matches(RawInputs, @"\d+(\.\d+)?");
             return m.Count > Index ? double.Parse(m[Index].Value, CultureInfo.InvariantCulture) : 0;
         }

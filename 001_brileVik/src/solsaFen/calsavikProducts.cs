@@ -70,9 +70,18 @@ namespace solsaFen
             Density = calsavikCS_Data.Dbl(p, "DENSITY", 500);
             Phi = calsavikCS_Data.Dbl(p, "PHI", 0.9);
             JointGroup = calsavikCS_Data.Str(p, "JD");
-            foreach (string s in calsavikCS_Data.Str(p, "DURABILITY", "Untreated").Split(',')) Durabilities.Add(s.Trim());
-            foreach (string s in calsavikCS_Data.Str(p, "SDGROUPS").Split(',', StringSplitOptions.RemoveEmptyEntries)) SDGroupList.Add(s.Trim());
-            foreach (string s in calsavikCS_Data.Str(p, "TDLIST").Split(',', StringSplitOptions.RemoveEmptyEntries)) TDList.Add(int.Parse(s));
+            foreach (string s in calsavikCS_Data.Str(p, "DURABILITY", "Untreated").Split(','))
+            {
+                Durabilities.Add(s.Trim());
+            }
+            foreach (string s in calsavikCS_Data.Str(p, "SDGROUPS").Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                SDGroupList.Add(s.Trim());
+            }
+            foreach (string s in calsavikCS_Data.Str(p, "TDLIST").Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                TDList.Add(int.Parse(s));
+            }
             UserSelectsSD = SDGroupList.Count > 0;
             UserSelectsTD = TDList.Count > 0;
             SDGroupDefault = SDGroupList.FirstOrDefault() ?? "";
@@ -81,9 +90,13 @@ namespace solsaFen
             TDSelected = TDDefault;
             UserSelectionOption = UserSelectsSD ? (UserSelectsTD ? eUserSelectionOption.Both : eUserSelectionOption.SDGroup) : (UserSelectsTD ? eUserSelectionOption.Treatment : calsavikCS_Data.Bool(p, "SIZES") ? eUserSelectionOption.Sections : eUserSelectionOption.None);
             foreach (XElement g in p.Elements("GWP"))
+            {
                 CarbonFactors[calsavikCS_Data.Str(g, "TREATMENT")] = new double[] { calsavikCS_Data.Dbl(g, "FOSSIL"), calsavikCS_Data.Dbl(g, "BIOGENIC") };
+            }
             foreach (XElement s in p.Elements("SECTION"))
+            {
                 FullSizeList.Add(calsavikCS_Section.FromData(this, s));
+            }
         }
 
         public string ProductId { get; set; }
@@ -210,7 +223,14 @@ namespace solsaFen
                 foreach (XElement c in s.Elements("BEARING"))
                 {
                     var cap = new calsavikIBeamCapacity((decimal)calsavikCS_Data.Dbl(c, "L"), calsavikCS_Data.Dbl(c, "NS"), calsavikCS_Data.Dbl(c, "WS"));
-                    if (calsavikCS_Data.Str(c, "TYPE") == "End") ib.Capacities.EndCapacities.Add(cap); else ib.Capacities.IntermediateCapacities.Add(cap);
+                    if (calsavikCS_Data.Str(c, "TYPE") == "End")
+                    {
+                        ib.Capacities.EndCapacities.Add(cap);
+                    }
+                    else
+                    {
+                        ib.Capacities.IntermediateCapacities.Add(cap);
+                    }
                 }
                 ib.BreadthEffective = b;
                 sect = ib;
@@ -318,11 +338,15 @@ namespace solsaFen
         /// </summary>
         public bool GetNextDepthSize(ref int Depth, ref int Breadth, ref int Index)
         {
-            int d = Depth, b = Breadth;
+            int d = Depth;
+            int b = Breadth;
             var next = this.Select((s, i) => new { s, i })
                            .Where(x => (int)Math.Round(x.s.BreadthDisplay) == b && x.s.DepthDisplay > d)
                            .OrderBy(x => x.s.DepthDisplay).FirstOrDefault();
-            if (next == null) return false;
+            if (next == null)
+            {
+                return false;
+            }
             Depth = (int)Math.Round(next.s.DepthDisplay);
             Breadth = (int)Math.Round(next.s.BreadthDisplay);
             Index = next.i;
@@ -348,7 +372,10 @@ namespace solsaFen
 
         private void AddFrom(XElement Country, string Client)
         {
-            if (Country == null) return;
+            if (Country == null)
+            {
+                return;
+            }
             foreach (XElement p in Country.Elements("PRODUCT").Where(p => calsavikCS_Data.ForRegion(p, mRegion)))
             {
                 var prod = new calsavikCS_Product(p) { ForClient = Client };
@@ -365,8 +392,14 @@ namespace solsaFen
         public void GetClientProducts()
         {
             calsavikCS_CustomFileData cfd = designITLists.CustomFileData;
-            if (cfd == null) return;
-            if (!(cfd.ClientList != null && cfd.ClientList.Count > 0 || cfd.Force)) return;
+            if (cfd == null)
+            {
+                return;
+            }
+            if (!(cfd.ClientList != null && cfd.ClientList.Count > 0 || cfd.Force))
+            {
+                return;
+            }
             XDocument doc;
             using (Stream s = calsavikCS_GlobalProcedures.GetClientResourceStream(this, "ProductData.xml"))
                 doc = XDocument.Load(s);
@@ -375,7 +408,9 @@ namespace solsaFen
             {
                 string client = calsavikCS_Data.Str(c, "CLIENT");
                 if (cfd.Force || cfd.ClientList.Any(x => string.Equals(x, client, StringComparison.OrdinalIgnoreCase)))
+                {
                     AddFrom(c, client);
+                }
             }
         }
 
@@ -417,9 +452,13 @@ namespace solsaFen
         public calsavikCS_ProductAndSection(calsavikEnumCountry Country, calsavikCS_Region Region, int NumSections, calsavikCS_Product Product, calsavikCS_Section Section)
         {
             if (Product == null)
+            {
                 throw new calsavikCS_Exception("Product cannot be empty", "calsavikCS_ProductAndSection");
+            }
             if (Section == null)
+            {
                 throw new calsavikCS_Exception("Section cannot be empty", "calsavikCS_ProductAndSection");
+            }
             this.Country = Country;
             this.Region = Region;
             this.NumSections = NumSections;
@@ -529,8 +568,14 @@ namespace solsaFen
                 foreach (XElement cap in b.Elements("CAP"))
                 {
                     string jg = calsavikCS_Data.Str(cap, "JD");
-                    if (cap.Attribute("NAIL") != null) br.NailCapacity[jg] = calsavikCS_Data.Dbl(cap, "NAIL");
-                    if (cap.Attribute("SCREW") != null) br.ScrewCapacity[jg] = calsavikCS_Data.Dbl(cap, "SCREW");
+                    if (cap.Attribute("NAIL") != null)
+                    {
+                        br.NailCapacity[jg] = calsavikCS_Data.Dbl(cap, "NAIL");
+                    }
+                    if (cap.Attribute("SCREW") != null)
+                    {
+                        br.ScrewCapacity[jg] = calsavikCS_Data.Dbl(cap, "SCREW");
+                    }
                 }
                 br.NailType = br.NailCapacity.Count > 0 ? calsavikEnumFastener.Available : calsavikEnumFastener.NotAvailable;
                 br.ScrewType = br.ScrewCapacity.Count > 0 ? calsavikEnumFastener.Available : calsavikEnumFastener.NotAvailable;
@@ -545,16 +590,28 @@ namespace solsaFen
         public List<calsavikCS_Bracket> GetBracketForSize(int NumSections, calsavikCS_Section Section, calsavikCS_Bracket.calsavikEnumBracketCoverage Coverage)
         {
             var list = new List<calsavikCS_Bracket>();
-            if (Section == null) return list;
+            if (Section == null)
+            {
+                return list;
+            }
             string kind = Section is calsavikCS_IbeamSection ? "I" : "S";
             int width = (int)Math.Round(Section.BreadthDisplay) * Math.Max(1, NumSections);
             int depth = (int)Math.Round(Section.DepthDisplay);
             foreach (calsavikCS_Bracket b in this)
             {
-                if (b.For != kind) continue;
-                if (depth < b.MinDepth || depth > b.MaxDepth) continue;
+                if (b.For != kind)
+                {
+                    continue;
+                }
+                if (depth < b.MinDepth || depth > b.MaxDepth)
+                {
+                    continue;
+                }
                 bool fits = Coverage == calsavikCS_Bracket.calsavikEnumBracketCoverage.DesignationOrbetter ? b.Width == width : b.Width >= width && b.Width - width <= 6;
-                if (fits) list.Add(b);
+                if (fits)
+                {
+                    list.Add(b);
+                }
             }
             return list;
         }
@@ -570,8 +627,14 @@ namespace solsaFen
         /// <summary>Top-mount brackets hang a member from the top of a supporting member; not offered for web stiffener cases.</summary>
         public static bool ShowTopMountBrackets(calsavikCS_MemberCalculator Member, enumDesignBracketsFor ConfigurationType)
         {
-            if (Member == null || Member.ProductAndSection() == null) return false;
-            if (ConfigurationType == enumDesignBracketsFor.Web || ConfigurationType == enumDesignBracketsFor.WebParallel) return false;
+            if (Member == null || Member.ProductAndSection() == null)
+            {
+                return false;
+            }
+            if (ConfigurationType == enumDesignBracketsFor.Web || ConfigurationType == enumDesignBracketsFor.WebParallel)
+            {
+                return false;
+            }
             return Member.ProductAndSection().Product.CrossSection != calsavikEnumCrossSection.IBeam;
         }
     }

@@ -22,7 +22,10 @@ namespace solsaFen
         public List<calsavikCS_InstallationNote> NotesRecursive()
         {
             var list = new List<calsavikCS_InstallationNote>();
-            foreach (calsavikCS_InstallationNote n in Notes) n.AddRecursive(list);
+            foreach (calsavikCS_InstallationNote n in Notes)
+            {
+                n.AddRecursive(list);
+            }
             return list;
         }
 
@@ -38,7 +41,10 @@ namespace solsaFen
             foreach (calsavikCS_InstallationNote n in NotesRecursive())
             {
                 string caption = n.ToString() ?? "";
-                if (caption != "" && !d.ContainsKey(caption)) d.Add(caption, n.ImageName ?? "");
+                if (caption != "" && !d.ContainsKey(caption))
+                {
+                    d.Add(caption, n.ImageName ?? "");
+                }
             }
             return d;
         }
@@ -110,7 +116,10 @@ namespace solsaFen
             foreach (var n in c.Elements("NOTE"))
             {
                 var note = calsavikCS_InstallationNote.FromData(n);
-                if (!CommercialOnly || note.Commercial) this.Add(note);
+                if (!CommercialOnly || note.Commercial)
+                {
+                    this.Add(note);
+                }
             }
         }
 
@@ -129,12 +138,19 @@ namespace solsaFen
         public void GetImageNames(string NoteID, ref Dictionary<string, string> ImageNames)
         {
             calsavikCS_InstallationNote note = GetNote(NoteID);
-            if (note == null) return;
+            if (note == null)
+            {
+                return;
+            }
             var list = new List<calsavikCS_InstallationNote>();
             note.AddRecursive(list);
             foreach (calsavikCS_InstallationNote n in list)
+            {
                 if (!string.IsNullOrEmpty(n.ImageName) && !ImageNames.ContainsKey(n.ImageName))
+                {
                     ImageNames.Add(n.ImageName, n.ImageName);
+                }
+            }
         }
     }
 }
@@ -172,7 +188,10 @@ namespace solsaFen.Results
                 InMenu = calsavikCS_Data.Bool(n, "INMENU", true),
                 Commercial = calsavikCS_Data.Bool(n, "COMMERCIAL")
             };
-            foreach (var s in n.Elements("NOTE")) note.SubNotes.Add(FromData(s));
+            foreach (var s in n.Elements("NOTE"))
+            {
+                note.SubNotes.Add(FromData(s));
+            }
             return note;
         }
 
@@ -200,7 +219,12 @@ namespace solsaFen.Results
         {
             List.Add(this);
             if (SubNotes != null)
-                foreach (calsavikCS_InstallationNote s in SubNotes) s.AddRecursive(List);
+            {
+                foreach (calsavikCS_InstallationNote s in SubNotes)
+                {
+                    s.AddRecursive(List);
+                }
+            }
         }
 
         public override string ToString()
@@ -259,12 +283,18 @@ namespace solsaFen.Results
 
         public calsavikCS_LoadCaseReactions(int SupportCount)
         {
-            for (int i = 0; i < SupportCount; i++) this.Add(new calsavikCS_LoadCaseSupportReactions());
+            for (int i = 0; i < SupportCount; i++)
+            {
+                this.Add(new calsavikCS_LoadCaseSupportReactions());
+            }
         }
 
         public void AddReaction(int SupportNo, calsavikCS_LoadCaseReaction Reaction)
         {
-            while (this.Count < SupportNo) this.Add(new calsavikCS_LoadCaseSupportReactions());
+            while (this.Count < SupportNo)
+            {
+                this.Add(new calsavikCS_LoadCaseSupportReactions());
+            }
             Reaction.SuNo = SupportNo;
             this[SupportNo - 1].Add(Reaction);
         }
@@ -314,7 +344,10 @@ namespace solsaFen.Matrix
 
         public void set_SpanDD(int SpanNo, double Value)
         {
-            while (SpanDD.Count < SpanNo) SpanDD.Add(0);
+            while (SpanDD.Count < SpanNo)
+            {
+                SpanDD.Add(0);
+            }
             SpanDD[SpanNo - 1] = Value;
         }
     }

@@ -7,7 +7,9 @@ namespace solsaFen.Calc
     /// <summary>Uniform load (N/mm, downward positive) from X0 to X1 (mm).</summary>
     internal struct calsavikBeamUDL
     {
-        public double X0, X1, W;
+        public double X0;
+        public double X1;
+        public double W;
         public calsavikBeamUDL(double x0, double x1, double w)
         {
             X0 = Math.Min(x0, x1);
@@ -19,7 +21,8 @@ namespace solsaFen.Calc
     /// <summary>Point load (N, downward positive) at X (mm).</summary>
     internal struct calsavikBeamPoint
     {
-        public double X, P;
+        public double X;
+        public double P;
         public calsavikBeamPoint(double x, double p)
         {
             X = x;
@@ -30,7 +33,9 @@ namespace solsaFen.Calc
     /// <summary>Flexural rigidity EI (N mm²) from X0 to X1; later segments override earlier ones.</summary>
     internal struct calsavikEISegment
     {
-        public double X0, X1, EI;
+        public double X0;
+        public double X1;
+        public double EI;
         public calsavikEISegment(double x0, double x1, double ei)
         {
             X0 = x0;
@@ -57,14 +62,23 @@ namespace solsaFen.Calc
 
         public void AddScaled(calsavikBeamResult other, double factor)
         {
-            if (factor == 0) return;
+            if (factor == 0)
+            {
+                return;
+            }
             for (int i = 0; i < M.Length; i++)
             {
                 M[i] += factor * other.M[i];
                 V[i] += factor * other.V[i];
             }
-            for (int i = 0; i < D.Length; i++) D[i] += factor * other.D[i];
-            for (int i = 0; i < R.Length; i++) R[i] += factor * other.R[i];
+            for (int i = 0; i < D.Length; i++)
+            {
+                D[i] += factor * other.D[i];
+            }
+            for (int i = 0; i < R.Length; i++)
+            {
+                R[i] += factor * other.R[i];
+            }
         }
     }
 
@@ -90,14 +104,26 @@ namespace solsaFen.Calc
 
         public calsavikBeamSolver(double length, IList<double> supportX, IList<calsavikEISegment> rigidity, IEnumerable<double> breakPoints, double maxElement = 100)
         {
-            if (length <= 0) throw new calsavikCS_Exception("The member length must be greater than zero", "calsavikBeamSolver");
-            if (supportX == null || supportX.Count < 2) throw new calsavikCS_Exception("A member needs at least two supports", "calsavikBeamSolver");
+            if (length <= 0)
+            {
+                throw new calsavikCS_Exception("The member length must be greater than zero", "calsavikBeamSolver");
+            }
+            if (supportX == null || supportX.Count < 2)
+            {
+                throw new calsavikCS_Exception("A member needs at least two supports", "calsavikBeamSolver");
+            }
             Length = length;
             SupportX = supportX.OrderBy(x => x).ToArray();
-            if (SupportX[0] < 0 || SupportX[SupportX.Length - 1] > length) throw new calsavikCS_Exception("A support lies outside the member", "calsavikBeamSolver");
+            if (SupportX[0] < 0 || SupportX[SupportX.Length - 1] > length)
+            {
+                throw new calsavikCS_Exception("A support lies outside the member", "calsavikBeamSolver");
+            }
             for (int i = 1; i < SupportX.Length; i++)
             {
-                if (SupportX[i] - SupportX[i - 1] < 1) throw new calsavikCS_Exception("A span of zero length was entered", "calsavikBeamSolver");
+                if (SupportX[i] - SupportX[i - 1] < 1)
+                {
+                    throw new calsavikCS_Exception("A span of zero length was entered", "calsavikBeamSolver");
+                }
             }
 
             var keys = new List<double> { 0, length };
@@ -107,17 +133,26 @@ namespace solsaFen.Calc
                 keys.Add(s.X0);
                 keys.Add(s.X1);
             }
-            if (breakPoints != null) keys.AddRange(breakPoints);
+            if (breakPoints != null)
+            {
+                keys.AddRange(breakPoints);
+            }
             var sorted = keys.Where(x => x >= 0 && x <= length).OrderBy(x => x).ToList();
             var nodes = new List<double>();
             foreach (double x in sorted)
             {
-                if (nodes.Count > 0 && x - nodes[nodes.Count - 1] < 0.5) continue;
+                if (nodes.Count > 0 && x - nodes[nodes.Count - 1] < 0.5)
+                {
+                    continue;
+                }
                 if (nodes.Count > 0)
                 {
                     double prev = nodes[nodes.Count - 1];
                     int n = (int)Math.Ceiling((x - prev) / maxElement);
-                    for (int k = 1; k < n; k++) nodes.Add(prev + (x - prev) * k / n);
+                    for (int k = 1; k < n; k++)
+                    {
+                        nodes.Add(prev + (x - prev) * k / n);
+                    }
                 }
                 nodes.Add(x);
             }
@@ -132,9 +167,15 @@ namespace solsaFen.Calc
                 double ei = 0;
                 foreach (var s in rigidity)
                 {
-                    if (xm >= s.X0 && xm <= s.X1) ei = s.EI;
+                    if (xm >= s.X0 && xm <= s.X1)
+                    {
+                        ei = s.EI;
+                    }
                 }
-                if (ei <= 0) throw new calsavikCS_Exception("The member has no stiffness at " + xm.ToString("0") + " mm", "calsavikBeamSolver");
+                if (ei <= 0)
+                {
+                    throw new calsavikCS_Exception("The member has no stiffness at " + xm.ToString("0") + " mm", "calsavikBeamSolver");
+                }
                 mElemEI[e] = ei;
             }
 
@@ -153,7 +194,10 @@ namespace solsaFen.Calc
                 }
             }
             mL = (double[,])mK.Clone();
-            foreach (int n in mSupportNode) Restrain(mL, 2 * n);
+            foreach (int n in mSupportNode)
+            {
+                Restrain(mL, 2 * n);
+            }
             Factorise(mL);
         }
 
@@ -162,7 +206,10 @@ namespace solsaFen.Calc
             int best = 0;
             for (int i = 1; i < mNodeX.Length; i++)
             {
-                if (Math.Abs(mNodeX[i] - x) < Math.Abs(mNodeX[best] - x)) best = i;
+                if (Math.Abs(mNodeX[i] - x) < Math.Abs(mNodeX[best] - x))
+                {
+                    best = i;
+                }
             }
             return best;
         }
@@ -178,7 +225,10 @@ namespace solsaFen.Calc
         public void EffectAt(calsavikBeamResult r, double x, out double m, out double v)
         {
             int e = 0;
-            while (e < mElemEI.Length - 1 && mNodeX[e + 1] < x) e++;
+            while (e < mElemEI.Length - 1 && mNodeX[e + 1] < x)
+            {
+                e++;
+            }
             double h = mNodeX[e + 1] - mNodeX[e];
             double t = Math.Max(0, Math.Min(1, (x - mNodeX[e]) / h));
             m = r.M[2 * e] + t * (r.M[2 * e + 1] - r.M[2 * e]);
@@ -197,7 +247,10 @@ namespace solsaFen.Calc
                     for (int e = 0; e < ne; e++)
                     {
                         double xm = ElementMidX(e);
-                        if (xm > ld.X0 && xm < ld.X1) q[e] -= ld.W;
+                        if (xm > ld.X0 && xm < ld.X1)
+                        {
+                            q[e] -= ld.W;
+                        }
                     }
                 }
             }
@@ -212,12 +265,18 @@ namespace solsaFen.Calc
             {
                 foreach (var p in points)
                 {
-                    if (p.X < -0.5 || p.X > Length + 0.5) throw new calsavikCS_Exception("A point load lies outside the member", "calsavikBeamSolver");
+                    if (p.X < -0.5 || p.X > Length + 0.5)
+                    {
+                        throw new calsavikCS_Exception("A point load lies outside the member", "calsavikBeamSolver");
+                    }
                     f[2 * NodeAt(p.X)] -= p.P;
                 }
             }
             double[] u0 = (double[])f.Clone();
-            foreach (int n in mSupportNode) u0[2 * n] = 0;
+            foreach (int n in mSupportNode)
+            {
+                u0[2 * n] = 0;
+            }
             double[] u = SolveFactorised(u0);
 
             var res = new calsavikBeamResult(StationCount, PointCount, mSupportNode.Length);
@@ -230,7 +289,8 @@ namespace solsaFen.Calc
             {
                 double h = mNodeX[e + 1] - mNodeX[e];
                 double[,] k = ElementStiffness(e);
-                double f1 = 0, m1 = 0;
+                double f1 = 0;
+                double m1 = 0;
                 for (int j = 0; j < 4; j++)
                 {
                     f1 += k[0, j] * u[2 * e + j];
@@ -277,7 +337,10 @@ namespace solsaFen.Calc
             for (int k = 0; k <= BAND; k++)
             {
                 b[dof, k] = 0;
-                if (dof + k < n) b[dof + k, k] = 0;
+                if (dof + k < n)
+                {
+                    b[dof + k, k] = 0;
+                }
             }
             b[dof, 0] = 1;
         }
@@ -291,10 +354,16 @@ namespace solsaFen.Calc
                 for (int j = Math.Max(0, i - BAND); j <= i; j++)
                 {
                     double sum = b[i, i - j];
-                    for (int k = Math.Max(0, i - BAND); k < j; k++) sum -= b[i, i - k] * b[j, j - k];
+                    for (int k = Math.Max(0, i - BAND); k < j; k++)
+                    {
+                        sum -= b[i, i - k] * b[j, j - k];
+                    }
                     if (i == j)
                     {
-                        if (sum <= 0) throw new calsavikCS_Exception("The member is unstable on its supports", "calsavikBeamSolver");
+                        if (sum <= 0)
+                        {
+                            throw new calsavikCS_Exception("The member is unstable on its supports", "calsavikBeamSolver");
+                        }
                         b[i, 0] = Math.Sqrt(sum);
                     }
                     else
@@ -312,13 +381,19 @@ namespace solsaFen.Calc
             for (int i = 0; i < n; i++)
             {
                 double s = rhs[i];
-                for (int k = Math.Max(0, i - BAND); k < i; k++) s -= mL[i, i - k] * y[k];
+                for (int k = Math.Max(0, i - BAND); k < i; k++)
+                {
+                    s -= mL[i, i - k] * y[k];
+                }
                 y[i] = s / mL[i, 0];
             }
             for (int i = n - 1; i >= 0; i--)
             {
                 double s = y[i];
-                for (int k = i + 1; k <= Math.Min(n - 1, i + BAND); k++) s -= mL[k, k - i] * y[k];
+                for (int k = i + 1; k <= Math.Min(n - 1, i + BAND); k++)
+                {
+                    s -= mL[k, k - i] * y[k];
+                }
                 y[i] = s / mL[i, 0];
             }
             return y;

@@ -77,7 +77,10 @@ namespace solsaFen.Calc
                 {
                     var type = intermediate ? calsavikEnumSupportType.IntermediateSupport : calsavikEnumSupportType.EndSupport;
                     var rows = intermediate ? caps.IntermediateCapacities : caps.EndCapacities;
-                    if ((decimal)length < rows.Min(r => r.Bearing)) return 0;
+                    if ((decimal)length < rows.Min(r => r.Bearing))
+                    {
+                        return 0;
+                    }
                     double kn = stiffened ? caps.GetCapacityForBearing_WebSitffener(type, (decimal)length) : caps.GetCapacityForBearing_NoSitffener(type, (decimal)length);
                     return n * k6 * kn * 1000;
                 };
@@ -102,7 +105,10 @@ namespace solsaFen.Calc
             foreach (calsavikLoadUDLBase u in loads.LiveLoadUDLColl.Cast<calsavikLoadUDLBase>().Concat(loads.DeadLoadUDLColl).Concat(loads.RLWLoadUDLColl)
                          .Concat(loads.RMLoadUDLColl).Concat(loads.FLWLoadUDLColl).Concat(loads.WallLoadUDLColl))
             {
-                if (u.Position == null) continue;
+                if (u.Position == null)
+                {
+                    continue;
+                }
                 cuts.Add(Clamp(m, (double)u.StartPosition));
                 cuts.Add(Clamp(m, (double)u.RightPosition));
             }
@@ -110,15 +116,23 @@ namespace solsaFen.Calc
             double[] c = cuts.ToArray();
             for (int i = 0; i + 1 < c.Length; i++)
             {
-                double a = c[i], b = c[i + 1], x = 0.5 * (a + b);
-                if (b - a < 0.5) continue;
+                double a = c[i];
+                double b = c[i + 1];
+                double x = 0.5 * (a + b);
+                if (b - a < 0.5)
+                {
+                    continue;
+                }
                 double width = beam ? 1000 * Sum(loads.FLWLoadUDLColl, x, u => u.Value) : spacing;
                 double dead = Sum(loads.DeadLoadUDLColl, x, u => u.Value) * Gravity * 1e-3;
                 var ll = loads.LiveLoadUDLColl.Where(u => Covers(u, x) && u.Value != null).OrderByDescending(u => u.Value.UDL).FirstOrDefault();
                 double rlw = Sum(loads.RLWLoadUDLColl, x, u => u.Value);
                 double rm = loads.RMLoadUDLColl.Where(u => Covers(u, x)).Select(u => u.Value).DefaultIfEmpty(0).Max();
                 Add(g, a, b, dead * width * 1e-3 + rlw * rm * Gravity * 1e-3 + Sum(loads.WallLoadUDLColl, x, u => u.Value));
-                if (ll != null) Add(q, a, b, ll.Value.UDL * width * 1e-3);
+                if (ll != null)
+                {
+                    Add(q, a, b, ll.Value.UDL * width * 1e-3);
+                }
                 Add(qr, a, b, rlw * calsavikTimberCode.RoofLive(roofArea));
                 Add(su, a, b, rlw * sg);
                 Add(wu, a, b, -rlw * pu);
@@ -127,7 +141,10 @@ namespace solsaFen.Calc
             if (live != null)
             {
                 m.PsiS = live.PsiS; m.PsiL = live.PsiL; m.PsiC = live.PsiC;
-                if (!beam) m.FloorPointLoad = live.PointLoad * 1000;
+                if (!beam)
+                {
+                    m.FloorPointLoad = live.PointLoad * 1000;
+                }
             }
 
             foreach (var w in loads.PointLoadWallColl)
@@ -165,7 +182,10 @@ namespace solsaFen.Calc
                 double x = Clamp(m, (double)f.PositionFromLeft);
                 double area = (double)f.Area;
                 Point(g, x, area * f.FloorMass * Gravity);
-                if (f.LiveLoad != null) Point(q, x, area * f.LiveLoad.UDL * 1000);
+                if (f.LiveLoad != null)
+                {
+                    Point(q, x, area * f.LiveLoad.UDL * 1000);
+                }
                 m.PointsOfInterest.Add(x);
             }
         }
@@ -189,12 +209,18 @@ namespace solsaFen.Calc
 
         public static void Add(calsavikAction a, double x0, double x1, double w)
         {
-            if (w != 0) a.Udls.Add(new calsavikBeamUDL(x0, x1, w));
+            if (w != 0)
+            {
+                a.Udls.Add(new calsavikBeamUDL(x0, x1, w));
+            }
         }
 
         public static void Point(calsavikAction a, double x, double p)
         {
-            if (p != 0) a.Points.Add(new calsavikBeamPoint(x, p));
+            if (p != 0)
+            {
+                a.Points.Add(new calsavikBeamPoint(x, p));
+            }
         }
 
         /// <summary>
@@ -205,7 +231,10 @@ namespace solsaFen.Calc
         public static void Cantilever(calsavikMemberModel m, calsavikSegmentSection main, calsavikSpanItem oh, bool left, double supportX, calsavikCS_Settings settings, calsavikColl_Products products, calsavikEnumCountry country, calsavikCS_Region region)
         {
             double len = (double)oh.Length;
-            if (len <= 0.5) return;
+            if (len <= 0.5)
+            {
+                return;
+            }
             double back = 2 * len;
             double tip0 = left ? 0 : supportX;
             double tip1 = left ? supportX : m.Length;
@@ -223,7 +252,10 @@ namespace solsaFen.Calc
                 var plies = designITLists.VARIOUSLISTS.GetPlyWoodSections(country, region).OfType<calsavikCS_PlywoodSection>().OrderBy(p => Math.Abs(p.Thickness - 17)).ToList();
                 var ply = plies.FirstOrDefault();
                 var prod = ply == null ? null : products?.Item(ply.ProductId, true);
-                if (ply == null || prod == null) return;
+                if (ply == null || prod == null)
+                {
+                    return;
+                }
                 bool nz = IsNZ(country);
                 double t = ply.Thickness * PlyParallelShare * oh.ReinforcementCounter;
                 double d = main.Depth;

@@ -7,7 +7,9 @@ namespace solsaFen.Calc
     /// <summary>A web or solid-section opening: centre X along the member (mm), height H and length W (mm).</summary>
     internal struct calsavikHole
     {
-        public double X, H, W;
+        public double X;
+        public double H;
+        public double W;
         public bool Round;
         public calsavikHole(double x, double h, double w, bool round)
         {
@@ -33,7 +35,10 @@ namespace solsaFen.Calc
         /// <summary>Shear capacity (N, k1 = 1) of an I-joist at an opening. flangeMCap = phi fb b tf²/6 of one flange (N mm).</summary>
         public static double IBeamShear(double vCap, double webHeight, calsavikHole h, double flangeMCap)
         {
-            if (h.H >= webHeight) return 0;
+            if (h.H >= webHeight)
+            {
+                return 0;
+            }
             double v = vCap * (1 - h.H / webHeight);
             double w = h.VierendeelLength;
             return w > 0 ? Math.Min(v, 4 * flangeMCap / w) : v;
@@ -52,7 +57,10 @@ namespace solsaFen.Calc
             vCap = phiFs * 2.0 / 3.0 * b * (d - h.H);
             double chord = (d - h.H) / 2;
             double w = h.VierendeelLength;
-            if (w > 0) vCap = Math.Min(vCap, 4 * phiFb * b * chord * chord / 6 / w);
+            if (w > 0)
+            {
+                vCap = Math.Min(vCap, 4 * phiFb * b * chord * chord / 6 / w);
+            }
         }
 
         /// <summary>Clear distance an I-joist web opening keeps from supports and point loads: twice its larger size.</summary>
@@ -70,25 +78,45 @@ namespace solsaFen.Calc
             for (int i = 0; i < holes.Count; i++)
             {
                 var h = holes[i];
-                double x0 = h.X - h.W / 2, x1 = h.X + h.W / 2, depth = clearance(h);
-                if (h.H <= 0) errs.Add((i, "Hole " + (char)('A' + i) + " has no size"));
-                if (maxHeight > 0 && h.H > maxHeight) errs.Add((i, "Hole " + (char)('A' + i) + " is higher than the maximum of " + maxHeight.ToString("0") + " mm"));
-                if (x0 < 0 || x1 > length) errs.Add((i, "Hole " + (char)('A' + i) + " lies outside the member"));
+                double x0 = h.X - h.W / 2;
+                double x1 = h.X + h.W / 2;
+                double depth = clearance(h);
+                if (h.H <= 0)
+                {
+                    errs.Add((i, "Hole " + (char)('A' + i) + " has no size"));
+                }
+                if (maxHeight > 0 && h.H > maxHeight)
+                {
+                    errs.Add((i, "Hole " + (char)('A' + i) + " is higher than the maximum of " + maxHeight.ToString("0") + " mm"));
+                }
+                if (x0 < 0 || x1 > length)
+                {
+                    errs.Add((i, "Hole " + (char)('A' + i) + " lies outside the member"));
+                }
                 foreach (var s in supportFaces)
                 {
                     double gap = x1 <= s.x0 ? s.x0 - x1 : x0 >= s.x1 ? x0 - s.x1 : -1;
-                    if (gap < depth) errs.Add((i, "Hole " + (char)('A' + i) + " is within " + depth.ToString("0") + " mm of a support"));
+                    if (gap < depth)
+                    {
+                        errs.Add((i, "Hole " + (char)('A' + i) + " is within " + depth.ToString("0") + " mm of a support"));
+                    }
                 }
                 foreach (double p in pts)
                 {
                     double gap = Math.Max(x0 - p, p - x1);
-                    if (gap < depth) errs.Add((i, "Hole " + (char)('A' + i) + " is within " + depth.ToString("0") + " mm of a point load"));
+                    if (gap < depth)
+                    {
+                        errs.Add((i, "Hole " + (char)('A' + i) + " is within " + depth.ToString("0") + " mm of a point load"));
+                    }
                 }
                 for (int j = 0; j < i; j++)
                 {
                     var o = holes[j];
                     double gap = Math.Abs(h.X - o.X) - (h.W + o.W) / 2;
-                    if (gap < 2 * Math.Max(h.Largest, o.Largest)) errs.Add((i, "Holes " + (char)('A' + j) + " and " + (char)('A' + i) + " are closer than twice the larger hole"));
+                    if (gap < 2 * Math.Max(h.Largest, o.Largest))
+                    {
+                        errs.Add((i, "Holes " + (char)('A' + j) + " and " + (char)('A' + i) + " are closer than twice the larger hole"));
+                    }
                 }
             }
             return errs;
@@ -130,9 +158,15 @@ namespace solsaFen.Calc
             for (double gap = clearance; ; gap += 5)
             {
                 double x = faceX + dir * (gap + h.W / 2);
-                if ((dir > 0 && x > limitX) || (dir < 0 && x < limitX)) return -1;
+                if ((dir > 0 && x > limitX) || (dir < 0 && x < limitX))
+                {
+                    return -1;
+                }
                 var probe = new calsavikHole(x, h.H, h.W, h.Round);
-                if (Strength(run, new[] { probe }, capacity)[0] >= 1) return gap;
+                if (Strength(run, new[] { probe }, capacity)[0] >= 1)
+                {
+                    return gap;
+                }
             }
         }
     }

@@ -34,13 +34,22 @@ namespace solsaFen.Calc
         /// <summary>Bearing length factor: AS 1720.1 k7 (Table 2.6) / NZS 3603 k3; 1 at an end support.</summary>
         public static double BearingFactor(double length, bool endSupport)
         {
-            if (endSupport) return 1.0;
+            if (endSupport)
+            {
+                return 1.0;
+            }
             double[] l = { 12, 25, 50, 75, 125, 150 };
             double[] k = { 1.75, 1.40, 1.20, 1.15, 1.10, 1.00 };
-            if (length <= l[0]) return k[0];
+            if (length <= l[0])
+            {
+                return k[0];
+            }
             for (int i = 1; i < l.Length; i++)
             {
-                if (length <= l[i]) return k[i - 1] + (k[i] - k[i - 1]) * (length - l[i - 1]) / (l[i] - l[i - 1]);
+                if (length <= l[i])
+                {
+                    return k[i - 1] + (k[i] - k[i - 1]) * (length - l[i - 1]) / (l[i] - l[i - 1]);
+                }
             }
             return 1.0;
         }
@@ -58,10 +67,16 @@ namespace solsaFen.Calc
         /// </summary>
         public static double K9(bool nz, bool sawn, int nCom, int nMem, double spacing, double span)
         {
-            if (nz || !sawn) return 1.0;
+            if (nz || !sawn)
+            {
+                return 1.0;
+            }
             double g31 = StrengthSharing(nCom);
             double g32 = StrengthSharing(nCom * nMem);
-            if (nMem <= 1 || span <= 0) return g31;
+            if (nMem <= 1 || span <= 0)
+            {
+                return g31;
+            }
             return Math.Max(g31, g31 + (g32 - g31) * (1 - 2 * spacing / span));
         }
 
@@ -78,8 +93,14 @@ namespace solsaFen.Calc
         public static double Stability(bool nz, double rhoB, double s1)
         {
             double x = nz ? s1 : rhoB * s1;
-            if (x <= 10) return 1.0;
-            if (x <= 20) return 1.5 - 0.05 * x;
+            if (x <= 10)
+            {
+                return 1.0;
+            }
+            if (x <= 20)
+            {
+                return 1.5 - 0.05 * x;
+            }
             return 200 / (x * x);
         }
 
@@ -100,7 +121,10 @@ namespace solsaFen.Calc
         public static void Limits(calsavikMemberUse use, bool gltaa, out double ltDiv, out double ltMax, out double stDiv, out double stMax)
         {
             ltDiv = 300; stDiv = 360; ltMax = 0; stMax = 0;
-            if (gltaa) return;
+            if (gltaa)
+            {
+                return;
+            }
             switch (use)
             {
                 case calsavikMemberUse.FloorJoist: ltMax = 15; stMax = 9; break;

@@ -18,15 +18,24 @@ namespace solsaFen.Members
             bool nz = ProjectCountry == calsavikEnumCountry.NewZealand;
             bool commercial = WhichSystem == calsavikEnumSystem.COMMERCIAL || WhichSystem == calsavikEnumSystem.DCF;
             var list = new List<calsavikCS_DCElement>();
-            if (ForPrint) list.Add(new calsavikCS_DCElementHeader(ProjectCountry));
+            if (ForPrint)
+            {
+                list.Add(new calsavikCS_DCElementHeader(ProjectCountry));
+            }
             list.Add(new calsavikCS_DCElementHeader1(S("HEADER") ?? "Design Certificate"));
             Pair(list, "Project:", ProjectName);
             Pair(list, "Address:", FullProjectAddress());
             Pair(list, "For:", ProjectFor);
             Pair(list, "Reference:", ProjectReference);
-            if (nz) Pair(list, "Building authority:", BuildingAuthority);
+            if (nz)
+            {
+                Pair(list, "Building authority:", BuildingAuthority);
+            }
             Pair(list, "Wind:", ProjectWindClass?.Id);
-            if (ProjectSnowClass != null && ProjectSnowClass.HasSnow) Pair(list, "Snow:", ProjectSnowClass.ToStringPretty());
+            if (ProjectSnowClass != null && ProjectSnowClass.HasSnow)
+            {
+                Pair(list, "Snow:", ProjectSnowClass.ToStringPretty());
+            }
             Pair(list, "Specifier:", string.Join(", ", new[] { SpecifierName, SpecifierBusiness, SpecifierEmail, SpecifierPhone }.Where(s => !string.IsNullOrWhiteSpace(s))));
             Pair(list, S("CERTIFICATEDATE") ?? "Certificate date:", string.IsNullOrEmpty(DIT7CertificationDate) ? DateTime.Now.ToString("d MMMM yyyy", CultureInfo.InvariantCulture) : DIT7CertificationDate);
             Para(list, S((nz ? "INTRONZ" : "INTRO") + (commercial ? "_COMMERCIAL" : "")));
@@ -37,7 +46,9 @@ namespace solsaFen.Members
                 list.Add(new calsavikCS_DCElementLine());
                 var elements = m.GenerateMemberOnlyDesignCert(no++, ProjectSnowClass);
                 if (!(IncludeNotes && PrintNotesInCertificate))
+                {
                     elements = elements.Where(e => !(e is calsavikCS_DCElementTitleValuePair p && p.Indent == calsavikCS_DCElementTitleValuePair.calsavikEnumIndent.bulleted)).ToList();
+                }
                 list.AddRange(elements);
             }
             list.Add(new calsavikCS_DCElementLine());
@@ -62,12 +73,18 @@ namespace solsaFen.Members
 
         private static void Pair(List<calsavikCS_DCElement> list, string title, string value)
         {
-            if (!string.IsNullOrWhiteSpace(value)) list.Add(new calsavikCS_DCElementTitleValuePair(title, value));
+            if (!string.IsNullOrWhiteSpace(value))
+            {
+                list.Add(new calsavikCS_DCElementTitleValuePair(title, value));
+            }
         }
 
         private static void Para(List<calsavikCS_DCElement> list, string text)
         {
-            if (!string.IsNullOrEmpty(text)) list.Add(new calsavikCS_DCElementParagraph(text));
+            if (!string.IsNullOrEmpty(text))
+            {
+                list.Add(new calsavikCS_DCElementParagraph(text));
+            }
         }
     }
 }

@@ -80,7 +80,10 @@ namespace solsaFen.Members
         /// </summary>
         public void ResetProjectSettings(calsavikCS_Job Settings)
         {
-            if (Settings == null) return;
+            if (Settings == null)
+            {
+                return;
+            }
             bool moved = ProjectCountry != Settings.ProjectCountry || ProjectRegion?.Id != Settings.ProjectRegion?.Id
                 || ProjectWindClass?.Id != Settings.ProjectWindClass?.Id || ProjectSnowClass?.SnowString != Settings.ProjectSnowClass?.SnowString;
             ProjectCountry = Settings.ProjectCountry;
@@ -95,7 +98,12 @@ namespace solsaFen.Members
             PrintProducerStatement = Settings.PrintProducerStatement;
             PrintEnvironStatement = Settings.PrintEnvironStatement;
             if (moved)
-                foreach (calsavikCS_MemberBase m in Members) m.MemberNeedsRecalculation = true;
+            {
+                foreach (calsavikCS_MemberBase m in Members)
+                {
+                    m.MemberNeedsRecalculation = true;
+                }
+            }
         }
     }
 }

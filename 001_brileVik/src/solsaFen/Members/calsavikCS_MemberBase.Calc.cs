@@ -25,7 +25,10 @@ namespace solsaFen.Members
             var list = new List<calsavikCS_DCElement>();
             list.Add(new calsavikCS_DCElementHeader2("Member " + MemberNo + ": " + ((MemberCode ?? "") + " " + (MemberDescription ?? "")).Trim()));
             var ps = ProductAndSection();
-            if (ps != null) list.Add(new calsavikCS_DCElementTitleValuePair("Member:", ps.ToStringPretty()));
+            if (ps != null)
+            {
+                list.Add(new calsavikCS_DCElementTitleValuePair("Member:", ps.ToStringPretty()));
+            }
             foreach (var di in DesignInputs ?? new Engineering_Simple.calsavikColl_DesignInputs())
             {
                 if (!string.IsNullOrEmpty(di.FieldName) && !string.IsNullOrEmpty(di.FieldValue) && !HiddenInputs.Contains(di.FieldName, StringComparer.OrdinalIgnoreCase))
@@ -35,13 +38,22 @@ namespace solsaFen.Members
                     list.Add(new calsavikCS_DCElementTitleValuePair(title + ":", cf != null ? cf.FormatValue(di.FieldValue) : di.FieldValue));
                 }
                 foreach (var img in di.Images ?? new List<calsavikCS_Image>())
-                    if (img?.ImageBytes != null && img.ImageBytes.Length > 0) list.Add(new calsavikCS_DCElementBase64Image(img.ImageBytes));
+                {
+                    if (img?.ImageBytes != null && img.ImageBytes.Length > 0)
+                    {
+                        list.Add(new calsavikCS_DCElementBase64Image(img.ImageBytes));
+                    }
+                }
             }
-            if (SnowLoad != null && SnowLoad.HasSnow) list.Add(new calsavikCS_DCElementTitleValuePair("Snow:", SnowLoad.ToStringPretty()));
+            if (SnowLoad != null && SnowLoad.HasSnow)
+            {
+                list.Add(new calsavikCS_DCElementTitleValuePair("Snow:", SnowLoad.ToStringPretty()));
+            }
             var results = ResultsBase();
             if (results != null)
             {
-                double strength, rigidity;
+                double strength;
+                double rigidity;
                 if (results is calsavikCS_Results r)
                 {
                     strength = new[] { r.LowestStrengthRatio, r.LowestOH1StrengthRatio, r.LowestOH2StrengthRatio }.Min();
@@ -63,15 +75,23 @@ namespace solsaFen.Members
                 foreach (var wc in mc.WebPenetrationCases)
                 {
                     list.Add(new calsavikCS_DCElementTitleValuePair("Holes:", wc.Heading ?? ""));
-                    if (wc.Image?.ImageBytes != null && wc.Image.ImageBytes.Length > 0) list.Add(new calsavikCS_DCElementBase64Image(wc.Image.ImageBytes));
+                    if (wc.Image?.ImageBytes != null && wc.Image.ImageBytes.Length > 0)
+                    {
+                        list.Add(new calsavikCS_DCElementBase64Image(wc.Image.ImageBytes));
+                    }
                 }
                 string holes = calsavikCS_GlobalProcedures.GetDCertString("HOLENOTES");
-                if (!string.IsNullOrEmpty(holes)) list.Add(new calsavikCS_DCElementParagraph(holes));
+                if (!string.IsNullOrEmpty(holes))
+                {
+                    list.Add(new calsavikCS_DCElementParagraph(holes));
+                }
             }
             if (results != null)
             {
                 foreach (var n in results.NotesRecursive().Where(n => !string.IsNullOrEmpty(n.ShortText)))
+                {
                     list.Add(new calsavikCS_DCElementTitleValuePair(string.IsNullOrEmpty(n.Caption) ? "" : n.Caption + ":", n.ShortText, calsavikCS_DCElementTitleValuePair.calsavikEnumIndent.bulleted));
+                }
             }
             return list;
         }

@@ -126,7 +126,10 @@ namespace solsaFen.Members
 
         public override string Html()
         {
-            if (Indent == calsavikEnumIndent.bulleted) return "<ul><li>" + Enc(Title) + " " + Enc(Value) + "</li></ul>";
+            if (Indent == calsavikEnumIndent.bulleted)
+            {
+                return "<ul><li>" + Enc(Title) + " " + Enc(Value) + "</li></ul>";
+            }
             return "<p class=\"" + Indent + "\"><b>" + Enc(Title) + "</b> " + Enc(Value) + "</p>";
         }
     }
