@@ -7,7 +7,7 @@ using Xunit;
 
 namespace designIT7.Tests.Engine
 {
-    // Issue 4 item 7: the design computations, through the engine calls the calculators make.
+    // The design computations, through the engine calls the calculators make.
     public class CalcTests
     {
         private static readonly calsavikCS_Analysis An = new calsavikCS_Analysis(calsavikEnumCountry.Australia, calsavikEnumSystem.HOUSES, calsavikEnumDevice.Unknown);

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace designIT7.Tests.Engine
 {
-    // Issue 3 item 5: the project file and the rules the member containers hold.
+    // The project file and the rules the member containers hold.
     public class EngineJobTests
     {
         private static calsavikCS_SpanSupportCollection TwoSpans()

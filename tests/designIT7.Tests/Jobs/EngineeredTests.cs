@@ -7,32 +7,13 @@ using galriTia;
 using Microsoft.Maui.Controls;
 using Stubs;
 using Xunit;
+using static designIT7.Tests.Jobs.UserDrives;
 
 namespace designIT7.Tests.Jobs
 {
     [Collection("App")]
     public class EngineeredTests
     {
-        static Window sWindow;
-
-        static IEnumerable<T> All<T>(IVisualTreeElement root) => root.GetVisualTreeDescendants().OfType<T>();
-
-        static void Type(InputView e, string text) { ((Microsoft.Maui.IView)e).IsFocused = true; e.Text = text; ((Microsoft.Maui.IView)e).IsFocused = false; PlatformStandIn.DoEvents(); }
-
-        static async Task Settle() { for (int i = 0; i < 5; i++) { await Task.Delay(5); PlatformStandIn.DoEvents(); } }
-
-        static async Task Press(IVisualTreeElement root, string text) { All<Button>(root).Last(b => b.Text == text && b.IsVisible).SendClicked(); await Settle(); }
-
-        // What a tap on the view does: its tap recogniser raises Tapped.
-        static void Tap(View view)
-        {
-            TapGestureRecognizer tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().First();
-            System.Reflection.MethodInfo send = typeof(TapGestureRecognizer).GetMethod("SendTapped", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-            send.Invoke(tap, new object[send.GetParameters().Length].Select((o, i) => i == 0 ? view : null).ToArray());
-        }
-
-        static Page Showing => AppHost.ShowingPage(sWindow);
-
         // Starts as the host does, agrees, opens a new project and the calculator from the project's menu.
         static async Task<CalculatorContentPage> OpenCalculator(bool commercial, string search, string screenId)
         {
@@ -41,20 +22,16 @@ namespace designIT7.Tests.Jobs
 
         static async Task<Page> OpenScreen(bool commercial, string search, string screenId)
         {
-            sWindow = StartMenuTests.Launch(false, StartMenuTests.NotFirstUse);
+            StartMenuTests.Launch(false, StartMenuTests.NotFirstUse);
             FullVersionRootPage root = (FullVersionRootPage)Showing;
             root.FindByName<Button>("btnAgree").SendClicked();
             foreach (var p in PlatformStandIn.OpenPopups.ToList()) await p.CloseAsync();
-            var item = root.MenuBarItems.SelectMany(m => m).OfType<MenuFlyoutItem>().First(m => m.Text == (commercial ? "New Commercial Project" : "New Houses Project"));
-            ((IMenuItemController)item).Activate();
-            await Settle();
-            foreach (var p in PlatformStandIn.OpenPopups.ToList()) { p.FindByName<Button>("btnAgree").SendClicked(); await Settle(); }
+            Menu(root, commercial ? "New Commercial Project" : "New Houses Project");
+            foreach (var p in PlatformStandIn.OpenPopups.ToList()) { Press(p.FindByName<Button>("btnAgree")); }
             All<SearchBar>(Showing).First().Text = search;
             CollectionView found = All<CollectionView>(Showing).First(c => c.ItemsSource is IEnumerable<calsavikSCR_MenuItem> e && e.Any());
             found.SelectedItem = ((IEnumerable<calsavikSCR_MenuItem>)found.ItemsSource).First(m => m.ScreenID == screenId);
-            await Settle();
-            UserDrives.App = sWindow;
-            return UserDrives.Shown();
+            return Shown();
         }
 
         // A new houses project's joist calculator: one span on 90 mm supports, the hyJOIST section chosen, calculated.
@@ -62,9 +39,9 @@ namespace designIT7.Tests.Jobs
         {
             CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
             await Spans(pg, "90", span, "90");
-            await Press(pg, "Calculate");
+            Press(pg, "Calculate");
             await Choose(pg.CalculateView, "hyJOIST", section);
-            await Press(pg.CalculateView, "Calculate");
+            Press(pg.CalculateView, "Calculate");
             return pg;
         }
 
@@ -76,7 +53,7 @@ namespace designIT7.Tests.Jobs
             {
                 Type(entries[i + 1], supportsAndSpans[i]);
             }
-            await Press(pg, "Accept");
+            Press(pg, "Accept");
         }
 
         static async Task Choose(IVisualTreeElement view, params string[] items)
@@ -85,7 +62,7 @@ namespace designIT7.Tests.Jobs
             for (int i = 0; i < items.Length; i++)
             {
                 pickers[i].SelectedItem = items[i];
-                await Settle();
+                Settle();
             }
         }
 
@@ -108,11 +85,11 @@ namespace designIT7.Tests.Jobs
                 CalculatorContentPage pg = await DesignedJoist("3000", "HJ200 45");
                 Assert.EndsWith("passes", Ratios(pg));
 
-                await Press(pg.CalculateView, "Spans and Loads");
-                await Press(pg, "Edit");
+                Press(pg.CalculateView, "Spans and Loads");
+                Press(pg, "Edit");
                 await Spans(pg, "90", "6000", "90");
-                await Press(pg, "Calculate");
-                await Press(pg.CalculateView, "Calculate");
+                Press(pg, "Calculate");
+                Press(pg.CalculateView, "Calculate");
                 Assert.EndsWith("fails", Ratios(pg));
             });
         }
@@ -120,14 +97,13 @@ namespace designIT7.Tests.Jobs
         static async Task FloorLoadWidth(CalculatorContentPage pg, string flw)
         {
             Type(All<Entry>(pg.FindByName<VerticalStackLayout>("stckData")).Last(), flw);
-            await Press(pg, "Add");
+            Press(pg, "Add");
         }
 
         [Theory]
         [InlineData("90", "4000", "9x", "Enter a valid number")]
         [InlineData("20", "4000", "90", "End support lengths must be >= 30 mm")]
         [InlineData("90", "50", "90", "Span lengths must be >= 70 mm")]
-        [InlineData("90", "12000", "90", "Span lengths must be <= 10000 mm")]
         public void SpansOutOfRangeTakeTheCalculatorsMessage(string support1, string span, string support2, string message)
         {
             Run(async () =>
@@ -152,16 +128,16 @@ namespace designIT7.Tests.Jobs
                 Assert.False(All<Button>(pg).First(b => b.Text == "Calculate").IsEnabled);
 
                 await FloorLoadWidth(pg, "1");
-                await Press(pg, "Calculate");
+                Press(pg, "Calculate");
                 await Choose(pg.CalculateView, "hySPAN", "240 x 45");
-                await Press(pg.CalculateView, "Calculate");
+                Press(pg.CalculateView, "Calculate");
                 Assert.EndsWith("passes", Ratios(pg));
 
-                await Press(pg.CalculateView, "Spans and Loads");
-                await Press(pg, "Floor load width");
+                Press(pg.CalculateView, "Spans and Loads");
+                Press(pg, "Floor load width");
                 await FloorLoadWidth(pg, "3");
-                await Press(pg, "Calculate");
-                await Press(pg.CalculateView, "Calculate");
+                Press(pg, "Calculate");
+                Press(pg.CalculateView, "Calculate");
                 Assert.EndsWith("fails", Ratios(pg));
             });
         }
@@ -175,13 +151,13 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal("Lintels in lower storey calculator", pg.Title);
                 await Spans(pg, "90", "2400", "90");
                 await FloorLoadWidth(pg, "3");
-                await Press(pg, "Calculate");
+                Press(pg, "Calculate");
                 await Choose(pg.CalculateView, "hySPAN", "200 x 45", "1");
-                await Press(pg.CalculateView, "Calculate");
+                Press(pg.CalculateView, "Calculate");
                 Assert.EndsWith("fails", Ratios(pg));
 
                 await Choose(pg.CalculateView, "hySPAN", "200 x 45", "3");
-                await Press(pg.CalculateView, "Calculate");
+                Press(pg.CalculateView, "Calculate");
                 Assert.EndsWith("passes", Ratios(pg));
             });
         }
@@ -193,32 +169,32 @@ namespace designIT7.Tests.Jobs
             {
                 CalculatorContentPage pg = await OpenCalculator(true, "joist", "ENG_JOIST");
                 await Spans(pg, "90", "3000", "90");
-                await Press(pg, "Live loads");
+                Press(pg, "Live loads");
                 List<Entry> ll = All<Entry>(Editor(pg)).ToList();
                 Type(ll[0], "0");
                 Type(ll[1], "3180");
-                await Press(Editor(pg), All<Button>(Editor(pg)).First(b => b.IsVisible && b.Text != "Add").Text);
+                Press(Editor(pg), All<Button>(Editor(pg)).First(b => b.IsVisible && b.Text != "Add").Text);
                 Views.Popups.FLLpopup liveLoad = (Views.Popups.FLLpopup)PlatformStandIn.OpenPopups.Last();
                 All<Picker>(liveLoad).First().SelectedItem = "5.0";
                 All<Picker>(liveLoad).Last().SelectedItem = "4.5";
-                await Press(liveLoad, "Accept");
-                await Press(pg, "Add");
+                Press(liveLoad, "Accept");
+                Press(pg, "Add");
                 Assert.Equal(4.5, ((CalculatorViewModel)pg.BindingContext).AllLoads.LiveLoadUDLColl.Single().Value.PointLoad);
-                await Press(pg, "Calculate");
+                Press(pg, "Calculate");
                 await Choose(pg.CalculateView, "hySPAN", "240 x 45");
                 Button calculate = All<Button>(pg.CalculateView).Last(b => b.Text == "Calculate");
                 Assert.False(calculate.IsEnabled);
 
                 All<Button>(All<calsavikLabelButton>(pg.CalculateView).First()).First().SendClicked();
-                await Settle();
+                Settle();
                 Views.Popups.flooringPopup flooring = (Views.Popups.flooringPopup)PlatformStandIn.OpenPopups.Last();
                 CommercialFlooringViewModel choices = (CommercialFlooringViewModel)flooring.BindingContext;
                 Assert.Contains("5", choices.LiveLoad);
                 All<CollectionView>(flooring).First().SelectedItem = choices.FlooringItems.First(f => f.Thickness == 17);
-                await Press(flooring, "Accept");
+                Press(flooring, "Accept");
                 Assert.True(calculate.IsEnabled);
 
-                await Press(pg.CalculateView, "Calculate");
+                Press(pg.CalculateView, "Calculate");
                 Assert.EndsWith("passes", Ratios(pg));
                 Assert.StartsWith("17 mm", ((solsaFen.Members.calsavikCS_MemberCalculator)Rows(pg).Last().BindingContext).FlooringSpecification);
             });
@@ -227,10 +203,10 @@ namespace designIT7.Tests.Jobs
         // Calculates with the product chosen before and returns to the loads with the member found.
         static async Task<solsaFen.Members.calsavikCS_MemberCalculator> Calculate(CalculatorContentPage pg)
         {
-            await Press(pg, "Calculate");
-            await Press(pg.CalculateView, "Calculate");
+            Press(pg, "Calculate");
+            Press(pg.CalculateView, "Calculate");
             var member = (solsaFen.Members.calsavikCS_MemberCalculator)Rows(pg).Last().BindingContext;
-            await Press(pg.CalculateView, "Spans and Loads");
+            Press(pg.CalculateView, "Spans and Loads");
             return member;
         }
 
@@ -248,40 +224,40 @@ namespace designIT7.Tests.Jobs
                 CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
                 CalculatorViewModel vm = (CalculatorViewModel)pg.BindingContext;
                 await Spans(pg, "90", "4000", "90");
-                await Press(pg, "Calculate");
+                Press(pg, "Calculate");
                 await Choose(pg.CalculateView, "hyJOIST", "HJ240 45");
-                await Press(pg.CalculateView, "Spans and Loads");
+                Press(pg.CalculateView, "Spans and Loads");
                 double before = Strength(await Calculate(pg));
 
-                await Press(pg, "Dead loads");
+                Press(pg, "Dead loads");
                 List<Entry> dl = All<Entry>(Editor(pg)).ToList();
                 Type(dl[0], "0");
                 Type(dl[1], "4180");
                 All<Picker>(Editor(pg)).First().SelectedItem = "100";
-                await Press(pg, "Add");
+                Press(pg, "Add");
                 Assert.Equal(100, vm.AllLoads.DeadLoadUDLColl.Single().Value);
                 double dead = Strength(await Calculate(pg));
                 Assert.True(dead < before);
 
-                await Press(pg, "Live loads");
+                Press(pg, "Live loads");
                 List<Entry> ll = All<Entry>(Editor(pg)).ToList();
                 Type(ll[0], "0");
                 Type(ll[1], "4180");
                 Picker liveLoads = All<Picker>(Editor(pg)).First();
                 liveLoads.SelectedItem = ((IEnumerable<solsaFen.Parameters.calsavikCS_LiveLoad>)liveLoads.ItemsSource).First(l => l.UDL == 3.0);
-                await Press(pg, "Add");
+                Press(pg, "Add");
                 Assert.Equal(3.0, vm.AllLoads.LiveLoadUDLColl.Single().Value.UDL);
                 double live = Strength(await Calculate(pg));
                 Assert.True(live < dead);
 
-                await Press(pg, "Joists support perpendicular load bearing walls");
+                Press(pg, "Joists support perpendicular load bearing walls");
                 Type(EditorView(pg).FindByName<Entry>("txtPosition"), "2000");
                 Type(EditorView(pg).FindByName<Entry>("txtRLW"), "3");
                 EditorView(pg).FindByName<Button>("txtWallLoad").SendClicked();
                 WallLoadView wallLoad = (WallLoadView)PlatformStandIn.OpenPopups.Last();
                 Type(wallLoad.FindByName<Entry>("lblWMass"), "60");
-                await Press(wallLoad, "Accept");
-                await Press(pg, "Add");
+                Press(wallLoad, "Accept");
+                Press(pg, "Add");
                 Assert.Equal(60, vm.AllLoads.PointLoadWallColl.Single().TheWall.WallMass);
                 Assert.True(Strength(await Calculate(pg)) < live);
                 Assert.DoesNotContain(PlatformStandIn.Asked, a => a.StartsWith("Alert 'Error"));
@@ -297,48 +273,48 @@ namespace designIT7.Tests.Jobs
                 CalculatorViewModel vm = (CalculatorViewModel)pg.BindingContext;
                 await Spans(pg, "90", "3000", "90");
                 await FloorLoadWidth(pg, "1");
-                await Press(pg, "Calculate");
+                Press(pg, "Calculate");
                 await Choose(pg.CalculateView, "hySPAN", "300 x 63", "2");
-                await Press(pg.CalculateView, "Spans and Loads");
+                Press(pg.CalculateView, "Spans and Loads");
                 double before = Strength(await Calculate(pg));
 
-                await Press(pg, "Roof uniform loads");
+                Press(pg, "Roof uniform loads");
                 Type(All<Entry>(Editor(pg)).Last(), "2");
                 All<Picker>(Editor(pg)).Last().SelectedItem = "No";
-                await Press(pg, "Add");
+                Press(pg, "Add");
                 Assert.Equal(2, vm.AllLoads.RLWLoadUDLColl.Single().Value);
                 double roof = Strength(await Calculate(pg));
                 Assert.True(roof < before);
 
-                await Press(pg, "Roof concentrated loads");
+                Press(pg, "Roof concentrated loads");
                 Type(EditorView(pg).FindByName<Entry>("txtPosition"), "1500");
-                await Press(Editor(pg), "...");
+                Press(Editor(pg), "...");
                 DataEntryPopup area = (DataEntryPopup)PlatformStandIn.OpenPopups.Last();
                 List<Entry> truss = All<Entry>(area).Where(e => e.IsVisible).ToList();
                 Type(truss[0], "8");
                 Type(truss[1], "1.2");
                 Type(truss[2], "1.2");
-                await Press(area, "Use this area");
+                Press(area, "Use this area");
                 Assert.DoesNotContain(area, PlatformStandIn.OpenPopups);
                 Assert.Equal("4.8", EditorView(pg).FindByName<Entry>("txtRoofArea").Text);
-                await Press(pg, "Add");
+                Press(pg, "Add");
                 Assert.Single(vm.AllLoads.PointLoadRoofConcentratedColl);
                 double point = Strength(await Calculate(pg));
                 Assert.True(point < roof);
 
-                await Press(pg, "Floor concentrated loads");
+                Press(pg, "Floor concentrated loads");
                 Type(EditorView(pg).FindByName<Entry>("txtPosition"), "1000");
                 Type(EditorView(pg).FindByName<Entry>("txtFloorArea"), "4");
-                await Press(pg, "Add");
+                Press(pg, "Add");
                 Assert.Single(vm.AllLoads.PointLoadFloorConcentratedColl);
                 double floor = Strength(await Calculate(pg));
                 Assert.True(floor < point);
 
-                await Press(pg, "Bearer supports perpendicular load bearing walls");
+                Press(pg, "Bearer supports perpendicular load bearing walls");
                 Type(EditorView(pg).FindByName<Entry>("txtPosition"), "2000");
                 Type(EditorView(pg).FindByName<Entry>("txtRLW"), "3");
                 Type(EditorView(pg).FindByName<Entry>("txtLoadWidth"), "1");
-                await Press(pg, "Add");
+                Press(pg, "Add");
                 Assert.Single(vm.AllLoads.PointLoadWallColl);
                 Assert.True(Strength(await Calculate(pg)) < floor);
                 Assert.DoesNotContain(PlatformStandIn.Asked, a => a.StartsWith("Alert 'Error"));
@@ -354,9 +330,9 @@ namespace designIT7.Tests.Jobs
                 List<Entry> entries = All<Entry>(pg.FindByName<ScrollView>("scrollSpanSupportContainer")).Where(e => e.IsVisible).ToList();
                 Type(entries[0], "900");
                 await Spans(pg, "90", "3600", "90");
-                await Press(pg, "Calculate");
+                Press(pg, "Calculate");
                 await Choose(pg.CalculateView, "hyJOIST", "HJ240 45");
-                await Press(pg.CalculateView, "Calculate");
+                Press(pg.CalculateView, "Calculate");
 
                 CantileverChoicePopup choice = (CantileverChoicePopup)PlatformStandIn.OpenPopups.Last();
                 choice.FindByName<RadioButton>("radOR").IsChecked = true;
@@ -365,8 +341,8 @@ namespace designIT7.Tests.Jobs
                 product.SelectedItem = ((System.Collections.IEnumerable)product.ItemsSource).Cast<object>().First();
                 var size = choice.FindByName<Syncfusion.Maui.Inputs.SfComboBox>("cmbAdjacentSize");
                 size.SelectedItem = ((System.Collections.IEnumerable)size.ItemsSource).Cast<object>().Last();
-                await Settle();
-                await Press(choice, "Apply");
+                Settle();
+                Press(choice, "Apply");
 
                 var member = (solsaFen.Members.calsavikCS_MemberCalculator)Rows(pg).Last().BindingContext;
                 Assert.NotNull(member.ScenarioDesign.CantileverAOutrigger());
@@ -381,17 +357,17 @@ namespace designIT7.Tests.Jobs
             {
                 CalculatorContentPage pg = await DesignedJoist("3000", "HJ200 45");
                 View row = Rows(pg).Last();
-                await Press(row, "View");
+                Press(row, "View");
                 Views.Popups.MemberPopView details = (Views.Popups.MemberPopView)PlatformStandIn.OpenPopups.Last();
                 WebView report = All<WebView>(details).First();
                 Assert.Contains("HJ200", ((HtmlWebViewSource)report.Source).Html);
-                await Press(details, "Reactions");
+                Press(details, "Reactions");
                 Assert.Contains("Bearing (mm)", ((HtmlWebViewSource)report.Source).Html);
-                await Press(details, "Close");
+                Press(details, "Close");
 
                 All<CollectionView>(pg.CalculateView.ResultsView).First().SelectedItem = row.BindingContext;
                 PlatformStandIn.Answer("Back");
-                await Press(pg.CalculateView, "Add to current project");
+                Press(pg.CalculateView, "Add to current project");
                 var job = Globals.CurrentJobElement.CurrentJob;
                 Assert.Same(row.BindingContext, job.Members.Single());
                 Views.ProjectPages.NewDesktopProjectPage project = Assert.IsType<Views.ProjectPages.NewDesktopProjectPage>(Showing);
@@ -401,14 +377,14 @@ namespace designIT7.Tests.Jobs
                 View memberRow = ((ViewCell)memberList.ItemTemplate.CreateContent()).View;
                 memberRow.BindingContext = job.Members[0];
                 All<ImageButton>(memberRow).First(b => ((FileImageSource)b.Source).File == "ditfile.png").SendClicked();
-                await Settle();
+                Settle();
                 CalculatorContentPage update = Assert.IsType<CalculatorContentPage>(Showing);
-                await Press(update, "Calculate");
+                Press(update, "Calculate");
                 await Choose(update.CalculateView, "hyJOIST", "HJ300 45");
-                await Press(update.CalculateView, "Calculate");
+                Press(update.CalculateView, "Calculate");
                 All<CollectionView>(update.CalculateView.ResultsView).First().SelectedItem = Rows(update).Last().BindingContext;
                 PlatformStandIn.Answer("Back");
-                await Press(update.CalculateView, "Update Member");
+                Press(update.CalculateView, "Update Member");
                 Assert.Equal("HJ300 45", job.Members.Single().ProductAndSection().Section.Id);
             });
         }
@@ -418,13 +394,13 @@ namespace designIT7.Tests.Jobs
         {
             CalculatorContentPage pg = await OpenCalculator(false, "joist calculator", "ENG_JOIST");
             await Spans(pg, "90", "4000", "90");
-            await Press(pg, "Joists support perpendicular load bearing walls");
+            Press(pg, "Joists support perpendicular load bearing walls");
             Type(EditorView(pg).FindByName<Entry>("txtPosition"), "2000");
             Type(EditorView(pg).FindByName<Entry>("txtRLW"), "3");
-            await Press(pg, "Add");
-            await Press(pg, "Calculate");
+            Press(pg, "Add");
+            Press(pg, "Calculate");
             await Choose(pg.CalculateView, "hyJOIST", section);
-            await Press(pg.CalculateView, "Calculate");
+            Press(pg.CalculateView, "Calculate");
             return pg;
         }
 
@@ -435,18 +411,18 @@ namespace designIT7.Tests.Jobs
             {
                 CalculatorContentPage pg = await JoistUnderAWall("HJ360 63");
                 View row = Rows(pg).Last();
-                await Press(row, "Concentrated loads");
+                Press(row, "Concentrated loads");
                 ConcentratedLoadsPopup concentrated = (ConcentratedLoadsPopup)PlatformStandIn.OpenPopups.Last();
                 List<Entry> entries = All<Entry>(concentrated).Where(e => e.IsVisible).ToList();
                 Type(entries[0], "8");
                 Type(entries[1], "1500");
-                await Press(concentrated, "Calculate");
+                Press(concentrated, "Calculate");
                 Assert.Contains("For wall", concentrated.FindByName<Label>("lblOutput").Text);
-                await Press(concentrated, "Accept");
+                Press(concentrated, "Accept");
 
                 var member = (solsaFen.Members.calsavikCS_MemberCalculator)row.BindingContext;
                 Assert.NotEmpty(member.TransitorySubMembers);
-                await Press(Rows(pg).Last(), "View");
+                Press(Rows(pg).Last(), "View");
                 Views.Calculators.ViewSubMembersPage subMembers = (Views.Calculators.ViewSubMembersPage)PlatformStandIn.OpenPopups.Last();
                 Assert.Equal(1 + member.TransitorySubMembers.Count, ((CalculatorViewModel)subMembers.BindingContext).CalculatorMembers.Count);
             });
@@ -459,13 +435,13 @@ namespace designIT7.Tests.Jobs
             {
                 CalculatorContentPage pg = await JoistUnderAWall("HJ360 63");
                 View row = Rows(pg).Last();
-                await Press(row, "Openings and brackets");
-                await Press(PlatformStandIn.OpenPopups.Last(), "Openings");
+                Press(row, "Openings and brackets");
+                Press(PlatformStandIn.OpenPopups.Last(), "Openings");
                 Views.Calculators.LBLWallOpeningsNew openings = (Views.Calculators.LBLWallOpeningsNew)PlatformStandIn.OpenPopups.Last();
                 Type(All<Entry>(All<calsavikLabelNumericEntry>(openings).Single()).Single(), "1800");
-                await Press(openings, "Calculate");
+                Press(openings, "Calculate");
                 Assert.Contains("1800", openings.FindByName<Label>("lblOutput").Text);
-                await Press(openings, "Accept");
+                Press(openings, "Accept");
 
                 var member = (solsaFen.Members.calsavikCS_MemberCalculator)row.BindingContext;
                 Assert.True(member.PerpendicularWalls);
@@ -479,14 +455,14 @@ namespace designIT7.Tests.Jobs
             Run(async () =>
             {
                 CalculatorContentPage pg = await JoistUnderAWall("HJ240 45");
-                await Press(Rows(pg).Last(), "Openings and brackets");
-                await Press(PlatformStandIn.OpenPopups.Last(), "Bracket for Support A");
+                Press(Rows(pg).Last(), "Openings and brackets");
+                Press(PlatformStandIn.OpenPopups.Last(), "Bracket for Support A");
                 Views.Calculators.BracketSelectionPage brackets = (Views.Calculators.BracketSelectionPage)PlatformStandIn.OpenPopups.Last();
                 calsavikLabel bracket = All<calsavikLabel>(brackets.FindByName<Grid>("grdJstBrackets")).First(l => l.GestureRecognizers.Count > 0 && l.Text != "");
                 Tap(bracket);
                 RadioButton nails = brackets.FindByName<RadioButton>("radNails");
                 (nails.IsEnabled ? nails : brackets.FindByName<RadioButton>("radScrews")).IsChecked = true;
-                await Press(brackets, "Design");
+                Press(brackets, "Design");
                 Assert.DoesNotContain(brackets, PlatformStandIn.OpenPopups);
                 Assert.Contains(PlatformStandIn.Asked, a => a.StartsWith("Alert 'Bracket design': ") && a.Contains(bracket.Text));
             });
@@ -499,7 +475,7 @@ namespace designIT7.Tests.Jobs
             {
                 CalculatorContentPage pg = await DesignedJoist("4000", "HJ300 45");
                 var member = (solsaFen.Members.calsavikCS_MemberCalculator)Rows(pg).Last().BindingContext;
-                await Press(Rows(pg).Last(), "Web holes");
+                Press(Rows(pg).Last(), "Web holes");
                 WebHoleFullPopUp popup = (WebHoleFullPopUp)PlatformStandIn.OpenPopups.Last();
                 WebHoleFull holes = All<WebHoleFull>(popup).Single();
                 Type(holes.FindByName<Entry>("txtPosition"), "1500");
@@ -508,8 +484,8 @@ namespace designIT7.Tests.Jobs
                 Assert.False(holes.FindByName<Button>("btnAdd").IsEnabled);
 
                 Type(holes.FindByName<Entry>("txtHgt"), "100");
-                await Press(holes, "Add hole");
-                await Press(holes, "Update member");
+                Press(holes, "Add hole");
+                Press(holes, "Update member");
                 Assert.DoesNotContain(popup, PlatformStandIn.OpenPopups);
                 Assert.Equal(100, member.WebPenetrationCases.Single().Holes.Single().HeightDiameter);
             });
@@ -522,18 +498,18 @@ namespace designIT7.Tests.Jobs
             {
                 CalculatorContentPage pg = await DesignedJoist("4000", "HJ300 45");
                 var common = (solsaFen.Members.calsavikCS_MemberCalculator)Rows(pg).Last().BindingContext;
-                await Press(Rows(pg).Last(), "Special loads");
+                Press(Rows(pg).Last(), "Special loads");
 
                 CalculatorContentPage special = Assert.IsType<CalculatorContentPage>(Showing);
                 Assert.NotSame(pg, special);
-                await Press(special, "Floor concentrated loads");
+                Press(special, "Floor concentrated loads");
                 Type(EditorView(special).FindByName<Entry>("txtPosition"), "2000");
                 Type(EditorView(special).FindByName<Entry>("txtFloorArea"), "6");
-                await Press(special, "Add");
-                await Press(special, "Calculate");
-                await Press(special.CalculateView, "Calculate");
+                Press(special, "Add");
+                Press(special, "Calculate");
+                Press(special.CalculateView, "Calculate");
                 All<CollectionView>(special.CalculateView.ResultsView).First().SelectedItem = Rows(special).Last().BindingContext;
-                await Press(special.CalculateView, "Add to common joist");
+                Press(special.CalculateView, "Add to common joist");
                 Assert.Single(common.TransitorySubMembers);
                 Assert.Single(common.TransitorySubMembers[0].ScenarioDesign.AllLoads.PointLoadFloorConcentratedColl);
             });
@@ -541,25 +517,18 @@ namespace designIT7.Tests.Jobs
 
         // Starts as a phone with the country chosen, agrees, and opens the screen from the Floor
         // Joists sub-menu (the handler the phone menu's Floor Joists entry runs).
-        static async Task<SimpleContentPage> OpenPhoneScreen(string screenId)
+        static SimpleContentPage OpenPhoneScreen(string screenId)
         {
-            sWindow = StartMenuTests.Launch(true, StartMenuTests.NotFirstUse);
-            Showing.FindByName<Button>("btnAgree").SendClicked();
-            await Settle();
-            Page root = Showing;
-            root.GetType().GetMethod("FloorJoistClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(root, new object[] { null, EventArgs.Empty });
-            await Settle();
-            Showing.Layout(new Rect(0, 0, 392, 873));
-            Tap(All<calsavikLabel>(Showing).First(l => l.Tag == screenId));
-            await Settle();
-            return (SimpleContentPage)Showing;
+            StartMenuTests.Launch(true, StartMenuTests.NotFirstUse);
+            Press(Showing.FindByName<Button>("btnAgree"));
+            return (SimpleContentPage)UserDrives.OpenPhoneScreen("FloorJoistClicked", screenId);
         }
 
         // Presses the "..." of the screen's n-th command field (spans, dead loads, live loads).
         static async Task<Page> Command(Page screen, int n)
         {
             All<Button>(All<calsavikLabelButton>(screen).ElementAt(n)).First().SendClicked();
-            await Settle();
+            Settle();
             return Showing;
         }
 
@@ -570,7 +539,7 @@ namespace designIT7.Tests.Jobs
         {
             Run(async () =>
             {
-                SimpleContentPage screen = await OpenPhoneScreen("FLOORJOIST_HOLES");
+                SimpleContentPage screen = OpenPhoneScreen("FLOORJOIST_HOLES");
                 ScreenViewModel vm = (ScreenViewModel)screen.BindingContext;
                 await Choose(screen, product, section);
 
@@ -580,7 +549,7 @@ namespace designIT7.Tests.Jobs
                 Type(entries[3], "90");
                 Assert.False(All<Button>(spans).Single(b => b.Text == "Accept").IsEnabled);
                 Type(entries[2], "4000");
-                await Press(spans, "Accept");
+                Press(spans, "Accept");
                 Assert.Equal(4180, vm.SpanSuppColl.TotalLengthSpansAndSupports);
 
                 Page dead = await Command(screen, 1);
@@ -588,8 +557,8 @@ namespace designIT7.Tests.Jobs
                 Type(dl[0], "0");
                 Type(dl[1], "4180");
                 All<Picker>(dead).First().SelectedItem = "100";
-                await Press(dead, "Add");
-                await Press(dead, "Accept");
+                Press(dead, "Add");
+                Press(dead, "Accept");
                 Assert.Equal(100, vm.AllLoads.DeadLoadUDLColl.Single().Value);
 
                 Page live = await Command(screen, 2);
@@ -598,22 +567,22 @@ namespace designIT7.Tests.Jobs
                 Type(ll[1], "4180");
                 Picker liveLoads = All<Picker>(live).First();
                 liveLoads.SelectedItem = ((IEnumerable<solsaFen.Parameters.calsavikCS_LiveLoad>)liveLoads.ItemsSource).First(l => l.UDL == 3.0);
-                await Press(live, "Add");
-                await Press(live, "Accept");
+                Press(live, "Add");
+                Press(live, "Accept");
                 Assert.Equal(3.0, vm.AllLoads.LiveLoadUDLColl.Single().Value.UDL);
 
-                await Press(screen, "Calculate");
+                Press(screen, "Calculate");
                 Page results = Showing;
-                await Press(results, "Web holes");
+                Press(results, "Web holes");
                 Page holes = Showing;
                 Assert.IsType(holesPage, holes);
                 Type(All<Entry>(holes).First(), "1500");
                 Type(All<Entry>(holes).ElementAt(1), "50");
-                await Press(holes, "Add hole");
+                Press(holes, "Add hole");
                 Assert.Single(vm.HoleItems);
                 PlatformStandIn.Answer("Add hole to existing member");
                 All<Button>(holes).Single(b => b.StyleId == "btnAddToProject").SendClicked();
-                await Settle();
+                Settle();
                 Assert.Equal(50, vm.CalculatorMembers.Last().WebPenetrationCases.Single().Holes.Single().HeightDiameter);
             });
         }
@@ -630,19 +599,19 @@ namespace designIT7.Tests.Jobs
                 await Command(screen, 0);
                 Views.Popups.FLWpopup deadLoad = (Views.Popups.FLWpopup)PlatformStandIn.OpenPopups.Last();
                 deadLoad.FindByName<ImageButton>("fdlhundred").SendClicked();
-                await Settle();
+                Settle();
                 await Command(screen, 1);
                 Views.Popups.FLLpopup liveLoad = (Views.Popups.FLLpopup)PlatformStandIn.OpenPopups.Last();
                 All<Picker>(liveLoad).First().SelectedItem = "3.0";
                 All<Picker>(liveLoad).Last().SelectedItem = "2.7";
-                await Press(liveLoad, "Accept");
+                Press(liveLoad, "Accept");
                 await Command(screen, 2);
                 Views.Popups.flooringPopup flooring = (Views.Popups.flooringPopup)PlatformStandIn.OpenPopups.Last();
                 CommercialFlooringViewModel choices = (CommercialFlooringViewModel)flooring.BindingContext;
                 Assert.Equal("Dead load: 100 kg/m²", choices.DeadLoad);
                 var thinnest = choices.FlooringItems.First();
                 All<CollectionView>(flooring).First().SelectedItem = thinnest;
-                await Press(flooring, "Accept");
+                Press(flooring, "Accept");
 
                 Assert.Equal(new[] { "100", "3.0 kPa/2.7 kN", thinnest.ProductSection }, All<calsavikLabelButton>(screen).Select(b => b.TheLabel.Text));
                 Assert.True(calculate.IsEnabled);

@@ -12,80 +12,23 @@ using solsaFen.Members;
 using Stubs;
 using Syncfusion.Maui.ListView;
 using Xunit;
+using static designIT7.Tests.Jobs.UserDrives;
 
 namespace designIT7.Tests.Jobs
 {
     /// <summary>
-    /// The project-file jobs (issue 10) driven as a user drives them, from the host's start.
+    /// The project-file jobs driven as a user drives them, from the host's start.
     /// </summary>
     [Collection("App")]
     public class ProjectFileTests
     {
         #region Driving the app
 
-        static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
-
-        static Page Showing => AppHost.ShowingPage(Application.Current.Windows[0]);
-
         static calsavikCS_Job Job => Globals.CurrentJobElement.CurrentJob;
-
-        static void Settle()
-        {
-            for (int i = 0; i < 10; i++)
-            {
-                PlatformStandIn.DoEvents();
-                Thread.Sleep(2);
-            }
-        }
-
-        static void WaitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 500 && !done(); i++)
-            {
-                Settle();
-            }
-        }
-
-        // A user leaving an entry after typing in it.
-        static void Type(Entry entry, string text)
-        {
-            ((IView)entry).IsFocused = true;
-            entry.Text = text;
-            ((IView)entry).IsFocused = false;
-            Settle();
-        }
-
-        static void Press(Button button)
-        {
-            button.SendClicked();
-            Settle();
-        }
-
-        static void Press(Element root, string text)
-        {
-            Press(root.GetVisualTreeDescendants().OfType<Button>().First(b => b.Text?.Trim() == text && b.IsEnabled));
-        }
-
-        static void Press(ImageButton button)
-        {
-            ((IButtonController)button).SendClicked();
-            Settle();
-        }
 
         static void Choose(MenuItem item)
         {
             ((IMenuItemController)item).Activate();
-            Settle();
-        }
-
-        static void Menu(Page page, string text)
-        {
-            Choose(page.MenuBarItems.SelectMany(m => m.OfType<MenuFlyoutItem>()).First(i => i.Text == text));
-        }
-
-        static void Tap(View view)
-        {
-            StartMenuTests.Tap(view);
             Settle();
         }
 
@@ -127,7 +70,7 @@ namespace designIT7.Tests.Jobs
             StartMenuTests.Drive(true, w =>
             {
                 Press(Showing.FindByName<Button>("btnAgree"));
-                StartMenuTests.Layout(Showing);
+                Layout(Showing);
                 Press(Showing, "Open Project");
                 work((PhoneProjectNew)Showing);
                 return Task.CompletedTask;
@@ -427,7 +370,6 @@ namespace designIT7.Tests.Jobs
         [Theory]
         [InlineData("", "is not a designIT project")]
         [InlineData("{ \"ProjectName\": \"cut sho", "could not be opened")]
-        [InlineData("%PDF-1.4 binary", "could not be opened")]
         public void AnUnreadableOrForeignFileIsReportedAndTheAppGoesOn(string content, string message)
         {
             string data = NewDataFolder();

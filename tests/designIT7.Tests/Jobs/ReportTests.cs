@@ -7,26 +7,17 @@ using Stubs;
 using UglyToad.PdfPig;
 using Xunit;
 using static designIT7.Tests.Jobs.StartMenuTests;
+using static designIT7.Tests.Jobs.UserDrives;
 
 namespace designIT7.Tests.Jobs
 {
     /// <summary>
-    /// The reports of issue 11, from the host start: a project built through the pages, its
+    /// The reports, from the host start: a project built through the pages, its
     /// reports read back as PDF text.
     /// </summary>
     [Collection("App")]
     public class ReportTests
     {
-        Window mWindow;
-
-        Page Showing => AppHost.ShowingPage(mWindow);
-
-        void Menu(string text)
-        {
-            ((IMenuItemController)Showing.MenuBarItems.SelectMany(m => m).OfType<MenuFlyoutItem>().First(m => m.Text == text)).Activate();
-            PlatformStandIn.DoEvents();
-        }
-
         static string PdfText(string path)
         {
             using PdfDocument pdf = PdfDocument.Open(path);
@@ -53,7 +44,6 @@ namespace designIT7.Tests.Jobs
         {
             Drive(false, async w =>
             {
-                mWindow = w;
                 Showing.FindByName<Button>("btnAgree").SendClicked();
                 await Until(() => PlatformStandIn.OpenPopups.Count > 0);
                 await PlatformStandIn.OpenPopups.OfType<WhatsNew>().Single().CloseAsync();
@@ -91,7 +81,7 @@ namespace designIT7.Tests.Jobs
             spanEntry.Unfocus();
             if (screen == "BEARERNOLOAD")
             {
-                UserDrives.Type(Showing, "FLW", "1.8");
+                Type(Showing, "FLW", "1.8");
             }
             Button(Showing, "Calculate").SendClicked();
             PlatformStandIn.DoEvents();
@@ -100,16 +90,6 @@ namespace designIT7.Tests.Jobs
             PlatformStandIn.Answer("Back");
             Button(Showing, "Add to project").SendClicked();
             PlatformStandIn.DoEvents();
-        }
-
-        /// <summary>
-        /// The size the phone's display gives a page it shows (the phone menus are built on it).
-        /// </summary>
-        static void PhoneLayout(Page page)
-        {
-            DisplayInfo display = DeviceDisplay.Current.MainDisplayInfo;
-            ((IView)page).Measure(display.Width / display.Density, display.Height / display.Density);
-            ((IView)page).Arrange(new Rect(0, 0, display.Width / display.Density, display.Height / display.Density));
         }
 
         /// <summary>
@@ -135,7 +115,7 @@ namespace designIT7.Tests.Jobs
                 solsaFen.Members.calsavikCS_MemberBase joist = Globals.CurrentJobElement.CurrentJob.Members.Single();
                 double ratio = ((solsaFen.Engineering_Simple.calsavikCS_SimpleCalcResults)joist.ResultsBase()).CapacityRatio;
 
-                Menu("Design Certificate");
+                Menu(Showing, "Design Certificate");
                 CertificatePage certificate = OpenCertificate();
                 string text = PdfText(certificate.PDFPath);
                 Assert.Contains("Project: Kauri Street", text);
@@ -164,7 +144,7 @@ namespace designIT7.Tests.Jobs
             Run(async () =>
             {
                 await NewProjectWithFloorJoist("Rimu Lane", "4.2");
-                Menu("Producer Statement");
+                Menu(Showing, "Producer Statement");
                 string text = PdfText(OpenCertificate().PDFPath);
                 Assert.Contains("Producer statement - design (PS1).", text);
                 Assert.Contains("Project Rimu Lane", text);
@@ -178,7 +158,7 @@ namespace designIT7.Tests.Jobs
             Run(async () =>
             {
                 await NewProjectWithFloorJoist("Totara Road", "2.4", true, "BEARERNOLOAD", 2);
-                Menu("Design Certificate");
+                Menu(Showing, "Design Certificate");
                 await OpenCertificate().CloseAsync();
                 PlatformStandIn.DoEvents();
                 string text = PdfText(OpenCertificate().PDFPath);
@@ -198,7 +178,7 @@ namespace designIT7.Tests.Jobs
             {
                 Tap(Showing.FindByName<View>("lblNewDITHouses"));
                 PlatformStandIn.DoEvents();
-                Menu("Web Hole Calculator");
+                Menu(Showing, "Web Hole Calculator");
                 await FindHolePositions();
                 Button(Showing, "PDF").SendClicked();
                 PlatformStandIn.DoEvents();
@@ -213,12 +193,12 @@ namespace designIT7.Tests.Jobs
         [Fact]
         public void DesignCertificateFromTheRecentFilesListAfterARestart()
         {
-            string data = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
+            string data = NewDataFolder();
             Run(async () =>
             {
                 await NewProjectWithFloorJoist("Matai Place", "3.3");
-                Menu("Save");
-                Menu("Close Project");
+                Menu(Showing, "Save");
+                Menu(Showing, "Close Project");
             }, data);
             Run(async () =>
             {
@@ -284,14 +264,13 @@ namespace designIT7.Tests.Jobs
         {
             Drive(true, async w =>
             {
-                mWindow = w;
                 Showing.FindByName<Button>("btnAgree").SendClicked();
                 await Until(() => Showing is Views.MenuPagesPhone.PhoneRootPage);
                 Page menu = Showing;
-                PhoneLayout(menu);
+                Layout(menu);
                 Button(menu, "Joist holes").SendClicked();
                 await Until(() => Showing is Views.MenuPagesPhone.SubMenuPage);
-                PhoneLayout(Showing);
+                Layout(Showing);
                 Tap(Find<CustomControls.calsavikLabel>(Showing));
                 await Until(() => Showing is SimpleContentPage);
                 await FindHolePositions();

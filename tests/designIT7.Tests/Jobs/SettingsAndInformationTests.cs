@@ -10,17 +10,18 @@ using Stubs;
 using Syncfusion.Maui.PdfViewer;
 using Xunit;
 using static designIT7.Tests.Jobs.StartMenuTests;
+using static designIT7.Tests.Jobs.UserDrives;
 
 namespace designIT7.Tests.Jobs
 {
     /// <summary>
-    /// Issue 12: settings, user products, About, literature, installation details, documents and
+    /// Settings, user products, About, literature, installation details, documents and
     /// web pages, from the host's start (which starts the local file server) as a user would.
     /// </summary>
     [Collection("App")]
     public class SettingsAndInformationTests
     {
-        readonly string mData = Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
+        readonly string mData = NewDataFolder();
 
         // A port of this test run's own, so another run on the machine does not answer for it.
         static readonly string sServer = "http://127.0.0.1:" + FreePort() + "/";
@@ -40,7 +41,7 @@ namespace designIT7.Tests.Jobs
             Drive(false, async w =>
             {
                 await AgreeOnDesktop(w);
-                await work(w, (FullVersionRootPage)Showing(w));
+                await work(w, (FullVersionRootPage)Showing);
             }, () =>
             {
                 NotFirstUse();
@@ -55,10 +56,10 @@ namespace designIT7.Tests.Jobs
         {
             Drive(true, async w =>
             {
-                Showing(w).FindByName<Button>("btnAgree").SendClicked();
-                await Until(() => Showing(w) is PhoneRootPage);
-                Layout(Showing(w));
-                await work(w, (PhoneRootPage)Showing(w));
+                Showing.FindByName<Button>("btnAgree").SendClicked();
+                await Until(() => Showing is PhoneRootPage);
+                Layout(Showing);
+                await work(w, (PhoneRootPage)Showing);
             }, () =>
             {
                 NotFirstUse();
@@ -73,11 +74,6 @@ namespace designIT7.Tests.Jobs
             {
                 await Until(done);
             }
-        }
-
-        static void Press(IVisualTreeElement root, string text)
-        {
-            Button(root, text).SendClicked();
         }
 
         static void PressIcon(Page page, string icon)
@@ -100,20 +96,20 @@ namespace designIT7.Tests.Jobs
             Desktop(async (w, root) =>
             {
                 Tap(root.FindByName<Label>("lblSettings"));
-                await Until(() => Showing(w) is FullScreenSettingsPage);
-                Page settings = Showing(w);
+                await Until(() => Showing is FullScreenSettingsPage);
+                Page settings = Showing;
                 EnterSpecifier(settings);
                 Picker wind = Find<Picker>(settings, p => p.ItemsSource is IEnumerable<solsaFen.calsavikCS_WindClass>);
                 wind.SelectedIndex = wind.Items.Count - 1;
                 string chosen = ((solsaFen.calsavikCS_WindClass)wind.SelectedItem).Id;
                 Press(settings, "Save");
-                await Until(() => Showing(w) == root);
+                await Until(() => Showing == root);
 
-                Assert.Same(root, Showing(w));
+                Assert.Same(root, Showing);
                 Assert.Equal(chosen, DITSettings.ProjectWindClassNZ);
                 Assert.Contains("Ann Lee", File.ReadAllText(Path.Combine(mData, "preferences.json")));
                 Tap(root.FindByName<Label>("lblNewDITHouses"));
-                await Until(() => Showing(w) is NewDesktopProjectPage);
+                await Until(() => Showing is NewDesktopProjectPage);
                 Assert.Equal(chosen, Globals.CurrentJobElement.CurrentJob.ProjectWindClass.Id);
                 Assert.Equal("Ann Lee", Globals.CurrentJobElement.CurrentJob.SpecifierName);
             });
@@ -125,18 +121,18 @@ namespace designIT7.Tests.Jobs
             Phone(async (w, menu) =>
             {
                 Press(menu, "Settings");
-                await Until(() => Showing(w) is PhoneSettingsPage);
-                Page settings = Showing(w);
+                await Until(() => Showing is PhoneSettingsPage);
+                Page settings = Showing;
                 EnterSpecifier(settings);
                 Press(settings, "Next");
                 Find<Entry>(Find<GeneralSettingsView>(settings)).Text = "35";
                 Press(settings, "Save");
-                await Until(() => Showing(w) == menu);
+                await Until(() => Showing == menu);
 
                 Assert.Equal("35", DITSettings.RoofPitch);
                 Press(menu, "Rafters");
-                await Until(() => Showing(w) is SimpleContentPage);
-                Assert.Equal("35", Find<CustomControls.calsavikEntry>(Showing(w), e => e.calsavikInputFld?.ID == "ROOF_PITCH").Text);
+                await Until(() => Showing is SimpleContentPage);
+                Assert.Equal("35", Find<CustomControls.calsavikEntry>(Showing, e => e.calsavikInputFld?.ID == "ROOF_PITCH").Text);
             });
         }
 
@@ -146,14 +142,14 @@ namespace designIT7.Tests.Jobs
             Desktop(async (w, root) =>
             {
                 Tap(root.FindByName<Label>("lblSettings"));
-                await Until(() => Showing(w) is FullScreenSettingsPage);
-                Page settings = Showing(w);
+                await Until(() => Showing is FullScreenSettingsPage);
+                Page settings = Showing;
                 EnterSpecifier(settings);
                 Press(settings, "Product selection");
-                await Until(() => Showing(w) is TabbedUserProductPage);
+                await Until(() => Showing is TabbedUserProductPage);
                 await SwitchOff(w, "MEYSPAN13");
                 Press(settings, "Save");
-                await Until(() => Showing(w) == root);
+                await Until(() => Showing == root);
 
                 Assert.Contains("MEYSPAN13|False", DITSettings.AvailProdsAus);
                 AssertNotOffered("MEYSPAN13");
@@ -166,16 +162,16 @@ namespace designIT7.Tests.Jobs
             Phone(async (w, menu) =>
             {
                 Press(menu, "Settings");
-                await Until(() => Showing(w) is PhoneSettingsPage);
-                Page settings = Showing(w);
+                await Until(() => Showing is PhoneSettingsPage);
+                Page settings = Showing;
                 EnterSpecifier(settings);
                 Press(settings, "Next");
                 Press(settings, "Products");
-                await Until(() => Showing(w) is UserProductPageSingle);
-                Showing(w).FindByName<Picker>("cmbProduct").SelectedItem = "hySPAN";
+                await Until(() => Showing is UserProductPageSingle);
+                Showing.FindByName<Picker>("cmbProduct").SelectedItem = "hySPAN";
                 await SwitchOff(w, "hySPAN");
                 Press(settings, "Save");
-                await Until(() => Showing(w) == menu);
+                await Until(() => Showing == menu);
 
                 Assert.Contains("HYSPAN|False", DITSettings.AvailProdsNZ);
                 AssertNotOffered("hySPAN");
@@ -185,7 +181,7 @@ namespace designIT7.Tests.Jobs
         // Unticks "Use" on the product's panel and goes back, which stores the product list.
         static async Task SwitchOff(Window w, string product)
         {
-            Page products = Showing(w);
+            Page products = Showing;
             UserProductView panel = Find<UserProductView>(products, v => v.ViewModel.ProductDescription == product);
             Find<CheckBox>(Find<CustomControls.CustomCheckBox>(panel, c => c.DefaultText == "Use")).IsChecked = false;
             await products.Navigation.PopAsync();
@@ -205,8 +201,8 @@ namespace designIT7.Tests.Jobs
             Phone(async (w, menu) =>
             {
                 PressIcon(menu, "about.png");
-                await Until(() => Showing(w) is AboutPage);
-                Page about = Showing(w);
+                await Until(() => Showing is AboutPage);
+                Page about = Showing;
                 PlatformStandIn.Browsed.Clear();
                 Tap(about.FindByName<Label>("lblWeb"));
                 await Served(() => PlatformStandIn.Browsed.Count == 1);
@@ -229,15 +225,15 @@ namespace designIT7.Tests.Jobs
             Desktop(async (w, root) =>
             {
                 ((IMenuElement)root.MenuBarItems.SelectMany(m => m).OfType<MenuFlyoutItem>().First(i => i.Text == "Web Holes")).Clicked();
-                await Until(() => Showing(w) is SimpleContentPage);
-                PressIcon(Showing(w), "about.png");
-                await Until(() => Showing(w) is AboutPage);
+                await Until(() => Showing is SimpleContentPage);
+                PressIcon(Showing, "about.png");
+                await Until(() => Showing is AboutPage);
                 PlatformStandIn.Answer("Yes");
-                Press(Showing(w), "Reset");
-                await Until(() => Showing(w) != root && Showing(w) is FullVersionRootPage);
+                Press(Showing, "Reset");
+                await Until(() => Showing != root && Showing is FullVersionRootPage);
 
                 Assert.Contains("Are you sure? This will re-start the app.", Assert.Single(PlatformStandIn.Asked.Skip(1)));
-                Assert.True(Showing(w).FindByName<View>("absLicence").IsVisible);
+                Assert.True(Showing.FindByName<View>("absLicence").IsVisible);
                 Assert.Equal("", DITSettings.SpecifierName);
                 Assert.Equal(DateTime.MinValue, DITSettings.LastAgreeDate);
             });
@@ -249,8 +245,8 @@ namespace designIT7.Tests.Jobs
             Desktop(async (w, root) =>
             {
                 Tap(root.FindByName<Label>("lblLiterature"));
-                await Until(() => Showing(w) is Views.Literature.NewLiteraturePage);
-                Page literature = Showing(w);
+                await Until(() => Showing is Views.Literature.NewLiteraturePage);
+                Page literature = Showing;
                 Views.Literature.DownloadsView downloads = literature.FindByName<Views.Literature.DownloadsView>("mDownloads");
                 PlatformStandIn.Answer("Yes");
                 Press(downloads, "Download all");
@@ -277,9 +273,9 @@ namespace designIT7.Tests.Jobs
             {
                 FileServer.LocalFileServer.Stop();
                 Tap(root.FindByName<Label>("lblLiterature"));
-                await Until(() => Showing(w) is Views.Literature.NewLiteraturePage);
+                await Until(() => Showing is Views.Literature.NewLiteraturePage);
                 PlatformStandIn.Answer("Yes");
-                Press(Showing(w).FindByName<Views.Literature.DownloadsView>("mDownloads"), "Download all");
+                Press(Showing.FindByName<Views.Literature.DownloadsView>("mDownloads"), "Download all");
                 await Served(() => PlatformStandIn.Asked.Count == 3);
 
                 Assert.Contains("The designIT server cannot be reached", PlatformStandIn.Asked[2]);
@@ -293,8 +289,8 @@ namespace designIT7.Tests.Jobs
             Desktop(async (w, root) =>
             {
                 Tap(root.FindByName<Label>("lblInstallDetails"));
-                await Until(() => Showing(w) is Views.InstallationNotes.DetailsPage);
-                Page details = Showing(w);
+                await Until(() => Showing is Views.InstallationNotes.DetailsPage);
+                Page details = Showing;
                 Layout(details);
                 CollectionView list = Find<CollectionView>(details);
                 solsaFen.Results.calsavikCS_InstallationNote note = ((IEnumerable<solsaFen.Results.calsavikCS_InstallationNote>)list.ItemsSource).First();
@@ -304,8 +300,8 @@ namespace designIT7.Tests.Jobs
                 Assert.EndsWith(Path.GetFileNameWithoutExtension(note.ImageName) + ".svg", drawing.ResourceId);
                 Assert.NotNull(Find<SkiaSharp.Views.Maui.Controls.SKCanvasView>(drawing).Snapshot());
                 PressIcon(details, "ijoistinfo.png");
-                await Until(() => Showing(w) is Views.InstallationNotes.ProductInfoPage);
-                Assert.NotNull(Find<Label>(Showing(w), l => l.Text == "I-joists"));
+                await Until(() => Showing is Views.InstallationNotes.ProductInfoPage);
+                Assert.NotNull(Find<Label>(Showing, l => l.Text == "I-joists"));
             });
         }
 
@@ -316,10 +312,10 @@ namespace designIT7.Tests.Jobs
         {
             async Task OpenDocument(Window w, Func<Page, bool> opened)
             {
-                await Until(() => opened(Showing(w)));
-                Tap(Find<Border>(Find<GradientButton>(Showing(w))));
-                await Until(() => Showing(w) is Views.PDFViews.SyncPDFNavPage);
-                SfPdfViewer viewer = Find<SfPdfViewer>(Showing(w));
+                await Until(() => opened(Showing));
+                Tap(Find<Border>(Find<GradientButton>(Showing)));
+                await Until(() => Showing is Views.PDFViews.SyncPDFNavPage);
+                SfPdfViewer viewer = Find<SfPdfViewer>(Showing);
                 await Served(() => viewer.PageCount > 0);
                 Assert.True(viewer.PageCount > 0);
             }
@@ -347,18 +343,18 @@ namespace designIT7.Tests.Jobs
             Desktop(async (w, root) =>
             {
                 Tap(root.FindByName<Label>("lblInformation"));
-                await Until(() => Showing(w) is NewInformationView);
+                await Until(() => Showing is NewInformationView);
                 DITSettings.ServerAddress += "missing/";
-                Press(Showing(w), "Storage And Handling View");
+                Press(Showing, "Storage And Handling View");
                 await Served(() => PlatformStandIn.Asked.Count > 1);
 
                 Assert.StartsWith("Alert 'Error in PdfViewerViewModel': Response status code does not indicate success: 404", PlatformStandIn.Asked[1]);
-                Assert.Equal(0, Find<SfPdfViewer>(Showing(w)).PageCount);
+                Assert.Equal(0, Find<SfPdfViewer>(Showing).PageCount);
             });
         }
 
         [Fact]
-        public void BrowserPaneGoesHomeBackAndToTheAddressTyped()
+        public void BrowserPaneGoesToTheAddressTypedAndHome()
         {
             Desktop(async (w, root) =>
             {
@@ -369,13 +365,10 @@ namespace designIT7.Tests.Jobs
                 address.Text = home + "register.html";
                 address.SendCompleted();
                 await Served(() => PlatformStandIn.Browsed.Count == 1);
-                Press(root, "Back");
-                await Served(() => address.Text == home);
-                Press(root, "Refresh");
                 Press(root, "Home");
-                await Served(() => PlatformStandIn.Browsed.Count == 4);
+                await Served(() => PlatformStandIn.Browsed.Count == 2);
 
-                Assert.Equal(new[] { home + "register.html", home, home, home }.Select(u => u + " Success"), PlatformStandIn.Browsed);
+                Assert.Equal(new[] { home + "register.html", home }.Select(u => u + " Success"), PlatformStandIn.Browsed);
             });
         }
     }

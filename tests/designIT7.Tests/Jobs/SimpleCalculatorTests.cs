@@ -13,157 +13,7 @@ using Xunit;
 namespace designIT7.Tests.Jobs
 {
     /// <summary>
-    /// The user's side of the app for the calculator tests: started as the host starts it, the
-    /// licence agreed, then driven through its own controls.
-    /// </summary>
-    internal static class UserDrives
-    {
-        public static Window App;
-
-        public static Page Showing => AppHost.ShowingPage(App);
-
-        /// <summary>Runs the steps on the UI thread of a freshly started desktop or phone (New Zealand).</summary>
-        public static void Run(bool phone, Func<Task> steps)
-        {
-            StartMenuTests.Drive(phone, async window =>
-            {
-                App = window;
-                Press(Showing.FindByName<Button>("btnAgree"));
-                foreach (var popup in PlatformStandIn.OpenPopups.ToList())
-                {
-                    await popup.CloseAsync();
-                }
-                await steps();
-            }, () =>
-            {
-                StartMenuTests.NotFirstUse();
-                DITSettings.UseFastMenu = true;
-            });
-        }
-
-        /// <summary>Desktop: File, New Houses (or Commercial) Project, then the fast menu's screen.</summary>
-        public static Page OpenDesktopScreen(string screen, string project = "New Houses Project")
-        {
-            if (project != null)
-            {
-                Menu(project);
-            }
-            Tap(All<calsavikExtendedButton>(Showing).First(b => b.Tag == screen));
-            return Shown();
-        }
-
-        /// <summary>Phone: a main-menu button (the handler it runs), then the sub-menu's entry for the screen.</summary>
-        public static Page OpenPhoneScreen(string menuHandler, string screen)
-        {
-            PhoneMenu(menuHandler);
-            Tap(All<calsavikLabel>(Shown()).First(l => l.Tag == screen));
-            return Shown();
-        }
-
-        public static void PhoneMenu(string handler)
-        {
-            typeof(PhoneRootPage).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Showing, new object[] { null, EventArgs.Empty });
-            PlatformStandIn.DoEvents();
-        }
-
-        public static void Menu(string item)
-        {
-            ((IMenuItemController)Showing.MenuBarItems.SelectMany(m => m).OfType<MenuFlyoutItem>().First(m => m.Text == item)).Activate();
-            PlatformStandIn.DoEvents();
-        }
-
-        /// <summary>
-        /// The page on top, laid out on the display as the platform does when it shows it, in its
-        /// plainest form: every view as wide as the page and as high as asked (else the page).
-        /// </summary>
-        public static Page Shown()
-        {
-            PlatformStandIn.DoEvents();
-            Page page = Showing;
-            Rect display = Globals.DeviceDisplayType == eDeviceType.SmallDisplay ? new Rect(0, 0, 392, 800) : new Rect(0, 0, 1920, 1000);
-#pragma warning disable CS0618
-            page.Layout(display);
-            foreach (VisualElement view in All<VisualElement>(page).Where(v => v != page).ToList())
-            {
-                VisualElement sized = view;
-                while (sized.HeightRequest <= 0 && sized.Parent is VisualElement parent && parent != page)
-                {
-                    sized = parent;
-                }
-                view.Layout(new Rect(0, 0, display.Width, sized.HeightRequest > 0 ? sized.HeightRequest : display.Height));
-            }
-#pragma warning restore CS0618
-            PlatformStandIn.DoEvents();
-            return page;
-        }
-
-        public static IEnumerable<T> All<T>(Element root)
-        {
-            return ((IVisualTreeElement)root).GetVisualTreeDescendants().OfType<T>();
-        }
-
-        /// <summary>Visible with every container it sits in.</summary>
-        public static bool IsShown(Element element)
-        {
-            for (; element != null; element = element.Parent)
-            {
-                if (element is VisualElement view && !view.IsVisible)
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-
-        public static void Tap(View view)
-        {
-            MethodInfo send = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic);
-            foreach (TapGestureRecognizer tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
-            {
-                send.Invoke(tap, new object[] { view, null });
-            }
-            PlatformStandIn.DoEvents();
-        }
-
-        public static void Press(Button button)
-        {
-            button.SendClicked();
-            PlatformStandIn.DoEvents();
-        }
-
-        public static void Press(Element root, string text)
-        {
-            Press(All<Button>(root).Last(b => b.Text == text && b.IsVisible));
-        }
-
-        /// <summary>Focus, type, leave: what a user does in an entry.</summary>
-        public static void Type(Entry entry, string text)
-        {
-            ((IView)entry).IsFocused = true;
-            entry.Text = text;
-            ((IView)entry).IsFocused = false;
-            PlatformStandIn.DoEvents();
-        }
-
-        public static void Type(Page page, string field, string text)
-        {
-            Type(All<calsavikEntry>(page).First(e => e.calsavikInputFld?.ID == field), text);
-        }
-
-        public static void Choose(Page page, string field, string caption)
-        {
-            All<calsavikPicker>(page).First(p => p.calsavikInputFld?.ID == field).SelectedItem = caption;
-            PlatformStandIn.DoEvents();
-        }
-
-        public static Button CalculateButton(Page page)
-        {
-            return All<DataEntryContentView>(page).First().FindByName<Button>("btnCalc");
-        }
-    }
-
-    /// <summary>
-    /// Issue 9 items 1, 4, 5 and 6: the simple screens and hole calculators from their menus to
+    /// The simple screens and hole calculators from their menus to
     /// their results, the results and their details, adding and updating members, temporary
     /// settings, the slope and carbon calculators; desktop and phone.
     /// </summary>
@@ -267,7 +117,7 @@ namespace designIT7.Tests.Jobs
         {
             UserDrives.Run(false, () =>
             {
-                UserDrives.Menu("New Commercial Project");
+                UserDrives.Menu(UserDrives.Showing, "New Commercial Project");
                 foreach (var licence in PlatformStandIn.OpenPopups.ToList())
                 {
                     UserDrives.Press(licence.FindByName<Button>("btnAgree"));
@@ -334,7 +184,7 @@ namespace designIT7.Tests.Jobs
                 }
                 else
                 {
-                    UserDrives.Menu("Simple Holes");
+                    UserDrives.Menu(UserDrives.Showing, "Simple Holes");
                     page = UserDrives.Shown();
                 }
                 UserDrives.Type(page, "SPAN_M", "4.2");
@@ -553,7 +403,7 @@ namespace designIT7.Tests.Jobs
         {
             UserDrives.Run(false, () =>
             {
-                UserDrives.Menu("Slope Calculator");
+                UserDrives.Menu(UserDrives.Showing, "Slope Calculator");
                 var popup = (SlopePopup)PlatformStandIn.OpenPopups.Single();
                 UserDrives.Type(popup.FindByName<Entry>("txtBoxTheta"), "30");
                 UserDrives.Type(popup.FindByName<Entry>("txtBoxL1"), "5000");

@@ -12,22 +12,18 @@ using Microsoft.Maui.Controls;
 using Newtonsoft.Json.Linq;
 using Stubs;
 using Xunit;
+using static designIT7.Tests.Jobs.UserDrives;
 
 namespace designIT7.Tests.Jobs
 {
     /// <summary>
-    /// Issue 8: start, licence agreements, country, first run, What's New, menus, toolbar and exit,
+    /// Start, licence agreements, country, first run, What's New, menus, toolbar and exit,
     /// driven from the host's start as a user would.
     /// </summary>
     [Collection("App")]
     public class StartMenuTests
     {
         #region Helpers
-
-        static string NewDataFolder()
-        {
-            return Path.Combine(Path.GetTempPath(), "designIT7-tests", Guid.NewGuid().ToString("N"));
-        }
 
         /// <summary>
         /// Runs the work on the UI thread of a fresh launch (see Launch).
@@ -52,14 +48,10 @@ namespace designIT7.Tests.Jobs
             Globals.DESIGNIT_EXPIRED = false;
             Globals.HOME_WEB_PAGE = null;
             before?.Invoke();
-            Window window = AppHost.Start(data, phone, fileToOpen);
+            UserDrives.App = AppHost.Start(data, phone, fileToOpen);
             // The desktop's tests begin behind its certification check, once it has told its outcome.
-            for (int i = 0; i < 400 && !phone && !PlatformStandIn.Asked.Any(a => a.Contains(RestrictedMode)); i++)
-            {
-                Thread.Sleep(5);
-                PlatformStandIn.DoEvents();
-            }
-            return window;
+            WaitFor(() => phone || PlatformStandIn.Asked.Any(a => a.Contains(RestrictedMode)));
+            return UserDrives.App;
         }
 
         /// <summary>What the check says with no certification date verified (the local server has none).</summary>
@@ -74,62 +66,14 @@ namespace designIT7.Tests.Jobs
             DITSettings.ProjectWindClassNZ = "Medium";
         }
 
-        internal static async Task Until(Func<bool> done)
-        {
-            for (int i = 0; i < 400 && !done(); i++)
-            {
-                await Task.Delay(5);
-            }
-        }
-
-        internal static Page Showing(Window window)
-        {
-            return AppHost.ShowingPage(window);
-        }
-
-        internal static T Find<T>(IVisualTreeElement root, Func<T, bool> match = null)
-        {
-            return root.GetVisualTreeDescendants().OfType<T>().FirstOrDefault(x => match == null || match(x));
-        }
-
-        internal static Button Button(IVisualTreeElement root, string text)
-        {
-            return Find<Button>(root, b => b.Text == text);
-        }
-
-        /// <summary>
-        /// A user's tap on a view with a tap gesture.
-        /// </summary>
-        internal static void Tap(View view)
-        {
-            TapGestureRecognizer tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().First();
-            typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tap, new object[] { view, null });
-        }
-
         static MenuFlyoutItem MenuItem(Page page, string text)
         {
             return page.MenuBarItems.SelectMany(m => m).OfType<MenuFlyoutItem>().First(i => i.Text == text);
         }
 
-        static void Click(MenuFlyoutItem item)
-        {
-            ((IMenuElement)item).Clicked();
-        }
-
-        /// <summary>
-        /// What the platform does when it shows a page: it gives the page the display's size.
-        /// </summary>
-        internal static void Layout(Page page)
-        {
-            DisplayInfo display = DeviceDisplay.Current.MainDisplayInfo;
-            Rect bounds = new Rect(0, 0, display.Width / display.Density, display.Height / display.Density);
-            ((IView)page).Measure(bounds.Width, bounds.Height);
-            ((IView)page).Arrange(bounds);
-        }
-
         internal static async Task AgreeOnDesktop(Window window)
         {
-            Page root = Showing(window);
+            Page root = Showing;
             root.FindByName<Button>("btnAgree").SendClicked();
             await Until(() => PlatformStandIn.OpenPopups.Count > 0);
             await PlatformStandIn.OpenPopups.OfType<WhatsNew>().Single().CloseAsync();
@@ -155,15 +99,15 @@ namespace designIT7.Tests.Jobs
         {
             Drive(false, async w =>
             {
-                FullVersionRootPage root = Assert.IsType<FullVersionRootPage>(Showing(w));
+                FullVersionRootPage root = Assert.IsType<FullVersionRootPage>(Showing);
                 Assert.Contains(RestrictedMode, Assert.Single(PlatformStandIn.Asked));
                 Assert.True(root.FindByName<View>("lblSubjectTo").IsVisible);
                 Assert.Equal(DITSettings.ServerAddress, ((UrlWebViewSource)root.FindByName<WebView>("wvMain").Source).Url);
 
                 await AgreeOnDesktop(w);
-                Click(MenuItem(root, "New Houses Project"));
-                await Until(() => Showing(w) is NewDesktopProjectPage);
-                Assert.False(MenuItem(Showing(w), "Save As...").IsEnabled);
+                Menu(root, "New Houses Project");
+                await Until(() => Showing is NewDesktopProjectPage);
+                Assert.False(MenuItem(Showing, "Save As...").IsEnabled);
             }, NotFirstUse);
         }
 
@@ -172,7 +116,7 @@ namespace designIT7.Tests.Jobs
         {
             Drive(false, async w =>
             {
-                FullVersionRootPage root = Assert.IsType<FullVersionRootPage>(Showing(w));
+                FullVersionRootPage root = Assert.IsType<FullVersionRootPage>(Showing);
                 Assert.Contains("<", ((HtmlWebViewSource)root.FindByName<WebView>("wvLicence").Source).Html);
                 Assert.All(root.MenuBarItems, m => Assert.False(m.IsEnabled));
 
@@ -184,8 +128,8 @@ namespace designIT7.Tests.Jobs
                 Assert.Equal("New Zealand", DITSettings.Country);
                 Assert.Equal("Medium", DITSettings.ProjectWindClassNZ);
                 Assert.Equal("All", DITSettings.ProjectRegion);
-                await Until(() => Showing(w) is FullScreenSettingsPage);
-                Assert.Equal("Welcome To DesignIT 7", Showing(w).Title);
+                await Until(() => Showing is FullScreenSettingsPage);
+                Assert.Equal("Welcome To DesignIT 7", Showing.Title);
             });
         }
 
@@ -195,8 +139,8 @@ namespace designIT7.Tests.Jobs
             Drive(false, async w =>
             {
                 await AgreeOnDesktop(w);
-                await Until(() => Showing(w) is FullScreenSettingsPage);
-                Page settings = Showing(w);
+                await Until(() => Showing is FullScreenSettingsPage);
+                Page settings = Showing;
                 settings.FindByName<Button>("btnNext").SendClicked();
                 await Until(() => PlatformStandIn.Asked.Count > 0);
                 Assert.Contains("Specifier Name, Company and Email", PlatformStandIn.Asked.Last());
@@ -207,8 +151,8 @@ namespace designIT7.Tests.Jobs
                 specifier.FindByName<Entry>("txtSpecifierEmail").Text = "pat@lee.example";
                 settings.FindByName<Button>("btnNext").SendClicked();
 
-                await Until(() => Showing(w) is FullVersionRootPage);
-                Assert.IsType<FullVersionRootPage>(Showing(w));
+                await Until(() => Showing is FullVersionRootPage);
+                Assert.IsType<FullVersionRootPage>(Showing);
                 Assert.Equal("Pat Lee", DITSettings.SpecifierName);
             });
         }
@@ -219,7 +163,7 @@ namespace designIT7.Tests.Jobs
             string data = NewDataFolder();
             Drive(false, async w =>
             {
-                Showing(w).FindByName<Button>("btnAgree").SendClicked();
+                Showing.FindByName<Button>("btnAgree").SendClicked();
                 await Until(() => PlatformStandIn.OpenPopups.Count > 0);
                 WhatsNew whatsNew = Assert.IsType<WhatsNew>(PlatformStandIn.OpenPopups.Single());
                 Assert.NotNull(Find<Label>(whatsNew, l => l.Text == "New Screen: Studs - Internal non-load bearing walls."));
@@ -230,8 +174,8 @@ namespace designIT7.Tests.Jobs
 
             Drive(false, async w =>
             {
-                Showing(w).FindByName<Button>("btnAgree").SendClicked();
-                await Until(() => !Showing(w).FindByName<View>("absLicence").IsVisible);
+                Showing.FindByName<Button>("btnAgree").SendClicked();
+                await Until(() => !Showing.FindByName<View>("absLicence").IsVisible);
                 Assert.Empty(PlatformStandIn.OpenPopups);
             }, null, data);
         }
@@ -246,27 +190,27 @@ namespace designIT7.Tests.Jobs
             Drive(false, async w =>
             {
                 await AgreeOnDesktop(w);
-                FullVersionRootPage root = (FullVersionRootPage)Showing(w);
+                FullVersionRootPage root = (FullVersionRootPage)Showing;
 
-                Click(MenuItem(root, "New Commercial Project"));
+                Menu(root, "New Commercial Project");
                 await Until(() => PlatformStandIn.OpenPopups.Count > 0);
                 LicencePopup popup = Assert.IsType<LicencePopup>(PlatformStandIn.OpenPopups.Single());
                 await PlatformStandIn.TapOutside(popup);
                 Assert.Single(PlatformStandIn.OpenPopups);
                 popup.FindByName<Button>("btnNotAgree").SendClicked();
                 await Until(() => PlatformStandIn.OpenPopups.Count == 0);
-                Assert.Same(root, Showing(w));
+                Assert.Same(root, Showing);
                 Assert.Null(Globals.CurrentJobElement.CurrentJob);
 
-                Click(MenuItem(root, "New Commercial Project"));
+                Menu(root, "New Commercial Project");
                 await Until(() => PlatformStandIn.OpenPopups.Count > 0);
                 PlatformStandIn.OpenPopups.Single().FindByName<Button>("btnAgree").SendClicked();
-                await Until(() => Showing(w) is NewDesktopProjectPage);
+                await Until(() => Showing is NewDesktopProjectPage);
                 Assert.Equal(solsaFen.calsavikEnumSystem.COMMERCIAL, Globals.CurrentJobElement.CurrentJob.WhichSystem);
 
                 await w.Page.Navigation.PopAsync();
-                Click(MenuItem(root, "New Commercial Project"));
-                await Until(() => Showing(w) is NewDesktopProjectPage);
+                Menu(root, "New Commercial Project");
+                await Until(() => Showing is NewDesktopProjectPage);
                 Assert.Empty(PlatformStandIn.OpenPopups);
             }, NotFirstUse);
         }
@@ -281,7 +225,7 @@ namespace designIT7.Tests.Jobs
                 await Until(() => PlatformStandIn.OpenPopups.Count > 0);
                 PlatformStandIn.OpenPopups.OfType<LicencePopup>().Single().FindByName<Button>("btnNotAgree").SendClicked();
                 await Until(() => PlatformStandIn.OpenPopups.Count == 0);
-                Assert.IsType<FullVersionRootPage>(Showing(w));
+                Assert.IsType<FullVersionRootPage>(Showing);
                 Assert.Null(Globals.CurrentJobElement.CurrentJob);
             }, () =>
             {
@@ -299,20 +243,20 @@ namespace designIT7.Tests.Jobs
         {
             Drive(true, async w =>
             {
-                Page country = Assert.IsType<SelectCountryPage>(Showing(w));
+                Page country = Assert.IsType<SelectCountryPage>(Showing);
                 Button(country, "Australia").SendClicked();
-                await Until(() => Showing(w) is DITLicencePage);
-                DITLicencePage licence = Assert.IsType<DITLicencePage>(Showing(w));
+                await Until(() => Showing is DITLicencePage);
+                DITLicencePage licence = Assert.IsType<DITLicencePage>(Showing);
                 Assert.False(string.IsNullOrEmpty(licence.ViewModel.PhonePart1));
 
                 licence.FindByName<Button>("btnAgree").SendClicked();
-                await Until(() => Showing(w) is PhoneSettingsPage);
-                Assert.IsType<PhoneSettingsPage>(Showing(w));
+                await Until(() => Showing is PhoneSettingsPage);
+                Assert.IsType<PhoneSettingsPage>(Showing);
                 Assert.Equal("Australia", DITSettings.Country);
                 Assert.Equal("VIC", DITSettings.ProjectRegion);
                 Assert.Equal("N3", DITSettings.ProjectWindClassAUS);
 
-                Page settings = Showing(w);
+                Page settings = Showing;
                 SpecifierView specifier = Find<SpecifierView>(settings);
                 specifier.FindByName<Entry>("txtSpecifier").Text = "Pat Lee";
                 specifier.FindByName<Entry>("txtSpecifierBusiness").Text = "Lee Builders";
@@ -320,8 +264,8 @@ namespace designIT7.Tests.Jobs
                 Button(settings, "Next").SendClicked();
                 await Until(() => Button(settings, "Save") != null);
                 Button(settings, "Save").SendClicked();
-                await Until(() => Showing(w) is PhoneRootPage);
-                Assert.IsType<PhoneRootPage>(Showing(w));
+                await Until(() => Showing is PhoneRootPage);
+                Assert.IsType<PhoneRootPage>(Showing);
                 Assert.Equal("Lee Builders", DITSettings.SpecifierBusinessName);
             });
         }
@@ -331,10 +275,10 @@ namespace designIT7.Tests.Jobs
         {
             Drive(true, async w =>
             {
-                DITLicencePage licence = Assert.IsType<DITLicencePage>(Showing(w));
+                DITLicencePage licence = Assert.IsType<DITLicencePage>(Showing);
                 Tap(Find<Label>(licence, l => l.GestureRecognizers.Count > 0));
-                await Until(() => Showing(w) != licence);
-                WebView text = Assert.IsType<WebView>(((ContentPage)Showing(w)).Content);
+                await Until(() => Showing != licence);
+                WebView text = Assert.IsType<WebView>(((ContentPage)Showing).Content);
                 Assert.Contains("<", ((HtmlWebViewSource)text.Source).Html);
             }, NotFirstUse);
         }
@@ -373,18 +317,18 @@ namespace designIT7.Tests.Jobs
         {
             Drive(true, async w =>
             {
-                Showing(w).FindByName<Button>("btnAgree").SendClicked();
-                await Until(() => Showing(w) is PhoneRootPage);
+                Showing.FindByName<Button>("btnAgree").SendClicked();
+                await Until(() => Showing is PhoneRootPage);
                 ((IWindow)w).Stopped();
                 DITSettings.LastAgreeDate = DateTime.Now.AddHours(-9);
                 ((IWindow)w).Resumed();
                 await Until(() => w.Page.Navigation.ModalStack.Count > 0);
-                DITLicencePage licence = Assert.IsType<DITLicencePage>(Showing(w));
+                DITLicencePage licence = Assert.IsType<DITLicencePage>(Showing);
                 Assert.True(licence.OnResume);
 
                 licence.FindByName<Button>("btnAgree").SendClicked();
                 await Until(() => w.Page.Navigation.ModalStack.Count == 0);
-                Assert.IsType<PhoneRootPage>(Showing(w));
+                Assert.IsType<PhoneRootPage>(Showing);
                 string advert = Path.Combine(Globals.GetDownloadsFolder().FullName, "advertisement.svg");
                 await Until(() => File.Exists(advert) && Globals.ADVERT_READY_FOR_DISPLAY);
                 Assert.Contains("for NZ", File.ReadAllText(advert));
@@ -402,32 +346,32 @@ namespace designIT7.Tests.Jobs
             Drive(false, async w =>
             {
                 await AgreeOnDesktop(w);
-                FullVersionRootPage root = (FullVersionRootPage)Showing(w);
+                FullVersionRootPage root = (FullVersionRootPage)Showing;
                 Assert.Equal(new[] { "New Houses Project", "Open Houses Project", "New Commercial Project", "Open Commercial Project", "Exit" },
                     root.MenuBarItems[0].OfType<MenuFlyoutItem>().Where(i => i is not MenuFlyoutSeparator).Select(i => i.Text));
 
-                Click(MenuItem(root, "Open Houses Project"));
-                await Until(() => Showing(w) is OpenProjectFilePage);
-                Assert.IsType<OpenProjectFilePage>(Showing(w));
+                Menu(root, "Open Houses Project");
+                await Until(() => Showing is OpenProjectFilePage);
+                Assert.IsType<OpenProjectFilePage>(Showing);
                 await w.Page.Navigation.PopAsync();
 
-                Click(MenuItem(root, "Simple Holes"));
-                await Until(() => Showing(w) is SimpleContentPage);
-                Assert.IsType<SimpleContentPage>(Showing(w));
+                Menu(root, "Simple Holes");
+                await Until(() => Showing is SimpleContentPage);
+                Assert.IsType<SimpleContentPage>(Showing);
                 await w.Page.Navigation.PopAsync();
 
-                Click(MenuItem(root, "Slope Calculator"));
+                Menu(root, "Slope Calculator");
                 await Until(() => PlatformStandIn.OpenPopups.Count > 0);
                 await Assert.IsType<SlopePopup>(PlatformStandIn.OpenPopups.Single()).CloseAsync();
 
                 Tap(root.FindByName<Label>("lblSettings"));
-                await Until(() => Showing(w) is FullScreenSettingsPage);
-                Assert.True(Showing(w) is FullScreenSettingsPage, string.Join("\n", PlatformStandIn.Asked) + Showing(w));
-                Assert.Equal("Settings", Showing(w).Title);
+                await Until(() => Showing is FullScreenSettingsPage);
+                Assert.True(Showing is FullScreenSettingsPage, string.Join("\n", PlatformStandIn.Asked) + Showing);
+                Assert.Equal("Settings", Showing.Title);
                 await w.Page.Navigation.PopAsync();
 
                 Tap(root.FindByName<Label>("lblNewDITHouses"));
-                await Until(() => Showing(w) is NewDesktopProjectPage);
+                await Until(() => Showing is NewDesktopProjectPage);
                 Assert.Equal(solsaFen.calsavikEnumSystem.HOUSES, Globals.CurrentJobElement.CurrentJob.WhichSystem);
                 Assert.Single(PlatformStandIn.Asked); // the certification check's, at the start
             }, NotFirstUse);
@@ -439,7 +383,7 @@ namespace designIT7.Tests.Jobs
             Drive(false, async w =>
             {
                 await AgreeOnDesktop(w);
-                Click(MenuItem(Showing(w), "Exit"));
+                Menu(Showing, "Exit");
                 await Until(() => w.Handler == null);
                 Assert.Null(w.Handler);
                 Assert.False(string.IsNullOrEmpty(Preferences.Get("sizesettings", "")));
@@ -451,9 +395,9 @@ namespace designIT7.Tests.Jobs
         {
             Drive(true, async w =>
             {
-                Showing(w).FindByName<Button>("btnAgree").SendClicked();
-                await Until(() => Showing(w) is PhoneRootPage);
-                PhoneRootPage menu = (PhoneRootPage)Showing(w);
+                Showing.FindByName<Button>("btnAgree").SendClicked();
+                await Until(() => Showing is PhoneRootPage);
+                PhoneRootPage menu = (PhoneRootPage)Showing;
                 Layout(menu);
                 List<galriTia.calsavikSCRColl_Menu> menus = Globals.Menus.SubMenu.SelectMany(t => t.SubMenu).ToList();
                 Assert.Equal(menus.Select(m => m.MenuText).Concat(new[] { "Open Project", "Installation Details", "Literature", "Health and Safety", "Storage and Handling", "Environmental Statement", "Settings" }),
@@ -463,21 +407,21 @@ namespace designIT7.Tests.Jobs
                 foreach (galriTia.calsavikSCRColl_Menu sub in menus)
                 {
                     Button(menu, sub.MenuText).SendClicked();
-                    await Until(() => Showing(w) != menu);
-                    if (Showing(w) is SubMenuPage subMenu)
+                    await Until(() => Showing != menu);
+                    if (Showing is SubMenuPage subMenu)
                     {
                         Layout(subMenu);
                         foreach (designIT7.CustomControls.calsavikLabel item in subMenu.GetVisualTreeDescendants().OfType<designIT7.CustomControls.calsavikLabel>().ToList())
                         {
                             Tap(item);
-                            await Until(() => Showing(w) is SimpleContentPage);
-                            opened.Add(Assert.IsType<SimpleContentPage>(Showing(w)).ViewModel.ScreenObj.ID);
+                            await Until(() => Showing is SimpleContentPage);
+                            opened.Add(Assert.IsType<SimpleContentPage>(Showing).ViewModel.ScreenObj.ID);
                             await w.Page.Navigation.PopAsync();
                         }
                     }
                     else
                     {
-                        opened.Add(Assert.IsType<SimpleContentPage>(Showing(w)).ViewModel.ScreenObj.ID);
+                        opened.Add(Assert.IsType<SimpleContentPage>(Showing).ViewModel.ScreenObj.ID);
                     }
                     await w.Page.Navigation.PopToRootAsync();
                 }
@@ -495,17 +439,17 @@ namespace designIT7.Tests.Jobs
             Drive(false, async w =>
             {
                 await AgreeOnDesktop(w);
-                Click(MenuItem(Showing(w), newProject));
-                await Until(() => PlatformStandIn.OpenPopups.Count > 0 || Showing(w) is NewDesktopProjectPage);
+                Menu(Showing, newProject);
+                await Until(() => PlatformStandIn.OpenPopups.Count > 0 || Showing is NewDesktopProjectPage);
                 PlatformStandIn.OpenPopups.SingleOrDefault()?.FindByName<Button>("btnAgree").SendClicked();
-                await Until(() => Showing(w) is NewDesktopProjectPage);
-                NewDesktopProjectPage project = Assert.IsType<NewDesktopProjectPage>(Showing(w));
+                await Until(() => Showing is NewDesktopProjectPage);
+                NewDesktopProjectPage project = Assert.IsType<NewDesktopProjectPage>(Showing);
 
                 async Task<string> Opened(Action pick)
                 {
                     pick();
-                    await Until(() => Showing(w) != project);
-                    Page page = Showing(w);
+                    await Until(() => Showing != project);
+                    Page page = Showing;
                     await w.Page.Navigation.PopAsync();
                     return page is SimpleContentPage simple ? simple.ViewModel.ScreenObj.ID : page.GetType().Name;
                 }
@@ -552,15 +496,15 @@ namespace designIT7.Tests.Jobs
         {
             Drive(true, async w =>
             {
-                Showing(w).FindByName<Button>("btnAgree").SendClicked();
-                await Until(() => Showing(w) is PhoneRootPage);
-                Page root = Showing(w);
+                Showing.FindByName<Button>("btnAgree").SendClicked();
+                await Until(() => Showing is PhoneRootPage);
+                Page root = Showing;
                 IEnumerable<string> Icons(Page page) => page.ToolbarItems.Select(t => ((FileImageSource)t.IconImageSource).File);
                 async Task<Page> Press(Page page, string icon)
                 {
                     page.ToolbarItems.First(t => ((FileImageSource)t.IconImageSource).File == icon).Command.Execute(null);
-                    await Until(() => Showing(w) != page);
-                    return Showing(w);
+                    await Until(() => Showing != page);
+                    return Showing;
                 }
                 Assert.Equal(new[] { "about.png" }, Icons(root));
                 Assert.IsType<AboutPage>(await Press(root, "about.png"));
@@ -568,8 +512,8 @@ namespace designIT7.Tests.Jobs
 
                 Layout(root);
                 Button(root, "Open Project").SendClicked();
-                await Until(() => Showing(w) is PhoneProjectNew);
-                Page project = Showing(w);
+                await Until(() => Showing is PhoneProjectNew);
+                Page project = Showing;
                 Button(project, "New Project").SendClicked();
                 await Until(() => Globals.CurrentJobElement.CurrentJob != null);
                 Assert.Equal(new[] { "newzealand.png", "about.png", "house.png" }, Icons(project));
@@ -587,18 +531,18 @@ namespace designIT7.Tests.Jobs
             Drive(false, async w =>
             {
                 await AgreeOnDesktop(w);
-                Click(MenuItem(Showing(w), "New Houses Project"));
-                await Until(() => Showing(w) is NewDesktopProjectPage);
-                Page project = Showing(w);
+                Menu(Showing, "New Houses Project");
+                await Until(() => Showing is NewDesktopProjectPage);
+                Page project = Showing;
                 Globals.CurrentJobElement.CurrentJob.ProjectName = "Deck";
 
-                Click(MenuItem(project, "Quit"));
+                Menu(project, "Quit");
                 await Until(() => PlatformStandIn.OpenPopups.Count > 0);
                 Button(Assert.IsType<CheckChangeJob>(PlatformStandIn.OpenPopups.Single()), "Cancel").SendClicked();
                 await Until(() => PlatformStandIn.OpenPopups.Count == 0);
                 Assert.NotNull(w.Handler);
 
-                Click(MenuItem(project, "Quit"));
+                Menu(project, "Quit");
                 await Until(() => PlatformStandIn.OpenPopups.Count > 0);
                 Button(PlatformStandIn.OpenPopups.Single(), "Save").SendClicked();
                 await Until(() => w.Handler == null);

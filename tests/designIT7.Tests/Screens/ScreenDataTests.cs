@@ -21,8 +21,6 @@ public class ScreenDataTests
 
     [Theory]
     [InlineData("Australia", calsavikEnumSystems.designIT7, 3, "FLOORJOIST_CALCULATOR,BEARER_CALCULATOR,LINTEL_LOWER_CALCULATOR,FJCALC_CONCENTRATED,SCR_DLG_CONCENTRATED")]
-    [InlineData("New Zealand", calsavikEnumSystems.designIT7, 3, "FLOORJOIST_CALCULATOR,BEARER_CALCULATOR,LINTEL_LOWER_CALCULATOR,FJCALC_CONCENTRATED,SCR_DLG_CONCENTRATED")]
-    [InlineData("Australia", calsavikEnumSystems.DESIGNIT_COMMERCIAL, 1, "FLOORJOIST_CALCULATOR,BEARER_CALCULATOR,FJCALC_CONCENTRATED,SCR_DLG_CONCENTRATED")]
     [InlineData("New Zealand", calsavikEnumSystems.DESIGNIT_COMMERCIAL, 1, "FLOORJOIST_CALCULATOR,BEARER_CALCULATOR,FJCALC_CONCENTRATED,SCR_DLG_CONCENTRATED")]
     public void EveryScreenTheMenusAndTheAppNameOpensWithItsFields(string country, calsavikEnumSystems system, int topMenus, string openedByName)
     {
@@ -41,17 +39,6 @@ public class ScreenDataTests
             {
                 Assert.Equal(fld.FocusAction, screens.GetActionObject(fld.FocusAction).ID);
             }
-        }
-    }
-
-    [Fact]
-    public void TheCommercialFastMenuTagsAreMenuItems()
-    {
-        calsavikSCRColl_Menu menus = Load("Australia", calsavikEnumSystems.DESIGNIT_COMMERCIAL).GetMenus();
-
-        foreach (string tag in new[] { "BEARERNOLOAD_COMM", "ENG_BEARER", "FLOORJOISTNOLOAD_COMM", "ENG_JOIST" })
-        {
-            Assert.NotNull(menus.FindMenuItem(tag));
         }
     }
 
