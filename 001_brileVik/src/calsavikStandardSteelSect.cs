@@ -195,7 +195,7 @@ namespace brileVik
                             break;
 
                         case "TW":
-                            Double.TryParse(reader.ReadInnerXml().Trim(), out tmpDbl);
+                            Double.TryParse(reader.ReadInnerXml().Trim(), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out tmpDbl);
                             beam.SteelThickness = tmpDbl;
                             break;
 
