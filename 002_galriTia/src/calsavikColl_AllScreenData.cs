@@ -1181,6 +1181,7 @@ namespace galriTia
                 {
                     if (sPart.Contains("@(") && sPart.Contains(")@"))
                     {
+                        sVal = "";
                         sKey = calsavikSCR_General.ExtractStringKey(sPart);
                         sTmp = calsavikSCR_General.GetString(mCountry, this, sKey);
                         if (!string.IsNullOrEmpty(sTmp))
