@@ -24,15 +24,14 @@ public partial class InstallNotesView : ContentView
         "", // Default value
         BindingMode.OneWay,
         null, // Validation Callback
-        null); // PropertyChanged Callback
+        (bindable, oldValue, newValue) => ((InstallNotesView)bindable).mViewModel.SetInstallNotes((string)newValue)); // PropertyChanged Callback
 
     public string Notes
     {
         get { return (string)GetValue(NotesProperty); }
         set {
-            // The view model only sees values passed through this setter. A binding assigns
-            // through SetValue directly and skips this line.
-            mViewModel.SetInstallNotes(value);
+            // The view model receives values through the property-changed callback, which also
+            // runs when a binding assigns through SetValue directly.
             SetValue(NotesProperty, value);
         }
     }
