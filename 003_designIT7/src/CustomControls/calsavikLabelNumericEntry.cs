@@ -225,7 +225,7 @@ namespace designIT7.CustomControls
 
         public bool HasError()
         {
-            if (mErrorLabel.IsVisible | !string.IsNullOrEmpty(TheEntry.Text))
+            if (mErrorLabel.IsVisible | !string.IsNullOrEmpty(mErrorLabel.Text))
             {
                 return true;
             }
@@ -372,10 +372,10 @@ namespace designIT7.CustomControls
                 }
                 this.mFormatting = false;
 
+                Text = TheEntry.Text;
+
                 if (TextChanged != null)
                 {
-                    Text = TheEntry.Text;
-
                     TextChanged(this, e);
                 }
             }
