@@ -116,7 +116,7 @@ namespace designIT7.Models
                 // The total length is truncated to whole units for CreateScenarioMember.
                 int totlen = (int)(SpanSuppColl.TotalLengthSpansAndSupports);
 
-                PopulateScreenInputs();
+                await PopulateScreenInputs();
                 calsavikCS_Product prod = ProductAndSection.Product;
                 var Section = ProductAndSection.Section;
                 // Stops before any analysis if a support is shorter than the product's minimum
@@ -365,8 +365,8 @@ namespace designIT7.Models
                         int h = i;
                         int cc = k;
                         thisdit6Member.Results.Reactions.GetBearing(d, ref h, ref cc);
-                        BearA[d] += i;
-                        BearB[d] += k;
+                        BearA[d] += h;
+                        BearB[d] += cc;
                     }
 
 
@@ -399,7 +399,7 @@ namespace designIT7.Models
                                 GS = GS + ", ";
                             }
 
-                            GS = GS + ((char)(d));
+                            GS = GS + ((char)(d + 64));
                             given = true;
                         }
 
@@ -545,7 +545,7 @@ namespace designIT7.Models
                 int bMemberFailed = default;
 
                 var VAL_ONE = Convert.ToDecimal(1);
-                PopulateScreenInputs();
+                await PopulateScreenInputs();
                 calsavikCS_Product prod = ProductAndSection.Product;
                 var Section = ProductAndSection.Section;
                 if (!await ValidateBearingForProduct(prod))
@@ -644,7 +644,7 @@ namespace designIT7.Models
                         int h = (int)i;
                         int cc = (int)k;
                         thisdit6Member.Results.Reactions.GetBearing(d, ref h, ref cc);
-                        BearA[d] += i;
+                        BearA[d] += h;
                     }
                     for (d = 1; d < BearA.Length; d++)
                     {
@@ -657,7 +657,7 @@ namespace designIT7.Models
                                 GS = GS + ", ";
                             }
 
-                            GS = GS + ((char)(d));
+                            GS = GS + ((char)(d + 64));
                             given = true;
                         }
                     }
@@ -702,7 +702,7 @@ namespace designIT7.Models
                 int bMemberFailed = default;
 
                 var VAL_ONE = Convert.ToDecimal(1);
-                PopulateScreenInputs();
+                await PopulateScreenInputs();
                 calsavikCS_Product prod = ProductAndSection.Product;
                 var Section = ProductAndSection.Section;
                 if (!await ValidateBearingForProduct(prod))
@@ -796,7 +796,7 @@ namespace designIT7.Models
                         int h = (int)i;
                         int cc = (int)k;
                         thisdit6Member.Results.Reactions.GetBearing(d, ref h, ref cc);
-                        BearA[d] += i;
+                        BearA[d] += h;
                     }
                     for (d = 1; d < BearA.Length; d++)
                     {
@@ -809,7 +809,7 @@ namespace designIT7.Models
                                 GS = GS + ", ";
                             }
 
-                            GS = GS + ((char)(d));
+                            GS = GS + ((char)(d + 64));
                             given = true;
                         }
                     }
@@ -1212,7 +1212,7 @@ namespace designIT7.Models
         /// fields into this model. The ProductAndSection it builds is read straight afterwards by
         /// every Run method.
         /// </summary>
-        private async void PopulateScreenInputs()
+        private async Task PopulateScreenInputs()
         {
             calsavikCS_Product prod = null;
             calsavikCS_Section sect = null;
@@ -2563,7 +2563,7 @@ namespace designIT7.Models
             else
             {
                 var BigLay = Unsheathed_floor_joist(Member, SuppM2s, kOnes2, Lay2);
-                if (BigLay < Unsheathed_Lay)
+                if (BigLay != 0 && (Unsheathed_Lay == 0 || BigLay < Unsheathed_Lay))
                 {
                     Unsheathed_Lay = BigLay;
                 }

@@ -2036,6 +2036,10 @@ namespace designIT7.Views
             {
                 CalculatorModel calcmdl = new CalculatorModel(this.ViewModel, mSpanImg, null, null);
                 calsavikCS_MemberCalculator member = await calcmdl.RunJoistMatrix();
+                if (member == null)
+                {
+                    return;
+                }
                 string bearingMessage = "";
                 if (!calcmdl.CheckBearing(member.ScenarioDesign, ref bearingMessage))
                 {
