@@ -52,7 +52,7 @@ namespace designIT7.Services
             mstream.Seek(0, System.IO.SeekOrigin.Begin);
             regularFont = new PdfTrueTypeFont(mstream, new Syncfusion.Pdf.Graphics.Fonts.PdfFontSettings(8f, PdfFontStyle.Regular, true, true, true));
             mstream.Seek(0, System.IO.SeekOrigin.Begin);
-            boldFont = new PdfTrueTypeFont(mstream, new Syncfusion.Pdf.Graphics.Fonts.PdfFontSettings(8f, PdfFontStyle.Regular, true, true, true));
+            boldFont = new PdfTrueTypeFont(mstream, new Syncfusion.Pdf.Graphics.Fonts.PdfFontSettings(8f, PdfFontStyle.Bold, true, true, true));
 
             //Create a new PDF document
             mDocument = new PdfDocument();
