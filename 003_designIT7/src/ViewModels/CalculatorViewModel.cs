@@ -732,8 +732,8 @@ namespace designIT7.ViewModels
         }
         /// <summary>
         /// Resetting mLastBeamLength to zero makes the next AcceptSpans seed default loads again.
-        /// EditSpansClicked flips the span state from whatever it currently is and then
-        /// revalidates.
+        /// Accepted spans are returned to editing through EditSpansClicked; spans already being
+        /// edited stay editable. Either way the entry is revalidated.
         /// </summary>
         public void ClearEntryFields()
         {
@@ -743,7 +743,10 @@ namespace designIT7.ViewModels
             AllLoads.ClearWallPointLoads();
             mLastBeamLength = 0;
             EnableSpanEditButton(false);
-            EditSpansClicked();
+            if (EditSpanText == "Edit")
+                EditSpansClicked();
+            else
+                ValidateEntry();
             RestEnabled = false;
             DLEnabled = false;
             LLEnabled = false;
