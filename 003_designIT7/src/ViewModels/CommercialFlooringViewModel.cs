@@ -166,7 +166,7 @@ namespace designIT7.ViewModels
                 if (mFlooringSelectedItem != null)
                 {
                     // Accept is allowed only when both ratios are at least 1; clearing the
-                    // selection keeps the previous state.
+                    // selection disables it.
                     if (mFlooringSelectedItem.RigidityRatio >= 1 && mFlooringSelectedItem.CapacityRatio >= 1)
                     {
                         AcceptEnabled = true;
@@ -175,6 +175,10 @@ namespace designIT7.ViewModels
                     {
                         AcceptEnabled = false;
                     }
+                }
+                else
+                {
+                    AcceptEnabled = false;
                 }
 
             }
