@@ -119,7 +119,7 @@ namespace designIT7.ViewModels
             double[] udlLoc = new double[(int)this.BeamLength + 1];
             for (int i = 0; i < xStart.Count(); i++)
             {
-                for (int j = (int)xStart[i] + 1; j <= xEnd[i]; j++)
+                for (int j = Math.Max((int)xStart[i] + 1, 1); j <= xEnd[i] && j < udlLoc.Length; j++)
                 {
                     udlLoc[j] = xValue[i];
                 }
@@ -142,6 +142,10 @@ namespace designIT7.ViewModels
                     xNew_d1.Add(x2 - 1);
                     xNew_d2.Add(x3 - 1);
                     xNew_val.Add(x1);
+                    x2 = x3;
+                }
+                else if (y != x1)
+                {
                     x2 = x3;
                 }
                 x1 = y;
