@@ -181,7 +181,7 @@ public class DetailsPageViewModel : BaseViewModel
                         // UsageSelected must be non-null in Usage mode. The group match ignores
                         // case, and a note is added once per matching entry, so a group listed
                         // twice adds the note twice.
-                        if (note.Product.ToUpper() == TheApplication)
+                        if (note.Product.ToUpper() == TheApplication && !string.IsNullOrEmpty(note.Group))
                         {
                             string[] allGroups = note.Group.Split(',');
                             foreach (string group in allGroups)
