@@ -128,9 +128,8 @@ namespace designIT7.ViewModels
                 }
             }
 
-            // This and the checks below read CurrentJob without a null check, so a null job throws
-            // here.
-            if (Globals.CurrentJobElement.CurrentJob.NonDesignedMembers != null)
+            // This and the check below skip the extra members and brackets when no job is loaded.
+            if (Globals.CurrentJobElement.CurrentJob != null && Globals.CurrentJobElement.CurrentJob.NonDesignedMembers != null)
             {
                 foreach (calsavikCS_Member n in Globals.CurrentJobElement.CurrentJob.NonDesignedMembers)
                 {
@@ -138,7 +137,7 @@ namespace designIT7.ViewModels
                 }
             }
 
-            if (Globals.CurrentJobElement.CurrentJob.NonDesignedBrackets != null)
+            if (Globals.CurrentJobElement.CurrentJob != null && Globals.CurrentJobElement.CurrentJob.NonDesignedBrackets != null)
             {
                 foreach (KeyValuePair<string, int> k in Globals.CurrentJobElement.CurrentJob.NonDesignedBrackets)
                 {
