@@ -114,12 +114,11 @@ public class FLWViewModel : BaseViewModel
 			rightpositions.Add(wl.RightPosition);
 			loadvalues.Add(wl.Value);
 		}
-		int startload;
-		// Unparsable or empty entries become 0, and fractional positions are rejected by int
-		// parsing, so they also become 0.
-		int.TryParse(StartLoad, out startload);
-		int endload;
-		int.TryParse(EndLoad, out endload);
+		decimal startload;
+		// Unparsable or empty entries become 0.
+		decimal.TryParse(StartLoad, out startload);
+		decimal endload;
+		decimal.TryParse(EndLoad, out endload);
 		string valuetext = FLW;
 		double loadvalue;
 		double.TryParse(valuetext, out loadvalue);
@@ -134,7 +133,7 @@ public class FLWViewModel : BaseViewModel
 		{
 			// Later entries overwrite earlier ones, so the new entry (added last) wins wherever it
 			// overlaps existing loads.
-			for (int j = (int)startpositions[i] + 1; j <= rightpositions[i]; j++)
+			for (int j = Math.Max((int)startpositions[i] + 1, 1); j <= rightpositions[i] && j < loadfixingvalues.Length; j++)
 			{
 				loadfixingvalues[j] = loadvalues[i];
 			}

@@ -148,8 +148,11 @@ namespace designIT7.ViewModels
         {
             // Positions are truncated to whole units; failed parses give zero.
             int iStart, iEnd, i=0;
-            int.TryParse(StartPosition, out iStart);
-            int.TryParse(EndPosition, out iEnd);
+            decimal dStart, dEnd;
+            decimal.TryParse(StartPosition, out dStart);
+            decimal.TryParse(EndPosition, out dEnd);
+            iStart = (int)dStart;
+            iEnd = (int)dEnd;
 
             // Go through list from start to finish 
             string[] sArray = new string[1+(int)BeamLength];
@@ -173,8 +176,8 @@ namespace designIT7.ViewModels
             // Then do the new loads over the top of existing loads
             CurrentString = $"{SelectedRM},{RLW},{SelectedYesNo},{WallLoad}" ;
             // The new load starts one slot after iStart, so the slot at iStart keeps the earlier
-            // load; an iEnd past BeamLength goes out of range.
-            for (i = (iStart+1); i <= iEnd; i++)
+            // load; it stops at BeamLength.
+            for (i = Math.Max(iStart+1, 1); i <= iEnd && i < sArray.Length; i++)
             {
                 sArray[i] = CurrentString;
             }
