@@ -74,7 +74,8 @@ namespace designIT7.ViewModels
                     // The key becomes the title and the value names the image, which is fetched
                     // for the current job's country.
                     imageAsBytes = BrileVik_MAUI.CALSAVIKImagery.GetImageBytes(imgset.Value, Globals.CurrentJobElement.CurrentAnalysis.CountryNumber, false);
-                    ImageSource ms = ImageSource.FromStream(() => new MemoryStream(imageAsBytes));
+                    byte[] currentBytes = imageAsBytes;
+                    ImageSource ms = ImageSource.FromStream(() => new MemoryStream(currentBytes));
                     // The index follows the dictionary's enumeration order, starting at 0.
                     GalleryImage gi = new GalleryImage(dataindex)
                     {
