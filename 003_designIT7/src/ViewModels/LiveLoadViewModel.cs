@@ -124,7 +124,7 @@ namespace designIT7.ViewModels
 			string[] loadfixingvalues = new string[(int)(this.BeamLength + 1)];
 			for (int i = 0; i < startpositions.Count(); i++)
 			{
-				for (int j = (int)startpositions[i] + 1; j <= rightpositions[i]; j++)
+				for (int j = Math.Max((int)startpositions[i] + 1, 1); j <= rightpositions[i] && j < loadfixingvalues.Length; j++)
 				{
 					// Each slot stores the load's Id string so runs can be found by string
 					// comparison and rebuilt from the Id.
@@ -150,6 +150,10 @@ namespace designIT7.ViewModels
 					// objects and not the dropdown instances.
 					calsavikCS_LiveLoad llitem = new calsavikCS_LiveLoad(LV);
 					LoadValues.Add(llitem);
+					StartLength = Counter;
+				}
+				else if ((mem != LV) && (LV == null))
+				{
 					StartLength = Counter;
 				}
 				LV = mem;
