@@ -110,7 +110,7 @@ namespace designIT7.ViewModels
                 SelectedCountry = "Australia";
                 // Runs after ChangeCountry has set a region, which the SupplierPreference setter
                 // reads when the supplier code changes.
-                SupplierPreference = "Meyer Timber";
+                SupplierPreference = mJob.SupplierPreference == "NTT" ? SupplierPreferenceList[1] : SupplierPreferenceList[0];
                 
             }
 
