@@ -428,6 +428,7 @@ namespace designIT7.ViewModels
             int.TryParse(HolePositionEntry, out iP);
             int.TryParse(HoleHeightDiamEntry, out IDT);
             int.TryParse(HoleLengthEntry, out ID);
+            int iEntered = iP;
 
             switch (inWebHoleGeometry)
             {
@@ -449,8 +450,8 @@ namespace designIT7.ViewModels
                     break;
             }
 
-            // The adjusted position is passed both as the centre and as the entered dimension.
-            HoleModel TempHole = new HoleModel(iP, LVHoleShape, IDT, ID, NewHole.LocateFrom, NewHole.LeftOrRight, iP);
+            // The adjusted position is passed as the centre and the position as typed as the entered dimension.
+            HoleModel TempHole = new HoleModel(iP, LVHoleShape, IDT, ID, NewHole.LocateFrom, NewHole.LeftOrRight, iEntered);
             TempHole.HoleErrorMessage = "Not designed";
 
             NewHole = TempHole;
@@ -478,8 +479,8 @@ namespace designIT7.ViewModels
             HoleModel HoleA = null;
             HoleModel HoleB = null;
 
-            // Swap sort in ascending order of CentrePosition. HoleA stays the item read at index i
-            // even after a swap, so later comparisons in the inner loop use that first item.
+            // Swap sort in ascending order of CentrePosition. HoleA is read again at index i after
+            // a swap, so later comparisons in the inner loop use the item now at that index.
             for (var i = 0; i < this.HoleItems.Count - 1; i++)
             {
                 HoleA = HoleItems[i];
@@ -489,6 +490,7 @@ namespace designIT7.ViewModels
                     if (HoleA.CentrePosition > HoleB.CentrePosition)
                     {
                         ShuffleHoles(i, j);
+                        HoleA = HoleItems[i];
                     }
                 }
             }
@@ -898,8 +900,8 @@ namespace designIT7.ViewModels
             //=========================================================================================
             if (!string.IsNullOrEmpty(HolePositionEntry))
             {
-                // Throws if the position text is not a number.
-                var ent = decimal.Parse(HolePositionEntry);
+                // Reads as zero if the position text is not a number.
+                decimal.TryParse(HolePositionEntry, out var ent);
                 var Supp = ((calsavikCS_MatrixDesign)member.ScenarioDesign).SpanSupportList.Supports[Supindex];
 
                 if (NewHole.LeftOrRight.ToLower() == "left")
