@@ -79,10 +79,11 @@ namespace designIT7.ViewModels
                 NumSupports = 2;
             }
 
-            // Starting at 2 supports, only the up arrow is usable.
-            UpImageSource = "up.png";
-            DownImageSource = "down_disabled.png";
-            UpEnabled = true;
+            // The arrows match the starting number of supports, between 2 and 5.
+            UpEnabled = NumSupports < 5;
+            UpImageSource = UpEnabled ? "up.png" : "up_disabled.png";
+            DownEnabled = NumSupports > 2;
+            DownImageSource = DownEnabled ? "down.png" : "down_disabled.png";
 
             // The sample beam has to match NumSupports before the first redraw, and visibility has
             // to match before validation checks the visible flags.
@@ -965,6 +966,10 @@ namespace designIT7.ViewModels
         public void LoadEntryFields()
         {
             NumSupports = SpanSupportColl.SupportCount;
+            UpEnabled = NumSupports < 5;
+            UpImageSource = UpEnabled ? "up.png" : "up_disabled.png";
+            DownEnabled = NumSupports > 2;
+            DownImageSource = DownEnabled ? "down.png" : "down_disabled.png";
 
             string myEnterStrg = "";
 
