@@ -342,12 +342,14 @@ namespace designIT7.Views.Calculators
         }
         private void radNails_CheckedChanged(object sender, CheckedChangedEventArgs e)
         {
-            btnDesignBrackets.IsEnabled = true;
+            if (e.Value)
+                btnDesignBrackets.IsEnabled = true;
             radNails.Opacity = 1;
         }
         private void radScrews_CheckedChanged(object sender, CheckedChangedEventArgs e)
         {
-            btnDesignBrackets.IsEnabled = true;
+            if (e.Value)
+                btnDesignBrackets.IsEnabled = true;
             radScrews.Opacity = 1;
         }
 
