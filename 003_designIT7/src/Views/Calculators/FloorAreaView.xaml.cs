@@ -160,9 +160,9 @@ public partial class FloorAreaView : ContentView
                 }
             }
 
-            // SelectedItem is read here without a null check. Any exception is caught below and
+            // SelectedItem may be null before a mass is picked. Any exception is caught below and
             // passed to the global handler.
-            if (!string.IsNullOrEmpty(cmbFloorMass.SelectedItem.ToString()))
+            if (!string.IsNullOrEmpty(cmbFloorMass.SelectedItem?.ToString()))
             {
                 int fdl;
                 // A mass that does not parse is left as 0, which then fails the 40-200 range check
@@ -177,7 +177,7 @@ public partial class FloorAreaView : ContentView
             }
 
             //enable button
-            if (string.IsNullOrWhiteSpace(txtPosition.Text) | string.IsNullOrWhiteSpace(txtFloorArea.Text) | string.IsNullOrWhiteSpace(cmbFloorMass.SelectedItem.ToString()))
+            if (string.IsNullOrWhiteSpace(txtPosition.Text) | string.IsNullOrWhiteSpace(txtFloorArea.Text) | string.IsNullOrWhiteSpace(cmbFloorMass.SelectedItem?.ToString()))
             {
                 btnAdd.IsVisible = false;
                 lblError.Text = "Please enter all values to add a load";
