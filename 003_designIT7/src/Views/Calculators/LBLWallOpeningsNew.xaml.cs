@@ -577,6 +577,8 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
         catch (Exception e)
         {
             Globals.HandleException(e, "CheckResults");
+            mResultsStuff.PointLoadPassed = false;
+            mResultsStuff.ExitLoop = true;
         }
 	}
     private async System.Threading.Tasks.Task<bool> CheckForDouble(calsavikCS_ScenarioDesign CheckMember, string defaultsolid)
