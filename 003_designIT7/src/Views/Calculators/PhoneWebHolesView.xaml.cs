@@ -196,9 +196,14 @@ namespace designIT7.Views.Calculators
 					}
 				}
 				ViewModel.NewHole = tmphole;
+				if (tmphole == null)
+				{
+					btnAdd.IsEnabled = false;
+					return;
+				}
                 ViewModel.ValidateHoleEntry(mMember);
 				DoRedrawBeam(tmphole);
-				// With no shape selected, tmphole stays null and this line throws.
+				// With no shape selected, tmphole stays null and the method has already returned.
 				lblError.Text = tmphole.HoleErrorMessage;
 				if (lblError.Text != "")
 				{
@@ -273,6 +278,7 @@ namespace designIT7.Views.Calculators
 			// The hole leaves the list and its values go back into the entry fields so it can be
 			// edited and added again.
 			ViewModel.RemoveHoleCommand.Execute(button);
+			btnAddToProject.IsEnabled = ViewModel.HoleItems.Count > 0 && VerifyHoles();
             ViewModel.RedesignHole(button);
             DoRedrawBeam(button);
         }
@@ -297,6 +303,7 @@ namespace designIT7.Views.Calculators
 				if (!memberclone.AnalyseFloorJoistHole(ref iFailNo, ref errmsg))
 				{
 					Globals.MessageBox(errmsg,"");
+					return false;
 				}
 				else
 				{
