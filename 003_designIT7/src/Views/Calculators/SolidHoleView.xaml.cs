@@ -192,13 +192,15 @@ public partial class SolidHoleView : ContentView
             }
             if (mMember != null)
             {
-                // Cancel or dismissing the sheet returns something other than "Create new member",
-                // so the hole goes to the existing member.
-                if (await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayActionSheet("Create new member or add as an option?", "Cancel", null,
-                    "Create new member", "Add hole to existing member") == "Create new member")
+                // Cancel or dismissing the sheet returns neither choice, so nothing is added.
+                var choice = await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayActionSheet("Create new member or add as an option?", "Cancel", null,
+                    "Create new member", "Add hole to existing member");
+                if (choice == "Create new member")
                     Create = true;
-                else
+                else if (choice == "Add hole to existing member")
                     Create = false;
+                else
+                    return;
 
             }
             if (Create)
