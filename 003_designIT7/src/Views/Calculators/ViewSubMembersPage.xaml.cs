@@ -77,6 +77,7 @@ public partial class ViewSubMembersPage : Popup
         // Runs however the popup closes, including a tap outside, so ForSubMembers is always
         // reset.
         mMember.ForSubMembers = false;
+        mMember.PostProcessVisible = mPostProcessWasVisible;
         if (mMember.TransitorySubMembers != null)
         {
             foreach (var mem in mMember.TransitorySubMembers)
@@ -88,8 +89,8 @@ public partial class ViewSubMembersPage : Popup
     }
     private void btnClose_Clicked(object sender, EventArgs e)
     {
-        // The post-process flag is only restored on this path; closing by tapping outside leaves
-        // it false.
+        // The post-process flag is restored here and again in OnClosed, which also covers closing
+        // by tapping outside.
         mMember.PostProcessVisible = mPostProcessWasVisible;
         this.Close();
     }
