@@ -65,17 +65,17 @@ public partial class CertificatePage : Popup
             tmpPath = Globals.GetProjectFolder().FullName;
         }
         // Copies the whole PDF into memory so FileSaver receives its own stream.
-        var pdfStream = new FileStream(this.PDFPath, FileMode.Open, FileAccess.Read);
+        using var pdfStream = new FileStream(this.PDFPath, FileMode.Open, FileAccess.Read);
 
         // Ensure the pdfStream's position is at the beginning
         pdfStream.Seek(0, SeekOrigin.Begin);
 
         // Read the pdfStream into a byte array
-        BinaryReader br = new BinaryReader(pdfStream);
+        using BinaryReader br = new BinaryReader(pdfStream);
         byte[] bytes = new byte[pdfStream.Length];
         br.Read(bytes, 0, (int)pdfStream.Length);
         // Create a MemoryStream from the byte array
-        MemoryStream ms = new MemoryStream(bytes);
+        using MemoryStream ms = new MemoryStream(bytes);
         // Save the pdf stream to the device
         var result = await FileSaver.Default.SaveAsync(tmpPath, filename, ms);
 
