@@ -315,10 +315,8 @@ public partial class ConcentratedLoadsPopup : Popup
             }
             else
             {
-                // Unticked walls keep their previously stored TG equivalent as their real opening.
-                // This writes Opening, unlike the other three calculators, which zero their
-                // equivalent field.
-                PLW.Opening = (int)Math.Round(PLW.Opening_Equiv_TG);
+                // Unticked walls have their TG equivalent zeroed, as in the other three calculators.
+                PLW.Opening_Equiv_TG = 0;
             }
             Count = Count + 1;
         }
@@ -483,10 +481,9 @@ public partial class ConcentratedLoadsPopup : Popup
             }
             else
             {
-                // The unticked branch clears Opening_Equiv_GTSetback rather than
-                // Opening_Equiv_SupportingGTSetback, which is the field TestOpenings reads for
-                // this calculation type.
-                PLW.Opening_Equiv_GTSetback = 0;
+                // The unticked branch clears Opening_Equiv_SupportingGTSetback, which is the field
+                // TestOpenings reads for this calculation type.
+                PLW.Opening_Equiv_SupportingGTSetback = 0;
             }
             Count = Count + 1;
 
@@ -666,6 +663,7 @@ public partial class ConcentratedLoadsPopup : Popup
     private void PopulateWallMembers()
     {
         int mn = 0;
+        int wi = 0;
         // The array starts with one empty slot and is only resized when a ticked wall is found, so
         // it always has at least one element.
         m_WallMembers = new structWallMembers[1];
@@ -677,12 +675,13 @@ public partial class ConcentratedLoadsPopup : Popup
             if (((calsavikSCR_Input)wall).Value.ToLower() == "true")
             {
                 Array.Resize(ref m_WallMembers, mn + 1);
-                // mn counts ticked walls but is also used to index the load list. With a gap in
-                // the ticks, a later ticked wall takes the label of an earlier unticked one.
-                m_WallMembers[mn].Text = OrigMember.ScenarioDesign.AllLoads.PointLoadWallColl[mn].Text;
-                m_WallMembers[mn].SpanNo = (int)OrigMember.ScenarioDesign.AllLoads.PointLoadWallColl[mn].SpanNo;
+                // mn counts ticked walls; wi follows the tick box position, which matches the load
+                // list.
+                m_WallMembers[mn].Text = OrigMember.ScenarioDesign.AllLoads.PointLoadWallColl[wi].Text;
+                m_WallMembers[mn].SpanNo = (int)OrigMember.ScenarioDesign.AllLoads.PointLoadWallColl[wi].SpanNo;
                 mn++;
             }
+            wi++;
         }
 
     }
@@ -715,6 +714,9 @@ public partial class ConcentratedLoadsPopup : Popup
 
         for (ln = 0; ln <= Information.UBound(m_WallMembers, 1); ln++)
         {
+            // A wall whose load is absorbed by the common joist was not tested and needs no member.
+            if (m_WallMembers[ln].Scenario == null)
+                continue;
             MemKey = ((m_WallMembers[ln].Scenario).ProductAndSection).ToString();
             OrigPL = CopyOfMemberScenario.AllLoads.PointLoadWallColl[ln];
             ExistingMembers = false;
@@ -748,7 +750,7 @@ public partial class ConcentratedLoadsPopup : Popup
                     calcpostproc.InstallNotes.Add(n);
                 // A negative span number marks a load in an overhang, which needs the continuous
                 // end-trimmer note.
-                if (OrigPL.SpanNo < 0)
+                if (m_WallMembers[ln].SpanNo < 0)
                 {
                     var n = new calsavikCS_InstallationNote();
                     n.ShortText= "End trimmer should be continuous for two or more  joist spacings beyond the joist supporting the concentrated load";
@@ -756,10 +758,8 @@ public partial class ConcentratedLoadsPopup : Popup
                 }
                 m_AdditionalMembers.Add(calcpostproc);
 
-                // Copies the engine's equivalent RLW back from the chosen scenario, indexed by ln,
-                // which assumes the scenario's wall list is in the same order as the selected
-                // walls.
-                CopyOfMemberScenario.AllLoads.PointLoadWallColl[ln].Opening_Equiv_RLW = (m_WallMembers[ln].Scenario).AllLoads.PointLoadWallColl[(int)ln].Opening_Equiv_RLW;
+                // Copies the engine's equivalent RLW back from the value recorded for this wall.
+                CopyOfMemberScenario.AllLoads.PointLoadWallColl[ln].Opening_Equiv_RLW = (double)m_WallMembers[ln].EquivRLW;
 
                 msg = (m_WallMembers[ln].Scenario).ProductAndSection.ToStringPretty();
                 if (mCalcType == CalculatorPostProcessEventArgs.eCalcType.WallsSupportingTG | mCalcType == CalculatorPostProcessEventArgs.eCalcType.WallsSupportingGT)
@@ -774,7 +774,7 @@ public partial class ConcentratedLoadsPopup : Popup
 
                 for (short lm = (short)(ln + 1); lm <= Information.UBound(m_WallMembers, 1); lm++)
                 {
-                    if ((MemKey ?? "") == (((m_WallMembers[lm].Scenario).ProductAndSection).ToString() ?? ""))
+                    if (m_WallMembers[lm].Scenario != null && (MemKey ?? "") == (((m_WallMembers[lm].Scenario).ProductAndSection).ToString() ?? ""))
                     {
                         if (mCalcType == CalculatorPostProcessEventArgs.eCalcType.WallsSupportingTG | mCalcType == CalculatorPostProcessEventArgs.eCalcType.WallsSupportingGT)
                         {
