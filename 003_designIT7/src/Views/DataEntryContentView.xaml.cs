@@ -1442,7 +1442,7 @@ namespace designIT7.Views
                     {
                         if (itm.ErrorLabel.IsVisible)
                         {
-                            this.btnCalc.IsEnabled = false;
+                            EnableCalculate = false;
                             break;
                         }
                     }
@@ -2129,7 +2129,8 @@ namespace designIT7.Views
             }
             catch (Exception exc)
             {
-                throw exc;
+                Globals.HandleException(exc, "LoadScreenFields");
+                return;
             }
             calsavikSCR_InputField product = ViewModel.ScreenObj.FindInputFieldByToken("PRODUCT");
             if (product != null & member != null)
