@@ -47,7 +47,7 @@ public partial class ImagesPage : ContentPage
         base.OnSizeAllocated(width, height);
 
         // Check if the width and height are different from the previous values
-        if(imagesview != null && (!width.Equals3DigitPrecision(mLastWidth) & !height.Equals3DigitPrecision(mLastHeight)))
+        if(imagesview != null && (!width.Equals3DigitPrecision(mLastWidth) || !height.Equals3DigitPrecision(mLastHeight)))
         {
             // Call size changed functionality
             Microsoft.Maui.Graphics.Size actionsize = new Microsoft.Maui.Graphics.Size(width, height);
