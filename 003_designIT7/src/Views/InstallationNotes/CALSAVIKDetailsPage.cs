@@ -126,7 +126,7 @@ namespace designIT7.Views.InstallationNotes
 			string imagename = CALSAVIKImagery.SvgVersionName(ntename, Globals.CurrentJobElement.CurrentCountryNumber);
 			// Only images whose name ends in ".svg" can be saved. For any other name nothing is
 			// written and no save dialog appears.
-			if (!string.IsNullOrEmpty(imagename) & imagename.EndsWith(".svg"))
+			if (!string.IsNullOrEmpty(imagename) && imagename.EndsWith(".svg"))
 			{
 				using (stream = assembly.GetManifestResourceStream("designIT7.Resources.DITImages." + imagename))
 				{
@@ -150,6 +150,7 @@ namespace designIT7.Views.InstallationNotes
 						canvas.DrawPicture(svgimage.Picture);
 
 						SKImage.FromBitmap(bitmap).Encode().SaveTo(newstream);
+						newstream.Position = 0;
 						// Changes the file name to match the PNG bytes, so "x.svg" is offered to
 						// the save dialog as "x.png".
 						imagename = imagename.Replace(".svg", ".png");
