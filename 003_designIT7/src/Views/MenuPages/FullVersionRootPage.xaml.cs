@@ -548,7 +548,8 @@ public partial class FullVersionRootPage : BaseContentPage
                     }
                     else
                     {
-                        return;
+                        stckActivity.IsVisible = false;
+                        actInd.IsRunning = false;
                     }
                     return;
                 }
