@@ -72,11 +72,11 @@ public partial class SubMenuPage : BaseContentPage
 
             int w = 0;
             // Each option takes the next row and the colour at the same index, in dictionary
-            // enumeration order. There are only five colours, so more than five options throws on
-            // colors[w].
+            // enumeration order. There are only five colours, so after the fifth option the colours
+            // repeat from the first.
             foreach (var Option in mOptions)
             {
-                MenuItem = CreateMenuItem(Option.Value, Option.Key, colors[w]);
+                MenuItem = CreateMenuItem(Option.Value, Option.Key, colors[w % colors.Length]);
 
                 outerGrid.Add(MenuItem, 0, w);
                 w++;
