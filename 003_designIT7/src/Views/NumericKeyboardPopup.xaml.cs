@@ -53,7 +53,7 @@ public partial class NumericKeyboardPopup : Popup
                 }
                 else
                 {
-                    (TheView as calsavikPicker).SelectedItem = (TheView as calsavikPicker).SelectedItem.ToString() + Value;
+                    (TheView as calsavikPicker).SelectedItem = (TheView as calsavikPicker).SelectedItem?.ToString() + Value;
                 }
             }
             else if (TheView is calsavikEntryButton)
@@ -81,7 +81,7 @@ public partial class NumericKeyboardPopup : Popup
             }
             else if (TheView is calsavikPicker)
             {
-                string Value1 = (TheView as calsavikPicker).SelectedItem.ToString();
+                string Value1 = (TheView as calsavikPicker).SelectedItem?.ToString() ?? string.Empty;
                 if (Value1.Length >= 1)
                 {
                     (TheView as calsavikPicker).SelectedItem = Value1.Substring(0, Value1.Length - 1);
