@@ -63,7 +63,7 @@ public partial class PerpLBWalls : ContentView
 	{
 		// The Add button is hidden once the fifth wall is added, so this guard together with that
 		// hiding limits the list to five walls.
-		if (NumWalls <= 5)
+		if (NumWalls < 5)
 		{
 			NumWalls++;
 			ViewModel.AddPerpWall();
@@ -119,6 +119,7 @@ public partial class PerpLBWalls : ContentView
 		txtWallLoad.Text = pload.TheWall.ToString();
 		// The wall is removed once its values are loaded into the inputs, so redesigning means
 		// editing the inputs and adding it again as a new wall.
+		NumWalls--;
 		ViewModel.RemoveWallCommand.Execute(pload);
 		ValidateEntry();
 		UpdateMainPage?.Invoke(this, new EventArgs());
