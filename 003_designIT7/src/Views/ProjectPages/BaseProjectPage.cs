@@ -115,9 +115,12 @@ namespace designIT7.Views.ProjectPages
                 if (retstr == eCloseJob.Save)
                 {
                     //Save
-                    await DoSaveProject(mWhichSystem, Globals.CurrentJobElement.FullFileName);
+                    if (!await DoSaveProject(mWhichSystem, Globals.CurrentJobElement.FullFileName))
+                    {
+                        return;
+                    }
                 }
-                // The window closes even if the save above fails, because its result is ignored.
+                // The window closes only once a chosen save has worked.
                 Application.Current?.CloseWindow(Application.Current.MainPage.Window);
             }
         }
@@ -210,8 +213,11 @@ namespace designIT7.Views.ProjectPages
                     // we have a standard name
                     string jsonstr = JObject.FromObject(Globals.CurrentJobElement.CurrentJob).ToString();
                     bool retVal = await DoSave(FileName, jsonstr);
-                    // Refreshed only after DoSave, but it runs even when DoSave returned false.
-                    Globals.RefreshSavedJson();
+                    // Refreshed only after a successful DoSave.
+                    if (retVal)
+                    {
+                        Globals.RefreshSavedJson();
+                    }
                     ChangeProjectFileName();
                     return retVal;
                 }
@@ -327,8 +333,6 @@ namespace designIT7.Views.ProjectPages
 
             CreateValidFileNameExtension(ref e);
 
-            //this is cumbersome, but these variables are used for the saves anywhere it seems (save, change project name etc)
-            Globals.CurrentJobElement.FullFileName = e;
             FileInfo NewFI = new FileInfo(Path.Combine(Globals.GetProjectFolder().FullName, e));
             bool ret;
             if (NewFI.Exists)
@@ -338,10 +342,15 @@ namespace designIT7.Views.ProjectPages
             }
             else
             {
-                // Refreshed before writing here, which is the opposite order from DoSaveProject.
-                Globals.RefreshSavedJson();
+                // Refreshed only after a successful write, as in DoSaveProject.
                 string jsonstr = JObject.FromObject(Globals.CurrentJobElement.CurrentJob).ToString();
                 ret = await DoSave(NewFI.FullName, jsonstr);
+                if (ret)
+                {
+                    //this is cumbersome, but these variables are used for the saves anywhere it seems (save, change project name etc)
+                    Globals.CurrentJobElement.FullFileName = NewFI.FullName;
+                    Globals.RefreshSavedJson();
+                }
             }
             ProjectSaved?.Invoke(this, ret);
             await Navigation.PopAsync();
@@ -408,10 +417,13 @@ namespace designIT7.Views.ProjectPages
                 if (retstr == eCloseJob.Save)
                 {
                     //Save
-                    await DoSaveProject(mWhichSystem, Globals.CurrentJobElement.FullFileName);
+                    if (!await DoSaveProject(mWhichSystem, Globals.CurrentJobElement.FullFileName))
+                    {
+                        return;
+                    }
                 }
-                // A new empty job replaces the old one before the page is popped, even if the save
-                // failed.
+                // A new empty job replaces the old one before the page is popped, once any
+                // requested save has succeeded.
                 Globals.CreateNewJobElement();
                 await Application.Current.MainPage.Navigation.PopAsync();
             }
