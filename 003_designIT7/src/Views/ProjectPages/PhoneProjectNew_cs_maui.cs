@@ -191,7 +191,8 @@ public partial class PhoneProjectNew : BaseProjectPage
 		if (DeviceInfo.Platform == DevicePlatform.Android)
 		{
 			// On Android the project is picked through a separate flow that raises FileOpened, so
-			// gbp loads the controls and pops that page. A handler is added on every press.
+			// gbp loads the controls and pops that page. Any earlier handler is removed first.
+			FileOpened -= gbp;
 			FileOpened += gbp;
 		}
 		if (await Globals.BrowseForProject(calsavikEnumSystem.eMetric, null))
