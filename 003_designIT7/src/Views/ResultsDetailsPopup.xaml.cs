@@ -198,6 +198,7 @@ public partial class ResultsDetailsPopup : Popup
                 var hmtl = Globals.CreateHtmlFromReportElements(ls, (int)mParentSize.Width);
                 this.wView.Source = new HtmlWebViewSource { Html = hmtl };
                 this.wView.IsVisible = true;
+                this.stckNotes.IsVisible = false;
             }
         }
     }
