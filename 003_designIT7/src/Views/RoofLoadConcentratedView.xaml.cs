@@ -149,6 +149,7 @@ public partial class RoofLoadConcentratedView : ContentView
             // The load is removed after its values are copied back into the inputs, so editing
             // means re-adding it. Setting the texts above triggers Validate through TextChanged.
             ViewModel.RemovePointLoadCommand.Execute(item);
+            Validate();
             UpdateMainPage?.Invoke(this, new EventArgs());
         }
     }

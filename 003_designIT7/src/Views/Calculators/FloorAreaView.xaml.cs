@@ -322,6 +322,7 @@ public partial class FloorAreaView : ContentView
 
         //remove input load        
         ViewModel.RemovePointLoadCommand.Execute(load);
+        Validate();
 
         //redraw loads
         UpdateMainPage?.Invoke(this, new EventArgs());
