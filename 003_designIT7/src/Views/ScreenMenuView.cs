@@ -97,6 +97,8 @@ public class ScreenMenuView : ContentView
             GridLvl2_1.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
             // The third top-level menu fills the roof section, in the same way as the wall
             // section.
+            if (mMenus.SubMenu.Count > 2)
+            {
             var lvl2_1 = mMenus.SubMenu[2];
             c = 0;
             foreach (var s in lvl2_1.SubMenu)
@@ -110,6 +112,7 @@ public class ScreenMenuView : ContentView
                 GridLvl2_1.Add(smu, c, 0);
                 c++;
                 width3++;
+            }
             }
         }
         var width = width1 + width2 + width3;
