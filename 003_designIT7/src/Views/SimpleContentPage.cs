@@ -331,9 +331,9 @@ namespace designIT7.Views
         {
             base.OnSizeAllocated(width, height);
 
-            // Non-short-circuit '&': the rebuild runs only when both width and height differ from
-            // the last allocation, so a change in one dimension alone keeps the old layout.
-            if (width != mWidth & height != mHeight)
+            // Non-short-circuit '|': the rebuild runs when either width or height differs from
+            // the last allocation.
+            if (width != mWidth | height != mHeight)
             {
 
                 mWidth = width;
