@@ -36,12 +36,12 @@ namespace designIT7.Views
             {
                 if (!string.IsNullOrEmpty(prod.ForClient))
                 {
-                    if (!string.IsNullOrEmpty(clientpreference))
+                    if (!string.IsNullOrEmpty(clientpreference) && string.Equals(prod.ForClient, clientpreference, StringComparison.OrdinalIgnoreCase))
                     {
                         prod.MenuGroup = "EWP's";
                         blnClient = true;
                     }
-                    if (blnClient == true && !mProducts.Contains(prod))
+                    if (blnClient == true && string.Equals(prod.ForClient, clientpreference, StringComparison.OrdinalIgnoreCase) && !mProducts.Contains(prod))
                     {
                         mProducts.Add(prod);
                     }
@@ -66,14 +66,20 @@ namespace designIT7.Views
                 {
                     if (Prod.MenuGroup != strGroup && NextProducts.Count  >0)
                     {
-                        DicProducts.Add(strGroup, NextProducts);
+                        if (DicProducts.TryGetValue(strGroup, out List<calsavikCS_Product> ExistingProducts))
+                            ExistingProducts.AddRange(NextProducts);
+                        else
+                            DicProducts.Add(strGroup, NextProducts);
                         NextProducts = new List<calsavikCS_Product>();
                     }
                     NextProducts.Add(Prod);
                     strGroup = Prod.MenuGroup;
                 }
             }
-            DicProducts.Add(strGroup, NextProducts);
+            if (DicProducts.TryGetValue(strGroup, out List<calsavikCS_Product> LastProducts))
+                LastProducts.AddRange(NextProducts);
+            else
+                DicProducts.Add(strGroup, NextProducts);
 
             foreach (KeyValuePair<string, List<calsavikCS_Product>> kvp in DicProducts)
             {
@@ -89,6 +95,7 @@ namespace designIT7.Views
                 if (page is ContentPage Contentpage)
                 {
                     Contentpage.Navigation.PopAsync();
+                    break;
                 }
             }
 

@@ -36,12 +36,12 @@ public partial class UserProductPageSingle : ContentPage
         {
             if (!string.IsNullOrEmpty(prod.ForClient))
             {
-                if (!string.IsNullOrEmpty(prod.ForClient) && !string.IsNullOrEmpty(clientpreference))
+                if (!string.IsNullOrEmpty(clientpreference) && string.Equals(prod.ForClient, clientpreference, StringComparison.OrdinalIgnoreCase))
                 {
                     prod.MenuGroup = "EWP's";
                     blnClient = true;
                 }
-                if (blnClient == true && !mProducts.Contains(prod))
+                if (blnClient == true && string.Equals(prod.ForClient, clientpreference, StringComparison.OrdinalIgnoreCase) && !mProducts.Contains(prod))
                 {
                     mProducts.Add(prod);
                 }
