@@ -1398,15 +1398,15 @@ public class TwoDImageView : ContentView {
                             foreach (var item in mScreenViewModel.AllLoadsImageColl.DeadLoadUDLColl)
                             {
                                 // Dead load heights are value / scalex and are not halved.
-                                // maxheight uses value / 2, so the arrow band is placed relative
-                                // to half the bar height.
+                                // maxheight uses the same value, so the arrow band is placed
+                                // above the full bar height.
                                 intheight = ((float)item.Value) / scalex;
                                 rect = new SKRect((float)item.StartPosition, startpos - intheight,
                                     (float)item.RightPosition, startpos);
 
-                                if ((item.Value / 2) > maxheight)
+                                if ((item.Value) > maxheight)
                                 {
-                                    maxheight = (float)item.Value / 2;
+                                    maxheight = (float)item.Value;
                                 }
 
                                 canvas.DrawRect(rect, paint);
