@@ -664,13 +664,13 @@ namespace designIT7.Views
 
 		private void DrawBeamAndSupportsBrackets(SKCanvas canvas, eDrawBrackets drwSupports)
 		{
-			DrawBeam(canvas);
+			DrawBeam(canvas, true);
 			DrawSupportsBrackets(canvas, drwSupports);
 		}
 
 		private void DrawBeamAndSupports(SKCanvas canvas)
 		{
-			DrawBeam(canvas);
+			DrawBeam(canvas, true);
 			DrawSupports(canvas);
 		}
 
