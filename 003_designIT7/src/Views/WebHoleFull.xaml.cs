@@ -248,6 +248,8 @@ public partial class WebHoleFull : ContentView
                     btnAdd.IsEnabled = false;
                     return;
                 }
+                btnAdd.IsEnabled = false;
+                if (tempHoleModel == null) return;
                 // Width is only required while its box is enabled, which is for rectangular holes.
                 if (txtWid.IsEnabled)
                 {
@@ -279,6 +281,7 @@ public partial class WebHoleFull : ContentView
         HoleModel holemodel = btn.BindingContext as HoleModel;
         this.ViewModel.RemoveHoleCommand.Execute(holemodel);
         DoRedrawBeam(null);
+        LastGoodWebImg = WebImg.GetImageBytes();
         // An empty list cannot go to the project, so it is not analysed.
         if (this.ViewModel.HoleItems.Count == 0)
         {
@@ -306,6 +309,9 @@ public partial class WebHoleFull : ContentView
         // The hole leaves the list before its values are loaded back into the editor, so it is not
         // counted twice.
         this.ViewModel.RemoveHoleCommand.Execute(holemodel);
+        DoRedrawBeam(null);
+        LastGoodWebImg = WebImg.GetImageBytes();
+        btnAddToProject.IsEnabled = this.ViewModel.HoleItems.Count > 0 && VerifyHoles();
         this.ViewModel.RedesignHole(holemodel);
         DoRedrawBeam(holemodel);
     }
@@ -324,11 +330,12 @@ public partial class WebHoleFull : ContentView
             {
                 (memberclone as calsavikCS_MatrixDesign).SpanSupportList.Member_Holes.Add(new solsaFen.calsavikMemberHole(holemodel));
             }
-            // If the analysis fails, the message is shown and hole messages are not updated. The
-            // result then depends on errors already recorded.
+            // If the analysis fails, the message is shown, hole messages are not updated and
+            // false is returned.
             if (!memberclone.AnalyseFloorJoistHole(ref HoleFailNo, ref tError))
             {
                 Globals.MessageBox(tError);
+                return false;
             }
             else
             {
