@@ -96,8 +96,9 @@ public partial class App : MauiWinUIApplication
             // must cope with having no job.
             if (Globals.CurrentJobElement.CurrentJob != null & Globals.CurrentJobElement.Dirty())
             {
-                // The handler is async void, so after this await AppWindow has already read
-                // args.Cancel and continued closing; the cancel and exit calls below run late.
+                // The handler is async void, so AppWindow reads args.Cancel at this await; closing
+                // is held here and the cases below exit explicitly when the app should close.
+                args.Cancel = true;
                 eCloseJob result = await Globals.CheckChangeJob();
 
                 switch (result)
