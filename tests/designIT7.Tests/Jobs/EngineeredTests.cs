@@ -143,6 +143,22 @@ namespace designIT7.Tests.Jobs
         }
 
         [Fact]
+        public void BearerOnShortSupportsIsRefusedForItsBearing()
+        {
+            Run(async () =>
+            {
+                CalculatorContentPage pg = await OpenCalculator(false, "bearer calculator", "ENG_BEARER");
+                await Spans(pg, "30", "2400", "30");
+                await FloorLoadWidth(pg, "4");
+                Press(pg, "Calculate");
+                await Choose(pg.CalculateView, "hySPAN", "300 x 45");
+                Press(pg.CalculateView, "Calculate");
+                Assert.Contains(PlatformStandIn.Asked, a => a.Contains("The bearing at support/s A, B is not adequate"));
+                Assert.Empty(Rows(pg));
+            });
+        }
+
+        [Fact]
         public void LintelCalculatorPassesWithMoreSections()
         {
             Run(async () =>
@@ -413,7 +429,16 @@ namespace designIT7.Tests.Jobs
                 View row = Rows(pg).Last();
                 Press(row, "Concentrated loads");
                 ConcentratedLoadsPopup concentrated = (ConcentratedLoadsPopup)PlatformStandIn.OpenPopups.Last();
-                List<Entry> entries = All<Entry>(concentrated).Where(e => e.IsVisible).ToList();
+                // A small roof area on the girder truss is absorbed by the common joist.
+                // The entries in screen order: truss span, TG setback, lintel span, TG offset, roof area...
+                List<Entry> entries = All<Entry>(concentrated).ToList();
+                All<calsavikRadioButton>(concentrated).Single(r => r.Text == "A load bearing wall under a girder truss").IsChecked = true;
+                Type(entries[4], "0.5");
+                Press(concentrated, "Calculate");
+                Assert.DoesNotContain(PlatformStandIn.Asked, a => a.Contains("Object reference"));
+                Assert.DoesNotContain("For wall", concentrated.FindByName<Label>("lblOutput").Text);
+
+                All<calsavikRadioButton>(concentrated).First().IsChecked = true;
                 Type(entries[0], "8");
                 Type(entries[1], "1500");
                 Press(concentrated, "Calculate");

@@ -226,6 +226,42 @@ namespace designIT7.Tests.Jobs
         }
 
         [Fact]
+        public void ClosingAProjectWhoseSaveFailsKeepsItOpen()
+        {
+            string data = NewDataFolder();
+            string folder = Path.Combine(data, "Gone");
+            string file = Path.Combine(folder, "Shed.dit");
+            Desktop(data, root =>
+            {
+                WaitFor(() => Showing is NewDesktopProjectPage);
+                NewDesktopProjectPage project = (NewDesktopProjectPage)Showing;
+                Press(MemberList(project), "Options");
+                Showing.GetVisualTreeDescendants().OfType<ProjectDetailsView>().Single().FindByName<Entry>("txtProjectName").Text = "Shed 2";
+                Showing.Navigation.PopAsync();
+                Settle();
+                Directory.Delete(folder, true);
+
+                Menu(project, "Close Project");
+                Press(PlatformStandIn.OpenPopups.OfType<CheckChangeJob>().Single(), "Save");
+                Settle();
+                Assert.Same(project, Showing);
+                Assert.Equal("Shed 2", Job.ProjectName);
+            }, file, () => { Directory.CreateDirectory(folder); WriteProject(file, "FJ1"); });
+        }
+
+        [Fact]
+        public void AustralianProjectOfTheSecondSupplierKeepsItWhenItsOptionsOpen()
+        {
+            Desktop(NewDataFolder(), root =>
+            {
+                Menu(root, "New Houses Project");
+                Press(MemberList((NewDesktopProjectPage)Showing), "Options");
+                Assert.Equal("NTT", Job.SupplierPreference);
+                Assert.Equal("NTT", DITSettings.SuppPref);
+            }, before: () => { DITSettings.Country = "Australia"; DITSettings.ProjectRegion = "NSW"; DITSettings.SuppPref = "NTT"; });
+        }
+
+        [Fact]
         public void DetailsSpecifierDefaultsAndSnowEnteredAreSavedWithTheProject()
         {
             string data = NewDataFolder();
