@@ -1442,7 +1442,7 @@ namespace designIT7.Views
                     {
                         if (itm.ErrorLabel.IsVisible)
                         {
-                            this.btnCalc.IsEnabled = false;
+                            EnableCalculate = false;
                             break;
                         }
                     }
@@ -2036,6 +2036,10 @@ namespace designIT7.Views
             {
                 CalculatorModel calcmdl = new CalculatorModel(this.ViewModel, mSpanImg, null, null);
                 calsavikCS_MemberCalculator member = await calcmdl.RunJoistMatrix();
+                if (member == null)
+                {
+                    return;
+                }
                 string bearingMessage = "";
                 if (!calcmdl.CheckBearing(member.ScenarioDesign, ref bearingMessage))
                 {
@@ -2125,7 +2129,8 @@ namespace designIT7.Views
             }
             catch (Exception exc)
             {
-                throw exc;
+                Globals.HandleException(exc, "LoadScreenFields");
+                return;
             }
             calsavikSCR_InputField product = ViewModel.ScreenObj.FindInputFieldByToken("PRODUCT");
             if (product != null & member != null)
