@@ -887,9 +887,9 @@ namespace designIT7.ViewModels
                 // them or keeps them with a heading that limits them to common joists.
                 if (e.SelectedMember.WebPenetrationCases.Count > 0)
                 {
-                    string mm = "You have previously designed this member to cater for web holes. The current web hole does not include an allowance for this opening. Would you like to clear the current web hole locations?";
-                    var notUsed = new YesNoPopup(mm, "Yes", "No");
-                    string res = await Globals.AskQuestion(mm, "Yes", "No");
+                    string question = "You have previously designed this member to cater for web holes. The current web hole does not include an allowance for this opening. Would you like to clear the current web hole locations?";
+                    var notUsed = new YesNoPopup(question, "Yes", "No");
+                    string res = await Globals.AskQuestion(question, "Yes", "No");
                     if (res == "Yes")
                     {
                         e.SelectedMember.WebPenetrationCases.Clear();
@@ -915,17 +915,17 @@ namespace designIT7.ViewModels
                     foreach (calsavikCS_LoadCaseReaction react in suppreacts)
                         ((calsavikCS_Results)e.SelectedMember.ScenarioDesign.Results).Reactions.AddReaction(react.SuNo, react);
 
-                int notused;
-                notused = 0;
+                int wallIndex;
+                wallIndex = 0;
                 //processing for openings
                 foreach (solsaFen.calsavikLoads.calsavikPointLoad_Wall point in CheckMember.AllLoads.PointLoadWallColl)
                 {
                     if (point.Opening > 0)
                     {
-                        e.SelectedMember.ScenarioDesign.AllLoads.PointLoadWallColl[notused].Opening = point.Opening;
-                        e.SelectedMember.ScenarioDesign.AllLoads.PointLoadWallColl[notused].Opening_Equiv_RLW = point.Opening_Equiv_RLW;
+                        e.SelectedMember.ScenarioDesign.AllLoads.PointLoadWallColl[wallIndex].Opening = point.Opening;
+                        e.SelectedMember.ScenarioDesign.AllLoads.PointLoadWallColl[wallIndex].Opening_Equiv_RLW = point.Opening_Equiv_RLW;
                     }
-                    notused++;
+                    wallIndex++;
                 }
 
                 // Notes are added only when no note with the same ShortText, compared
@@ -940,11 +940,11 @@ namespace designIT7.ViewModels
                 if (OrigMemberHasBracket)
                 {
                     await Globals.MessageBox("The bracket selected for the common joist may no longer be suitable.  Please re-design the connection for the new loading condition.", "designIT");
-                    var screent3 = new BracketSelectionPage(this, e.SelectedMember, typ, Application.Current.MainPage.Width, Application.Current.MainPage.Height);
-                    object notused2 = await Application.Current.MainPage.ShowPopupAsync(screent3);
-                    if (notused2 != null)
+                    var bracketPopup = new BracketSelectionPage(this, e.SelectedMember, typ, Application.Current.MainPage.Width, Application.Current.MainPage.Height);
+                    object popupResult = await Application.Current.MainPage.ShowPopupAsync(bracketPopup);
+                    if (popupResult != null)
                     {
-                        await Globals.MessageBox(notused2.ToString(), "Bracket design");
+                        await Globals.MessageBox(popupResult.ToString(), "Bracket design");
                     }
                 }
             }
@@ -986,21 +986,21 @@ namespace designIT7.ViewModels
                     // bracket exists for the new size.
                     if (OrigMemberHasBracket && MemberHasBrackets(AddMember.ProductAndSection()))
                     {
-                        string mm = "An alternate size to the common joist is required." + "Do you wish to assign a bracket to this member ? ";
-                        var screent3 = new YesNoPopup(mm, "Yes", "No");
-                        object notused2 = await Application.Current.MainPage.ShowPopupAsync(screent3);
+                        string question = "An alternate size to the common joist is required." + "Do you wish to assign a bracket to this member ? ";
+                        var yesNoPopup = new YesNoPopup(question, "Yes", "No");
+                        object popupResult = await Application.Current.MainPage.ShowPopupAsync(yesNoPopup);
                         // Only a bool result from the popup counts as an answer. A dismissed popup
                         // or any other result is treated as no.
-                        if (notused2 is bool)
+                        if (popupResult is bool)
                         {
-                            bool b = (bool)notused2;
+                            bool b = (bool)popupResult;
                             if (b)
                             {
-                                var screent4 = new BracketSelectionPage(this, AddMember, typ, Application.Current.MainPage.Width, Application.Current.MainPage.Height);
-                                notused2 = await Application.Current.MainPage.ShowPopupAsync(screent4);
-                                if (notused2 != null)
+                                var bracketPopup = new BracketSelectionPage(this, AddMember, typ, Application.Current.MainPage.Width, Application.Current.MainPage.Height);
+                                popupResult = await Application.Current.MainPage.ShowPopupAsync(bracketPopup);
+                                if (popupResult != null)
                                 {
-                                    await Globals.MessageBox(notused2.ToString(), "Bracket design");
+                                    await Globals.MessageBox(popupResult.ToString(), "Bracket design");
                                 }
                             }
                         }
@@ -1065,15 +1065,15 @@ namespace designIT7.ViewModels
                 if (OrigMemberHasBracket && MemberHasBrackets(AddMember.ProductAndSection()))
                 {
                     
-                    string mm = "An alternate size to the common joist is required." + "Do you wish to assign a bracket to this member ? ";
-                    string res = await Application.Current.MainPage.DisplayActionSheet(mm,"Yes","No");
+                    string question = "An alternate size to the common joist is required." + "Do you wish to assign a bracket to this member ? ";
+                    string res = await Application.Current.MainPage.DisplayActionSheet(question,"Yes","No");
                     if (res=="Yes")
                     {
-                        var screent3 = new BracketSelectionPage(this, AddMember, typ, Application.Current.MainPage.Width, Application.Current.MainPage.Height);
-                        object notused2 = await Application.Current.MainPage.ShowPopupAsync(screent3);
-                        if (notused2 != null)
+                        var bracketPopup = new BracketSelectionPage(this, AddMember, typ, Application.Current.MainPage.Width, Application.Current.MainPage.Height);
+                        object popupResult = await Application.Current.MainPage.ShowPopupAsync(bracketPopup);
+                        if (popupResult != null)
                         {
-                            await Globals.MessageBox(notused2.ToString(), "Bracket design");
+                            await Globals.MessageBox(popupResult.ToString(), "Bracket design");
                         }
                     }
                 }
