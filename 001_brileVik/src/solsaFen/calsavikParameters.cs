@@ -150,7 +150,7 @@ namespace solsaFen.Parameters
         public double WallMass { get { return Number(1); } }
 
         /// <summary>Line load of the wall, kN/m.</summary>
-        public double WallLoad { get { return Height / 1000.0 * WallMass * 9.81 / 1000.0; } }
+        public double WallLoad { get { return Height / 1000.0 * WallMass * Calc.calsavikDesignModel.Gravity / 1000.0; } }
 
         private double Number(int Index)
         {
