@@ -205,7 +205,7 @@ namespace designIT7.Services
             PdfBrush solidBrush = new PdfSolidBrush(Color.Black);
             PdfPageNumberField pageNumber = new PdfPageNumberField(regularFont, solidBrush);
             PdfPageCountField count = new PdfPageCountField(regularFont, solidBrush);
-            //print date ref: DASIT-81
+            //print date
             string text = "Date printed: " + DateTime.Now.ToString("dd MMMM yyyy");
             SizeF textSize = regularFont.MeasureString(text);
             PdfCompositeField dateString = new PdfCompositeField(regularFont, solidBrush, text);
