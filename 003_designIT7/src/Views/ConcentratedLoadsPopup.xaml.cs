@@ -343,9 +343,9 @@ public partial class ConcentratedLoadsPopup : Popup
         string sMemses = "þTG setbacký" + Convert.ToDecimal(tgsetbackvalue).ToString(sCommaNumericalFormat) + " mm";
         sMemses += "þTG offset on lintelý" + Convert.ToDecimal(tgOffset).ToString(sCommaNumericalFormat) + " mm";
 
-        DistBwTrussSetback = (double)Convert.ToDouble(trussSpanVal);
-        TrussSetbackvalue = (double)Convert.ToDouble(tgsetbackvalue) / 1000;
-        Offset = (double)Convert.ToDouble(tgOffset) / 1000;
+        DistBwTrussSetback = Convert.ToDouble(trussSpanVal);
+        TrussSetbackvalue = Convert.ToDouble(tgsetbackvalue) / 1000;
+        Offset = Convert.ToDouble(tgOffset) / 1000;
         LS = Convert.ToDouble(lintelSpan);
 
         foreach (calsavikPointLoad_Wall PLW in CopyOfMemberScenario.AllLoads.PointLoadWallColl)
@@ -678,7 +678,7 @@ public partial class ConcentratedLoadsPopup : Popup
                 // mn counts ticked walls; wi follows the tick box position, which matches the load
                 // list.
                 m_WallMembers[mn].Text = OrigMember.ScenarioDesign.AllLoads.PointLoadWallColl[wi].Text;
-                m_WallMembers[mn].SpanNo = (int)OrigMember.ScenarioDesign.AllLoads.PointLoadWallColl[wi].SpanNo;
+                m_WallMembers[mn].SpanNo = OrigMember.ScenarioDesign.AllLoads.PointLoadWallColl[wi].SpanNo;
                 mn++;
             }
             wi++;

@@ -340,7 +340,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
                 // Each wall with an opening is tested on its own: a fresh scenario holds this
                 // wall's load with its opening, plus the other walls on the same span with their
                 // openings set to 0.
-                pl = (calsavikPointLoad_Wall)((calsavikPointLoad)((calsavikCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl[(int)i]).Clone();
+                pl = (calsavikPointLoad_Wall)((calsavikPointLoad)((calsavikCS_MatrixDesign)CopyOfMemberScenario).AllLoads.PointLoadWallColl[i]).Clone();
 				if (pl.Opening > 0)
 				{
                     DuplicateOfMemberScenario = mMemberCalculator.ScenarioDesign.CloneWithoutResults();
@@ -583,7 +583,7 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
 	}
     private async System.Threading.Tasks.Task<bool> CheckForDouble(calsavikCS_ScenarioDesign CheckMember, string defaultsolid)
     {
-        YesNoPopup popup = new YesNoPopup("Single " + ((object)CheckMember.ProductAndSection.Section).ToString() + " is not suitable beneath the studs supporting openings. To use 2/" + ((object)CheckMember.ProductAndSection.Section).ToString() + "beneath openings (where suitable) press 'Yes' or, to use " + defaultsolid + " beneath studs supporting openings, press 'No'.", "Yes", "No", "");
+        YesNoPopup popup = new YesNoPopup("Single " + CheckMember.ProductAndSection.Section.ToString() + " is not suitable beneath the studs supporting openings. To use 2/" + CheckMember.ProductAndSection.Section.ToString() + "beneath openings (where suitable) press 'Yes' or, to use " + defaultsolid + " beneath studs supporting openings, press 'No'.", "Yes", "No", "");
         object result = await Microsoft.Maui.Controls.Application.Current.MainPage.ShowPopupAsync(popup, new CancellationToken());
         if (result is bool)
         {
@@ -629,8 +629,8 @@ public partial class LBLWallOpeningsNew : CommunityToolkit.Maui.Views.Popup
         {
             if (m_WallMembers[(int)i].Opening > 0L)
             {
-                text = ((object)((calsavikCS_MatrixDesign)m_WallMembers[(int)i].Scenario).ProductAndSection).ToString();
-                if ((text ?? "") == (((object)((calsavikCS_MatrixDesign)CopyOfMemberScenario).ProductAndSection).ToString() ?? ""))
+                text = ((calsavikCS_MatrixDesign)m_WallMembers[(int)i].Scenario).ProductAndSection.ToString();
+                if ((text ?? "") == (((calsavikCS_MatrixDesign)CopyOfMemberScenario).ProductAndSection.ToString() ?? ""))
                 {
                     PostProcessAdditionalMember postProcessAdditionalMember = m_AdditionalMembers[0];
                     if (!string.IsNullOrEmpty(lblOutput.Text))
