@@ -509,6 +509,11 @@ namespace designIT7.Tests.Jobs
                 Assert.False(holes.FindByName<Button>("btnAdd").IsEnabled);
 
                 Type(holes.FindByName<Entry>("txtHgt"), "100");
+                Type(holes.FindByName<Entry>("txtPosition"), "60");
+                Assert.Equal("Hole A is within 200 mm of a support", holes.FindByName<Label>("lblError").Text);
+                Assert.False(holes.FindByName<Button>("btnAdd").IsEnabled);
+
+                Type(holes.FindByName<Entry>("txtPosition"), "1500");
                 Press(holes, "Add hole");
                 Press(holes, "Update member");
                 Assert.DoesNotContain(popup, PlatformStandIn.OpenPopups);
