@@ -99,20 +99,20 @@ public class ScreenMenuView : ContentView
             // section.
             if (mMenus.SubMenu.Count > 2)
             {
-            var lvl2_1 = mMenus.SubMenu[2];
-            c = 0;
-            foreach (var s in lvl2_1.SubMenu)
-            {
-                GridLvl2_1.ColumnDefinitions.Add(new ColumnDefinition
+                var lvl2_1 = mMenus.SubMenu[2];
+                c = 0;
+                foreach (var s in lvl2_1.SubMenu)
                 {
-                    Width = new GridLength(1, GridUnitType.Star)
-                });
-                smu = new SubMenu(s, color) { VerticalOptions = LayoutOptions.Fill };
-                smu.MenuItemSelected += MenuItemHasSelected;
-                GridLvl2_1.Add(smu, c, 0);
-                c++;
-                width3++;
-            }
+                    GridLvl2_1.ColumnDefinitions.Add(new ColumnDefinition
+                    {
+                        Width = new GridLength(1, GridUnitType.Star)
+                    });
+                    smu = new SubMenu(s, color) { VerticalOptions = LayoutOptions.Fill };
+                    smu.MenuItemSelected += MenuItemHasSelected;
+                    GridLvl2_1.Add(smu, c, 0);
+                    c++;
+                    width3++;
+                }
             }
         }
         var width = width1 + width2 + width3;
