@@ -30,10 +30,29 @@ namespace designIT7.CustomControls
             // The button text from the input definition is only stored here. It reaches the entry
             // when SetText() is called.
             mText = inp.ButtonText;
+            ctor();
         }
         public calsavikEntryButton()
         {
             Name = Guid.NewGuid().ToString();
+            ctor();
+        }
+        /// <summary>
+        /// Builds the control: the entry holding the value and the button beside it.
+        /// </summary>
+        private void ctor()
+        {
+            ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
+            ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
+            TheEntry = new calsavikEntry();
+            TheEntry.TextChanged += MEntry_TextChanged;
+            TapGestureRecognizer tap = new TapGestureRecognizer();
+            tap.Tapped += Tap_Tapped1;
+            TheEntry.GestureRecognizers.Add(tap);
+            mButton = new calsavikButton() { Text = "..." };
+            mButton.Clicked += MButton_Clicked;
+            this.Add(TheEntry, 0, 0);
+            this.Add(mButton, 1, 0);
         }
         /// <summary>
         /// The binding mode defaults to TwoWay, so typing in the entry flows back to the bound
