@@ -10,7 +10,7 @@ public partial class WallLoadView
     #region Properties
 
     public WallLoadViewModel? ViewModel;
-    public eCloseJob PopupResult = eCloseJob.Save;
+    public eCloseJob PopupResult = eCloseJob.Cancel;
     #endregion Properties
 
     #region Constructors
