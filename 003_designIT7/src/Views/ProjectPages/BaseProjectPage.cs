@@ -256,9 +256,7 @@ namespace designIT7.Views.ProjectPages
                 byte[] saveJson = GetJsonBytes();
                 MemoryStream stream = new(saveJson);
                 FileSaverResult result = await FileSaver.Default.SaveAsync(recentFolder, sstr, stream);
-                // Non-short-circuit OR. On Android this path counts as success whatever the saver
-                // reports.
-                if (result.IsSuccessful | DeviceInfo.Platform == DevicePlatform.Android)
+                if (result.IsSuccessful)
                 {
                     Globals.RefreshSavedJson();
                     mnuSaveAs.IsEnabled = !Globals.DESIGNIT_EXPIRED;
@@ -271,8 +269,7 @@ namespace designIT7.Views.ProjectPages
                         FileInfo NewFI = new FileInfo(result.FilePath);
                         DITSettings.SaveFolder = NewFI.DirectoryName;
                         Globals.CurrentJobElement.FullFileName = NewFI.FullName;
-                        // Throws if the result was not successful. The catch below then handles
-                        // it, after the recent-files list has already been updated.
+                        // Only a successful result gets here, so this does not throw.
                         result.EnsureSuccess();
                     }
                     stream.Flush();
