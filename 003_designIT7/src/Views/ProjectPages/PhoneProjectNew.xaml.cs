@@ -264,7 +264,7 @@ public partial class PhoneProjectNew : BaseProjectPage
 						await sw.WriteAsync(json);
 						sw.Close();
 						fs.Close();
-						this.EmailProjectOutput(pth, false);
+						await this.EmailProjectOutput(pth, false);
 					}
 				}
 				break;
@@ -305,11 +305,11 @@ public partial class PhoneProjectNew : BaseProjectPage
 		this.EmailProjectOutput(pdffilename, true);
 	}
 
-	public bool EmailProjectOutput(string filepath, bool isPdf)
+	public async Task<bool> EmailProjectOutput(string filepath, bool isPdf)
 	{
 		try
 		{
-			this.EmailSent(isPdf);
+			await this.EmailSent(isPdf);
 			return true;
 		}
 		catch (Exception ex)
@@ -319,7 +319,7 @@ public partial class PhoneProjectNew : BaseProjectPage
 			return false;
 		}
 	}
-	private async void EmailSent(bool isPdf)
+	private async Task EmailSent(bool isPdf)
 	{
 		if (Microsoft.Maui.ApplicationModel.Communication.Email.Default.IsComposeSupported)
 		{
