@@ -346,7 +346,7 @@ public partial class WebHoleFull : ContentView
                     // A fresh single-slot array, so fail numbers from the first pass do not reach
                     // UpdateHoleMessages.
                     HoleFailNo = new int[] { 0 };
-                    if (!Assign_Opening_Equiv_RLW(HoleFailNo, memberclone)) return false;
+                    if (!Assign_Opening_Equiv_RLW(ref HoleFailNo, memberclone)) return false;
                 }
 
                 // Hole messages are only updated on this branch; after the failure above they are
@@ -362,7 +362,7 @@ public partial class WebHoleFull : ContentView
         catch (Exception ex) { Globals.HandleException(ex, "Error"); return false; }
     }
 
-    bool Assign_Opening_Equiv_RLW(int[] HoleFailNo, calsavikCS_ScenarioDesign memberclone)
+    bool Assign_Opening_Equiv_RLW(ref int[] HoleFailNo, calsavikCS_ScenarioDesign memberclone)
     {
         try
         {

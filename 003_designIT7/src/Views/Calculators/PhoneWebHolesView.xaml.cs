@@ -312,7 +312,7 @@ namespace designIT7.Views.Calculators
                         // The second analysis starts with a fresh fail counter instead of adding
                         // to the first run's count.
                         iFailNo = new int[] { 0 };
-                        if (!Assign_Opening_Equiv_RLW(iFailNo, memberclone))
+                        if (!Assign_Opening_Equiv_RLW(ref iFailNo, memberclone))
                         {
                             // If the opening analysis fails, the method returns false straight
                             // away, without updating the hole messages or redrawing.
@@ -335,7 +335,7 @@ namespace designIT7.Views.Calculators
         /// Rechecks the holes with each wall point load that has an opening replaced by its
         /// opening-equivalent line load, on a cloned member with empty results.
         /// </summary>
-        private bool Assign_Opening_Equiv_RLW(int[] HoleFailNo, calsavikCS_ScenarioDesign memberclone)
+        private bool Assign_Opening_Equiv_RLW(ref int[] HoleFailNo, calsavikCS_ScenarioDesign memberclone)
         {
             calsavikCS_ScenarioDesign mclone = Globals.CurrentJobElement.CurrentAnalysis.CloneScenarioMember(memberclone, ((calsavikCS_MatrixDesign)mMember.ScenarioDesign).ProductAndSection);
             mclone.Results = new solsaFen.Matrix.calsavikCS_MatrixCollatedScenarioResults();
