@@ -7,8 +7,8 @@ using System;
 namespace designIT7.CustomControls
 {
 	/// <summary>
-	/// Measure packs visible children into rows that wrap at the width constraint, while
-	/// ArrangeChildren puts one child per line.
+	/// Measure and ArrangeChildren both put one visible child per line, with the spacing before
+	/// each one.
 	/// </summary>
 	public class VerticalLayoutManager : VerticalStackLayoutManager
 	{
@@ -26,7 +26,7 @@ namespace designIT7.CustomControls
 			widthConstraint -= padding.HorizontalThickness;
 			double width = 0.0;
 			double height1 = 0.0;
-			double totalHeight = 0.0;
+			double totalHeight = _layout.Spacing;
 			double height2 = 0.0;
 			for (int index = 0; index < _layout.Count; ++index)
 			{
@@ -35,9 +35,8 @@ namespace designIT7.CustomControls
 				{
 					// Unbounded width makes each child report its natural width.
 					Size size = child.Measure(double.PositiveInfinity, heightConstraint);
-					// Example: constraint 100, spacing 5, widths 40, 40, 40. The first row reaches
-					// 90 including trailing spacing, and the third child wraps.
-					if (width + size.Width > widthConstraint)
+					// Every child after the first starts a new line, as ArrangeChildren places it.
+					if (width > 0.0)
 					{
 						// height2 holds the widest row width, not a height.
 						height2 = Math.Max(height2, width);
